@@ -1,0 +1,27 @@
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+
+namespace CtrlFormatRSS
+{
+    /// <summary>
+    /// Opens a file with its associated application, or tells the user it does not exist.
+    /// </summary>
+    class UtilCtrl
+    {
+        public static void AfficheFichier(string fichier)
+        {
+            if (File.Exists(fichier))
+            {
+                // Process.Start on a document path relies on the shell's file association for its
+                // extension.
+                Process.Start(fichier);
+            }
+            else
+            {
+                string message = "Le fichier " + fichier + " n'existe pas.";
+                MessageBox.Show(message, "Affichage du fichiers de log ", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            }
+        }
+    }
+}
