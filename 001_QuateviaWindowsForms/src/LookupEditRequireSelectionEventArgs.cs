@@ -1,0 +1,9 @@
+namespace Quatevia.Windows.Forms
+{
+    /// <summary>
+    /// Arguments of LookupEditRequireSelectionEventHandler: the host supplies a selection through them.
+    /// </summary>
+    public class LookupEditRequireSelectionEventArgs : System.EventArgs
+    {
+    }
+}
