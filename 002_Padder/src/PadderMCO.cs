@@ -12,8 +12,9 @@ namespace Padder
         /// Rewrites the file in place. The input is first copied to a ".tmp.txt" file, which is
         /// read while the original path is overwritten. The temp file is deleted only on success,
         /// so after a failure it still holds the unchanged input.
+        /// bDialyse is the caller's dialysis mode; nothing says what it changes, so the layout is the same.
         /// </summary>
-        public void PadRSA(string sFichierIn, string Annee)
+        public void PadRSA(string sFichierIn, string Annee, bool bDialyse)
         {
             System.IO.File.Copy(sFichierIn, sFichierIn + ".tmp.txt", true);
 
