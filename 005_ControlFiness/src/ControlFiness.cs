@@ -1,12 +1,14 @@
 namespace ControlFiness {
 	/// <summary>
 	/// The four care activity fields; each matches one *Flag column in NomColonne.
+	/// GEOGRAPHIQUE checks only that the establishment belongs to the PMSI FINESS, whatever its flags.
 	/// </summary>
 	public enum Champ {
 		Medicine,
 		Rehabilitation,
 		HomeHospitalization,
-		Psychiatry
+		Psychiatry,
+		GEOGRAPHIQUE
 	}
 	/// <summary>
 	/// Columns of the facility table, in declared order.
@@ -22,6 +24,8 @@ namespace ControlFiness {
 		PsychiatryFlag,
 		idRes,
 		niveau,
-		annee
+		annee,
+		Finess = finessPmsi,
+		NoFinessJur = noFinessJur
 	}
 }

@@ -223,8 +223,16 @@ namespace ControlFiness
                                           select finess
                                         );
                         break;
+                    case Champ.GEOGRAPHIQUE:
+                        LstFinessPmsi = (
+                                          from finess in this.LstFinessReferentiel
+                                          where finess.Finesspmsi == finessPmsi
+                                          where finess.NoFinessEta == noFinessEta
+                                          select finess
+                                        );
+                        break;
                 }
-                // This stays null only for a Champ value outside the four cases. The method then
+                // This stays null only for a Champ value outside the five cases. The method then
                 // returns false instead of throwing.
                 if (LstFinessPmsi != null)
                 {
