@@ -5,13 +5,10 @@ using System.Data.OleDb;
 using System.Collections;
 using System.Text;
 using System.Windows.Forms;
-using utilitaires;
 using configuration;
 using commun;
 using Utilite;
-using anaact;
 using QUATEVIA.API.PP.UTILS.BD;
-using ControlIntegrite;
 
 namespace ETAPESTT
 {

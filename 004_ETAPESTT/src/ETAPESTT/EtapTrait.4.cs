@@ -1,5 +1,3 @@
-using ETAPESTT.convert;
-using ETAPESTT.testtoute.Properties;
 using Ini;
 using System;
 using System.IO;

@@ -1,14 +1,8 @@
 using System;
 using System.IO;
 using System.Text;
-using quatevia.crypt;
-using quatevia.structure;
-using OdpLib;
 using configuration;
-using General.Commun;
 using Ini;
-using Utilitaire;
-using TB_Messages;
 using System.Runtime.CompilerServices;
 using UtilPOP;
 namespace ETAPESTT

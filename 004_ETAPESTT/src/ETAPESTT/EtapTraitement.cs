@@ -4,11 +4,9 @@ using System.Text;
 using System.Data.OleDb;
 using commun;
 using configuration;
-using encryptageTableau;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
 
-using QuateviaPfts;
 
 namespace ETAPESTT
 {

@@ -6,7 +6,6 @@ using System.Data.OleDb;
 using System.IO;
 using System.Windows.Forms;
 using OleDB = System.Data.OleDb;
-using Ctrlbilan;
 using Utilite;
 
 namespace ETAPESTT

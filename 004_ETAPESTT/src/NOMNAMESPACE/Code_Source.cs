@@ -11,7 +11,7 @@ namespace NOMNAMESPACE
 
 
 
-namespace FichComp
+namespace Quatevia.Pmsi.Agraf
 {
     public class Constants
     {
@@ -103,7 +103,7 @@ namespace FichComp
 
 
 
-namespace FichComp
+namespace Quatevia.Pmsi.Agraf
 {
     public class Utils
     {
@@ -132,6 +132,11 @@ namespace FichComp
             // lower bound.
             requete = "SELECT min (DATEDISP) AS DATEDISP FROM med_PAT_EXP WHERE DATEDISP <> '1968-05-01'";
             return requete;
+        }
+
+        public static string reqWhereBorneHaute(string champ, string periode, string annee)
+        {
+            throw new NotImplementedException("issue 6: Traitement RSF");
         }
 
         public static string reqDelExistenceCodesUCD()

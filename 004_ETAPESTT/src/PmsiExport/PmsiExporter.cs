@@ -1,5 +1,6 @@
 namespace PmsiExport
 {
+    using StringTable = global::StringTable.StringTable;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -689,6 +690,11 @@ namespace PmsiExport
     }
     // fonction de Production pour le fichier UCD
     [MethodImpl(MethodImplOptions.NoInlining)]
+    public void PrepareReference(string sRepTravail, string sReference, string sTable)
+    {
+      throw new NotImplementedException("issue 6: Traitement RSF");
+    }
+
     public void ImportUcdFile(string s, string UCD, string rep_IN)
     {
 	StreamWriter sw=null;

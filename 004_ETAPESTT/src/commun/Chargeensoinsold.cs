@@ -9,7 +9,6 @@ using System.IO;
 using QUATEVIA.API.PP.UTILS.BD;
 using QUATEVIA.API.PP.UTILS;
 using System.Globalization;
-using QUATEVIA.API.PP.UTILS.XML;
 
 namespace commun
 {

@@ -2,7 +2,6 @@ using System;
 using System.Configuration;
 using System.Drawing;
 using System.Windows.Forms;
-using Quatevia.Utils;
 using commun;
 using configuration.format;
 using Ini;

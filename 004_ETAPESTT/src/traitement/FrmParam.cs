@@ -47,6 +47,8 @@ namespace traitement
 					Quatevia.Commun.ParametrageRepertoire.ParamRepertoire.CopierVersRepertoire(this.CheminProgram + @"\Ressources", this.TRANSIA2Textbox.Text + @"\Ressources");
 					System.IO.Directory.CreateDirectory(this.TRANSIA2Textbox.Text + @"\Tables");
 					Quatevia.Commun.ParametrageRepertoire.ParamRepertoire.CopierVersRepertoire(this.CheminProgram + @"\Tables", this.TRANSIA2Textbox.Text + @"\Tables");
+					// Le dossier système (SysAgraf) livré à côté de l'exécutable est copié de la même façon.
+					Quatevia.Commun.ParametrageRepertoire.ParamRepertoire.CopierVersRepertoire(this.CheminProgram + @"\SysAgraf", this.TRANSIA2Textbox.Text + @"\SysAgraf");
 					System.IO.Directory.CreateDirectory(this.TRANSIA2Textbox.Text + @"\PDF");
 					Quatevia.Commun.ParametrageRepertoire.ParamRepertoire.CopierVersRepertoire(this.CheminProgram + @"\PDF", this.TRANSIA2Textbox.Text + @"\PDF");
 					if (MessageBox.Show("Vous arrivez sur le premier lancement du programme.\nLe programme a créé un répertoire de travail ou sont positionnés des fichiers de tables et de ressources nécessaires aux fonctionnements du programme :\n" + this.CheminProgram +

@@ -65,5 +65,911 @@ namespace AGRAF.Properties {
             object obj = ResourceManager.GetObject("FlechetteFermer", resourceCulture);
             return ((byte[])(obj));
         }
+    
+        internal static string _1 {
+            get {
+                return ResourceManager.GetString("_1", resourceCulture);
+            }
+        }
+        
+        internal static string _2 {
+            get {
+                return ResourceManager.GetString("_2", resourceCulture);
+            }
+        }
+        
+        internal static string _3 {
+            get {
+                return ResourceManager.GetString("_3", resourceCulture);
+            }
+        }
+        
+        internal static string _4 {
+            get {
+                return ResourceManager.GetString("_4", resourceCulture);
+            }
+        }
+        
+        internal static string _5 {
+            get {
+                return ResourceManager.GetString("_5", resourceCulture);
+            }
+        }
+        
+        internal static string _6 {
+            get {
+                return ResourceManager.GetString("_6", resourceCulture);
+            }
+        }
+        
+        internal static string _7 {
+            get {
+                return ResourceManager.GetString("_7", resourceCulture);
+            }
+        }
+        
+        internal static string _8 {
+            get {
+                return ResourceManager.GetString("_8", resourceCulture);
+            }
+        }
+        
+        internal static string _9 {
+            get {
+                return ResourceManager.GetString("_9", resourceCulture);
+            }
+        }
+        
+        internal static string _10 {
+            get {
+                return ResourceManager.GetString("_10", resourceCulture);
+            }
+        }
+        
+        internal static string _11 {
+            get {
+                return ResourceManager.GetString("_11", resourceCulture);
+            }
+        }
+        
+        internal static string _12 {
+            get {
+                return ResourceManager.GetString("_12", resourceCulture);
+            }
+        }
+        
+        internal static string _13 {
+            get {
+                return ResourceManager.GetString("_13", resourceCulture);
+            }
+        }
+        
+        internal static string _14 {
+            get {
+                return ResourceManager.GetString("_14", resourceCulture);
+            }
+        }
+        
+        internal static string _15 {
+            get {
+                return ResourceManager.GetString("_15", resourceCulture);
+            }
+        }
+        
+        internal static string _16 {
+            get {
+                return ResourceManager.GetString("_16", resourceCulture);
+            }
+        }
+        
+        internal static string _17 {
+            get {
+                return ResourceManager.GetString("_17", resourceCulture);
+            }
+        }
+        
+        internal static string _18 {
+            get {
+                return ResourceManager.GetString("_18", resourceCulture);
+            }
+        }
+        
+        internal static string _19 {
+            get {
+                return ResourceManager.GetString("_19", resourceCulture);
+            }
+        }
+        
+        internal static string _20 {
+            get {
+                return ResourceManager.GetString("_20", resourceCulture);
+            }
+        }
+        
+        internal static string _21 {
+            get {
+                return ResourceManager.GetString("_21", resourceCulture);
+            }
+        }
+        
+        internal static string _22 {
+            get {
+                return ResourceManager.GetString("_22", resourceCulture);
+            }
+        }
+        
+        internal static string _23 {
+            get {
+                return ResourceManager.GetString("_23", resourceCulture);
+            }
+        }
+        
+        internal static string _24 {
+            get {
+                return ResourceManager.GetString("_24", resourceCulture);
+            }
+        }
+        
+        internal static string _25 {
+            get {
+                return ResourceManager.GetString("_25", resourceCulture);
+            }
+        }
+        
+        internal static string _26 {
+            get {
+                return ResourceManager.GetString("_26", resourceCulture);
+            }
+        }
+        
+        internal static string _27 {
+            get {
+                return ResourceManager.GetString("_27", resourceCulture);
+            }
+        }
+        
+        internal static string _28 {
+            get {
+                return ResourceManager.GetString("_28", resourceCulture);
+            }
+        }
+        
+        internal static string _29 {
+            get {
+                return ResourceManager.GetString("_29", resourceCulture);
+            }
+        }
+        
+        internal static string _30 {
+            get {
+                return ResourceManager.GetString("_30", resourceCulture);
+            }
+        }
+        
+        internal static string _31 {
+            get {
+                return ResourceManager.GetString("_31", resourceCulture);
+            }
+        }
+        
+        internal static string _32 {
+            get {
+                return ResourceManager.GetString("_32", resourceCulture);
+            }
+        }
+        
+        internal static string _33 {
+            get {
+                return ResourceManager.GetString("_33", resourceCulture);
+            }
+        }
+        
+        internal static string _34 {
+            get {
+                return ResourceManager.GetString("_34", resourceCulture);
+            }
+        }
+        
+        internal static string _35 {
+            get {
+                return ResourceManager.GetString("_35", resourceCulture);
+            }
+        }
+        
+        internal static string _36 {
+            get {
+                return ResourceManager.GetString("_36", resourceCulture);
+            }
+        }
+        
+        internal static string _37 {
+            get {
+                return ResourceManager.GetString("_37", resourceCulture);
+            }
+        }
+        
+        internal static string _38 {
+            get {
+                return ResourceManager.GetString("_38", resourceCulture);
+            }
+        }
+        
+        internal static string _39 {
+            get {
+                return ResourceManager.GetString("_39", resourceCulture);
+            }
+        }
+        
+        internal static string _40 {
+            get {
+                return ResourceManager.GetString("_40", resourceCulture);
+            }
+        }
+        
+        internal static string _41 {
+            get {
+                return ResourceManager.GetString("_41", resourceCulture);
+            }
+        }
+        
+        internal static string _42 {
+            get {
+                return ResourceManager.GetString("_42", resourceCulture);
+            }
+        }
+        
+        internal static string _43 {
+            get {
+                return ResourceManager.GetString("_43", resourceCulture);
+            }
+        }
+        
+        internal static string _46 {
+            get {
+                return ResourceManager.GetString("_46", resourceCulture);
+            }
+        }
+        
+        internal static string _47 {
+            get {
+                return ResourceManager.GetString("_47", resourceCulture);
+            }
+        }
+        
+        internal static string _48 {
+            get {
+                return ResourceManager.GetString("_48", resourceCulture);
+            }
+        }
+        
+        internal static string _49 {
+            get {
+                return ResourceManager.GetString("_49", resourceCulture);
+            }
+        }
+        
+        internal static string _50 {
+            get {
+                return ResourceManager.GetString("_50", resourceCulture);
+            }
+        }
+        
+        internal static string _51 {
+            get {
+                return ResourceManager.GetString("_51", resourceCulture);
+            }
+        }
+        
+        internal static string _52 {
+            get {
+                return ResourceManager.GetString("_52", resourceCulture);
+            }
+        }
+        
+        internal static string _53 {
+            get {
+                return ResourceManager.GetString("_53", resourceCulture);
+            }
+        }
+        
+        internal static string _54 {
+            get {
+                return ResourceManager.GetString("_54", resourceCulture);
+            }
+        }
+        
+        internal static string _55 {
+            get {
+                return ResourceManager.GetString("_55", resourceCulture);
+            }
+        }
+        
+        internal static string _56 {
+            get {
+                return ResourceManager.GetString("_56", resourceCulture);
+            }
+        }
+        
+        internal static string _57 {
+            get {
+                return ResourceManager.GetString("_57", resourceCulture);
+            }
+        }
+        
+        internal static string _58 {
+            get {
+                return ResourceManager.GetString("_58", resourceCulture);
+            }
+        }
+        
+        internal static string _59 {
+            get {
+                return ResourceManager.GetString("_59", resourceCulture);
+            }
+        }
+        
+        internal static string _75 {
+            get {
+                return ResourceManager.GetString("_75", resourceCulture);
+            }
+        }
+        
+        internal static string _88 {
+            get {
+                return ResourceManager.GetString("_88", resourceCulture);
+            }
+        }
+        
+        internal static string _92 {
+            get {
+                return ResourceManager.GetString("_92", resourceCulture);
+            }
+        }
+        
+        internal static string _93 {
+            get {
+                return ResourceManager.GetString("_93", resourceCulture);
+            }
+        }
+        
+        internal static string _94 {
+            get {
+                return ResourceManager.GetString("_94", resourceCulture);
+            }
+        }
+        
+        internal static string _99 {
+            get {
+                return ResourceManager.GetString("_99", resourceCulture);
+            }
+        }
+        
+        internal static string _101 {
+            get {
+                return ResourceManager.GetString("_101", resourceCulture);
+            }
+        }
+        
+        internal static string _106 {
+            get {
+                return ResourceManager.GetString("_106", resourceCulture);
+            }
+        }
+        
+        internal static string _107 {
+            get {
+                return ResourceManager.GetString("_107", resourceCulture);
+            }
+        }
+        
+        internal static string _114 {
+            get {
+                return ResourceManager.GetString("_114", resourceCulture);
+            }
+        }
+        
+        internal static string _115 {
+            get {
+                return ResourceManager.GetString("_115", resourceCulture);
+            }
+        }
+        
+        internal static string _116 {
+            get {
+                return ResourceManager.GetString("_116", resourceCulture);
+            }
+        }
+        
+        internal static string _119 {
+            get {
+                return ResourceManager.GetString("_119", resourceCulture);
+            }
+        }
+        
+        internal static string _124 {
+            get {
+                return ResourceManager.GetString("_124", resourceCulture);
+            }
+        }
+        
+        internal static string _125 {
+            get {
+                return ResourceManager.GetString("_125", resourceCulture);
+            }
+        }
+        
+        internal static string _129 {
+            get {
+                return ResourceManager.GetString("_129", resourceCulture);
+            }
+        }
+        
+        internal static string _130 {
+            get {
+                return ResourceManager.GetString("_130", resourceCulture);
+            }
+        }
+        
+        internal static string _131 {
+            get {
+                return ResourceManager.GetString("_131", resourceCulture);
+            }
+        }
+        
+        internal static string _132 {
+            get {
+                return ResourceManager.GetString("_132", resourceCulture);
+            }
+        }
+        
+        internal static string _134 {
+            get {
+                return ResourceManager.GetString("_134", resourceCulture);
+            }
+        }
+        
+        internal static string _135 {
+            get {
+                return ResourceManager.GetString("_135", resourceCulture);
+            }
+        }
+        
+        internal static string _136 {
+            get {
+                return ResourceManager.GetString("_136", resourceCulture);
+            }
+        }
+        
+        internal static string _137 {
+            get {
+                return ResourceManager.GetString("_137", resourceCulture);
+            }
+        }
+        
+        internal static string _138 {
+            get {
+                return ResourceManager.GetString("_138", resourceCulture);
+            }
+        }
+        
+        internal static string _139 {
+            get {
+                return ResourceManager.GetString("_139", resourceCulture);
+            }
+        }
+        
+        internal static string _140 {
+            get {
+                return ResourceManager.GetString("_140", resourceCulture);
+            }
+        }
+        
+        internal static string _141 {
+            get {
+                return ResourceManager.GetString("_141", resourceCulture);
+            }
+        }
+        
+        internal static string _142 {
+            get {
+                return ResourceManager.GetString("_142", resourceCulture);
+            }
+        }
+        
+        internal static string _143 {
+            get {
+                return ResourceManager.GetString("_143", resourceCulture);
+            }
+        }
+        
+        internal static string _144 {
+            get {
+                return ResourceManager.GetString("_144", resourceCulture);
+            }
+        }
+        
+        internal static string _145 {
+            get {
+                return ResourceManager.GetString("_145", resourceCulture);
+            }
+        }
+        
+        internal static string _148 {
+            get {
+                return ResourceManager.GetString("_148", resourceCulture);
+            }
+        }
+        
+        internal static string _149 {
+            get {
+                return ResourceManager.GetString("_149", resourceCulture);
+            }
+        }
+        
+        internal static string _150 {
+            get {
+                return ResourceManager.GetString("_150", resourceCulture);
+            }
+        }
+        
+        internal static string _151 {
+            get {
+                return ResourceManager.GetString("_151", resourceCulture);
+            }
+        }
+        
+        internal static string _152 {
+            get {
+                return ResourceManager.GetString("_152", resourceCulture);
+            }
+        }
+        
+        internal static string _153 {
+            get {
+                return ResourceManager.GetString("_153", resourceCulture);
+            }
+        }
+        
+        internal static string _154 {
+            get {
+                return ResourceManager.GetString("_154", resourceCulture);
+            }
+        }
+        
+        internal static string _157 {
+            get {
+                return ResourceManager.GetString("_157", resourceCulture);
+            }
+        }
+        
+        internal static string _158 {
+            get {
+                return ResourceManager.GetString("_158", resourceCulture);
+            }
+        }
+        
+        internal static string _159 {
+            get {
+                return ResourceManager.GetString("_159", resourceCulture);
+            }
+        }
+        
+        internal static string _160 {
+            get {
+                return ResourceManager.GetString("_160", resourceCulture);
+            }
+        }
+        
+        internal static string _161 {
+            get {
+                return ResourceManager.GetString("_161", resourceCulture);
+            }
+        }
+        
+        internal static string _162 {
+            get {
+                return ResourceManager.GetString("_162", resourceCulture);
+            }
+        }
+        
+        internal static string _163 {
+            get {
+                return ResourceManager.GetString("_163", resourceCulture);
+            }
+        }
+        
+        internal static string _164 {
+            get {
+                return ResourceManager.GetString("_164", resourceCulture);
+            }
+        }
+        
+        internal static string _165 {
+            get {
+                return ResourceManager.GetString("_165", resourceCulture);
+            }
+        }
+        
+        internal static string _166 {
+            get {
+                return ResourceManager.GetString("_166", resourceCulture);
+            }
+        }
+        
+        internal static string _167 {
+            get {
+                return ResourceManager.GetString("_167", resourceCulture);
+            }
+        }
+        
+        internal static string _168 {
+            get {
+                return ResourceManager.GetString("_168", resourceCulture);
+            }
+        }
+        
+        internal static string _169 {
+            get {
+                return ResourceManager.GetString("_169", resourceCulture);
+            }
+        }
+        
+        internal static string _171 {
+            get {
+                return ResourceManager.GetString("_171", resourceCulture);
+            }
+        }
+        
+        internal static string _173 {
+            get {
+                return ResourceManager.GetString("_173", resourceCulture);
+            }
+        }
+        
+        internal static string _174 {
+            get {
+                return ResourceManager.GetString("_174", resourceCulture);
+            }
+        }
+        
+        internal static string _175 {
+            get {
+                return ResourceManager.GetString("_175", resourceCulture);
+            }
+        }
+        
+        internal static string _176 {
+            get {
+                return ResourceManager.GetString("_176", resourceCulture);
+            }
+        }
+        
+        internal static string _178 {
+            get {
+                return ResourceManager.GetString("_178", resourceCulture);
+            }
+        }
+        
+        internal static string _179 {
+            get {
+                return ResourceManager.GetString("_179", resourceCulture);
+            }
+        }
+        
+        internal static string _180 {
+            get {
+                return ResourceManager.GetString("_180", resourceCulture);
+            }
+        }
+        
+        internal static string _181 {
+            get {
+                return ResourceManager.GetString("_181", resourceCulture);
+            }
+        }
+        
+        internal static string _183 {
+            get {
+                return ResourceManager.GetString("_183", resourceCulture);
+            }
+        }
+        
+        internal static string _184 {
+            get {
+                return ResourceManager.GetString("_184", resourceCulture);
+            }
+        }
+        
+        internal static string _186 {
+            get {
+                return ResourceManager.GetString("_186", resourceCulture);
+            }
+        }
+        
+        internal static string _187 {
+            get {
+                return ResourceManager.GetString("_187", resourceCulture);
+            }
+        }
+        
+        internal static string _188 {
+            get {
+                return ResourceManager.GetString("_188", resourceCulture);
+            }
+        }
+        
+        internal static string _189 {
+            get {
+                return ResourceManager.GetString("_189", resourceCulture);
+            }
+        }
+        
+        internal static string _200 {
+            get {
+                return ResourceManager.GetString("_200", resourceCulture);
+            }
+        }
+        
+        internal static string _201 {
+            get {
+                return ResourceManager.GetString("_201", resourceCulture);
+            }
+        }
+        
+        internal static string _202 {
+            get {
+                return ResourceManager.GetString("_202", resourceCulture);
+            }
+        }
+        
+        internal static string _203 {
+            get {
+                return ResourceManager.GetString("_203", resourceCulture);
+            }
+        }
+        
+        internal static string _204 {
+            get {
+                return ResourceManager.GetString("_204", resourceCulture);
+            }
+        }
+        
+        internal static string _205 {
+            get {
+                return ResourceManager.GetString("_205", resourceCulture);
+            }
+        }
+        
+        internal static string _206 {
+            get {
+                return ResourceManager.GetString("_206", resourceCulture);
+            }
+        }
+        
+        internal static string _207 {
+            get {
+                return ResourceManager.GetString("_207", resourceCulture);
+            }
+        }
+        
+        internal static string _208 {
+            get {
+                return ResourceManager.GetString("_208", resourceCulture);
+            }
+        }
+        
+        internal static string _209 {
+            get {
+                return ResourceManager.GetString("_209", resourceCulture);
+            }
+        }
+        
+        internal static string _210 {
+            get {
+                return ResourceManager.GetString("_210", resourceCulture);
+            }
+        }
+        
+        internal static string _211 {
+            get {
+                return ResourceManager.GetString("_211", resourceCulture);
+            }
+        }
+        
+        internal static string _212 {
+            get {
+                return ResourceManager.GetString("_212", resourceCulture);
+            }
+        }
+        
+        internal static string _213 {
+            get {
+                return ResourceManager.GetString("_213", resourceCulture);
+            }
+        }
+        
+        internal static string _214 {
+            get {
+                return ResourceManager.GetString("_214", resourceCulture);
+            }
+        }
+        
+        internal static string _215 {
+            get {
+                return ResourceManager.GetString("_215", resourceCulture);
+            }
+        }
+        
+        internal static string _216 {
+            get {
+                return ResourceManager.GetString("_216", resourceCulture);
+            }
+        }
+        
+        internal static string _217 {
+            get {
+                return ResourceManager.GetString("_217", resourceCulture);
+            }
+        }
+        
+        internal static string _218 {
+            get {
+                return ResourceManager.GetString("_218", resourceCulture);
+            }
+        }
+        
+        internal static string _219 {
+            get {
+                return ResourceManager.GetString("_219", resourceCulture);
+            }
+        }
+        
+        internal static string _220 {
+            get {
+                return ResourceManager.GetString("_220", resourceCulture);
+            }
+        }
+        
+        internal static string _221 {
+            get {
+                return ResourceManager.GetString("_221", resourceCulture);
+            }
+        }
+        
+        internal static string _222 {
+            get {
+                return ResourceManager.GetString("_222", resourceCulture);
+            }
+        }
+        
+        internal static string _393 {
+            get {
+                return ResourceManager.GetString("_393", resourceCulture);
+            }
+        }
+        
+        internal static string _408 {
+            get {
+                return ResourceManager.GetString("_408", resourceCulture);
+            }
+        }
+        
+        internal static string sFicRSFTemp {
+            get {
+                return ResourceManager.GetString("sFicRSFTemp", resourceCulture);
+            }
+        }
+        
+        internal static string sFicRSSTemp {
+            get {
+                return ResourceManager.GetString("sFicRSSTemp", resourceCulture);
+            }
+        }
+        
+        internal static string sFicUMTemp {
+            get {
+                return ResourceManager.GetString("sFicUMTemp", resourceCulture);
+            }
+        }
     }
 }

@@ -1,6 +1,4 @@
 using System;
-using Quatevia.Income.AgrafDotNet;
-using Quatevia.ePOP3.Client;
 using System.IO;
 using System.Windows.Forms;
 using Quatevia.Pmsi.Ini;

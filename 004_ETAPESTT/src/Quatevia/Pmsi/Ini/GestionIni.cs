@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using Ini;
 
 namespace Quatevia.Pmsi.Ini
 {
@@ -29,21 +30,20 @@ namespace Quatevia.Pmsi.Ini
                 // on appele la classe de gestion de fichier Ini
                 IniFile MonIniFile = new IniFile(fichier);
                 // ecriture du paramètre et de sa valeur
-                MonIniFile.Ecrit("CONFIG", parametre, valeur);
+                MonIniFile.IniWriteValue("CONFIG", parametre, valeur);
 
 
             }
 
             /// <summary>
-            /// Each call builds a new IniFile, which resets the path that all IniFile instances
-            /// share to this file before writing.
+            /// Each call builds a new IniFile on this file before writing.
             /// </summary>
             public static void Ecrit(string fichier, string rubrique, string parametre, string valeur)
             {
                 // on appele la classe de gestion de fichier Ini
                 IniFile MonIniFile = new IniFile(fichier);
                 // ecriture du paramètre et de sa valeur
-                MonIniFile.Ecrit(rubrique, parametre, valeur);
+                MonIniFile.IniWriteValue(rubrique, parametre, valeur);
 
 
             }
@@ -56,7 +56,7 @@ namespace Quatevia.Pmsi.Ini
                 // on appele la classe de gestion des fichiers .ini
                 IniFile MonIniFile = new IniFile(fichier);
                 // lecture du paramètre
-                return MonIniFile.Lit("CONFIG", parametre);
+                return MonIniFile.IniReadValue("CONFIG", parametre);
             }
 
             /// <summary>
@@ -68,7 +68,7 @@ namespace Quatevia.Pmsi.Ini
                 // on appele la classe de gestion des fichiers .ini
                 IniFile MonIniFile = new IniFile(fichier);
                 // lecture du paramètre
-                return MonIniFile.Lit(rubrique, parametre);
+                return MonIniFile.IniReadValue(rubrique, parametre);
             }
         }
         

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Runtime.InteropServices;
 
-namespace Quatevia.Pmsi.Ini
+namespace Ini
 {
     public class IniFile
     {
@@ -21,10 +21,9 @@ namespace Quatevia.Pmsi.Ini
         int Size, string FilePath);
 
         /// <summary>
-        /// The path is static, so constructing any IniFile changes the file used by every existing
-        /// instance.
+        /// Chemin du fichier Ini propre à chaque instance.
         /// </summary>
-        static string _cheminFichierIni;
+        string _cheminFichierIni;
 
 
 
@@ -56,7 +55,7 @@ namespace Quatevia.Pmsi.Ini
         /// <summary>
         /// Ecrire une valeur dans un fichier .ini
         /// </summary>
-        public void Ecrit(string Section, string Key, string Value)
+        public void IniWriteValue(string Section, string Key, string Value)
         {
             WritePrivateProfileString(Section, Key, Value , _cheminFichierIni);
         }
@@ -67,7 +66,7 @@ namespace Quatevia.Pmsi.Ini
         /// <summary>
         /// Lire une valeur dans un fichier .ini
         /// </summary>
-        public string Lit(string Section, string Key)
+        public string IniReadValue(string Section, string Key)
         {
             StringBuilder Buffer = new StringBuilder(255);
             // With a size of 255, values longer than 254 characters come back truncated. A missing

@@ -1,0 +1,1 @@
+AGRAF - fichier système de l'installation
