@@ -554,8 +554,6 @@ namespace QUATEVIA.API.PP.UTILS
 				while ((sEnrFic = sr.ReadLine()) != null)
 				{
 					iNbLu ++;
-					// MsgErr is never cleared in this loop, so once a line logs an error every
-					// later line logs the accumulated text again.
 					bEnr = this.ValidFmtEnr(sEnrFic,dDateDebRef,dDateFinRef,sRepBaseRef);
 					if (bEnr)
 					{
@@ -572,6 +570,7 @@ namespace QUATEVIA.API.PP.UTILS
 					{
 						slog.WriteLine("[Ligne " + iNbLu.ToString() + "][" + sEnrFic + "]");
 						slog.WriteLine("  " + MsgErr);
+						MsgErr = string.Empty;
 					}
 					// Returns true only if every line passed. The counts satisfy iNbLu = iNbOK +
 					// iNbKO.
@@ -621,6 +620,7 @@ namespace QUATEVIA.API.PP.UTILS
 					{
 						slog.WriteLine("[Ligne " + iNbLu.ToString() + "][" + sEnrFic + "]");
 						slog.WriteLine("  " + MsgErr);
+						MsgErr = string.Empty;
 					}
 					bRetour = bRetour && bEnr;
 				}
@@ -680,8 +680,7 @@ namespace QUATEVIA.API.PP.UTILS
 					{
 						slog.WriteLine("[Ligne " + iNbLu.ToString() + "][" + sEnrFic + "]");
 						slog.WriteLine("  " + MsgErr);
-						// Unlike the fixed-width variants, this one resets MsgErr after logging,
-						// so each line's log shows only its own errors.
+						// MsgErr is reset after logging, so each line's log shows only its own errors.
 						MsgErr = string.Empty;
 					}
 
