@@ -262,6 +262,10 @@ namespace CtrlFormatRSS
             int       compteRSS       = 0;
 
             compteRSS = mesRSSenEntree.Count;
+            // For the final group no extra line has been read yet, so the count is
+            // decremented once to keep line numbers aligned.
+            if (fin)
+                compteRSS--;
 
             foreach (string maLigne in mesRSSenEntree)
             {
@@ -271,11 +275,6 @@ namespace CtrlFormatRSS
                 format_maLigne = maLigne.Substring(/*Cst.Positions.Rss.noVersionFormatRss*/ 9).Substring(0, /*Cst.Tailles.Rss.noVersionFormatRss*/ 3);
                 if (format_maLigne != "117")
                 {
-                    // For the final group no extra line has been read yet, so the count is
-                    // decremented once more to keep line numbers aligned.
-                    if (fin)
-                        compteRSS--;
-
                     logError = "Ligne n°" + (iNbLues - compteRSS).ToString() + " : format RSS non 117 [" + maLigne + "]" + Environment.NewLine;
                     _swLog.WriteLine(logError);
 
