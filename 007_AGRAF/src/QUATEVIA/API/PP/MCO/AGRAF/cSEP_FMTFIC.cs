@@ -749,15 +749,13 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                                     fmt.NomChamp.Contains("Date de l'acte 4") ||
                                     fmt.NomChamp.Contains("Date de l'acte 5")))
                                 {
-                                    // DateTime.Parse uses the current culture, so the dd/MM/yyyy
-                                    // reading depends on the machine settings.
-                                    DateTime.Parse(tstStr.Substring(0, 2) + "/" + tstStr.Substring(2, 2) + "/" + tstStr.Substring(4, 4));
+                                    DateTime.ParseExact(tstStr.Substring(0, 2) + "/" + tstStr.Substring(2, 2) + "/" + tstStr.Substring(4, 4), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                                 }
                                 else
                                 {
                                     if (tstStr.Trim() != string.Empty && tstStr.Trim() != "00000000")
                                     {
-                                        DateTime.Parse(tstStr.Substring(0, 2) + "/" + tstStr.Substring(2, 2) + "/" + tstStr.Substring(4, 4));
+                                        DateTime.ParseExact(tstStr.Substring(0, 2) + "/" + tstStr.Substring(2, 2) + "/" + tstStr.Substring(4, 4), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                                     }
                                 }
                             }
