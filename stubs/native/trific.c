@@ -42,7 +42,13 @@ static char *lire_fichier(const char *nom, size_t *taille)
     buf = malloc((size_t)n + 1);
     if (buf && fread(buf, 1, (size_t)n, f) != (size_t)n) { free(buf); buf = NULL; }
     fclose(f);
-    if (buf) { buf[n] = '\0'; *taille = (size_t)n; }
+    if (!buf) return NULL;
+    buf[n] = '\0';
+    *taille = (size_t)n;
+    /* Under Mono, StreamWriter with Encoding.Default starts the file with a UTF-8 byte order
+       mark; it is not data (no record, no key) and is left out. */
+    if (n >= 3 && memcmp(buf, "\xEF\xBB\xBF", 3) == 0)
+        memmove(buf, buf + 3, (*taille -= 3) + 1);
     return buf;
 }
 
