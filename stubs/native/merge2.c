@@ -1,0 +1,20 @@
+/*
+ * Stand-in for merge2.dll, step 3 of the transmission (CEtape3.lance_etape3, called by
+ * EtapTrait.RunStep3): int merge2(drep, ficrsfatemp, ficrsfa), Cdecl, ANSI strings.
+ *
+ * Both files are names in the folder `drep` (given with its ending separator): the callers show
+ * an RSFA work file read and the RSFA file written, not what is done to the records. This
+ * stand-in writes ficrsfatemp to ficrsfa as it is. Returns 0 (the callers' success) or 1 if a
+ * file cannot be read or written.
+ */
+#include "chemin.h"
+
+int merge2(const char *drep, const char *ficrsfatemp, const char *ficrsfa)
+{
+    char *entree = chemin_dans(drep, ficrsfatemp);
+    char *sortie = chemin_dans(drep, ficrsfa);
+    int rc = copie_fichier(entree, sortie) == 0 ? 0 : 1;
+    free(entree);
+    free(sortie);
+    return rc;
+}
