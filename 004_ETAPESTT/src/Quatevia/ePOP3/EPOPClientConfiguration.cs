@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Xml;
+
+[assembly: InternalsVisibleTo("AGRAF.Tests")]
 
 namespace Quatevia.ePOP3
 {
