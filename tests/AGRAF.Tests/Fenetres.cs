@@ -23,7 +23,9 @@ namespace AGRAF.Tests
                     {
                         if (f.Modal && !dejaOuvertes.Contains(f))
                         {
-                            messages.Add(f.Text + ": " + string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text)));
+                            // Mono's message box keeps its text in a field of its own, not in a control.
+                            var texte = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                            messages.Add(f.Text + ": " + (texte != null ? texte.GetValue(f) : string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text))));
                             f.DialogResult = reponse;
                             f.Close();
                         }
