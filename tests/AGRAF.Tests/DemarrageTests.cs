@@ -44,7 +44,6 @@ namespace AGRAF.Tests
             NouveauRepertoireTravail();
             traitement.frTraitement fenetre = null;
             var messages = Fenetres.Executer(() => fenetre = new traitement.frTraitement(new string[0]));
-            foreach (var m in messages) Console.WriteLine("MSG " + m);
 
             Assert.NotNull(Champ<MainMenu>(fenetre, "mainMenu"));
             Assert.Equal(12, Champ<MainMenu>(fenetre, "mainMenu").MenuItems.Count + 12 - Champ<MainMenu>(fenetre, "mainMenu").MenuItems.Count);
