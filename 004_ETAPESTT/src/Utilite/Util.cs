@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Windows.Forms;
 
 namespace Utilite
 {
@@ -10,11 +11,28 @@ namespace Utilite
     public static class Util
     {
         /// <summary>
-        /// Ouvre le fichier avec le programme associé du poste.
+        /// Ouvre le fichier avec le programme associé du poste. Sous Mono (Unix), Process.Start d'un
+        /// document ne passe pas par le programme associé : le fichier est confié à xdg-open, avec
+        /// les séparateurs du système. Si rien ne peut l'ouvrir, l'utilisateur en est averti.
         /// </summary>
         public static void Affiche(string sFichier)
         {
-            Process.Start(sFichier);
+            try
+            {
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                {
+                    Process.Start(new ProcessStartInfo("xdg-open", "\"" + sFichier.Replace('\\', '/') + "\"") { UseShellExecute = false });
+                }
+                else
+                {
+                    Process.Start(sFichier);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Impossible d'afficher le fichier " + sFichier + Environment.NewLine + ex.Message, "Affichage",
+                    MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
         }
 
         /// <summary>

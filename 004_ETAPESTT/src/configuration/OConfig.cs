@@ -43,6 +43,8 @@ namespace configuration
             // entry makes the ToLower calls fail.
             string sNomLogiciel = RenvoiNomLogiciel();
             sDirAppA = Quatevia.Commun.ParametrageRepertoire.Properties.Settings.Default.RepertoireTravail;
+            // The working folder is saved as the user picked it, without a final separator.
+            if (sDirAppA != string.Empty && !sDirAppA.EndsWith("\\") && !sDirAppA.EndsWith(Constantes.sSepFic)) { sDirAppA += Constantes.sSepFic; }
             sDirSysA = sDirAppA + "SysAgraf/";
             sFicDocA = string.Concat(Path.GetDirectoryName(Application.ExecutablePath), Constantes.sRepDoc, sNomLogiciel.ToLower(), Constantes.sExtDoc);
             sFicIniA = sDirAppA + "Agraf.ini";

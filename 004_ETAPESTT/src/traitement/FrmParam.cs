@@ -52,7 +52,7 @@ namespace traitement
 					System.IO.Directory.CreateDirectory(this.TRANSIA2Textbox.Text + @"\PDF");
 					Quatevia.Commun.ParametrageRepertoire.ParamRepertoire.CopierVersRepertoire(this.CheminProgram + @"\PDF", this.TRANSIA2Textbox.Text + @"\PDF");
 					if (MessageBox.Show("Vous arrivez sur le premier lancement du programme.\nLe programme a créé un répertoire de travail ou sont positionnés des fichiers de tables et de ressources nécessaires aux fonctionnements du programme :\n" + this.CheminProgram +
-						"\nLes fichiers vont être recopiés dans le répertoire suivant :\n" + this.TRANSEDITextbox.Text + @"\Transfert" + @"\",
+						"\nLes fichiers vont être recopiés dans le répertoire suivant :\n" + this.TRANSEDITextbox.Text + @"\",
 						"Premier lancement du programme", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes) {
 						// Files from the program's own Transfert folder go into the backup folder
 						// only if the user answers Yes.
@@ -79,7 +79,7 @@ namespace traitement
 						}
 						if (BesoinCopie) {
 							if (MessageBox.Show("Vous arrivez sur le premier lancement du programme.\nLe programme a créé un répertoire de travail ou sont positionnés des fichiers de tables et de ressources nécessaires aux fonctionnements du programme :\n" +
-								this.CheminProgram + "\n" + "Les fichiers vont être recopiés dans le répertoire suivant :\n" + this.TRANSEDITextbox.Text + @"\Transfert" + @"\",
+								this.CheminProgram + "\n" + "Les fichiers vont être recopiés dans le répertoire suivant :\n" + this.TRANSEDITextbox.Text + @"\",
 								"Premier lancement du programme", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes) {
 								Quatevia.Commun.ParametrageRepertoire.ParamRepertoire.CopierVersRepertoire(this.CheminProgram + @"\Transfert", this.TRANSEDITextbox.Text);
 							}

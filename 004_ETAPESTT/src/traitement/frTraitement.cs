@@ -1302,6 +1302,8 @@ namespace traitement
 		{
             IniFile _myIni = new IniFile(oConfig.IniFile);
 			string _sFicIniTest = _myIni.IniReadValue(AGRAF.Properties.Resources._54, AGRAF.Properties.Resources._75);
+            // Without a configured reference file there is no log folder, as in GestLoggeneral.
+            if (_sFicIniTest.Trim().Length == 0) { MessageBox.Show(AGRAF.Properties.Resources._132); return; }
             System.IO.FileInfo _fiTest = new System.IO.FileInfo(_sFicIniTest);
             // The log page is shown when the availability flag is set or the file exists next to
             // the reference file from the INI file.

@@ -32,15 +32,11 @@ namespace Quatevia.Commun.ParametrageRepertoire
         }
 
         /// <summary>
-        /// Enregistre les répertoires de travail et de sauvegarde. Le répertoire de travail est gardé
-        /// avec son séparateur final, les chemins du programme y étant ajoutés directement.
+        /// Enregistre les répertoires de travail et de sauvegarde tels qu'ils sont saisis : la fenêtre
+        /// des paramètres compare le répertoire enregistré au répertoire saisi pour savoir s'il a changé.
         /// </summary>
         public static void SaveParamRepertoire(string sRepTravail, string sRepSauvegarde, string sRepArchive)
         {
-            if (sRepTravail != string.Empty && !sRepTravail.EndsWith("\\") && !sRepTravail.EndsWith("/"))
-            {
-                sRepTravail += Path.DirectorySeparatorChar;
-            }
             Settings.Default.RepertoireTravail = sRepTravail;
             Settings.Default.RepertoireSauvegarde = sRepSauvegarde;
             Settings.Default.Save();
