@@ -203,8 +203,9 @@ namespace ETAPESTT
         {
             try
             {
-                // Any failure to launch the document shows a warning and is not rethrown.
-                Process.Start(OCnfCur.sFicDoc);
+                // A missing manual shows a warning and is not rethrown. Util.Affiche hands the
+                // document to the desktop's opener (Mono's Process.Start of a document does not).
+                Util.Affiche(OCnfCur.sFicDoc);
             }
             catch (Exception)
             {

@@ -244,11 +244,11 @@ namespace traitement
 		{
 			var fichierMoniteur = this.TRANSIA2Textbox.Text;
 
-			// Process.Start on a folder path opens it in the Windows shell. An empty box does
-			// nothing, and any failure is reported instead of thrown.
+			// Util.Affiche opens the folder in the desktop's file manager (Mono's Process.Start of
+			// a folder does not). An empty box does nothing.
 			if (fichierMoniteur != string.Empty) {
 				try	{
-				System.Diagnostics.Process.Start(fichierMoniteur);
+				Utilite.Util.Affiche(fichierMoniteur);
 			   }
 			   catch (Exception ex)
 			  {
@@ -271,7 +271,7 @@ namespace traitement
 			{
 				try
 				{
-					System.Diagnostics.Process.Start(fichierAnnexe);
+					Utilite.Util.Affiche(fichierAnnexe);
 				}
 				catch (Exception ex)
 				{
