@@ -143,6 +143,40 @@ namespace AGRAF.Tests
         }
 
         [Fact]
+        public void LaFenetreDesParametresNeRecopieRienQuandLesRepertoiresNontPasChange()
+        {
+            string rt = DemarrageTests.NouveauRepertoireTravail().TrimEnd('/');
+            string sauv = Directory.CreateDirectory(rt + "/Transfert").FullName;
+            AvecParametresEnregistres(() =>
+            {
+                // The folders as the window saved them from its boxes.
+                ParamRepertoire.SaveParamRepertoire(rt, sauv, "");
+                traitement.FrmParam param = new traitement.FrmParam();
+                var epop = (Quatevia.ePOP3.Interface.Client.ConfigurationInterface)typeof(traitement.FrmParam)
+                    .GetField("ePOPClientConfigurationInterface1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(param);
+                epop.Configuration = new Quatevia.ePOP3.EPOPClientConfiguration { FichierUtilisateur = rt + "/epop.config" };
+                param.Show();
+                MethodInfo ok = typeof(traitement.FrmParam).GetMethod("BOUTONok_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+                MethodInfo annuler = typeof(traitement.FrmParam).GetMethod("BOUTONAnnuler_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+                TextBox travail = (TextBox)typeof(traitement.FrmParam).GetField("TRANSIA2Textbox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(param);
+
+                // Cancel keeps the window open while the working folder box names no folder.
+                travail.Text = rt + "/absent";
+                Assert.Equal(new[] { "Il faut spécifier un répertoire correct pour les fichiers d'échanges.: Il faut spécifier un répertoire correct pour les fichiers d'échanges." },
+                             Fenetres.Executer(() => annuler.Invoke(param, new object[] { null, EventArgs.Empty })).Select(m => m.Trim()));
+                Assert.False(param.IsDisposed);
+
+                // The same folders picked again (the picker gives no final separator): nothing
+                // is copied, the program goes on and the window closes.
+                travail.Text = rt;
+                Assert.Empty(Fenetres.Executer(() => ok.Invoke(param, new object[] { null, EventArgs.Empty })));
+                Assert.True(param.IsDisposed);
+                Assert.Equal(rt, ParamSettings.Default.RepertoireTravail);
+                Assert.True(File.Exists(rt + "/epop.config"));
+            });
+        }
+
+        [Fact]
         public void LesParametresExportesPuisImportesReviennent()
         {
             string dossier = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
