@@ -134,8 +134,7 @@ namespace AGRAF.Tests
                 Assert.Equal(rt, ParamSettings.Default.RepertoireTravail);
                 Assert.Equal(sauv, ParamSettings.Default.RepertoireSauvegarde);
 
-                // FrmParam compares the saved folder with its box: unchanged, nothing is copied.
-                Assert.Equal(rt, ParamSettings.Default.RepertoireTravail);
+                // The program's paths are built on it with the separator.
                 OConfig config = new OConfig(Application.ExecutablePath);
                 Assert.Equal(rt + "/", config.sDirApp);
                 Assert.Equal(rt + "/SysAgraf/", config.sDirSys);
@@ -198,7 +197,7 @@ namespace AGRAF.Tests
                 Assert.Equal(rt + "Transfert", ParamSettings.Default.RepertoireSauvegarde);
             });
 
-            // A file that is not an export is refused, and the program then says so.
+            // A file that is not an export is refused (mnuImportParam then shows its error).
             File.WriteAllText(Path.Combine(dossier, "autre.config"), "<autre/>");
             Assert.False(ParamRepertoire.ImporterParametre(Path.Combine(dossier, "autre.config"), dossier));
         }
