@@ -45,8 +45,7 @@ namespace AGRAF.Tests
             traitement.frTraitement fenetre = null;
             var messages = Fenetres.Executer(() => fenetre = new traitement.frTraitement(new string[0]));
 
-            Assert.NotNull(Champ<MainMenu>(fenetre, "mainMenu"));
-            Assert.Equal(12, Champ<MainMenu>(fenetre, "mainMenu").MenuItems.Count + 12 - Champ<MainMenu>(fenetre, "mainMenu").MenuItems.Count);
+            Assert.NotEmpty(Champ<MainMenu>(fenetre, "mainMenu").MenuItems);
             Assert.NotNull(Champ<Button>(fenetre, "btnTraitRsf"));
             var annees = Champ<ComboBox>(fenetre, "cboAnnee").Items;
             Assert.Equal("2016", annees[0]);
