@@ -33,6 +33,7 @@ namespace ETAPESTT
 					if (OTraitCur == null)
 					{
 						OTraitCur = new TraitUM();
+						OTraitCur.OCnfCur = OCnfCur;
 						OTraitCur.Initialise();
 					}
 					PmsiExport.PmsiExporter exporter = new PmsiExport.PmsiExporter(OTraitCur.sDataConnexion);

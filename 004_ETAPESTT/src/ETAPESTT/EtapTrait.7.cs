@@ -365,9 +365,9 @@ namespace ETAPESTT
                 backupService = new OSauvegarde();
             }
             this.dialyseMode = bDialyse;
-            // The label joins facility, year and period with single spaces. For example, "X",
-            // "2016" and "3" give "X 2016 3". Initialise uses the same pattern for the zip name.
-            string sLibelle = sFINESS + " " + sANNEE + " " + sPERIODE;
+            // The label joins facility, year and period with dots, as OExportation.MajParam splits
+            // it. For example, "X", "2016" and "3" give "X.2016.3".
+            string sLibelle = sFINESS + "." + sANNEE + "." + sPERIODE;
             exporter.MajParam(sLibelle, this.dialyseMode);
             backupService.MajParam(sLibelle);
         }
@@ -398,7 +398,7 @@ namespace ETAPESTT
             backupService.sSngCNAM = this.calculatedVersion;
             this.tempFiles.AddFile(this.tempFiles.BasePath + "ResGenRSS.txt", false);
             this.tempFiles.AddFile(this.tempFiles.BasePath + "ResGenTrait.txt", false);
-            // For the label "X 2016 3", this gives "<sDirSauvIn>\X 2016 3.zip".
+            // For "X", "2016" and "3", this gives "<sDirSauvIn>\X 2016 3.zip".
             this.rsfEntryFile = OCnfCur.sDirSauvIn + @"\" + sFINESS + " " + sANNEE + " " + sPERIODE + ".zip";
         }
 

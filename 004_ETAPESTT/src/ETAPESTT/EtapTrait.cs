@@ -302,6 +302,7 @@ namespace ETAPESTT
                     if (OTraitCur == null)
                     {
                         OTraitCur = new TraitUM();
+                        OTraitCur.OCnfCur = OCnfCur;
                         OTraitCur.Initialise();
                     }
                     PmsiExport.PmsiExporter conTraitUm = new PmsiExport.PmsiExporter(OTraitCur.sDataConnexion);

@@ -37,18 +37,18 @@ namespace Quatevia.Pmsi.Agraf
             /// This array is indexed by month number minus one through DateFinPeriode, so it must
             /// keep exactly 12 entries in month order.
             /// </summary>
-            public static string[] datesFin =  {"3103",
+            public static string[] datesFin =  {"3101",
                                                 "2802",
                                                 "3103",
-                                                "3003",
-                                                "3103",
-                                                "3003",
-                                                "3103",
-                                                "3103",
-                                                "3003",
-                                                "3103",
-                                                "3003",
-                                                "3103"};
+                                                "3004",
+                                                "3105",
+                                                "3006",
+                                                "3107",
+                                                "3108",
+                                                "3009",
+                                                "3110",
+                                                "3011",
+                                                "3112"};
         }
 
         public class Positions
@@ -134,9 +134,15 @@ namespace Quatevia.Pmsi.Agraf
             return requete;
         }
 
+        /// <summary>
+        /// WHERE clause keeping the rows whose date champ is after the end of the period, rows
+        /// dated 1968-05-01 left out as in the other bounds. For example, champ DATEDISP, periode
+        /// "3" and annee "2015" give " WHERE (DATEDISP > #2015-03-31# AND DATEDISP <> #1968-05-01#)".
+        /// </summary>
         public static string reqWhereBorneHaute(string champ, string periode, string annee)
         {
-            throw new NotImplementedException("issue 6: Traitement RSF");
+            string dateFin = DateFinPeriode(periode, annee);
+            return " WHERE (" + champ + " > #" + annee + "-" + dateFin.Substring(annee.Length + 2, 2) + "-" + dateFin.Substring(annee.Length, 2) + "# AND " + champ + " <> #1968-05-01#)";
         }
 
         public static string reqDelExistenceCodesUCD()

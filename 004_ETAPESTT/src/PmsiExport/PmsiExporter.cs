@@ -692,7 +692,17 @@ namespace PmsiExport
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void PrepareReference(string sRepTravail, string sReference, string sTable)
     {
-      throw new NotImplementedException("issue 6: Traitement RSF");
+      // The reference file is laid in the working folder beside the files the conversion reads,
+      // replacing a copy left there; when a table is named it is loaded into it as the UCD file
+      // is.
+      if (sTable == string.Empty)
+      {
+        File.Copy(sReference, sRepTravail + StringTable.WNGeHV6jLL(26506) + new FileInfo(sReference).Name, true);
+      }
+      else
+      {
+        ImportUcdFile(sRepTravail, sReference, sTable);
+      }
     }
 
     public void ImportUcdFile(string s, string UCD, string rep_IN)

@@ -18,10 +18,16 @@ namespace Utilite
         }
 
         /// <summary>
-        /// Renomme sSource en sCible, en remplaçant sCible s'il existe.
+        /// Renomme sSource en sCible, en remplaçant sCible s'il existe; un fichier source absent
+        /// n'est pas renommé (GestLog renomme les fichiers des clients présents, puis regarde
+        /// lesquels existent).
         /// </summary>
         public static void Rename(string sSource, string sCible)
         {
+            if (!File.Exists(sSource))
+            {
+                return;
+            }
             if (File.Exists(sCible))
             {
                 File.Delete(sCible);

@@ -50,7 +50,7 @@ namespace exportation
 
         public string sNomExp
         {
-            // Base archive path used by the default mode: export directory, backslash, then
+            // Archive path of the treatment: export directory, backslash, then
             // "finess.year.period.zip".
             get { return OConfCurr.sDirExp + @"\"+_sNomDepart+".zip"; }
         }
@@ -122,8 +122,10 @@ namespace exportation
                 _oEpopArch.Periode = sValPeriode;
 
                 // Mode selects the archive suffix and type: "B" gives a test archive with no
-                // suffix, "V" adds "V", "R" adds "R"; any other value uses sNomExp and leaves the
-                // previous archive type.
+                // suffix, "V" adds "V", "R" adds "R"; any other value (the packages of the
+                // treatment, "NORMAL.DIFFUSION.CNT1"...) goes into the name,
+                // "finess.year.period.mode.zip", so each package keeps its own archive, and leaves
+                // the previous archive type.
                 switch (mode)
                 {
                     case "B":
@@ -149,7 +151,7 @@ namespace exportation
                         break;
                     default:
                         //on initialise le nom de l'archive (incluant le chemin)
-                        _oEpopArch.ArchiveFilePath = sNomExp;
+                        _oEpopArch.ArchiveFilePath = OConfCurr.sDirExp + @"\" + _sNomDepart + "." + mode + ".zip";
                         _sNomFichExport = _sNomFichExport + _oEpopArch.ArchiveFilePath+";";
                         break;
                 }

@@ -114,10 +114,10 @@ namespace sauvegarde
             // ABC_05032024140709.
             string sDateHeure= GetDateHeureSauv();
 			string sNomFichier = sParametres + "_" + sDateHeure;
-            // Both archive names are identical, so the second ZipFolder call in CreaSauvegarde
-            // targets the same zip path as the first.
-            sFicSignDATIM = @"\" + sNomFichier + ".zip";
-            sFicSignCNAM = @"\" + sNomFichier + ".zip";
+            // The IN and OUT backups of CreaSauvegarde, e.g. DATABC_05032024140709.zip and
+            // CNAMABC_05032024140709.zip.
+            sFicSignDATIM = @"\DAT" + sNomFichier + ".zip";
+            sFicSignCNAM = @"\CNAM" + sNomFichier + ".zip";
 			sSingTypeFic = sNomFichier;
         }
 

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Text;
 
 namespace QUATEVIA.API.PP.MCO.AGRAF
 {
@@ -19,9 +21,32 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
         public string RSF_FileName { get; set; }
         public string TRA_FileName { get; set; }
 
+        /// <summary>
+        /// Vérifie que chaque fichier nommé est là et écrit dans LogDirectory (CtlSejOqn.log) son
+        /// nombre d'enregistrements; un fichier nommé absent arrête le contrôle. Un nom vide n'est
+        /// pas contrôlé.
+        /// </summary>
         public void ProcessControl()
         {
-            throw new NotImplementedException("issue 6: Traitement RSF");
+            string[,] asFichiers = {
+                { "RSA", RSA_FileName }, { "ANO", ANO_FileName }, { "RSS", RSS_FileName },
+                { "RSFA", RSFA_FileName }, { "RSF", RSF_FileName }, { "TRA", TRA_FileName } };
+            using (StreamWriter swLog = new StreamWriter(Path.Combine(LogDirectory, "CtlSejOqn.log"), false, Encoding.Default))
+            {
+                for (int i = 0; i < asFichiers.GetLength(0); i++)
+                {
+                    string sFichier = asFichiers[i, 1];
+                    if (string.IsNullOrEmpty(sFichier))
+                    {
+                        continue;
+                    }
+                    if (!File.Exists(sFichier))
+                    {
+                        throw new FileNotFoundException("Fichier " + asFichiers[i, 0] + " introuvable : " + sFichier, sFichier);
+                    }
+                    swLog.WriteLine(asFichiers[i, 0] + " " + sFichier + " : " + File.ReadAllLines(sFichier, Encoding.Default).Length + " enregistrement(s)");
+                }
+            }
         }
     }
 }
