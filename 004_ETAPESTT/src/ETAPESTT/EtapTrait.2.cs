@@ -128,9 +128,9 @@ namespace ETAPESTT
 				String[] files;
 
 				Padder.PadderMCO padder = new Padder.PadderMCO();
-				// The pattern matches three-letter extensions ending in SA. The .RSFA and .RSA
-				// checks then pick what to pad, and other matches are skipped.
-				files = Directory.GetFiles(OCnfCur.sDirSauvOut, sFINESS + "*.?SA");
+				// The pattern matches the .RSA and .RSFA extensions. The .RSFA and .RSA checks then
+				// pick what to pad, and other matches are skipped.
+				files = Directory.GetFiles(OCnfCur.sDirSauvOut, sFINESS + "*.RS*A");
 				foreach (String file in files)
 				{
 					if (file.EndsWith(".RSFA"))

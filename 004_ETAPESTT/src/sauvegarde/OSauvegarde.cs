@@ -243,7 +243,8 @@ namespace sauvegarde
 			// On copie les fichiers à intégrer dans la signature dans un répertoire temp.
 			for (int i = 0; i < lstFic.Count; i++)
 			{
-				string[] chaine = lstFic[i].ToString().Split('\\');
+				// Paths listed under Mono are separated by '/'.
+				string[] chaine = lstFic[i].ToString().Split('\\', '/');
 				string fichier = chaine[chaine.Length - 1];
 
 				// XML files ending in -01 or -VID and every .txt file are left out of the

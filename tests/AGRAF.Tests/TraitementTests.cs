@@ -1,0 +1,224 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using commun;
+using configuration;
+using ControlFiness;
+using ETAPESTT;
+using Quatevia.Cryptographie;
+using Xunit;
+using ParamSettings = Quatevia.Commun.ParametrageRepertoire.Properties.Settings;
+using Res = AGRAF.Properties.Resources;
+
+namespace AGRAF.Tests
+{
+    /// <summary>
+    /// The processing engine ("Traitement RSF"), run behind the installation signature check as
+    /// LanceTraitement runs it, on a fresh working folder.
+    /// </summary>
+    public class TraitementTests
+    {
+        const string Finess = "310000001", Annee = "2013", Periode = "3";
+
+        readonly OConfig config;
+        readonly EtapTrait etap;
+
+        public TraitementTests()
+        {
+            string rt = DemarrageTests.NouveauRepertoireTravail();
+            Directory.CreateDirectory(rt + "SysAgraf/Fmt");
+            config = new OConfig(Application.ExecutablePath);
+            // The frTraitement constructor's engine, with the entry the window makes (LanceTraitement).
+            etap = new EtapTrait { OCnfCur = config, sFINESS = Finess, sANNEE = Annee, sPERIODE = Periode, sSgnAPP = "signature" };
+        }
+
+        static void Appeler(object o, string methode)
+        {
+            try
+            {
+                o.GetType().GetMethod(methode, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        /// <summary>A TraitUM as btnTraitRsf_Click makes it (its FINESS list written as the program reads it).</summary>
+        TraitUM TraitUm()
+        {
+            string liste = config.sDirApp + "LISTEFINESS.csv";
+            File.WriteAllText(liste, new RijndaelSimple().crypterChaine("<FILE_ENCRYPTION_KEY>", Finess + ";" + Finess + ";310000002;;Oui;Non;Non;Non;1;1;" + Annee + "\r\n"), Encoding.Default);
+            var traitUm = new TraitUM { OCnfCur = config, CtrlFiness = new CtrlFinessSrv(liste) };
+            traitUm.Initialise();
+            return traitUm;
+        }
+
+        static void Progression()
+        {
+            Quatevia.Suivi.ProgressBarMainForm = new ProgressBar();
+            Quatevia.Suivi.MsgLabel = new Label();
+            Quatevia.Suivi.Init();
+        }
+
+        [Fact]
+        public void LeTraitementSArreteAuGroupageFauteDuRssDeTravail()
+        {
+            // btnTraitRsf_Click, no-RSS mode: progress, folders, blank entry files, the TraitUM.
+            Quatevia.Pmsi.Agraf.Rep.Agraf = config.sDirApp + "\\";
+            Quatevia.Pmsi.Agraf.Moteur.Finess = Finess;
+            Progression();
+            config.RefreshDossiers();
+            string rssTrait = config.sDirWks + Res._125;
+            foreach (string vierge in new[] { Res._125, Res._106, Res._107 })
+                File.Create(config.sDirWks + vierge).Close();
+            string rsf = config.sDirApp + "factures.rsf";
+            File.WriteAllLines(rsf, new[] { "A" + Finess + "0000000001" + new string(' ', 60) + "01032013" + "1" }, Encoding.Default);
+            File.WriteAllLines(config.sDirApp + "um.txt", new[] { "3100000010001" + Finess.Substring(0, 5) + "0101201303" }, Encoding.Default);
+            // The transmission clients' ini keys that GestLog reads (the installation's, not the engine's).
+            new Ini.IniFile(config.IniFile).IniWriteValue(Session.sSectionAppli, Session.sClentLocalCourant, config.sDirApp + "ClientLocal.log");
+
+            // LanceTraitement's calls.
+            etap.OTraitCur = TraitUm();
+            etap.MajParam(true);
+            etap.Initialise();
+            etap.EcritIniAgraf("");
+            etap.RssFile2 = rssTrait;
+            etap.g_Fact = rsf;
+            etap.RsfEntryFile = rsf;
+            etap.UmEntryFile = config.sDirApp + "um.txt";
+            string epur = null;
+            long retour = 0;
+            // The kinds of CreaFicEpur are hidden texts: the RSF kind matches none, so nothing is
+            // read and it returns -1 with no file, and LanceTraitement goes on to Traitement
+            // without the billing steps.
+            var messages = Fenetres.Executer(() => retour = etap.CreaFicEpur(rsf, out epur, Res.sFicRSFTemp));
+            Assert.Equal(-1L, retour);
+            Assert.Equal("", epur);
+
+            OException erreur = null;
+            messages = Fenetres.Executer(() => erreur = Assert.Throws<OException>(() =>
+                etap.Traitement(rssTrait + Res._218, config.sDirApp + @"\FACT2", config.sDirWks + Res._107, "", "")));
+
+            // Step 1 stops in GENRSA: the RSS to group is the work RSS with a hidden suffix
+            // (Resources._218), a file that only the steps skipped above write.
+            Assert.Equal("erreur de'traitement : " + Environment.NewLine + "Erreur traitement GENRSA." + Environment.NewLine + "Problème ouverture d'un fichier", erreur.Message);
+            string[] suivi = File.ReadAllLines(config.sDirApp + "\\" + Finess + "_SUIVI.txt", Encoding.Default);
+            Assert.Single(suivi);
+            Assert.StartsWith("Etape : 1 - ", suivi[0]);
+            // It read the paths EcritIniAgraf wrote (EcritGlobales).
+            Assert.Equal(config.sDirSauvOut + "\\...GENERALLOG.ARM", etap.g_FicMerge);
+            // finally: the logs gathered beside the local client; the entry files saved in IN are
+            // gone with the work folders.
+            Assert.True(File.Exists(config.sDirApp + "Diag_" + Finess + "_ClientLocal.log"));
+            Assert.Empty(Directory.GetFiles(config.sDirSauvIn));
+            Assert.Empty(messages);
+        }
+
+        [Fact]
+        public void LaSauvegardeZippeInEtOutEtSigneLeTraitement()
+        {
+            string sauvegardes = Directory.CreateDirectory(config.sDirApp + "Sauvegardes").FullName;
+            ParamSettings.Default.RepertoireSauvegarde = sauvegardes;
+            File.WriteAllText(config.sDirSauvIn + "entree.rss", "RSS");
+            File.WriteAllText(config.sDirSauvOut + "sortie.RSA", "RSA");
+            File.WriteAllText(config.sDirLog + Finess + ".log", "log");
+            etap.MajParam(false);
+            etap.Initialise();
+
+            Appeler(etap, "CollectBackupFiles");
+
+            string[] zips = Directory.GetFiles(sauvegardes).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+            Assert.Equal(2, zips.Length);
+            Assert.StartsWith("CNAM" + Finess + "." + Annee + "." + Periode + "_", zips[0]);
+            Assert.StartsWith("DAT" + Finess + "." + Annee + "." + Periode + "_", zips[1]);
+            using (var dat = ZipFile.OpenRead(Path.Combine(sauvegardes, zips[1])))
+                Assert.Equal(new[] { "entree.rss" }, dat.Entries.Select(e => e.Name));
+            using (var cnam = ZipFile.OpenRead(Path.Combine(sauvegardes, zips[0])))
+                Assert.Equal(new[] { Finess + ".log", "sortie.RSA" }, cnam.Entries.Select(e => e.Name).OrderBy(n => n));
+
+            string[] signature = File.ReadAllLines(config.sDirSauvOut + "SIGDATIM.txt", Encoding.Default);
+            // The fingerprint of the saved files in name order (the .txt left out), the tables'
+            // version, the anonymous count.
+            Assert.Equal(UtilPOP.ControlIntegrite.CalculVersion(new[] { config.sDirSauvOut + Finess + ".log", config.sDirSauvIn + "entree.rss", config.sDirSauvOut + "sortie.RSA" }), signature[0]);
+            Assert.Matches("^[0-9a-f]{32}$", signature[1]);
+            Assert.Equal("0", signature[2]);
+            Assert.StartsWith("Fichier de sauvegarde correspondant au traitement " + Finess + "." + Annee + "." + Periode + "_", signature[3]);
+            Assert.Equal("Version du logiciel utilisée : 7.3.9.0", signature[5]);
+        }
+
+        [Theory]
+        [InlineData(false, "NORMAL.DIFFUSION.CNT2", "ATU01.CNI")]
+        [InlineData(true, "PRIVE.DIFFUSION.CNT1PRIVE", "ATUPRIVE01.CNI")]
+        public void LExportFaitUneArchiveEtSaDescriptionParPaquet(bool dialyse, string second, string atu)
+        {
+            foreach (string f in new[] { "RSA01.COU", "RSA02.COU", "RSS01.COX", atu, "SIGDATIM.txt" })
+                File.WriteAllText(config.sDirSauvOut + f, f);
+            etap.MajParam(dialyse);
+            etap.Initialise();
+
+            Appeler(etap, "ExportArchives");
+
+            string nom = config.sDirExp + "\\" + Finess + "." + Annee + "." + Periode + ".";
+            using (var cnt1 = ZipFile.OpenRead(nom + "NORMAL.DIFFUSION.CNT1.zip"))
+                Assert.Equal(new[] { "RSA01.COU", "RSS01.COX", "SIGDATIM.txt" }, cnt1.Entries.Select(e => e.Name).OrderBy(n => n));
+            using (var cnt2 = ZipFile.OpenRead(nom + second + ".zip"))
+                Assert.Equal(new[] { atu, "SIGDATIM.txt" }, cnt2.Entries.Select(e => e.Name).OrderBy(n => n));
+            // Beside each archive, the .xml the export and send buttons look for.
+            Assert.Equal(2, Directory.GetFiles(config.sDirExp, "*.xml").Length);
+            var description = new System.Xml.XmlDocument();
+            description.Load(nom + "NORMAL.DIFFUSION.CNT1.xml");
+            Assert.Equal(Finess, description.SelectSingleNode("/archive/finess").InnerText);
+            Assert.Equal("AGRAF v7.3.9.0", description.SelectSingleNode("/archive/applicationGeneratrice").InnerText);
+            Assert.Equal("signature", description.SelectSingleNode("/archive/signature").InnerText);
+            Assert.Equal(nom + "NORMAL.DIFFUSION.CNT1.zip;" + nom + second + ".zip;", etap.sFicExp);
+        }
+
+        [Fact]
+        public void LeSuiviAvanceDEtapeEnEtapeEtLesNoteDansSonFichier()
+        {
+            Quatevia.Pmsi.Agraf.Rep.Agraf = config.sDirApp;
+            Quatevia.Pmsi.Agraf.Moteur.Finess = Finess;
+            var barre = new ProgressBar();
+            var message = new Label();
+            Quatevia.Suivi.ProgressBarMainForm = barre;
+            Quatevia.Suivi.MsgLabel = message;
+            Quatevia.Suivi.Init();
+            Assert.Equal(14, barre.Maximum);
+
+            Quatevia.Suivi.Renseigne(3, "Couplage");
+            Assert.Equal(3, barre.Value);
+            Assert.Equal("Couplage", message.Text);
+            // A step beyond the last one is refused by the bar, before anything is written.
+            Assert.Throws<ArgumentOutOfRangeException>(() => Quatevia.Suivi.Renseigne(15, "trop"));
+            Quatevia.Suivi.TraitementFini();
+
+            string[] lignes = File.ReadAllLines(config.sDirApp + Finess + "_SUIVI.txt", Encoding.Default);
+            Assert.Equal(2, lignes.Length);
+            Assert.StartsWith("Etape : 3 - Couplage /heureDebut: ", lignes[0]);
+            Assert.StartsWith("temps total : ", lignes[1]);
+            Assert.Equal(14, barre.Value);
+        }
+
+        [Fact]
+        public void LesFichiersDeSortieDuFinessSontMisAuFormat()
+        {
+            string rsa = Finess + "219" + new string('x', 38) + "00" + new string('y', 71) + "0" + new string('z', 92);
+            string rsfa = "0123456789B" + new string('b', 100) + "31012013";
+            File.WriteAllLines(config.sDirSauvOut + Finess + ".RSA", new[] { rsa });
+            string entree = "0123456789A" + new string('a', 96) + "01012013" + new string('t', 32);
+            File.WriteAllLines(config.sDirSauvOut + Finess + ".RSFA", new[] { entree, rsfa });
+            File.WriteAllLines(config.sDirSauvOut + "999999999.RSA", new[] { rsa });
+
+            Appeler(etap, "PadOutputFiles");
+
+            Assert.Equal("220", File.ReadAllLines(config.sDirSauvOut + Finess + ".RSA")[0].Substring(9, 3));
+            Assert.Equal("0123456789B" + new string('b', 10) + "   30" + new string('b', 90), File.ReadAllLines(config.sDirSauvOut + Finess + ".RSFA")[1]);
+            Assert.Equal(rsa, File.ReadAllLines(config.sDirSauvOut + "999999999.RSA")[0]);
+        }
+    }
+}
