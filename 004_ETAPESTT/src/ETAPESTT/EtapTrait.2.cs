@@ -288,7 +288,8 @@ namespace ETAPESTT
 				command.Connection = connection;
 				dataReader.Close();
 				dataReader = command.ExecuteReader();
-				while (dataReader.Read() && !refNames.ContainsKey(dataReader["ID_REF"]))
+				while (dataReader.Read())
+					if (!refNames.ContainsKey(dataReader["ID_REF"]))
 				{
 					refNames.Add(dataReader["ID_REF"].ToString(), dataReader["NOM_REF"].ToString());
 				}
@@ -299,7 +300,8 @@ namespace ETAPESTT
 				command.Connection = connection;
 				dataReader.Close();
 				dataReader = command.ExecuteReader();
-				while (dataReader.Read() && !ages.ContainsKey(dataReader["ID_PATIENT"]))
+				while (dataReader.Read())
+					if (!ages.ContainsKey(dataReader["ID_PATIENT"]))
 				{
 					ages.Add(dataReader["ID_PATIENT"].ToString(), dataReader["AG_MIN"].ToString().PadLeft(1, '0') + dataReader["AG_OURS"].ToString().PadLeft(3, '0'));
 				}
