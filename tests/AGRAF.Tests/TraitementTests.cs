@@ -36,11 +36,11 @@ namespace AGRAF.Tests
             etap = new EtapTrait { OCnfCur = config, sFINESS = Finess, sANNEE = Annee, sPERIODE = Periode, sSgnAPP = "signature" };
         }
 
-        static void Appeler(object o, string methode)
+        static void Appeler(object o, string methode, params object[] arguments)
         {
             try
             {
-                o.GetType().GetMethod(methode, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, null);
+                o.GetType().GetMethod(methode, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, arguments);
             }
             catch (TargetInvocationException e)
             {
@@ -117,6 +117,23 @@ namespace AGRAF.Tests
             Assert.True(File.Exists(config.sDirApp + "Diag_" + Finess + "_ClientLocal.log"));
             Assert.Empty(Directory.GetFiles(config.sDirSauvIn));
             Assert.Empty(messages);
+        }
+
+        [Fact]
+        public void LesErreursDeGenrsaSontChargeesPuisReecritesEnLargeurFixe()
+        {
+            // Step 4's first calls on a genrsa.err (the IPP and NDA of the stays, '*' between).
+            etap.OTraitCur = TraitUm();
+            string err = config.sDirApp + "GENERRESG/genprog/usr/genrsa.err";
+            Directory.CreateDirectory(Path.GetDirectoryName(err));
+            File.WriteAllLines(err, new[] { "IPP2*NDA2", "IPP1*NDA1", "IPP2*NDA2" }, Encoding.Default);
+
+            Appeler(etap, "ImportLogAndTable", err, "QuateviaSSTblJSN61");
+            Appeler(etap, "ExportFixedWidthRecords", err, "QuateviaSSTblJSN61");
+
+            // One line per stay, in order: FINESS, period, year, IPP on 10, NDA.
+            Assert.Equal(new[] { Finess + Periode + Annee + "IPP1      NDA1", Finess + Periode + Annee + "IPP2      NDA2" }, File.ReadAllLines(err, Encoding.Default));
+            Assert.False(File.Exists(Path.GetDirectoryName(err) + "/import.ini"));
         }
 
         [Fact]
