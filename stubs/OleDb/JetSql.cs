@@ -21,7 +21,7 @@ namespace System.Data.OleDb
     internal static class JetSql
     {
         private static readonly Regex DistinctAll = new Regex(@"\bDISTINCT\s+ALL\b", RegexOptions.IgnoreCase);
-        private static readonly Regex NomTroisParties = new Regex(@"\b\w+\.dbo\.\w+\b", RegexOptions.IgnoreCase);
+        private static readonly Regex NomTroisParties = new Regex(@"(?<!\[)\b\w+\.dbo\.\w+\b", RegexOptions.IgnoreCase);
         private static readonly Regex CreateTable = new Regex(@"^\s*CREATE\s+TABLE\b", RegexOptions.IgnoreCase);
         private static readonly Regex Counter = new Regex(@"\bCOUNTER\b", RegexOptions.IgnoreCase);
         private static readonly Regex Update = new Regex(@"^\s*UPDATE\s+(?<cible>[\w\[\]]+)\s*(?:,\s*(?<autre>[\w\[\]]+)\s*)?\s+SET\s", RegexOptions.IgnoreCase);

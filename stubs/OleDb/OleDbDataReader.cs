@@ -105,7 +105,13 @@ namespace System.Data.OleDb
 
         public override int GetOrdinal(string name)
         {
-            return this._reader.GetOrdinal(name);
+            // SQLite's reader gives -1 for an unknown column; OLE DB's throws.
+            int ordinal = this._reader.GetOrdinal(name);
+            if (ordinal < 0)
+            {
+                throw new IndexOutOfRangeException(name);
+            }
+            return ordinal;
         }
 
         public override string GetDataTypeName(int ordinal)
