@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using EpopPlateforme;
+using GestionArchivePop;
 using Quatevia.ePOP3;
 using Quatevia.ePOP3.Interface.Client;
 using Xunit;
@@ -26,29 +27,37 @@ namespace AGRAF.Tests
             Directory.Delete(_dossier, true);
         }
 
-        // Deux archives comme celles du dossier d'export : un petit XML et un binaire de 200 Ko.
-        private Basket PanierDeDeuxArchives(Basket panier)
+        // Une archive du dossier d'export, comme l'écrit le traitement (ePOPArchive) : le zip
+        // d'un fichier de 200 Ko et sa description XML, qui est ce que le panier reçoit.
+        private Basket PanierDUneArchive(Basket panier)
         {
-            string xml = Path.Combine(_dossier, "123456789.2024.3.xml");
-            File.WriteAllText(xml, "<archive finess=\"123456789\"/>");
+            string donnees = Path.Combine(_dossier, "RSA.txt");
             byte[] octets = new byte[200 * 1024];
             new Random(7).NextBytes(octets);
-            string zip = Path.Combine(_dossier, "123456789.2024.3.zip");
-            File.WriteAllBytes(zip, octets);
-            panier.AddFile(xml);
-            panier.AddFile(zip);
+            File.WriteAllBytes(donnees, octets);
+            ePOPArchive archive = new ePOPArchive
+            {
+                Finess = "123456789", Annee = "2024", Periode = "3",
+                RepertoireTemporaire = Path.Combine(_dossier, "ARCH"),
+                ArchiveFilePath = Path.Combine(_dossier, "123456789.2024.3.zip")
+            };
+            archive.ajoutFichier(donnees);
+            archive.construitArchive();
+            panier.AddFile(Path.Combine(_dossier, "123456789.2024.3.xml"));
             return panier;
         }
 
         [Fact]
-        public void ExportCopieLesArchivesDansLeDossierChoisi()
+        public void ExportCopieLArchiveEtSaDescriptionDansLeDossierChoisi()
         {
-            Basket panier = PanierDeDeuxArchives(new Basket(""));
+            Basket panier = PanierDUneArchive(new Basket(""));
             string cible = Directory.CreateDirectory(Path.Combine(_dossier, "export")).FullName;
 
             panier.Export(cible);
 
-            foreach (string nom in new[] { "123456789.2024.3.xml", "123456789.2024.3.zip" })
+            string[] noms = { "123456789.2024.3.xml", "123456789.2024.3.zip" };
+            Assert.Equal(noms, Directory.GetFiles(cible).Select(Path.GetFileName).OrderBy(n => n));
+            foreach (string nom in noms)
             {
                 Assert.Equal(File.ReadAllBytes(Path.Combine(_dossier, nom)), File.ReadAllBytes(Path.Combine(cible, nom)));
             }
@@ -65,7 +74,7 @@ namespace AGRAF.Tests
                 EPOPClientConfiguration config = new EPOPClientConfiguration();
                 config.ServerAddress = "127.0.0.1";
                 config.ServerPort = plateforme.Port;
-                Basket panier = PanierDeDeuxArchives(new Basket());
+                Basket panier = PanierDUneArchive(new Basket());
 
                 Task envoi = Task.Run(() => ClientTransmitter.TransmitBasket(panier, config));
                 Assert.True(envoi.Wait(TimeSpan.FromSeconds(30)), "envoi non terminé en 30 s");
@@ -94,7 +103,7 @@ namespace AGRAF.Tests
             config.ServerAddress = "127.0.0.1";
             config.ServerPort = port;
 
-            Assert.Throws<SocketException>(() => ClientTransmitter.TransmitBasket(PanierDeDeuxArchives(new Basket()), config));
+            Assert.Throws<SocketException>(() => ClientTransmitter.TransmitBasket(PanierDUneArchive(new Basket()), config));
         }
 
         // Le contrôle de la fenêtre des paramètres : ce qui est saisi, enregistré par Ok, revient

@@ -1,16 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Xml;
 
 namespace Quatevia.ePOP3
 {
     /// <summary>
-    /// Panier de fichiers ePOP : les archives ajoutées sont exportées dans un dossier ou
-    /// transmises à la plateforme par ClientTransmitter.
+    /// Panier d'archives ePOP : les archives ajoutées, avec leurs descriptions, sont exportées
+    /// dans un dossier ou transmises à la plateforme par ClientTransmitter.
     /// </summary>
     public class Basket
     {
-        // Nom du panier, vide pour le panier par défaut.
+        // Nom du panier, vide pour le panier par défaut ; il part avec le panier vers la plateforme.
         private string _nom;
 
         // Chemins complets des fichiers du panier, dans l'ordre d'ajout.
@@ -22,7 +23,7 @@ namespace Quatevia.ePOP3
 
         public Basket(string nom)
         {
-            _nom = nom ?? string.Empty;
+            _nom = nom;
         }
 
         internal string Nom
@@ -36,24 +37,27 @@ namespace Quatevia.ePOP3
         }
 
         /// <summary>
-        /// Ajoute un fichier au panier.
+        /// Ajoute au panier la description XML d'une archive ePOP (celle qu'écrit
+        /// GestionArchivePop.ePOPArchive) et l'archive qu'elle nomme (élément fichier), rangée à
+        /// côté d'elle.
         /// </summary>
         public void AddFile(string fichier)
         {
-            _fichiers.Add(Path.GetFullPath(fichier));
+            string description = Path.GetFullPath(fichier);
+            XmlDocument doc = new XmlDocument();
+            doc.Load(description);
+            _fichiers.Add(description);
+            _fichiers.Add(Path.Combine(Path.GetDirectoryName(description), doc.DocumentElement["fichier"].InnerText));
         }
 
         /// <summary>
-        /// Copie les fichiers du panier dans le dossier donné (dans son sous-dossier au nom du
-        /// panier quand le panier est nommé). Un fichier de même nom y est remplacé.
+        /// Copie les fichiers du panier dans le dossier donné ; un fichier de même nom y est remplacé.
         /// </summary>
         public void Export(string dossier)
         {
-            string cible = Path.Combine(dossier, _nom);
-            Directory.CreateDirectory(cible);
             foreach (string fichier in _fichiers)
             {
-                File.Copy(fichier, Path.Combine(cible, Path.GetFileName(fichier)), true);
+                File.Copy(fichier, Path.Combine(dossier, Path.GetFileName(fichier)), true);
             }
         }
     }
