@@ -12,6 +12,7 @@ namespace AGRAF.Tests
     /// <summary>
     /// The program's start path: working folder, configuration, main window.
     /// </summary>
+    [Collection("FenetrePrincipale")]
     public class DemarrageTests
     {
         /// <summary>

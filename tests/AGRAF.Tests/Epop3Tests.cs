@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using EpopPlateforme;
@@ -10,9 +11,13 @@ using GestionArchivePop;
 using Quatevia.ePOP3;
 using Quatevia.ePOP3.Interface.Client;
 using Xunit;
+using Constantes = configuration.Constantes;
 
 namespace AGRAF.Tests
 {
+    // Même collection que les autres tests qui posent le dossier de travail (réglage partagé) et
+    // ouvrent la fenêtre principale : ils ne tournent pas en même temps.
+    [Collection("FenetrePrincipale")]
     public class Epop3Tests : IDisposable
     {
         private readonly string _dossier = Path.Combine(Path.GetTempPath(), "epop3-" + Guid.NewGuid().ToString("N"));
@@ -143,6 +148,28 @@ namespace AGRAF.Tests
                 saisie.Controls["txtPort"].Text = "huit";
                 Assert.Throws<FormatException>(() => saisie.ConfigurationFromScreen());
             }
+        }
+
+        // "Envoi" sans archive dans le dossier d'export : le bouton vérifie d'abord la signature
+        // de l'installation, qui n'est jamais là ; le programme s'arrête donc sur son message à
+        // elle, avant le message « pas d'archive » (_168), et rien n'est envoyé.
+        [Fact]
+        public void EnvoiDepuisLaFenetreSArreteALaSignatureDeLInstallation()
+        {
+            string rt = DemarrageTests.NouveauRepertoireTravail();
+            traitement.frTraitement fenetre = null;
+            Fenetres.Executer(() => fenetre = new traitement.frTraitement(new string[0]));
+            Directory.CreateDirectory(rt + "DonneesSorties"); // dossier d'export, vide
+            MethodInfo envoi = typeof(traitement.frTraitement).GetMethod("btnEnvoi_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            var messages = Fenetres.Executer(() => envoi.Invoke(fenetre, new object[] { null, EventArgs.Empty }));
+
+            string message = Assert.Single(messages);
+            Assert.Contains("_219", message);
+            Assert.Contains(Constantes.sNoFicSig, message);
+            Assert.DoesNotContain("_168", message);
+            fenetre.Dispose();
+            Directory.Delete(rt, true);
         }
     }
 }
