@@ -21,6 +21,7 @@ namespace AGRAF.Tests
     /// through BDLib and through the code that calls it. Each test has a fresh working folder, so a
     /// fresh copy of the database.
     /// </summary>
+    [Collection("FenetrePrincipale")]
     public class DatabaseTests
     {
         const string ColonnesUm = "um,finess,annee,periode,cmd,modeHospit,typAutorisation,datEffet,realise";
@@ -163,6 +164,18 @@ namespace AGRAF.Tests
             // An import that cannot go into IMPORT_TMP ends in the step's own message.
             FichierUm("um,inconnue", "01CHAM;x");
             Assert.Equal("probleme de détection UM", Assert.Throws<OException>(() => trait.RenseigneTableUM_TYP("um")).Message);
+        }
+
+        [Fact]
+        public void UnFichierEstLuCommeSaDescriptionLeDit()
+        {
+            string wks = trait.OCnfCur.sDirWks;
+            File.WriteAllLines(wks + "schema.ini", new[] { "[ucd.csv]", "ColNameHeader=True", "Format=CSVDelimited", "col1=\"Code UCD\" Char Width 7", "col2=Prix Double" });
+            File.WriteAllText(wks + "ucd.csv", "Code UCD,Prix\r\n\"A,1\",12.5\r\n B ,x\r\n");
+
+            Assert.True(new AccesBD(trait.sDataConnexion).ImporterFichier(wks + "ucd.csv", "UCD", 1));
+
+            Assert.Equal(new[] { "A,1|25", "B|" }, Lignes("SELECT [Code UCD], Prix * 2 FROM UCD ORDER BY 1"));
         }
 
         [Fact]

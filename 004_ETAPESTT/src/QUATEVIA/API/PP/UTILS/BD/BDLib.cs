@@ -338,7 +338,8 @@ namespace QUATEVIA.API.PP.UTILS.BD
         }
 
         /// <summary>
-        /// A column of the description: "name type [Width n]".
+        /// A column of the description: "name type [Width n]", the name in double quotes when it
+        /// holds spaces.
         /// </summary>
         private sealed class Colonne
         {
@@ -348,8 +349,14 @@ namespace QUATEVIA.API.PP.UTILS.BD
 
             public Colonne(string sDefinition)
             {
+                int iFinNom = sDefinition.StartsWith("\"") ? sDefinition.IndexOf('"', 1) : -1;
+                if (iFinNom > 0)
+                {
+                    this.Nom = sDefinition.Substring(1, iFinNom - 1);
+                    sDefinition = "_" + sDefinition.Substring(iFinNom + 1);
+                }
                 string[] sMots = sDefinition.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                this.Nom = sMots[0];
+                this.Nom = this.Nom ?? sMots[0];
                 this._sType = sMots.Length > 1 ? sMots[1].ToLowerInvariant() : "text";
                 for (int i = 2; i + 1 < sMots.Length; i++)
                 {
