@@ -129,9 +129,13 @@ namespace QUATEVIA.API.PP.UTILS.BD
                         bool bEntete = oDesc.EnTete;
                         while ((sLigne = oLecteur.ReadLine()) != null)
                         {
-                            if (bEntete || sLigne.Length == 0)
+                            if (bEntete)
                             {
                                 bEntete = false;
+                                continue;
+                            }
+                            if (sLigne.Length == 0)
+                            {
                                 continue;
                             }
                             List<string> lChamps = oDesc.Decoupe(sLigne);
