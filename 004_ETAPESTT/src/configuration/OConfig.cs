@@ -336,7 +336,8 @@ namespace configuration
             }
 
             DirectoryInfo oRepdWks = new DirectoryInfo(sDirBd);
-            if (oRepdWks.GetFiles("Agraf.mdb").Length < 1)
+            // The database looked for is the file DatabaseFile names (names differ in case on Linux).
+            if (oRepdWks.GetFiles(Path.GetFileName(sFicBdAgraf)).Length < 1)
             {
                 throw new OException(Constantes.sMessAppliI);
             }
