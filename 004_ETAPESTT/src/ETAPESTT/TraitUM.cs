@@ -57,6 +57,10 @@ namespace ETAPESTT
         /// </summary>
         private const string TBLIMPORTUM = "IMPORT_TMP";
         /// <summary>
+        /// tblModHosp: the modes list of the entry form, apart from the import table
+        /// </summary>
+        private const string TBLMODHOSP = "IMPORT_TMP_MODHOSP";
+        /// <summary>
         /// tblImportTabValide
         /// </summary>
         private const string TBLIMPORTTABVALIDE = "IMPORT_TMP_TAB_VALIDE";
@@ -630,7 +634,6 @@ namespace ETAPESTT
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void IniTableWks(string sReqInsert)
         {
-            this._connexion.doREQ_ACT(@"DELETE FROM IMPORT_TMP");
             this._connexion.doREQ_ACT(@"DELETE FROM IMPORT_TMP_TAB_VALIDE");
             this._connexion.doREQ_ACT(sReqInsert);
         }
@@ -670,7 +673,6 @@ namespace ETAPESTT
 
             DataTable oDtRefTyp = new DataTable();
             oDtRefTyp = this.RenvoiTabRef();
-            this._connexion.doREQ_ACT(" DELETE FROM IMPORT_TMP_TAB_VALIDE");
             DataTable oDataGrd = this._connexion.doREQ_SEL_DT(" SELECT * FROM IMPORT_TMP_TAB_VALIDE " +
                 " WHERE typAutorisation NOT IN (SELECT DISTINCT cle FROM REF_TYP_UM WHERE cle<>'903000' AND cle<>'906300' AND cle<>'933000' AND cle<>'934000') " +
                  " ORDER BY UM, finess, datEffet", VUETYPIMPORT);
@@ -678,6 +680,7 @@ namespace ETAPESTT
             foreach (DataRow oDataRow in oDataGrd.Rows)
             {
                 oFicLogImport.WriteLine("UM : {0} Finess : {1} Type autorisation : {2} Date effet : {3} Réalisé : {4} Cmd : {5} - CodeErreur 0291", oDataRow[CHAMPUM].ToString(), oDataRow[CHAMPFINESS].ToString(), oDataRow[CHAMPTYPAUT].ToString(), oDataRow[CHAMPDATEFF].ToString(), oDataRow["realise"].ToString(), oDataRow[CHAMPCMD].ToString());
+                nbKO = nbKO + 1;
             }
             oDataGrd.Dispose();
             oFicLogImport.WriteLine();
@@ -699,6 +702,7 @@ namespace ETAPESTT
                 " WHERE " +
                 " modeHospit NOT IN ('1','3','4','5','J','P')");
             DataTable oDataGrd = this._connexion.doREQ_SEL_DT(" SELECT * FROM IMPORT_TMP " +
+                " WHERE modeHospit NOT IN ('1','3','4','5','J','P')" +
                 " ORDER BY annee, periode,  UM, finess", VUETYPIMPORT);
 
             foreach (DataRow oDataRow in oDataGrd.Rows)
@@ -809,7 +813,8 @@ namespace ETAPESTT
                 "' and annee = '" + EscapeSql(oDataRow["annee"].ToString()) +
                 "' and datEffet = '" + EscapeSql(oDataRow[CHAMPDATEFF].ToString()) +
                 "'", VUETYPIMPORT);
-                if (oDtDoublon.Rows.Count == 0)
+                // The row itself is one of the matches: more than one is a duplicate.
+                if (oDtDoublon.Rows.Count > 1)
                 {
                     oFicLogImport.WriteLine("UM : {0} Finess : {1} Type autorisation : {2} Date effet : {3} Réalisé : {4} Cmd : {5} - Enregistrement non conforme", oDataRow[CHAMPUM].ToString(), oDataRow[CHAMPFINESS].ToString(), oDataRow[CHAMPTYPAUT].ToString(), oDataRow[CHAMPDATEFF].ToString(), oDataRow["realise"].ToString(), oDataRow[CHAMPCMD].ToString());
                     nbKO = nbKO + 1;
@@ -1216,9 +1221,9 @@ namespace ETAPESTT
         {
             DataTable oDtRecup = new DataTable();
             oDtRecup = this._connexion.doREQ_SEL_DT("Select * from " + TBLUMREFERENCE, "dtTblUMRef");
-            // UM_REF is cleared and reseeded whenever its row count is not 49. The statements
-            // below decide the count after reseeding.
-            if (oDtRecup.Rows.Count != 49)
+            // UM_REF is cleared and reseeded whenever its row count is not the 50 rows written
+            // below.
+            if (oDtRecup.Rows.Count != 50)
             {
                 this._connexion.doREQ_ACT("DELETE FROM " + TBLUMREFERENCE);
                 // Doubled quotes inside these literals are SQL-escaped apostrophes.
@@ -1293,17 +1298,17 @@ namespace ETAPESTT
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RenvoiTabRefModHosp()
         {
-            if (this._connexion.TableExists(TBLIMPORTUM))
+            if (this._connexion.TableExists(TBLMODHOSP))
             {
-                this._connexion.doREQ_ACT("DROP TABLE " + TBLIMPORTUM);
+                this._connexion.doREQ_ACT("DROP TABLE " + TBLMODHOSP);
             }
-            this._connexion.doREQ_ACT("CREATE TABLE " + TBLIMPORTUM + " (libelleUM Char(60), " + CHAMPMODHOSP + " Char(3),Libelle Char(20)," + CHAMPTYPAUT + " Char(6) ) ");
-            this._connexion.doREQ_ACT("INSERT INTO " + TBLIMPORTUM + " (libelleUM, " + CHAMPMODHOSP + ", Libelle, " + CHAMPTYPAUT + ") SELECT TAB_PARAM.meaning," + CHAMPMODHOSP + ", TAB_PARAM.value, typErreur FROM TAB_UMHAB_IMPORT_AGRPRI,TAB_PARAM WHERE TAB_UMHAB_IMPORT_AGRPRI.rubrique = TAB_PARAM.rubrique and value<>'901000' ORDER BY " + CHAMPTYPAUT + "," + CHAMPMODHOSP);
+            this._connexion.doREQ_ACT("CREATE TABLE " + TBLMODHOSP + " (libelleUM Char(60), " + CHAMPMODHOSP + " Char(3),Libelle Char(20)," + CHAMPTYPAUT + " Char(6) ) ");
+            this._connexion.doREQ_ACT("INSERT INTO " + TBLMODHOSP + " (libelleUM, " + CHAMPMODHOSP + ", Libelle, " + CHAMPTYPAUT + ") SELECT TAB_PARAM.meaning," + CHAMPMODHOSP + ", TAB_PARAM.value, typErreur FROM TAB_UMHAB_IMPORT_AGRPRI,TAB_PARAM WHERE TAB_UMHAB_IMPORT_AGRPRI.rubrique = TAB_PARAM.rubrique and value<>'901000' ORDER BY " + CHAMPTYPAUT + "," + CHAMPMODHOSP);
             // The type 000000 gets the label "No defini".
-            this._connexion.doREQ_ACT("UPDATE " + TBLIMPORTUM + " set Libelle ='No defini'  WHERE " + CHAMPTYPAUT + " = '000000'");
+            this._connexion.doREQ_ACT("UPDATE " + TBLMODHOSP + " set Libelle ='No defini'  WHERE " + CHAMPTYPAUT + " = '000000'");
             // Rows whose rubrique matched no TAB_PARAM meaning are dropped.
-            this._connexion.doREQ_ACT("DELETE FROM " + TBLIMPORTUM + " WHERE libelleUM IS NULL");
-            return this._connexion.doREQ_SEL_DT(" select * from " + TBLIMPORTUM + " order by " + CHAMPTYPAUT + "," + CHAMPMODHOSP, "dtTypeAUt");
+            this._connexion.doREQ_ACT("DELETE FROM " + TBLMODHOSP + " WHERE libelleUM IS NULL");
+            return this._connexion.doREQ_SEL_DT(" select * from " + TBLMODHOSP + " order by " + CHAMPTYPAUT + "," + CHAMPMODHOSP, "dtTypeAUt");
         }
         /// <summary>
         /// RenvoiModHospAutorises
@@ -1645,9 +1650,9 @@ namespace ETAPESTT
                 RemplitGridEnrgt(oldbcCurr);
                 EcritRecapXml(OTrait, oDtDoublon, oldbcCurr);
 
-                // Any row in the view makes the method return false after showing the recap, so
-                // true only follows an empty view.
-                if (iNbEnregistrements != 0)
+                // An empty view (no UM entered) makes the method return false after showing the
+                // recap.
+                if (iNbEnregistrements == 0)
                 {
                     MessageBox.Show("Pour la liste des modifications suivante" + '\n' + "Il existe " + iNbEnregistrements + " Possibles", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     this.AfficheRecap();
@@ -1708,7 +1713,7 @@ namespace ETAPESTT
                     // and 01/06/2024, the second row's datFin is 31/12/2023.
                     if (sUmCur != s_um)
                     {
-                        this._connexion.doREQ_ACT("INSERT INTO " + TBLGRIDENERGT
+                        this._connexion.doREQ_ACT("INSERT INTO " + TBLGRIDENERGTMOD
                             + " ( " + CHAMPUM + "," + CHAMPMODHOSP + ",realise," + CHAMPDATEFF + ",datFin," + CHAMPFINESS + ",finessValide," + CHAMPCMD + ") "
                             + "VALUES ('" + EscapeSql(sUmCur) + "','" + EscapeSql(dr[CHAMPMODHOSP].ToString())
                             + "' , '" + EscapeSql(dr["realise"].ToString()) + "','" + EscapeSql(s_datModModule)
@@ -1718,7 +1723,7 @@ namespace ETAPESTT
                     }
                     else
                     {
-                        this._connexion.doREQ_ACT("INSERT INTO " + TBLGRIDENERGT
+                        this._connexion.doREQ_ACT("INSERT INTO " + TBLGRIDENERGTMOD
                             + " ( " + CHAMPUM + "," + CHAMPMODHOSP + ",realise," + CHAMPDATEFF + ",datFin," + CHAMPFINESS + ",finessValide," + CHAMPCMD + ") "
                             + "VALUES ('" + EscapeSql(sUmCur) + "','" + EscapeSql(dr[CHAMPMODHOSP].ToString())
                             + "' , '" + EscapeSql(dr["realise"].ToString()) + "','" + EscapeSql(s_datModModule)
@@ -1894,9 +1899,7 @@ namespace ETAPESTT
                     }
                     sContenu = sContenu + sUm;
 
-                    // Substring(0, 2) throws when modeHospit is shorter than two characters. The
-                    // catch below shows the message and leaves this row out of both files.
-                    if (odtCurr.Rows[i][CHAMPMODHOSP].ToString().Substring(0, 2) != "AS")
+                    if (!odtCurr.Rows[i][CHAMPMODHOSP].ToString().StartsWith("AS"))
                     {
                         sContenu = sContenu + odtCurr.Rows[i][CHAMPMODHOSP].ToString().PadRight(3, ' ');
                     }
@@ -2247,10 +2250,8 @@ namespace ETAPESTT
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsFiness(string _finess)
         {
-            // Accepts exactly 5 or 6 characters: four digits, an optional fifth digit, then a
-            // final digit or letter. For example, "12345" and "1234A" match, while a 9-digit value
-            // does not.
-            bool IsMatch = Regex.IsMatch(_finess, @"^[0-9][0-9][0-9][0-9][0-9]?[0-9A-Za-z]$");
+            // A FINESS has 9 positions: digits, the second one A or B in Corsica (2A, 2B).
+            bool IsMatch = Regex.IsMatch(_finess, @"^[0-9][0-9AB][0-9]{7}$");
 
             return IsMatch;
         }

@@ -119,12 +119,12 @@ namespace UtilRecUM
         {
             try
             {
-                this.comboRefFiness.ValueMember = "reffinessvalue";
-                this.comboRefFiness.ValueMember = "reffinessvalue";
+                this.comboRefFiness.ValueMember = "value";
+                this.comboRefFiness.ValueMember = "value";
                 DataTable refTable = this.OTraitCurr.RenvoiTabRefDistinct();
                 for (int i = 0; i < refTable.Rows.Count; i++)
                 {
-                    this.comboRefFiness.Items.Add(refTable.Rows[i]["reffinessvalue"].ToString());
+                    this.comboRefFiness.Items.Add(refTable.Rows[i]["value"].ToString());
                 }
             }
             catch
@@ -140,11 +140,11 @@ namespace UtilRecUM
         {
             try
             {
-                CtrlFinessSrv finessSrv = new CtrlFinessSrv(this.OCnfCur.sDirRef + @"\IgnReffness.mdb");
+                CtrlFinessSrv finessSrv = new CtrlFinessSrv(this.OCnfCur.sDirRef + @"\LISTEFINESS.csv");
                 List<CtrlFiness> finessList = finessSrv.RechListFinessParCol(NomColonne.NoFinessJur, this.OTraitCurr.sFiness);
-                // Only entries whose Mco flag is "h" are offered, and Distinct keeps a facility
+                // Only entries whose Mco flag is "Oui" are offered, and Distinct keeps a facility
                 // number that appears in several entries from being listed twice.
-                IEnumerable<CtrlFiness> finessMco = finessList.Where(un => un.Mco == "h");
+                IEnumerable<CtrlFiness> finessMco = finessList.Where(un => un.Mco == "Oui");
                 foreach (string noFiness in finessMco.Select(un => un.NoFinessEta).Distinct())
                 {
                     this.comboFinessEpmsi.Items.Add(noFiness);
@@ -162,8 +162,8 @@ namespace UtilRecUM
             try
             {
                 this.comboModHosp.DataSource = this.OTraitCurr.RenvoiModHospAutorises(refFiness);
-                this.comboModHosp.DisplayMember = "codemodhosp";
-                this.comboModHosp.ValueMember = "codemodhosp";
+                this.comboModHosp.DisplayMember = "ValueMode";
+                this.comboModHosp.ValueMember = "ValueMode";
             }
             catch
             {
@@ -179,8 +179,8 @@ namespace UtilRecUM
                 // This loads the full reference list at start-up; choosing a reference later
                 // replaces it with the modes allowed for that reference.
                 this.comboModHosp.DataSource = this.OTraitCurr.RenvoiTabRefModHosp();
-                this.comboModHosp.DisplayMember = "codemodhosp";
-                this.comboModHosp.ValueMember = "codemodhosp";
+                this.comboModHosp.DisplayMember = "modeHospit";
+                this.comboModHosp.ValueMember = "modeHospit";
             }
             catch
             {
@@ -194,8 +194,8 @@ namespace UtilRecUM
             try
             {
                 this.comboUmPst.DataSource = this.OTraitCurr.RenvoiUMPst();
-                this.comboUmPst.DisplayMember = "umpst";
-                this.comboUmPst.ValueMember = "umpst";
+                this.comboUmPst.DisplayMember = "UM";
+                this.comboUmPst.ValueMember = "UM";
             }
             catch
             {
@@ -238,7 +238,7 @@ namespace UtilRecUM
             columnStyle.ReadOnly = true;
             switch (columnName)
             {
-                case "Ent":
+                case "finess":
                     columnStyle.HeaderText = columnName;
                     // A width of zero keeps the facility column bound but hidden, because
                     // dataGrid_Click reads it from the row.
@@ -250,18 +250,18 @@ namespace UtilRecUM
                     columnStyle.Width = 60;
                     return columnStyle;
 
-                case "dtentree":
+                case "datEffet":
                     columnStyle.HeaderText = "Date";
                     columnStyle.Alignment = HorizontalAlignment.Center;
                     columnStyle.Width = 0x69;
                     return columnStyle;
 
-                case "codemodhosp":
+                case "modeHospit":
                     columnStyle.HeaderText = "Mod.Hosp.";
                     columnStyle.Width = 0x9b;
                     return columnStyle;
 
-                case "nbmemecar":
+                case "realise":
                     columnStyle.HeaderText = "N.MemeCar";
                     columnStyle.Alignment = HorizontalAlignment.Center;
                     columnStyle.Width = 0x5f;
@@ -273,7 +273,7 @@ namespace UtilRecUM
                     columnStyle.Width = 130;
                     return columnStyle;
 
-                case "umpst":
+                case "um":
                     columnStyle.HeaderText = "U.M.Final";
                     columnStyle.Alignment = HorizontalAlignment.Center;
                     columnStyle.Width = 0x8c;
@@ -544,13 +544,9 @@ namespace UtilRecUM
             currentRow = dataSource.Rows[currentRowIndex];
             if (currentRow != null)
             {
-                this.comboUmPst.Text = Convert.ToString(currentRow["umpst"]);
-                this.comboFinessEpmsi.Text = Convert.ToString(currentRow["Ent"]);
-                if (currentRow["reffinessvalue"].ToString() != "")
-                {
-                    this.comboRefFiness.Text = Convert.ToString(currentRow["reffinessvalue"]);
-                }
-                else
+                this.comboUmPst.Text = Convert.ToString(currentRow["um"]);
+                this.comboFinessEpmsi.Text = Convert.ToString(currentRow["finess"]);
+                // The grid (GRID_ENERGT) keeps no reference: the selection is cleared.
                 {
                     try
                     {
@@ -562,11 +558,11 @@ namespace UtilRecUM
                     {
                     }
                 }
-                this.textNbMemeCar.Text = Convert.ToString(currentRow["nbmemecar"]);
+                this.textNbMemeCar.Text = Convert.ToString(currentRow["realise"]);
                 // Stored dates are converted back to the 8-character form the entry box accepts,
                 // which has MaxLength 8.
-                this.textDateEntree.Text = tum.RenvoiDate8(Convert.ToString(currentRow["dtentree"]).Trim());
-                this.comboModHosp.SelectedValue = Convert.ToString(currentRow["codemodhosp"]);
+                this.textDateEntree.Text = tum.RenvoiDate8(Convert.ToString(currentRow["datEffet"]).Trim());
+                this.comboModHosp.SelectedValue = Convert.ToString(currentRow["modeHospit"]);
             }
         }
 
@@ -580,7 +576,7 @@ namespace UtilRecUM
                 // The first query lists geriatric final units that receive a stay already holding
                 // a geriatric unit; the first row found stops confirmation and the form stays
                 // open.
-                string cmdText = "SELECT RefMedUM.umpst, DataSave.dtentree, RefMedUM.umpstLib " + "FROM DataSave INNER JOIN (RefMedUM INNER JOIN sejour ON (RefMedUM.umpst = sejour.umpst) AND (RefMedUM.nment = sejour.ntop8)) " + "ON (DataSave.nsej_num = sejour.nsej_num) " + "WHERE ((SELECT count(*) FROM DataSave ds WHERE ds.nsej_num = sejour.nsej_num AND datave.umpst Like 'G%') >0) AND ((RefMedUM.umpst) Like \"G*\") " + "ORDER BY DataSave.dtentree, RefMedUM.umpst;";
+                string cmdText = "SELECT RefMedUM.umpst, DataSave.dtentree, RefMedUM.umpstLib " + "FROM DataSave INNER JOIN (RefMedUM INNER JOIN sejour ON (RefMedUM.umpst = sejour.umpst) AND (RefMedUM.nment = sejour.ntop8)) " + "ON (DataSave.nsej_num = sejour.nsej_num) " + "WHERE ((SELECT count(*) FROM DataSave ds WHERE ds.nsej_num = sejour.nsej_num AND ds.umpst Like 'G%') >0) AND ((RefMedUM.umpst) Like \"G*\") " + "ORDER BY DataSave.dtentree, RefMedUM.umpst;";
                 OleDbCommand command = new OleDbCommand(cmdText, this.connection);
                 if (this.connection.State == ConnectionState.Closed)
                 {
@@ -603,7 +599,7 @@ namespace UtilRecUM
                 }
                 // The second query checks the care-project entries the same way, and a single
                 // returned row again blocks confirmation.
-                cmdText = "SELECT RefMedUM.umpst, projet_de_soins.dtentree, RefMedUM.umpstLib FROM projet_de_soins INNER JOIN (RefMedUM INNER JOIN sejour ON (RefMedUM.nment = sejour.ntop8) AND (RefMedUM.umpst = sejour.umpst)) ON (projet_de_soins.npj_num = sejour.npj_num) WHERE \" \" & [sejour.npj_num]= \" \" and \"+\" +[projet_de_soins.npj_num] or RefMedUM.umpst Like \"G#\" ORDER BY projet_de_soins.dtentree, RefMedUM.umpst;";
+                cmdText = "SELECT RefMedUM.umpst, projet_de_soins.dtentree, RefMedUM.umpstLib FROM projet_de_soins INNER JOIN (RefMedUM INNER JOIN sejour ON (RefMedUM.nment = sejour.ntop8) AND (RefMedUM.umpst = sejour.umpst)) ON (projet_de_soins.npj_num = sejour.npj_num) WHERE \" \" & sejour.npj_num= \" \" and \"+\" +projet_de_soins.npj_num or RefMedUM.umpst Like \"G#\" ORDER BY projet_de_soins.dtentree, RefMedUM.umpst;";
                 command = new OleDbCommand(cmdText, this.connection);
                 if (this.connection.State == ConnectionState.Closed)
                 {
@@ -696,10 +692,10 @@ namespace UtilRecUM
                             {
                                 DataRow row = table.Rows[currentRowIndex];
                                 string dateEntree = this.OTraitCurr.RenvoiDate10(this.textDateEntree.Text);
-                                // The count is checked against the facility and UM of the selected
-                                // grid row, not against the combos, so a zero is required before
-                                // the selected row is overwritten in place.
-                                if (this.OTraitCurr.RenvoiNbMemeCarDate(row["Ent"].ToString(), row["umpst"].ToString(), dateEntree, "U.M. HORS AMI") == 0)
+                                // The count is checked against the UM of the selected grid row, not
+                                // against the combos, leaving that row itself out, so a zero is
+                                // required before the selected row is overwritten in place.
+                                if (this.OTraitCurr.RenvoiNbMemeCarDate(row["ID"].ToString(), row["um"].ToString(), dateEntree, "MAJ") == 0)
                                 {
                                     // When the chosen UM has no row in the table, the add is
                                     // turned into a Modifier click, which builds and inserts a new
@@ -711,19 +707,19 @@ namespace UtilRecUM
                                             // A missing facility number is stored as this
                                             // placeholder rather than an empty string; the same
                                             // placeholder is written in buttonModifier_Click.
-                                            row["Ent"] = "_ _ _ _ _ _ _ _ _";
+                                            row["finess"] = "_ _ _ _ _ _ _ _ _";
                                         }
                                         else
                                         {
                                             // The facility number is right-aligned to nine
                                             // characters, so "12345" is stored as four spaces
                                             // followed by "12345".
-                                            row["Ent"] = this.comboFinessEpmsi.Text.PadLeft(9, ' ');
+                                            row["finess"] = this.comboFinessEpmsi.Text.PadLeft(9, ' ');
                                         }
-                                        row["dtentree"] = dateEntree;
+                                        row["datEffet"] = dateEntree;
                                         if (this.textNbMemeCar.Text.Trim() == "")
                                         {
-                                            row["nbmemecar"] = this.textNbMemeCar.Text;
+                                            row["realise"] = this.textNbMemeCar.Text;
                                         }
                                         else
                                         {
@@ -731,10 +727,9 @@ namespace UtilRecUM
                                             // "7" becomes "007"; the text box limits input to
                                             // three characters, so values above 999 cannot be
                                             // typed.
-                                            row["nbmemecar"] = Convert.ToInt32(this.textNbMemeCar.Text).ToString("000");
+                                            row["realise"] = Convert.ToInt32(this.textNbMemeCar.Text).ToString("000");
                                         }
-                                        row["reffinessvalue"] = this.comboRefFiness.Text;
-                                        row["codemodhosp"] = this.comboModHosp.SelectedValue;
+                                        row["modeHospit"] = this.comboModHosp.SelectedValue;
                                         this.SaveTable(table, this.dataAdapter);
                                     }
                                     else
@@ -785,30 +780,29 @@ namespace UtilRecUM
                     if ((this.textNbMemeCar.Text == "") || this.OTraitCurr.ValidNumerique(this.textNbMemeCar.Text))
                     {
                         DataRow row = table.NewRow();
-                        row["umpst"] = this.comboUmPst.Text;
+                        row["um"] = this.comboUmPst.Text;
                         if (this.comboFinessEpmsi.Text.Trim() == "")
                         {
-                            row["Ent"] = "_ _ _ _ _ _ _ _ _";
+                            row["finess"] = "_ _ _ _ _ _ _ _ _";
                         }
                         else
                         {
-                            row["Ent"] = this.comboFinessEpmsi.Text.PadLeft(9, ' ');
+                            row["finess"] = this.comboFinessEpmsi.Text.PadLeft(9, ' ');
                         }
-                        row["reffinessvalue"] = this.comboRefFiness.Text;
                         if (this.textNbMemeCar.Text.Trim() == "")
                         {
-                            row["nbmemecar"] = this.textNbMemeCar.Text;
+                            row["realise"] = this.textNbMemeCar.Text;
                         }
                         else
                         {
-                            row["nbmemecar"] = Convert.ToInt32(this.textNbMemeCar.Text).ToString("000");
+                            row["realise"] = Convert.ToInt32(this.textNbMemeCar.Text).ToString("000");
                         }
-                        row["dtentree"] = this.OTraitCurr.RenvoiDate10(this.textDateEntree.Text);
-                        row["codemodhosp"] = this.comboModHosp.SelectedValue;
+                        row["datEffet"] = this.OTraitCurr.RenvoiDate10(this.textDateEntree.Text);
+                        row["modeHospit"] = this.comboModHosp.SelectedValue;
                         // An empty first argument is passed because a new row has no facility
                         // number yet; the row is only added when the count for this UM and date
                         // comes back as zero.
-                        if (this.OTraitCurr.RenvoiNbMemeCarDate("", row["umpst"].ToString(), row["dtentree"].ToString(), "Nouvelle ligne") == 0)
+                        if (this.OTraitCurr.RenvoiNbMemeCarDate("", row["um"].ToString(), row["datEffet"].ToString(), "Nouvelle ligne") == 0)
                         {
                             index = this.FindUmRow(this.comboUmPst.Text);
                             if (index < 0)
@@ -904,7 +898,7 @@ namespace UtilRecUM
             try
             {
                 DataRow row = table.Rows[index];
-                while (row["umpst"].ToString().Trim() != umpst)
+                while (row["um"].ToString().Trim() != umpst)
                 {
                     index++;
                     row = table.Rows[index];
