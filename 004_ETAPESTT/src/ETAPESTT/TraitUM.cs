@@ -1698,6 +1698,8 @@ namespace ETAPESTT
                 oConnCurr.Open();
             }
             CtrlFinessSrv ControlFiness = new CtrlFinessSrv(this.OCnfCur.sDirRef + "\\LISTEFINESS.csv");
+            // The rows with their end dates go to GRID_ENERGT_MOD: the view read here is over
+            // GRID_ENERGT, which keeps each entered row once.
             bool isFics = false;
             OleDbDataReader dr = OdbCmdSel.ExecuteReader();
             try
