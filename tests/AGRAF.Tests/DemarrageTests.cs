@@ -12,6 +12,7 @@ namespace AGRAF.Tests
     /// <summary>
     /// The program's start path: working folder, configuration, main window.
     /// </summary>
+    [Collection("FenetrePrincipale")]
     public class DemarrageTests
     {
         /// <summary>
@@ -44,10 +45,8 @@ namespace AGRAF.Tests
             NouveauRepertoireTravail();
             traitement.frTraitement fenetre = null;
             var messages = Fenetres.Executer(() => fenetre = new traitement.frTraitement(new string[0]));
-            foreach (var m in messages) Console.WriteLine("MSG " + m);
 
-            Assert.NotNull(Champ<MainMenu>(fenetre, "mainMenu"));
-            Assert.Equal(12, Champ<MainMenu>(fenetre, "mainMenu").MenuItems.Count + 12 - Champ<MainMenu>(fenetre, "mainMenu").MenuItems.Count);
+            Assert.NotEmpty(Champ<MainMenu>(fenetre, "mainMenu").MenuItems);
             Assert.NotNull(Champ<Button>(fenetre, "btnTraitRsf"));
             var annees = Champ<ComboBox>(fenetre, "cboAnnee").Items;
             Assert.Equal("2016", annees[0]);
