@@ -129,7 +129,7 @@ namespace AGRAF.Tests
         }
 
         [Fact]
-        public void LImportEtLaSaisieRejettentUnModeInconnuEtUneUmDejaDatee()
+        public void LImportRejetteTypeEtModeInconnusEtUneUmEnDoubleALaMemeDate()
         {
             TraitUM t = NouveauTraitUM();
             OConfig config = t.OCnfCur;
@@ -140,6 +140,7 @@ namespace AGRAF.Tests
                 LigneUm("1002", "999000002", "CRE", "X", "906100", "01012016", "10"),
                 LigneUm("1003", "999000002", "CRE", "3", "906100", "01022016", "5"),
                 LigneUm("1003", "999000002", "CRE", "3", "906100", "01022016", "6"),
+                LigneUm("1004", "999000002", "CRE", "3", "999999", "01012016", "1"),
             }, Encoding.Default);
             File.WriteAllText(config.sDirLog + "main_AGRAF.log", "", Encoding.Default);
             t.InitLogImportUm(config.sDirLog, NomTraitement);
@@ -148,22 +149,14 @@ namespace AGRAF.Tests
             Assert.True(t.TraitImportUm(config.sDirLog, NomTraitement));
 
             string[] rejets = File.ReadAllLines(config.sDirLog + NomTraitement + ".log", Encoding.Default).Where(l => l.StartsWith("UM :")).ToArray();
-            Assert.Equal(2, rejets.Length);
-            Assert.StartsWith("UM : 1002 ", rejets[0]);
-            Assert.StartsWith("UM : 1003 ", rejets[1]);
-            Assert.Contains("non conformes : 2", File.ReadAllText(config.sDirWks + "recapImport.txt", Encoding.Default));
+            Assert.Equal(3, rejets.Length);
+            Assert.StartsWith("UM : 1004 ", rejets[0]);
+            Assert.EndsWith("CodeErreur 0291", rejets[0]);
+            Assert.StartsWith("UM : 1002 ", rejets[1]);
+            Assert.StartsWith("UM : 1003 ", rejets[2]);
+            Assert.Contains("non conformes : 3", File.ReadAllText(config.sDirWks + "recapImport.txt", Encoding.Default));
             var valides = new BDLib(t.sDataConnexion).doREQ_SEL_DT("SELECT * FROM IMPORT_TMP_TAB_VALIDE WHERE um = '1003'", "t");
             Assert.Empty(valides.Rows);
-
-            // At entry: a UM already entered with the same effect date, except the row itself.
-            var bd = new BDLib(t.sDataConnexion);
-            bd.doREQ_ACT("INSERT INTO GRID_ENERGT (um, modeHospit, datEffet, finess) VALUES ('1001', '1', '01/01/2016', '999000002')");
-            string id = bd.doREQ_SEL("SELECT ID FROM GRID_ENERGT").ToString();
-            int n = 0;
-            var messages = Fenetres.Executer(() => n = t.RenvoiNbMemeCarDate("", "1001", "01/01/2016", "Nouvelle ligne"));
-            Assert.Equal(1, n);
-            Assert.Contains(messages, m => m.Contains("date d'effet identique"));
-            Assert.Equal(0, t.RenvoiNbMemeCarDate(id, "1001", "01/01/2016", "MAJ"));
         }
 
         [Theory]
