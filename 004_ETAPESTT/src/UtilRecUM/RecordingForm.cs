@@ -547,16 +547,14 @@ namespace UtilRecUM
                 this.comboUmPst.Text = Convert.ToString(currentRow["um"]);
                 this.comboFinessEpmsi.Text = Convert.ToString(currentRow["finess"]);
                 // The grid (GRID_ENERGT) keeps no reference: the selection is cleared.
+                try
                 {
-                    try
-                    {
-                        // The empty catch ignores the exception if clearing the selection is
-                        // rejected.
-                        this.comboRefFiness.SelectedIndex = -1;
-                    }
-                    catch (ArgumentOutOfRangeException)
-                    {
-                    }
+                    // The empty catch ignores the exception if clearing the selection is
+                    // rejected.
+                    this.comboRefFiness.SelectedIndex = -1;
+                }
+                catch (ArgumentOutOfRangeException)
+                {
                 }
                 this.textNbMemeCar.Text = Convert.ToString(currentRow["realise"]);
                 // Stored dates are converted back to the 8-character form the entry box accepts,
