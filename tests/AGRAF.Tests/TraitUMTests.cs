@@ -16,6 +16,7 @@ namespace AGRAF.Tests
     /// signature mf.sgn. The establishment 999000001 has the geographic sites 999000002 and
     /// 999000003 in the shipped LISTEFINESS.csv.
     /// </summary>
+    [Collection("FenetrePrincipale")]
     public class TraitUMTests
     {
         const string Finess = "999000001";
