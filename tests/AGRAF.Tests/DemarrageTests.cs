@@ -58,7 +58,7 @@ namespace AGRAF.Tests
 
             // Load checks the installation; its signature is not there, so the program says so.
             messages = Fenetres.Executer(() => fenetre.Show());
-            Assert.Contains(messages, m => m.Contains(Constantes.sNoFicSig) || m.Contains(Constantes.sMessAppliI));
+            Assert.Contains(messages, m => m.Contains(Constantes.sNoFicSig));
             fenetre.Close();
         }
 
