@@ -7,9 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 using commun;
 using configuration;
-using ControlFiness;
 using ETAPESTT;
-using Quatevia.Cryptographie;
 using Xunit;
 using ParamSettings = Quatevia.Commun.ParametrageRepertoire.Properties.Settings;
 using Res = AGRAF.Properties.Resources;
@@ -20,17 +18,17 @@ namespace AGRAF.Tests
     /// The processing engine ("Traitement RSF"), run behind the installation signature check as
     /// LanceTraitement runs it, on a fresh working folder.
     /// </summary>
+    [Collection("FenetrePrincipale")]
     public class TraitementTests
     {
-        const string Finess = "310000001", Annee = "2013", Periode = "3";
+        const string Finess = "999000001", Annee = "2013", Periode = "3";
 
         readonly OConfig config;
         readonly EtapTrait etap;
 
         public TraitementTests()
         {
-            string rt = DemarrageTests.NouveauRepertoireTravail();
-            Directory.CreateDirectory(rt + "SysAgraf/Fmt");
+            DemarrageTests.NouveauRepertoireTravail();
             config = new OConfig(Application.ExecutablePath);
             // The frTraitement constructor's engine, with the entry the window makes (LanceTraitement).
             etap = new EtapTrait { OCnfCur = config, sFINESS = Finess, sANNEE = Annee, sPERIODE = Periode, sSgnAPP = "signature" };
@@ -48,12 +46,10 @@ namespace AGRAF.Tests
             }
         }
 
-        /// <summary>A TraitUM as btnTraitRsf_Click makes it (its FINESS list written as the program reads it).</summary>
+        /// <summary>A TraitUM as btnTraitRsf_Click makes it.</summary>
         TraitUM TraitUm()
         {
-            string liste = config.sDirApp + "LISTEFINESS.csv";
-            File.WriteAllText(liste, new RijndaelSimple().crypterChaine("<FILE_ENCRYPTION_KEY>", Finess + ";" + Finess + ";310000002;;Oui;Non;Non;Non;1;1;" + Annee + "\r\n"), Encoding.Default);
-            var traitUm = new TraitUM { OCnfCur = config, CtrlFiness = new CtrlFinessSrv(liste) };
+            var traitUm = new TraitUM { OCnfCur = config };
             traitUm.Initialise();
             return traitUm;
         }
@@ -78,7 +74,7 @@ namespace AGRAF.Tests
                 File.Create(config.sDirWks + vierge).Close();
             string rsf = config.sDirApp + "factures.rsf";
             File.WriteAllLines(rsf, new[] { "A" + Finess + "0000000001" + new string(' ', 60) + "01032013" + "1" }, Encoding.Default);
-            File.WriteAllLines(config.sDirApp + "um.txt", new[] { "3100000010001" + Finess.Substring(0, 5) + "0101201303" }, Encoding.Default);
+            File.WriteAllLines(config.sDirApp + "um.txt", new[] { "0001" + Finess + Annee + "03" + "01 " }, Encoding.Default);
             // The transmission clients' ini keys that GestLog reads (the installation's, not the engine's).
             new Ini.IniFile(config.IniFile).IniWriteValue(Session.sSectionAppli, Session.sClentLocalCourant, config.sDirApp + "ClientLocal.log");
 
