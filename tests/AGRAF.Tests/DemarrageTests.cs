@@ -12,6 +12,7 @@ namespace AGRAF.Tests
     /// <summary>
     /// The program's start path: working folder, configuration, main window.
     /// </summary>
+    [Collection("FenetrePrincipale")]
     public class DemarrageTests
     {
         /// <summary>
@@ -45,8 +46,7 @@ namespace AGRAF.Tests
             traitement.frTraitement fenetre = null;
             var messages = Fenetres.Executer(() => fenetre = new traitement.frTraitement(new string[0]));
 
-            Assert.NotNull(Champ<MainMenu>(fenetre, "mainMenu"));
-            Assert.Equal(12, Champ<MainMenu>(fenetre, "mainMenu").MenuItems.Count + 12 - Champ<MainMenu>(fenetre, "mainMenu").MenuItems.Count);
+            Assert.NotEmpty(Champ<MainMenu>(fenetre, "mainMenu").MenuItems);
             Assert.NotNull(Champ<Button>(fenetre, "btnTraitRsf"));
             var annees = Champ<ComboBox>(fenetre, "cboAnnee").Items;
             Assert.Equal("2016", annees[0]);
@@ -58,7 +58,7 @@ namespace AGRAF.Tests
 
             // Load checks the installation; its signature is not there, so the program says so.
             messages = Fenetres.Executer(() => fenetre.Show());
-            Assert.Contains(messages, m => m.Contains(Constantes.sNoFicSig) || m.Contains(Constantes.sMessAppliI));
+            Assert.Contains(messages, m => m.Contains(Constantes.sNoFicSig));
             fenetre.Close();
         }
 

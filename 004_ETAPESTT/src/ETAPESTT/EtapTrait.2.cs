@@ -33,6 +33,7 @@ namespace ETAPESTT
 					if (OTraitCur == null)
 					{
 						OTraitCur = new TraitUM();
+						OTraitCur.OCnfCur = OCnfCur;
 						OTraitCur.Initialise();
 					}
 					PmsiExport.PmsiExporter exporter = new PmsiExport.PmsiExporter(OTraitCur.sDataConnexion);
@@ -127,9 +128,9 @@ namespace ETAPESTT
 				String[] files;
 
 				Padder.PadderMCO padder = new Padder.PadderMCO();
-				// The pattern matches three-letter extensions ending in SA. The .RSFA and .RSA
-				// checks then pick what to pad, and other matches are skipped.
-				files = Directory.GetFiles(OCnfCur.sDirSauvOut, sFINESS + "*.?SA");
+				// The pattern matches the .RSA and .RSFA extensions. The .RSFA and .RSA checks then
+				// pick what to pad, and other matches are skipped.
+				files = Directory.GetFiles(OCnfCur.sDirSauvOut, sFINESS + "*.RS*A");
 				foreach (String file in files)
 				{
 					if (file.EndsWith(".RSFA"))
@@ -287,7 +288,8 @@ namespace ETAPESTT
 				command.Connection = connection;
 				dataReader.Close();
 				dataReader = command.ExecuteReader();
-				while (dataReader.Read() && !refNames.ContainsKey(dataReader["ID_REF"]))
+				while (dataReader.Read())
+					if (!refNames.ContainsKey(dataReader["ID_REF"]))
 				{
 					refNames.Add(dataReader["ID_REF"].ToString(), dataReader["NOM_REF"].ToString());
 				}
@@ -298,7 +300,8 @@ namespace ETAPESTT
 				command.Connection = connection;
 				dataReader.Close();
 				dataReader = command.ExecuteReader();
-				while (dataReader.Read() && !ages.ContainsKey(dataReader["ID_PATIENT"]))
+				while (dataReader.Read())
+					if (!ages.ContainsKey(dataReader["ID_PATIENT"]))
 				{
 					ages.Add(dataReader["ID_PATIENT"].ToString(), dataReader["AG_MIN"].ToString().PadLeft(1, '0') + dataReader["AG_OURS"].ToString().PadLeft(3, '0'));
 				}

@@ -129,9 +129,13 @@ namespace QUATEVIA.API.PP.UTILS.BD
                         bool bEntete = oDesc.EnTete;
                         while ((sLigne = oLecteur.ReadLine()) != null)
                         {
-                            if (bEntete || sLigne.Length == 0)
+                            if (bEntete)
                             {
                                 bEntete = false;
+                                continue;
+                            }
+                            if (sLigne.Length == 0)
+                            {
                                 continue;
                             }
                             List<string> lChamps = oDesc.Decoupe(sLigne);
@@ -338,7 +342,8 @@ namespace QUATEVIA.API.PP.UTILS.BD
         }
 
         /// <summary>
-        /// A column of the description: "name type [Width n]".
+        /// A column of the description: "name type [Width n]", the name in double quotes when it
+        /// holds spaces.
         /// </summary>
         private sealed class Colonne
         {
@@ -348,8 +353,14 @@ namespace QUATEVIA.API.PP.UTILS.BD
 
             public Colonne(string sDefinition)
             {
+                int iFinNom = sDefinition.StartsWith("\"") ? sDefinition.IndexOf('"', 1) : -1;
+                if (iFinNom > 0)
+                {
+                    this.Nom = sDefinition.Substring(1, iFinNom - 1);
+                    sDefinition = "_" + sDefinition.Substring(iFinNom + 1);
+                }
                 string[] sMots = sDefinition.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                this.Nom = sMots[0];
+                this.Nom = this.Nom ?? sMots[0];
                 this._sType = sMots.Length > 1 ? sMots[1].ToLowerInvariant() : "text";
                 for (int i = 2; i + 1 < sMots.Length; i++)
                 {
