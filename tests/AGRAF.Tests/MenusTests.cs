@@ -14,6 +14,7 @@ namespace AGRAF.Tests
     /// <summary>
     /// The main window's menus: logs, parameters, help.
     /// </summary>
+    [Collection("FenetrePrincipale")]
     public class MenusTests
     {
         private static traitement.frTraitement Fenetre()
