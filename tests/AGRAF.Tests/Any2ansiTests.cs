@@ -16,14 +16,14 @@ namespace AGRAF.Tests
         public void ConvertsToAnsiAndFiltersLinesByLength()
         {
             string d = Dossier(), ent = Path.Combine(d, "in.txt"), sor = Path.Combine(d, "out.txt"), log = Path.Combine(d, "log.txt");
-            File.WriteAllText(ent, "12é45\r\n\r\n123\r\n1234567\r\n", Encoding.Unicode);
+            File.WriteAllText(ent, "12ô45\r\n\r\n123\r\n1234567\r\n", Encoding.Unicode);
             long lu = -1, ignore = -1, err = -1;
 
             int r = new Any2ansi().any2ansi(ent, sor, log, true, 4, 6, ref lu, ref ignore, ref err);
 
             Assert.Equal(0, r);
             Assert.Equal(new long[] { 4, 1, 2 }, new[] { lu, ignore, err });
-            Assert.Equal(new[] { "12é45" }, File.ReadAllLines(sor, Encoding.Default));
+            Assert.Equal(new byte[] { 0x31, 0x32, 0xF4, 0x34, 0x35, 0x0A }, File.ReadAllBytes(sor)); // Windows-1252, no byte-order mark
             Assert.Equal(new[] { "123", "1234567" }, File.ReadAllLines(log, Encoding.Default));
         }
 

@@ -48,7 +48,7 @@ namespace AGRAF.Tests
 
         string Log(string nom)
         {
-            return File.ReadAllText(Path.Combine(ctrl.OutputDir, nom));
+            return File.ReadAllText(Path.Combine(ctrl.OutputDir, nom), System.Text.Encoding.Default);
         }
 
         [Fact]

@@ -122,7 +122,9 @@ namespace AGRAF.Tests
 
             t.CreaFicExpUm();
             t.CreaSignFicUm();
-            Assert.Equal(new[] { "1001999000002" + "1  " + "01012016" + "010" + " " }, File.ReadAllLines(config.sDirWks + "CREAT.csv"));
+            // Bytes as written: the first record starts the file (no byte-order mark).
+            Assert.Equal("1001999000002" + "1  " + "01012016" + "010" + " " + Environment.NewLine,
+                Encoding.Default.GetString(File.ReadAllBytes(config.sDirWks + "CREAT.csv")));
             Assert.True(File.Exists(config.sDirWks + "mf.sgn"));
             Assert.True(t.VerifSignFicUm());
             File.AppendAllText(config.sDirWks + "CREAT.csv", "1002");

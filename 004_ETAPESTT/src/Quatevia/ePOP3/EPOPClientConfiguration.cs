@@ -88,6 +88,7 @@ namespace Quatevia.ePOP3
             Directory.CreateDirectory(Path.GetDirectoryName(FichierUtilisateur));
             XmlWriterSettings reglages = new XmlWriterSettings();
             reglages.Indent = true;
+            reglages.Encoding = new System.Text.UTF8Encoding(false);
             using (XmlWriter xw = XmlWriter.Create(FichierUtilisateur, reglages))
             {
                 xw.WriteStartElement("EPOPClientConfiguration");
