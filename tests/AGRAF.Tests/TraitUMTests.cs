@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -57,15 +58,6 @@ namespace AGRAF.Tests
                 + um + "  " + date + "8 " + date + "8 " + new string(' ', 60);
         }
 
-        /// <summary>The entry form's reference rows: the UM type 906100 allows the mode 1.</summary>
-        static void Parametres(TraitUM t)
-        {
-            var bd = new BDLib(t.sDataConnexion);
-            bd.doREQ_ACT("INSERT INTO TAB_PARAM (rubrique, meaning, value, MeaningMode, ValueMode, LibMode) VALUES ('MODEHOSP906', 'UM 906100 medecine', '906100', 'Hospitalisation complete', '1', 'HC')");
-            bd.doREQ_ACT("INSERT INTO TAB_UMHAB_IMPORT_AGRPRI (rubrique, modeHospit, typAutorisation, typErreur) VALUES ('MODEHOSP906', '1', '906100', '906100')");
-            bd.doREQ_ACT("INSERT INTO UM (UM) VALUES ('1001')");
-        }
-
         static void Appelle(object o, string methode)
         {
             o.GetType().GetMethod(methode, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { null, EventArgs.Empty });
@@ -102,20 +94,27 @@ namespace AGRAF.Tests
             // The stays' branch, as the handler runs it when the UM file is left out.
             Assert.True(t.TraitUmFic2Tab(rss, ""));
             t.CreaTableInter();
-            Parametres(t);
             // The form's mode is a hidden text ("_116"), neither CRE nor MAJ: the grid starts empty
             // and the UMs are entered by hand.
             var form = new UtilRecUM.RecordingForm(AGRAF.Properties.Resources._116) { OCnfCur = config, OTraitCurr = t };
             var messages = Fenetres.Executer(() =>
             {
                 form.Initialise();
+                form.Show(); // "Ajouter" clicks "Modifier", which a hidden form ignores
+                // The shipped database's UM types, and the modes of the type chosen.
+                Assert.Equal(49, Champ<ComboBox>(form, "comboRefFiness").Items.Count);
+                Champ<ComboBox>(form, "comboRefFiness").SelectedIndex = 0;
+                Assert.Equal(new[] { "1", "3", "4", "5", "J", "P" }, ((DataTable)Champ<ComboBox>(form, "comboModHosp").DataSource).Rows.Cast<DataRow>().Select(r => (string)r["ValueMode"]));
                 Champ<ComboBox>(form, "comboUmPst").SelectedValue = "1001";
                 Champ<ComboBox>(form, "comboFinessEpmsi").Text = "999000002";
-                Champ<ComboBox>(form, "comboRefFiness").SelectedIndex = 0;
                 Champ<ComboBox>(form, "comboModHosp").SelectedValue = "1";
                 Champ<TextBox>(form, "textDateEntree").Text = "01012016";
                 Champ<TextBox>(form, "textNbMemeCar").Text = "10";
                 Appelle(form, "buttonModifier_Click");
+                // "Ajouter" on a unit not in the grid adds it as "Modifier" does.
+                Champ<ComboBox>(form, "comboUmPst").SelectedValue = "1002";
+                Champ<ComboBox>(form, "comboModHosp").SelectedValue = "J";
+                Appelle(form, "buttonAjouter_Click");
                 Appelle(form, "buttonAnnuler_Click");
             });
             Assert.True(form.bResEnrgt, string.Join(" | ", messages));
@@ -123,7 +122,7 @@ namespace AGRAF.Tests
             t.CreaFicExpUm();
             t.CreaSignFicUm();
             // Bytes as written: the first record starts the file (no byte-order mark).
-            Assert.Equal("1001999000002" + "1  " + "01012016" + "010" + " " + Environment.NewLine,
+            Assert.Equal("1001999000002" + "1  " + "01012016" + "010" + " " + Environment.NewLine + "1002999000002" + "J  " + "01012016" + "010" + " " + Environment.NewLine,
                 Encoding.Default.GetString(File.ReadAllBytes(config.sDirWks + "CREAT.csv")));
             Assert.True(File.Exists(config.sDirWks + "mf.sgn"));
             Assert.True(t.VerifSignFicUm());
@@ -172,7 +171,6 @@ namespace AGRAF.Tests
         public void LaValidationFinaleRefuseLesUmIncompletesOuHorsEtablissement(string um, string finessGeo, string mode, string date, string refus)
         {
             TraitUM t = NouveauTraitUM();
-            Parametres(t);
             t.RenvoiTabRef();
             if (um != null)
             {

@@ -15,7 +15,10 @@ CREATE TABLE UNITE (finess TEXT, modeHospit TEXT, um TEXT, annee TEXT, periode T
 
 -- UM reference: TraitUM writes its rows itself (RenvoiTabRef).
 CREATE TABLE UM_REF (um TEXT PRIMARY KEY, libelle TEXT, typAutorisation TEXT);
+-- Units offered by the entry form (RenvoiUMPst); nothing in the program writes them: those of the
+-- fictitious sample establishment 999000001 (Ref/LISTEFINESS.csv).
 CREATE TABLE UM (UM TEXT);
+INSERT INTO UM (UM) VALUES ('1001'), ('1002'), ('1003');
 
 -- Authorisation types: those of the UM reference the program writes.
 CREATE TABLE REF_TYP_UM (cle TEXT);
@@ -27,11 +30,16 @@ INSERT INTO REF_TYP_UM (cle) VALUES ('901000'), ('903000'), ('903200'), ('906100
     ('971000'), ('980000');
 CREATE TABLE REF_DATEFFET (datEffet TEXT, typAutorisation TEXT);
 
--- Parameters of the entry form and of the final check (UmExhaustif: a unit's authorisation type must
--- be one of ValueErreur).
+-- Parameters of the entry form and of the final check (UmExhaustif: a unit's mode must be a ValueMode
+-- of a MODEHOSP rubrique, its authorisation type one of ValueErreur): one rubrique per authorisation
+-- type and mode, each type with the modes VerifModHosp accepts, labelled by their codes.
 CREATE TABLE TAB_PARAM (rubrique TEXT, meaning TEXT, value TEXT, MeaningMode TEXT, ValueMode TEXT, LibMode TEXT);
 CREATE TABLE TAB_UMHAB_IMPORT_AGRPRI (rubrique TEXT, modeHospit TEXT, typAutorisation TEXT, typErreur TEXT, ValueErreur TEXT);
-INSERT INTO TAB_UMHAB_IMPORT_AGRPRI (ValueErreur) SELECT cle FROM REF_TYP_UM;
+INSERT INTO TAB_PARAM (rubrique, meaning, value, MeaningMode, ValueMode, LibMode)
+    SELECT 'MODEHOSP' || cle || m.column1, 'UM ' || cle, cle, m.column1, m.column1, m.column1
+    FROM REF_TYP_UM, (VALUES ('1'), ('3'), ('4'), ('5'), ('J'), ('P')) m;
+INSERT INTO TAB_UMHAB_IMPORT_AGRPRI (rubrique, modeHospit, typAutorisation, typErreur, ValueErreur)
+    SELECT rubrique, ValueMode, value, value, value FROM TAB_PARAM;
 
 -- The entry grid (RecordingForm) and its view, which adds each unit's authorisation type.
 CREATE TABLE GRID_ENERGT (ID INTEGER PRIMARY KEY AUTOINCREMENT, um TEXT, modeHospit TEXT, realise TEXT, datEffet TEXT, datFin TEXT, finess TEXT, finessValide TEXT, cmd TEXT);
