@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
@@ -14,8 +15,23 @@ namespace CtrlFormatRSS
             if (File.Exists(fichier))
             {
                 // Process.Start on a document path relies on the shell's file association for its
-                // extension.
-                Process.Start(fichier);
+                // extension; under Mono it does not reach the desktop's opener, called by name.
+                try
+                {
+                    if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    {
+                        Process.Start(new ProcessStartInfo("xdg-open", "\"" + fichier.Replace('\\', '/') + "\"") { UseShellExecute = false });
+                    }
+                    else
+                    {
+                        Process.Start(fichier);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Impossible d'afficher le fichier " + fichier + Environment.NewLine + ex.Message, "Affichage du fichiers de log ",
+                        MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                }
             }
             else
             {

@@ -1,13 +1,17 @@
+using System;
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using CtrlFormatRSS;
 using Xunit;
 
 namespace AGRAF.Tests
 {
-    // Inputs with errors make CtrlFichierFormatRSS ask through a MessageBox: the tests of the
-    // public entry use clean files only.
+    // Inputs with errors make CtrlFichierFormatRSS ask through a MessageBox whether to open the
+    // error report (answered by Fenetres.Executer).
     public class CtrlRSSTests
     {
         readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
@@ -47,6 +51,33 @@ namespace AGRAF.Tests
             CtrlRSS.CtrlFichierFormatRSF(ent, sor);
 
             Assert.Equal(new[] { new string('a', 168) + new string(' ', 19), "short" }, File.ReadAllLines(sor));
+        }
+
+        // Answered Yes, the report goes to the desktop's opener (here an xdg-open on the PATH that
+        // notes what it is given) and the check returns false.
+        [Fact]
+        public void AnsweredYesTheErrorReportGoesToTheOpener()
+        {
+            string ent = Path.Combine(dir, "rss.txt"), log = Path.Combine(dir, "rss.log"), ouvert = Path.Combine(dir, "ouvert.txt");
+            File.WriteAllLines(ent, new[] { Rum("117", "r1", "10032016"), Rum("116", "r1", "15032016") });
+            File.WriteAllText(Path.Combine(dir, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + ouvert + "\n");
+            Process.Start("chmod", "+x " + Path.Combine(dir, "xdg-open")).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
+            bool ok = true;
+            try
+            {
+                var messages = Fenetres.Executer(() => ok = CtrlRSS.CtrlFichierFormatRSS(ent, Path.Combine(dir, "rss.ok"), log), DialogResult.Yes);
+                Assert.Single(messages);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+
+            Assert.False(ok);
+            for (int i = 0; i < 100 && !File.Exists(ouvert); i++) Thread.Sleep(50);
+            Assert.Equal(log, File.ReadAllText(ouvert).Trim());
         }
 
         // Non-117 lines are logged with their line number. Called on the private step for the

@@ -68,17 +68,26 @@ namespace AGRAF.Tests
             }
         }
 
+        // L'adresse et le port enregistrés par l'onglet ePOP de la fenêtre des paramètres (son Ok)
+        // sont ceux de la configuration que fait la fenêtre principale, par laquelle le panier part.
         [Fact]
-        public void EnvoiALaPlateformeArriveEntier()
+        public void EnvoiALaPlateformeDeLOngletEPopArriveEntier()
         {
             string recus = Path.Combine(_dossier, "recus");
             Plateforme plateforme = new Plateforme(0, recus);
             plateforme.Demarrer();
+            string donneesUtilisateur = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_dossier, "config"));
             try
             {
+                using (ConfigurationInterface onglet = new ConfigurationInterface { Configuration = new EPOPClientConfiguration() })
+                {
+                    onglet.Controls["txtAdresse"].Text = "127.0.0.1";
+                    onglet.Controls["txtPort"].Text = plateforme.Port.ToString();
+                    onglet.ConfigurationFromScreen();
+                    onglet.ConfigurationToFile();
+                }
                 EPOPClientConfiguration config = new EPOPClientConfiguration();
-                config.ServerAddress = "127.0.0.1";
-                config.ServerPort = plateforme.Port;
                 Basket panier = PanierDUneArchive(new Basket());
 
                 Task envoi = Task.Run(() => ClientTransmitter.TransmitBasket(panier, config));
@@ -93,6 +102,7 @@ namespace AGRAF.Tests
             }
             finally
             {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", donneesUtilisateur);
                 plateforme.Arreter();
             }
         }

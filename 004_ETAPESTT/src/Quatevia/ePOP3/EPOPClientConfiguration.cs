@@ -11,8 +11,8 @@ namespace Quatevia.ePOP3
     /// Paramètres du client de transmission ePOP : adresse et port de la plateforme, identifiant
     /// et mot de passe e-PMSI.
     /// Une configuration neuve prend les valeurs livrées avec le programme
-    /// (config\EPOPClient.config dans le dossier du programme) ; LoadFromFile lit ensuite celles
-    /// que l'utilisateur a enregistrées (ePOP3\EPOPClient.config dans ses données d'application).
+    /// (config\EPOPClient.config dans le dossier du programme), puis celles que l'utilisateur a
+    /// enregistrées (ePOP3\EPOPClient.config dans ses données d'application, LoadFromFile).
     /// </summary>
     public class EPOPClientConfiguration
     {
@@ -36,6 +36,7 @@ namespace Quatevia.ePOP3
             {
                 Lire(fichierProgramme);
             }
+            LoadFromFile();
         }
 
         /// <summary>
