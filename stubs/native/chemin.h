@@ -106,4 +106,16 @@ static inline int copie_fichier(const char *src, const char *dst)
     return fclose(s) == 0 ? 0 : -1;
 }
 
+/* Copies the file named de onto the file named vers, both in the folder drep (chemin_dans);
+   0 on success, -1 if one cannot be opened. */
+static inline int copie_dans(const char *drep, const char *de, const char *vers)
+{
+    char *entree = chemin_dans(drep, de);
+    char *sortie = chemin_dans(drep, vers);
+    int rc = copie_fichier(entree, sortie);
+    free(entree);
+    free(sortie);
+    return rc;
+}
+
 #endif

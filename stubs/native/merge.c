@@ -13,16 +13,6 @@
  */
 #include "chemin.h"
 
-static int copie_dans(const char *drep, const char *de, const char *vers)
-{
-    char *entree = chemin_dans(drep, de);
-    char *sortie = chemin_dans(drep, vers);
-    int rc = copie_fichier(entree, sortie);
-    free(entree);
-    free(sortie);
-    return rc;
-}
-
 int merge(const char *drep, const char *ficrsaptemp, const char *ficfacttemp,
           const char *ficrsa, const char *ficfact)
 {

@@ -11,10 +11,5 @@
 
 int merge2b(const char *drep, const char *ficrsfatemp, const char *ficrsfa)
 {
-    char *entree = chemin_dans(drep, ficrsfatemp);
-    char *sortie = chemin_dans(drep, ficrsfa);
-    int rc = copie_fichier(entree, sortie) == 0 ? 0 : 1;
-    free(entree);
-    free(sortie);
-    return rc;
+    return copie_dans(drep, ficrsfatemp, ficrsfa) == 0 ? 0 : 1;
 }
