@@ -2113,7 +2113,7 @@ namespace traitement
 	                oConfig.VerifSig(signatureApp);
 
 					// The configuration is loaded from file only when none exists. The one created
-					// in the constructor is reused without loading.
+					// in the constructor already holds the user's saved settings.
 					if(null == epopConfig)
 					{
 						epopConfig = new EPOPClientConfiguration();
