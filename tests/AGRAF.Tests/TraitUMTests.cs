@@ -192,5 +192,38 @@ namespace AGRAF.Tests
                 Assert.Contains(messages, m => m.StartsWith("Affichage Recap Import UM"));
             }
         }
+
+        [Fact]
+        public void LaSaisieSurUneGrilleVideNePlantePasEtSignaleLAjoutImpossible()
+        {
+            TraitUM t = NouveauTraitUM();
+            var form = new UtilRecUM.RecordingForm(AGRAF.Properties.Resources._116) { OCnfCur = t.OCnfCur, OTraitCurr = t };
+            var messages = Fenetres.Executer(() =>
+            {
+                form.Initialise();
+                form.Show();
+                // A click on the empty grid leaves the entry fields as they are.
+                Appelle(form, "dataGrid_Click");
+                Champ<ComboBox>(form, "comboRefFiness").SelectedIndex = 0;
+                Champ<ComboBox>(form, "comboUmPst").SelectedValue = "1001";
+                Champ<ComboBox>(form, "comboFinessEpmsi").Text = "999000002";
+                Champ<ComboBox>(form, "comboModHosp").SelectedValue = "1";
+                Champ<TextBox>(form, "textDateEntree").Text = "01012016";
+                // "Ajouter" has no grid row to change: the user is told so.
+                Appelle(form, "buttonAjouter_Click");
+            });
+            Assert.Single(messages, m => m.StartsWith("Attention !: "));
+        }
+
+        [Fact]
+        public void LeRapportXmlDesUmEstBienForme()
+        {
+            TraitUM t = NouveauTraitUM();
+            new BDLib(t.sDataConnexion).doREQ_ACT("INSERT INTO IMPORT_TMP (um, finess, annee, periode, cmd, modeHospit, typAutorisation, datEffet, realise) VALUES ('1001', '999000002', '2016', '03', 'CRE', '1', '906100', '01012016', '10')");
+            new AffichUM { OCnfCur = t.OCnfCur, OTraitUM = t }.Initialise();
+            var xml = new System.Xml.XmlDocument { XmlResolver = null };
+            xml.Load(t.OCnfCur.sDirFmt + "TstTERR.XML");
+            Assert.Equal("1001", xml.SelectSingleNode("//um").InnerText);
+        }
     }
 }

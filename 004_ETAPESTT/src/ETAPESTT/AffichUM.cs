@@ -42,11 +42,11 @@ namespace ETAPESTT
              // append is false, so each run overwrites the previous file.
              StreamWriter UMobj = new StreamWriter(UM.FullName, false, System.Text.Encoding.Default);
              UMobj.WriteLine("<?xml version="+"\"1.0\" encoding=" + "\"iso-8859-1\"?>");
-             UMobj.WriteLine("<!DOCTYPE document SYSTEM" + "\"AgrafOut2.dtd\">");
+             UMobj.WriteLine("<!DOCTYPE document SYSTEM " + "\"AgrafOut2.dtd\">");
 
              // The two header lines are always written, so when the table check fails the file
              // holds only the header.
-             if (OTraitUM.VerifTabValid("Gtr_UM", ref NbR))
+             if (OTraitUM.VerifTabValid("IMPORT_TMP", ref NbR))
              {
                  // GetXml serializes the whole DataSet that owns this table.
                  UMobj.Write(((DataTable)OTraitUM.RecupDtGridEnrgtFIC()).DataSet.GetXml()); 
@@ -60,7 +60,7 @@ namespace ETAPESTT
              FileInfo UMA = new FileInfo(sUmAff);
              if (UMA.Exists)
              {
-                 Process.Start("WORD", UMA.FullName);
+                 Process.Start("WORD", "\"" + UMA.FullName + "\"");
              }
          }
 

@@ -535,13 +535,13 @@ namespace UtilRecUM
             this.dataGrid.Refresh();
             int currentRowIndex = this.dataGrid.CurrentRowIndex;
             DataTable dataSource = (DataTable) this.dataGrid.DataSource;
-            // An empty selection falls back to the first row; an empty table still throws here,
-            // since row 0 does not exist.
+            // An empty selection falls back to the first row; with no such row (an empty table)
+            // the entry fields are left as they are.
             if (currentRowIndex < 0)
             {
                 currentRowIndex = 0;
             }
-            currentRow = dataSource.Rows[currentRowIndex];
+            currentRow = currentRowIndex < dataSource.Rows.Count ? dataSource.Rows[currentRowIndex] : null;
             if (currentRow != null)
             {
                 this.comboUmPst.Text = Convert.ToString(currentRow["um"]);
@@ -595,9 +595,15 @@ namespace UtilRecUM
                 {
                     throw new Exception("Erreur 064 : Probleme de lecture de sejour!");
                 }
+                finally
+                {
+                    reader.Close();
+                    command.Dispose();
+                    this.connection.Close();
+                }
                 // The second query checks the care-project entries the same way, and a single
                 // returned row again blocks confirmation.
-                cmdText = "SELECT RefMedUM.umpst, projet_de_soins.dtentree, RefMedUM.umpstLib FROM projet_de_soins INNER JOIN (RefMedUM INNER JOIN sejour ON (RefMedUM.nment = sejour.ntop8) AND (RefMedUM.umpst = sejour.umpst)) ON (projet_de_soins.npj_num = sejour.npj_num) WHERE \" \" & sejour.npj_num= \" \" and \"+\" +projet_de_soins.npj_num or RefMedUM.umpst Like \"G#\" ORDER BY projet_de_soins.dtentree, RefMedUM.umpst;";
+                cmdText = "SELECT RefMedUM.umpst, projet_de_soins.dtentree, RefMedUM.umpstLib FROM projet_de_soins INNER JOIN (RefMedUM INNER JOIN sejour ON (RefMedUM.nment = sejour.ntop8) AND (RefMedUM.umpst = sejour.umpst)) ON (projet_de_soins.npj_num = sejour.npj_num) WHERE \" \" & sejour.npj_num= \" \" & projet_de_soins.npj_num and RefMedUM.umpst Like \"G#\" ORDER BY projet_de_soins.dtentree, RefMedUM.umpst;";
                 command = new OleDbCommand(cmdText, this.connection);
                 if (this.connection.State == ConnectionState.Closed)
                 {
@@ -756,8 +762,9 @@ namespace UtilRecUM
                     MessageBox.Show("Erreur#0731: Choisissez le finess!");
                 }
             }
-            catch
+            catch (Exception exception)
             {
+                MessageBox.Show(exception.Message, "Attention !", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
             finally
             {
