@@ -164,6 +164,22 @@ namespace AGRAF.Tests
             Assert.Equal("Version du logiciel utilisée : 7.3.9.0", signature[5]);
         }
 
+        [Fact]
+        public void UneSignatureEnEchecNeLaissePasSesCopiesALaSuivante()
+        {
+            var sauvegarde = new sauvegarde.OSauvegarde { OConfCurr = config };
+            File.WriteAllText(config.sDirSauvIn + "entree.rss", "RSS");
+            File.WriteAllText(config.sDirSauvOut + "entree.rss", "RSS");
+
+            // The same name in IN and OUT: the second copy into the temporary folder fails.
+            Assert.ThrowsAny<Exception>(() => sauvegarde.CreaFicSignDatim(new[] { config.sDirSauvIn + "entree.rss" }, new[] { config.sDirSauvOut + "entree.rss" }));
+            Assert.False(Directory.Exists(config.sDirWks + @"\SCHEMA'"));
+
+            sauvegarde.CreaFicSignDatim(new[] { config.sDirSauvIn + "entree.rss" }, new string[0]);
+            Assert.Equal(UtilPOP.ControlIntegrite.CalculVersion(new[] { config.sDirSauvIn + "entree.rss" }),
+                File.ReadAllLines(config.sDirSauvOut + "SIGDATIM.txt", Encoding.Default)[0]);
+        }
+
         [Theory]
         [InlineData(false, "NORMAL.DIFFUSION.CNT2", "ATU01.CNI")]
         [InlineData(true, "PRIVE.DIFFUSION.CNT1PRIVE", "ATUPRIVE01.CNI")]

@@ -227,8 +227,8 @@ namespace sauvegarde
             // cleanup in the finally block deletes.
             string dirTemp = OConfCurr.sDirWks + @"\SCHEMA'";
 
-			// Opened before the try, so it is closed only if the file list and the copy step
-			// succeed.
+			// Closed in the finally block, which also empties and removes the temporary folder
+			// once the copy step has started.
 			StreamWriter swOut = new StreamWriter(this.sFicSIGDATIM, false, Encoding.Default);
 
 
@@ -240,36 +240,34 @@ namespace sauvegarde
                 Directory.CreateDirectory(dirTemp);
             }
 
-			// On copie les fichiers à intégrer dans la signature dans un répertoire temp.
-			for (int i = 0; i < lstFic.Count; i++)
-			{
-				// Paths listed under Mono are separated by '/'.
-				string[] chaine = lstFic[i].ToString().Split('\\', '/');
-				string fichier = chaine[chaine.Length - 1];
-
-				// XML files ending in -01 or -VID and every .txt file are left out of the
-				// signature, so SIGDATIM.txt and the anomaly report never feed the fingerprint.
-				if (!fichier.EndsWith("-01.xml") && !fichier.EndsWith( "-VID.xml" )
-					&&(!fichier.EndsWith(".txt")
-				))
-				{
-					 
-					 // File.Copy without overwrite throws if two inputs share a file name, since
-					 // both land flat in the same temporary folder.
-					 File.Copy(lstFic[i].ToString(), dirTemp + @"\" + fichier);
-				}					
-			}
-
-            // On récupère les fichiers du répertoire temp.
-            string[] lstFicIn = Directory.GetFiles(dirTemp);
-		   
-			//Tri alphabétique
-            Array.Sort(lstFicIn);
-
-			// The try starts after the copy loop, so a failure while copying leaves the temporary
-			// folder and the open writer behind.
 			try
 			{
+				// On copie les fichiers à intégrer dans la signature dans un répertoire temp.
+				for (int i = 0; i < lstFic.Count; i++)
+				{
+					// Paths listed under Mono are separated by '/'.
+					string[] chaine = lstFic[i].ToString().Split('\\', '/');
+					string fichier = chaine[chaine.Length - 1];
+
+					// XML files ending in -01 or -VID and every .txt file are left out of the
+					// signature, so SIGDATIM.txt and the anomaly report never feed the fingerprint.
+					if (!fichier.EndsWith("-01.xml") && !fichier.EndsWith( "-VID.xml" )
+						&&(!fichier.EndsWith(".txt")
+					))
+					{
+					 
+						 // File.Copy without overwrite throws if two inputs share a file name, since
+						 // both land flat in the same temporary folder.
+						 File.Copy(lstFic[i].ToString(), dirTemp + @"\" + fichier);
+					}					
+				}
+
+                // On récupère les fichiers du répertoire temp.
+                string[] lstFicIn = Directory.GetFiles(dirTemp);
+		   
+				//Tri alphabétique
+                Array.Sort(lstFicIn);
+
 				// Génération de la version
 				sSngDATIM = UtilPOP.ControlIntegrite.CalculVersion(lstFicIn);
 	
