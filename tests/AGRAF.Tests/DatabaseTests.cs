@@ -214,5 +214,16 @@ namespace AGRAF.Tests
             Assert.Equal(new[] { "310000001;03;2024;0000000011;US1;3;10;5;2;0;1;;;;;;;;;;" },
                 File.ReadAllLines(trait.OCnfCur.sDirWks + "siips_exp.txt"));
         }
+
+        [Fact]
+        public void LAncienneChargeEnSoinsSurUnRepertoireVideNeLitPasDeTableSiips()
+        {
+            // No SIIPS_EXP in the fresh database: nothing rebuilds it, so nothing may read it.
+            string siips = Directory.CreateDirectory(trait.OCnfCur.sDirApp + "siips").FullName;
+
+            new Chargeensoinsold { appconfig = trait.OCnfCur, sDataConnexion = trait.sDataConnexion }.TraitChargeEnSoins("310000001.2024.03", siips, "");
+
+            Assert.False(File.Exists(trait.OCnfCur.sDirWks + "siipscorresp_err.txt"));
+        }
     }
 }

@@ -152,8 +152,10 @@ namespace commun
                 {
                     RepSIIPS = sRepSiips;
                     TraiterSIIPS();
-                    // Reads SIIPS_EXP as left by TraiterSIIPS, so it must follow it.
-                    GenererFichierErreurExporte();
+                    // Reads SIIPS_EXP as rebuilt by TraiterSIIPS, so it must follow it; with no
+                    // file in the directory TraiterSIIPS rebuilds nothing, and nothing is read.
+                    if (Directory.GetFiles(sRepSiips).Length != 0)
+                        GenererFichierErreurExporte();
                 }
             }
             // The correspondence file is handled independently of the SIIPS directory and runs
