@@ -173,7 +173,7 @@ namespace App.BatchImport
 					{
 						throw new OException(StringLookup.wGHBhgpbQ(70212) + file.Name);
 					}
-					reader = new StreamReader(workDir + "##Tmp1##", Encoding.Default);
+					reader = new StreamReader(workDir + "##Tmp##", Encoding.Default);
 					tmpWriter = new StreamWriter(workDir + "##Tmp2##", append: false, Encoding.Default);
 					currentLine = string.Empty;
 					fieldCount = 0;
@@ -376,10 +376,9 @@ namespace App.BatchImport
 					{
 						throw new OException("Erreur d'import dans la table temporaire pour le fichier : " + file.Name, ex);
 					}
-					// fileIndex has already been incremented, so it is 1-based here and selects
-					// the rows imported from this file. The multi-detail export below subtracts 1
-					// to find the file name again.
-					db.doREQ_ACT("INSERT INTO GCS\r\n  (cBatch, cEtablissement, cCodePopulation, AFacturer, DateEntreePrevue, DateEntreeEffective, CD1, cDiagMotif, CD3, CPostalDomicile, cProfession, cSexe, cProvenance, cModeSortie, CDestination, cIpp, cTypeJournee, cUnitesFonctionnelles, dtDebut, dtFin, SejourNum, liReference)\r\nSelect * from FCT$ where iLinNum = " + fileIndex + " and iRubrique = 0;");
+					// FCT$ holds the rows of this file only, as each import replaces the previous
+					// file's.
+					db.doREQ_ACT("INSERT INTO GCS\r\n  (cBatch, cEtablissement, cCodePopulation, AFacturer, DateEntreePrevue, DateEntreeEffective, CD1, cDiagMotif, CD3, CPostalDomicile, cProfession, cSexe, cProvenance, cModeSortie, CDestination, cIpp, cTypeJournee, cUnitesFonctionnelles, dtDebut, dtFin, SejourNum, liReference)\r\nSelect * from FCT$ where iRubrique = 0;");
 				}
 				// Only rows of the current institution with a non-zero population code get
 				// category 99.
@@ -404,9 +403,8 @@ namespace App.BatchImport
 					{
 						connection = new OleDbConnection(connectionString);
 						adapter = new OleDbDataAdapter("SELECT * FROM GCS;", connection);
-						adapter.UpdateCommand = new OleDbCommand("UPDATE  GCS     SET DateEntreePrevue = ? ,DateEntreeEffective = ? WHERE liReference = ? ;", connection);
-						adapter.UpdateCommand.Parameters.Add("@DateEntreePrevue", OleDbType.Integer, 0, "DateEntreePrevue");
-						adapter.UpdateCommand.Parameters.Add("@DateEntreeEffective", OleDbType.Integer, 0, "DateEntreeEffective");
+						adapter.UpdateCommand = new OleDbCommand("UPDATE  GCS     SET AFacturer = ? WHERE liReference = ? ;", connection);
+						adapter.UpdateCommand.Parameters.Add("@AFacturer", OleDbType.Integer, 0, "AFacturer");
 						adapter.UpdateCommand.Parameters.Add("@liReference", OleDbType.Integer, 0, "liReference");
 						DataSet dataSet = new DataSet();
 						adapter.Fill(dataSet, "GCS");
@@ -541,7 +539,7 @@ namespace App.BatchImport
 				monoWriter = new StreamWriter(workDir + "Details_Mono.txt", append: false, Encoding.Default);
 				// Only rows marked to be billed are written. If none are, the file is deleted
 				// after it is closed.
-				string query = "SELECT * FROM GCS WHERE GCS.AFacturer = 1 ORDER BY GCS.AFacturer DESC,35cBatch,35liReference";
+				string query = "SELECT * FROM GCS WHERE GCS.AFacturer = 1 ORDER BY GCS.AFacturer DESC,cBatch,liReference";
 				command = null;
 				dataReader = null;
 				billedCount = 0;
@@ -883,7 +881,7 @@ namespace App.BatchImport
 				{
 					throw new OException(StringLookup.wGHBhgpbQ(85762) + InputFile);
 				}
-				reader = new StreamReader(workDir + "##Tmp1##", Encoding.Default);
+				reader = new StreamReader(workDir + "##Tmp##", Encoding.Default);
 				tmpWriter = new StreamWriter(workDir + "##Tmp2##", append: false, Encoding.Default);
 				rssLine = string.Empty;
 				fieldCount = 0;
@@ -1022,7 +1020,7 @@ namespace App.BatchImport
 				exportWriter = null;
 				if (exportedCount == 0)
 				{
-					File.Delete(workDir + "Testxpert_export.acs");
+					File.Delete(workDir + "Details_Testxpert.txt");
 				}
 				// The report is opened in append mode, so this section follows the billing report
 				// when both inputs are given.
@@ -1356,7 +1354,7 @@ namespace App.BatchImport
 			bool empty = true;
 			try
 			{
-				writer = new StreamWriter(workDir + "Testxpert_progiciel.acs", append: false, Encoding.Default);
+				writer = new StreamWriter(workDir + "Testxpert_export.acs", append: false, Encoding.Default);
 				string query = "SELECT T1.monoses AS MONO75, T2.mono_075 AS MONO73, T3.Code71 AS MONO71, T10.Code74, T11.Code76, T0.dates, T0.cetps , T0.batch , T0.cPoids, T0.cLaita, T0.cLat, T0.cRea From (((SELECT iif(Count(idGHM ) > 0 , idGHM , Null) AS monoses, liGHMersion , CD1 , cBatch , DateEntreePrevue AS dates, cEtablissement AS cetps,cBatch  AS BATCH, cPoidsNaissanceMut AS cPoids, cLiteAutorMut AS cLaita, cMotifIsoMut AS cLat, cNbParJourHospiMut AS cRea, CD3 FROM dbo_GCR WHERE CD3 = '30' GROUP BY liGHMersion , CD1 , CD3 , cBatch , DateEntreePrevue, cEtablissement, cBatch, cPoidsNaissanceMut, cLiteAutorMut, cModeOrigineMut, cMotifIsoMut, cNbParJourHospiMut ) As T1 LEFT JOIN (SELECT iif(Count(idGHM ) > 0 , idGHM , Null) AS mono_075, liGHMersion , CD1 , cBatch , DateEntreePrevue AS dates, cEtablissement AS cetps FROM dbo_GCR WHERE CD3 = '30' GROUP BY liGHMersion , CD1 , CD3 , cBatch , DateEntreePrevue, cEtablissement ) As T2 ON (T2.dates = T1.dates) AND (T2.cBatch = T1.batch)) As T3 LEFT JOIN ((SELECT liGHMersion , CD1 , CD3 , cBatch , DateEntreePrevue AS dates1, count(idGHM ) as nbr75, cEtablissement AS cetps1, cBatch AS bath FROM dbo_GCR WHERE CD3 <> '30' GROUP BY liGHMersion , CD1 , CD3 , cBatch , DateEntreePrevue, cEtablissement, cBatch ) As T4 LEFT JOIN ((SELECT idGHM AS Code74, iif(RIGHT(idGHM, 1) = 'J', RIGHT(idGHM, 2), Nothing) AS cdjh, liGHMersion AS liGHM74, CD1 AS CD74, cBatch AS batch74, DateEntreePrevue AS dates74, cEtablissement AS cetps74 FROM dbo_GCR WHERE CD3 <> '30') As T10 LEFT JOIN (SELECT idGHM AS Code76, NOM_597 AS CodePoids, liGHMersion AS liGHM76, CD1 AS CD76, cBatch AS batch75, DateEntreePrevue AS dates75, cEtablissement AS cetps75 FROM dbo_GCR WHERE CD3 <> '30') As T11 ON (((T10.cetps74 = T11.cetps75) AND (T10.CD74 = T11.CD76)) AND (T10.dates74 = T11.dates75)) AND (T10.liGHM74 = T11.liGHM76)) As T6 ON ((((T4.cetps1 = T6.cetps74) AND (T4.CD1 = T6.CD74)) AND (T4.dates1 = T6.dates74)) AND (T4.liGHMersion = T6.liGHM74)) AND (T6.cdjh IS NULL)) As T0 ON (((T3.monoses = T0.Code74) AND (T3.liGHMersion = T0.liGHM74)) AND (T3.CD1 = T0.CD74)) AND (T3.batch74 = T0.batch) ORDER BY 5;";
 				try
 				{
@@ -1426,8 +1424,7 @@ namespace App.BatchImport
 				}
 				writer.Close();
 				writer = null;
-				// The file deleted when nothing is written is the export file, not the progiciel
-				// file opened above.
+				// The export file is deleted when nothing is written to it.
 				if (empty)
 				{
 					File.Delete(workDir + "Testxpert_export.acs");
