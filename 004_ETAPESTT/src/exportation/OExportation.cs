@@ -131,22 +131,21 @@ namespace exportation
                     case "B":
                         //on initialise le nom de l'archive (incluant le chemin)
                         _oEpopArch.ArchiveFilePath = OConfCurr.sDirExp + "\\" + _sNomDepart+".zip";
-                        // Modes "B" and default append the path followed by ";", while "V" and "R"
-                        // append it without one; the list grows on every call and is never reset
-                        // here.
+                        // Every mode appends the path followed by ";"; the list grows on every
+                        // call and is never reset here.
                         _sNomFichExport = _sNomFichExport + _oEpopArch.ArchiveFilePath+";";
                         _oEpopArch.TypeArchive = "Test";
                         break;
                     case "V":
                         //on initialise le nom de l'archive (incluant le chemin)
                         _oEpopArch.ArchiveFilePath = OConfCurr.sDirExp + "\\" + _sNomDepart+"V.zip";
-                        _sNomFichExport += _oEpopArch.ArchiveFilePath;
+                        _sNomFichExport += _oEpopArch.ArchiveFilePath+";";
                         _oEpopArch.TypeArchive = "Validation";
                         break;
                     case "R":
                         //on initialise le nom de l'archive (incluant le chemin)
                         _oEpopArch.ArchiveFilePath = OConfCurr.sDirExp + "\\" + _sNomDepart+"R.zip";
-                        _sNomFichExport += _oEpopArch.ArchiveFilePath;
+                        _sNomFichExport += _oEpopArch.ArchiveFilePath+";";
                         _oEpopArch.TypeArchive = "Réel";
                         break;
                     default:

@@ -153,9 +153,9 @@ namespace sauvegarde
 
             DateTime dateHeure = DateTime.Now;
             DateTime dateJour = dateHeure.Date;
-            // "dd/MM/yyyy" is a custom format, but "/" is the culture date separator; splitting on
-            // both '/' and ':' keeps the three parts apart for the usual separators.
-            tabDate = dateJour.ToString("dd/MM/yyyy").Split(separateurs);
+            // "dd/MM/yyyy" is a custom format whose "/" is the culture's date separator, so the
+            // invariant culture keeps it a '/' for the split.
+            tabDate = dateJour.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).Split(separateurs);
             sDate = tabDate[0].PadLeft(2, '0') + tabDate[1].PadLeft(2, '0') + tabDate[2].PadLeft(4, '0');
 
             // Hour, minute and second are padded to two digits, so the suffix is always 14
