@@ -287,7 +287,7 @@ namespace QUATEVIA.API.PP.UTILS
 							{
 								champ.Taille = Convert.ToInt32(r.ReadElementString());
 								this.TailleEnr += champ.Taille;
-								r.Read();
+								r.MoveToContent();
 								if ((r.MoveToContent() == XmlNodeType.Element) && (r.Name == "typectl"))
 								{
 									string sv = r.GetAttribute("optionnel");
@@ -303,7 +303,7 @@ namespace QUATEVIA.API.PP.UTILS
 										champ.Optionnel = false;
 									}
 									champ.TypeCtl = r.ReadElementString();
-									r.Read();
+									r.MoveToContent();
 									if ((r.MoveToContent() == XmlNodeType.Element) && (r.Name == "refctl"))
 									{
 										string sa = r.GetAttribute("taillectl");
@@ -318,7 +318,7 @@ namespace QUATEVIA.API.PP.UTILS
 											champ.TailleRefCtl = -1;
 										}
 										champ.RefCtl = r.ReadElementString();
-										r.Read();
+										r.MoveToContent();
 										if ((r.MoveToContent() == XmlNodeType.Element) && (r.Name == "cadrage"))
 										{
 											champ.Cadrage = r.ReadElementString();
@@ -543,14 +543,17 @@ namespace QUATEVIA.API.PP.UTILS
 			iNbLu = 0;
 			iNbOK = 0;
 			iNbKO = 0;
+			StreamReader sr = null;
+			StreamWriter slog = null;
+			StreamWriter ssor = null;
 			try 
 			{
 
-				StreamReader sr = new StreamReader(sNomFic,Encoding.Default);
+				sr = new StreamReader(sNomFic,Encoding.Default);
 				FileStream flog = new FileStream(sFicLog,FileMode.Create,FileAccess.Write);
-				StreamWriter slog = new StreamWriter(flog,Encoding.Default);
+				slog = new StreamWriter(flog,Encoding.Default);
 				FileStream fsor = new FileStream(sFicSor,FileMode.Create,FileAccess.Write);
-				StreamWriter ssor = new StreamWriter(fsor,Encoding.Default);
+				ssor = new StreamWriter(fsor,Encoding.Default);
 				while ((sEnrFic = sr.ReadLine()) != null)
 				{
 					iNbLu ++;
@@ -585,9 +588,15 @@ namespace QUATEVIA.API.PP.UTILS
 			}
 			catch (Exception e)
 			{
-				// Streams are not closed on an exception, and rethrowing with "throw e" resets the
-				// stack trace.
+				// Rethrowing with "throw e" resets the stack trace; the finally below closes the
+				// streams.
 				throw e;
+			}
+			finally
+			{
+				if (ssor != null) ssor.Close();
+				if (slog != null) slog.Close();
+				if (sr != null) sr.Close();
 			}
 		}
 		public bool ValidFic(string sNomFic, string sRepBaseRef, string sFicLog, string sFicSor, out int iNbLu, out int iNbOK, out int iNbKO) {
@@ -597,12 +606,15 @@ namespace QUATEVIA.API.PP.UTILS
 			iNbLu = 0;
 			iNbOK = 0;
 			iNbKO = 0;
+			StreamReader sr = null;
+			StreamWriter slog = null;
+			StreamWriter ssor = null;
 			try {
-				StreamReader sr = new StreamReader(sNomFic,Encoding.Default);
+				sr = new StreamReader(sNomFic,Encoding.Default);
 				FileStream flog = new FileStream(sFicLog,FileMode.Create,FileAccess.Write);
-				StreamWriter slog = new StreamWriter(flog,Encoding.Default);
+				slog = new StreamWriter(flog,Encoding.Default);
 				FileStream fsor = new FileStream(sFicSor,FileMode.Create,FileAccess.Write);
-				StreamWriter ssor = new StreamWriter(fsor,Encoding.Default);
+				ssor = new StreamWriter(fsor,Encoding.Default);
 				while ((sEnrFic = sr.ReadLine()) != null)
 				{
 					iNbLu ++;
@@ -634,6 +646,12 @@ namespace QUATEVIA.API.PP.UTILS
 			catch (Exception e) {
 				throw e;
 			}
+			finally
+			{
+				if (ssor != null) ssor.Close();
+				if (slog != null) slog.Close();
+				if (sr != null) sr.Close();
+			}
 		}
         /// <summary>
         /// contrôle un enregistrement en reformatant le contenu du champ 
@@ -655,14 +673,17 @@ namespace QUATEVIA.API.PP.UTILS
 			iNbLu = 0;
 			iNbOK = 0;
 			iNbKO = 0;
+			StreamReader sr = null;
+			StreamWriter slog = null;
+			StreamWriter ssor = null;
 			try 
 			{
 
-				StreamReader sr = new StreamReader(sNomFic,Encoding.Default);
+				sr = new StreamReader(sNomFic,Encoding.Default);
 				FileStream flog = new FileStream(sFicLog,FileMode.Create,FileAccess.Write);
-				StreamWriter slog = new StreamWriter(flog,Encoding.Default);
+				slog = new StreamWriter(flog,Encoding.Default);
 				FileStream fsor = new FileStream(sFicSor,FileMode.Create,FileAccess.Write);
-				StreamWriter ssor = new StreamWriter(fsor,Encoding.Default);
+				ssor = new StreamWriter(fsor,Encoding.Default);
 				while ((sEnrFic = sr.ReadLine()) != null)
 				{
 					iNbLu ++;
@@ -696,6 +717,12 @@ namespace QUATEVIA.API.PP.UTILS
 			catch (Exception e)
 			{
 				throw e;
+			}
+			finally
+			{
+				if (ssor != null) ssor.Close();
+				if (slog != null) slog.Close();
+				if (sr != null) sr.Close();
 			}
 		}
          /// <summary>
@@ -789,8 +816,8 @@ namespace QUATEVIA.API.PP.UTILS
 						else
 						{
 							// With taillectl 3, only the first 3 characters of val are looked up.
-							// A val shorter than that throws.
-							bRetour = IsValDansRef(val.Substring(0,fmt.TailleRefCtl),sRepBaseRef+"\\" + fmt.RefCtl);
+							// A val shorter than that is not an allowed value.
+							bRetour = val.Length >= fmt.TailleRefCtl && IsValDansRef(val.Substring(0,fmt.TailleRefCtl),sRepBaseRef+"\\" + fmt.RefCtl);
 						}
 						if (! bRetour)
 						{

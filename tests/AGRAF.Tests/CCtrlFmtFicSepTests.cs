@@ -89,6 +89,27 @@ namespace AGRAF.Tests
             Assert.False(new CCtrlFmtFicSep(Path.Combine(dir, "t1.fmt")).ValidFmtEnr("ab;12;01012013", ';', dir));
         }
 
+        // A format written without whitespace between the elements gives the same fields.
+        [Fact]
+        public void ACompactFormatFileKeepsItsFields()
+        {
+            File.WriteAllText(Path.Combine(dir, "t2.fmt"), System.Text.RegularExpressions.Regex.Replace(Format, @">\s+<", "><"));
+            var compact = new CCtrlFmtFicSep(Path.Combine(dir, "t2.fmt"));
+
+            Assert.True(compact.ValidFmtEnr("ab 12  0101201331012013", dir));
+            Assert.Equal("AB   120101201331012013", compact.ResFmt);
+        }
+
+        // A code shorter than its lookup width is refused, and does not block when optional.
+        [Fact]
+        public void ACodeShorterThanItsLookupIsRefused()
+        {
+            File.WriteAllText(Path.Combine(dir, "t3.fmt"), Format.Replace("<typectl>ref", "<typectl optionnel=\"true\">ref"));
+
+            Assert.False(ctrl.ValidFmtEnr("a  12  0101201331012013", dir));
+            Assert.True(new CCtrlFmtFicSep(Path.Combine(dir, "t3.fmt")).ValidFmtEnr("   12  0101201331012013", dir));
+        }
+
         [Fact]
         public void AMissingReferenceFileStopsTheCheck()
         {
