@@ -97,6 +97,50 @@ namespace AGRAF.Tests
             Assert.Equal(attendu ? 1 : 0, ok);
         }
 
+        // An empty line, such as a trailing blank line, goes to the unknown records.
+        [Fact]
+        public void AnEmptyLineIsAnUnknownRecord()
+        {
+            string entete = "930000001" + new string('0', 50);
+            File.WriteAllLines(ctrl.FileToControl, new[] { entete, "A12345678913012016", "" });
+
+            ctrl.VerifierRSF();
+
+            Assert.Equal(new[] { entete, "A12345678913012016" }, File.ReadAllLines(ctrl.ResultFile));
+            Assert.Equal("[0000000003][]", Log("rsfinconnu.log.txt").Trim());
+        }
+
+        // A CCAM code must be a whole line of ccam.ref: a blank or partial code is not listed
+        // (non-blocking, the field is optional).
+        [Theory]
+        [InlineData("AAFA001", 0)]
+        [InlineData("AAFA00 ", 1)]
+        [InlineData("FA001  ", 1)]
+        [InlineData("       ", 1)]
+        public void CcamCodesMatchAWholeLine(string code, int nonBloquants)
+        {
+            var fic = new CCtrlFmtFicSep(ctrl.ReferenceDir, ctrl.FormatDescDir);
+            File.WriteAllText(Path.Combine(dir, "c.tmp"), "0000000002C12345678901012016" + code + "\n");
+
+            fic.ValidFic("C", Path.Combine(dir, "c.tmp"), Path.Combine(dir, "c.log"), Path.Combine(dir, "c.tt"), out int lu, out int ok, out int ko, out int nb);
+
+            Assert.Equal(new[] { 1, nonBloquants }, new[] { ok, nb });
+        }
+
+        // A format written without whitespace between the elements gives the same fields; a line
+        // that stops the check leaves the lines checked before it in the output.
+        [Fact]
+        public void CompactFormatAndStoppedCheck()
+        {
+            string a = Path.Combine(ctrl.FormatDescDir, "rsf_a.fmt"), tt = Path.Combine(dir, "a.tt");
+            File.WriteAllText(a, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(a), @">\s+<", "><"));
+            var fic = new CCtrlFmtFicSep(ctrl.ReferenceDir, ctrl.FormatDescDir);
+            File.WriteAllText(Path.Combine(dir, "a.tmp"), "0000000002A12345678913012016\nA1\n");
+
+            Assert.Throws<ArgumentOutOfRangeException>(() => fic.ValidFic("A", Path.Combine(dir, "a.tmp"), Path.Combine(dir, "a.log"), tt, out int lu, out int ok, out int ko, out int nb));
+            Assert.Equal(new[] { "0000000002A12345678913012016" }, File.ReadAllLines(tt));
+        }
+
         [Theory]
         [InlineData("rsf_a.fmt", "Contrôle totalité des formats de RSF", "introuvable.")]
         [InlineData("rsf.txt", "Fichier de RSF introuvable", null)]

@@ -90,8 +90,8 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 						continue;
 					}
 					#region "Contrôle enregistrement suivant le 1er caractère"
-					// An empty line makes Substring(0,1) throw, which aborts the whole separation.
-					switch(Ligne.Substring(0,1))
+					// An empty line has no type and goes to the unknown records below.
+					switch(Ligne.Length>0 ? Ligne.Substring(0,1) : string.Empty)
 					{
 						case "A":
 							swRSFa.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
@@ -128,7 +128,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			}
 			catch(Exception e)
 			{
-				throw new ControlRSFException("Séparation des RSF\r\n" + e.Message,e.InnerException);
+				throw new ControlRSFException("Séparation des RSF\r\n" + e.Message,e);
 			}
 			finally
 			{
@@ -180,7 +180,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			}
 			catch(Exception e)
 			{
-				throw new ControlRSFException("Contrôle totalité des formats de RSF\r\n" + e.Message,e.InnerException);
+				throw new ControlRSFException("Contrôle totalité des formats de RSF\r\n" + e.Message,e);
 			}
 			finally
 			{
@@ -235,7 +235,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			}
 			catch(Exception e)
 			{
-				throw new ControlRSFException("Contrôle individuel des RSF\r\n" + e.Message,e.InnerException);
+				throw new ControlRSFException("Contrôle individuel des RSF\r\n" + e.Message,e);
 			}
 		}
 
@@ -258,7 +258,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			}
 			catch(Exception e)
 			{
-				throw new ControlRSFException("Récupération des RSF\r\n" + e.Message,e.InnerException);
+				throw new ControlRSFException("Récupération des RSF\r\n" + e.Message,e);
 			}
 			finally
 			{
@@ -289,7 +289,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			}
 			catch(Exception e)
 			{
-				throw new ControlRSFException("Reconstitution des RSF\r\n" + e.Message,e.InnerException);
+				throw new ControlRSFException("Reconstitution des RSF\r\n" + e.Message,e);
 			}
 			finally
 			{
@@ -323,7 +323,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			}
 			catch(Exception e)
 			{
-				throw new ControlRSFException("Création paramètre de tri\r\n" + e.Message,e.InnerException);
+				throw new ControlRSFException("Création paramètre de tri\r\n" + e.Message,e);
 			}
 			finally
 			{
@@ -345,7 +345,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			}
 			catch(Exception e)
 			{
-				throw new ControlRSFException("Nettoyage fichiers temporaires\r\n" + e.Message,e.InnerException);
+				throw new ControlRSFException("Nettoyage fichiers temporaires\r\n" + e.Message,e);
 			}
 		}	
 
@@ -367,7 +367,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			}
 			catch(Exception e)
 			{
-				throw new ControlRSFException("Tri des RSF\r\n" + e.Message,e.InnerException);
+				throw new ControlRSFException("Tri des RSF\r\n" + e.Message,e);
 			}
 			finally
 			{
@@ -402,7 +402,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			}
 			catch(Exception e)
 			{
-				throw new ControlRSFException("Constitution du fichier de RSF final\r\n" + e.Message,e.InnerException);
+				throw new ControlRSFException("Constitution du fichier de RSF final\r\n" + e.Message,e);
 			}
 			finally
 			{
@@ -443,7 +443,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			{
 				// Each step wraps its errors with its own step name, so the message lists the
 				// chain of steps down to the one that failed.
-				throw new ControlRSFException("Contrôle des RSF\r\n" + e.Message,e.InnerException);
+				throw new ControlRSFException("Contrôle des RSF\r\n" + e.Message,e);
 			}
 		}
 		#endregion

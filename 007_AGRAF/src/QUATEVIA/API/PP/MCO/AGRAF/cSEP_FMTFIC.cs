@@ -200,17 +200,17 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
         private string CodeFmtL;
 
         /// <summary>
-        /// The ccam, codeactersf and ghsght references are kept as one whole-file string and
-        /// searched by substring, so a value matches even when it is part of a longer line.
+        /// The ccam, codeactersf and ghsght references are kept line by line, and a value matches
+        /// only a whole line.
         /// </summary>
-        private string ccam_ref;
+        private List<String> ccam_ref = new List<string>();
         /// <summary>
         /// nabm is kept line by line and matched exactly against the integer form of the code, so
         /// leading zeros in the file lines would never match.
         /// </summary>
         private List<String> nabm_ref = new List<string>();
-        private string codeactersf_ref;
-        private string ghsght_ref;
+        private List<String> codeactersf_ref = new List<string>();
+        private List<String> ghsght_ref = new List<string>();
 
         //description récupérée dans format.
         private string sLibelle = string.Empty;
@@ -255,11 +255,11 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
             this.InitFormat(this.FmtFic_L, RepFmt + "\\rsf_l.fmt", out this.TailleEnrL, out this.CodeFmtL);
 
             //init référentiels.
-            this.InitRef(this.RepRef + "\\ccam.ref", out this.ccam_ref);
+            this.InitRef(this.RepRef + "\\ccam.ref", ref this.ccam_ref);
             // The reference files are opened without an existence check, so a missing one throws
             // from the StreamReader during construction.
-            this.InitRef(this.RepRef + "\\codeactersf.ref", out this.codeactersf_ref);
-            this.InitRef(this.RepRef + "\\ghsght.ref", out this.ghsght_ref);
+            this.InitRef(this.RepRef + "\\codeactersf.ref", ref this.codeactersf_ref);
+            this.InitRef(this.RepRef + "\\ghsght.ref", ref this.ghsght_ref);
             // The List overload clears nabm_ref first, so reloading it does not keep old entries.
             this.InitRef(this.RepRef + "\\nabm.ref", ref this.nabm_ref);
 
@@ -355,7 +355,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                                                 // which the record without its 10-character prefix
                                                 // must match exactly.
                                                 TailleEnr += ChampFic.Taille;
-                                                XDesc.Read();
+                                                XDesc.MoveToContent();
 
                                                 if (XDesc.MoveToContent() == (XmlNodeType.Element))
                                                 {
@@ -374,7 +374,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                                                                 ChampFic.Optionnel = false;
                                                             }
                                                             ChampFic.TypeCtl = XDesc.ReadElementString();
-                                                            XDesc.Read();
+                                                            XDesc.MoveToContent();
 
                                                             if (XDesc.MoveToContent() == (XmlNodeType.Element))
                                                             {
@@ -392,7 +392,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                                                                         ChampFic.TailleRefCtl = -1;
                                                                     }
                                                                     ChampFic.RefCtl = XDesc.ReadElementString();
-                                                                    XDesc.Read();
+                                                                    XDesc.MoveToContent();
 
                                                                     if (XDesc.MoveToContent() == (XmlNodeType.Element))
                                                                     {
@@ -620,15 +620,18 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                     return false;
             }
 
+            StreamReader AgrfFile = null;
+            StreamWriter ogFileSw = null;
+            StreamWriter osFileSw = null;
             try
             {
-                StreamReader AgrfFile = new StreamReader(sNomFic, System.Text.Encoding.Default);
+                AgrfFile = new StreamReader(sNomFic, System.Text.Encoding.Default);
                 // FileMode.Create truncates any existing log and output files on each run.
                 FileStream ogFile = new FileStream(sFicLog, FileMode.Create, FileAccess.Write);
-                StreamWriter ogFileSw = new StreamWriter(ogFile, System.Text.Encoding.Default);
+                ogFileSw = new StreamWriter(ogFile, System.Text.Encoding.Default);
 
                 FileStream osFile = new FileStream(sFicSor, FileMode.Create, FileAccess.Write);
-                StreamWriter osFileSw = new StreamWriter(osFile, System.Text.Encoding.Default);
+                osFileSw = new StreamWriter(osFile, System.Text.Encoding.Default);
 
                 while ((Enr = AgrfFile.ReadLine()) != null)
                 {
@@ -681,9 +684,14 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 
             catch (System.Exception ex)
             {
-                // Rethrowing ex resets the stack trace, and the open streams are not closed when
-                // an exception occurs.
+                // Rethrowing ex resets the stack trace; the finally below closes the streams.
                 throw ex;
+            }
+            finally
+            {
+                if (osFileSw != null) osFileSw.Close();
+                if (ogFileSw != null) ogFileSw.Close();
+                if (AgrfFile != null) AgrfFile.Close();
             }
         }
 
@@ -891,7 +899,6 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
             switch (sFicRef)
             {
                 case "ccam.ref":
-                    // An empty value always matches, since IndexOf of an empty string returns 0.
                     return (this.ccam_ref.IndexOf(sValRech.Trim()) > -1);
                 case "codeactersf.ref":
                     return (this.codeactersf_ref.IndexOf(sValRech.Trim()) > -1);
