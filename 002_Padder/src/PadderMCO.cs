@@ -19,10 +19,11 @@ namespace Padder
             System.IO.File.Copy(sFichierIn, sFichierIn + ".tmp.txt", true);
 
             StreamReader _SRFichier = new System.IO.StreamReader(sFichierIn + ".tmp.txt", Encoding.Default);
-            StreamWriter _SWFichier = new StreamWriter(sFichierIn, false, Encoding.Default);
+            StreamWriter _SWFichier = null;
 
             try
             {
+                _SWFichier = new StreamWriter(sFichierIn, false, Encoding.Default);
 
                 // Format code written at positions 10 to 12 of each output line. "220" is used
                 // when Annee is "2013", otherwise "219".
@@ -166,9 +167,10 @@ namespace Padder
             System.IO.File.Copy(sFichierIn, sFichierIn + ".tmp.txt", true);
 
             StreamReader _SRFichier = new System.IO.StreamReader(sFichierIn + ".tmp.txt", Encoding.Default);
-            StreamWriter _SWFichier = new StreamWriter(sFichierIn, false, Encoding.Default);
+            StreamWriter _SWFichier = null;
             try
             {
+                _SWFichier = new StreamWriter(sFichierIn, false, Encoding.Default);
                 int strFormat = 216;
                 string sLigne;
                 string strLigneTransposee = string.Empty;

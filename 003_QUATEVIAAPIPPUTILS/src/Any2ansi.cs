@@ -26,7 +26,7 @@ namespace QUATEVIA.API.PP.UTILS
 			lNbErr = 0;
 			StreamReader sr;
 			StreamWriter sw;
-			StreamWriter swlog;
+			StreamWriter swlog = null;
 			string sEnr;
 			try
 			{
@@ -62,6 +62,7 @@ namespace QUATEVIA.API.PP.UTILS
 							}
 							catch
 							{
+								if (swlog != null) swlog.Close();
 								return 3;
 							}
 						}
@@ -98,9 +99,10 @@ namespace QUATEVIA.API.PP.UTILS
 				StreamReader sr = new StreamReader(sFicEnt,Encoding.Default);
 				try
 				{
+					StreamWriter sw = null;
 					try
 					{
-						StreamWriter sw = new StreamWriter(sFicSor,false,Encoding.Default);
+						sw = new StreamWriter(sFicSor,false,Encoding.Default);
 						string sEnr;
 						while ((sEnr = sr.ReadLine()) != null)
 						{
@@ -110,6 +112,7 @@ namespace QUATEVIA.API.PP.UTILS
 					}
 					catch
 					{
+						if (sw != null) sw.Close();
 						return 2;
 					}
 				}

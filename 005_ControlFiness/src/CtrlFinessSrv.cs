@@ -18,7 +18,7 @@ namespace ControlFiness
         /// <summary>
         /// Liste des FINESS PMSI du référenciel
         /// </summary>
-        private List<CtrlFiness> m_LstFinessReferentiel = null;
+        private List<CtrlFiness> m_LstFinessReferentiel = new List<CtrlFiness>();
 
         // Accesseurs
         /// <summary>
@@ -28,8 +28,8 @@ namespace ControlFiness
         {
             get
             {
-                // This stays null until the first record is added. After a load that adds no
-                // record, the searches below enumerate null and fail with a wrapped error.
+                // After a load that adds no record, the list is empty and the searches below
+                // find nothing.
                 return this.m_LstFinessReferentiel;
             }
         }
@@ -290,13 +290,13 @@ namespace ControlFiness
                     }
                 }
                 // The rebuilt line starts from null, and each field is appended followed by the
-                // delimiter. For example, {"a","b"} becomes "a;b;".
+                // delimiter, the last one then removed. For example, {"a","b"} becomes "a;b".
                 l = null;
                 foreach (string s in o)
                 {
                     l = l + s + C_DELIMITEUR;
                 }
-                l.Remove(l.Length - 1, 1);
+                l = l.Remove(l.Length - 1, 1);
             }
             catch (Exception e)
             {
@@ -437,8 +437,6 @@ namespace ControlFiness
                             // shorter row makes this indexing throw, and the catch below wraps
                             // that error like any other. The whole load then aborts.
                             R = new CtrlFiness(o[0], o[1], o[2], o[3], o[4], o[5], o[6], o[7], o[8], o[9], o[10]);
-                            // The list is created on the first accepted record, so it only ever
-                            // exists with at least one entry.
                             if (this.m_LstFinessReferentiel == null) this.m_LstFinessReferentiel = new List<CtrlFiness>();
                             this.m_LstFinessReferentiel.Add(R);
                         }

@@ -61,8 +61,19 @@ namespace CtrlFormatRSS
             
             // Tous les énergumèness de flux
             _srIn   = new StreamReader(FichierIn, System.Text.Encoding.Default);
-            _swOut  = new StreamWriter(FichierOut, false, System.Text.Encoding.Default);
-            _swLog  = new StreamWriter(FicLog, false, System.Text.Encoding.Default);
+            try
+            {
+                _swOut  = new StreamWriter(FichierOut, false, System.Text.Encoding.Default);
+                _swLog  = new StreamWriter(FicLog, false, System.Text.Encoding.Default);
+            }
+            catch
+            {
+                // A writer left from an earlier call is closed already; closing it again does nothing.
+                _srIn.Close();
+                if (_swOut != null)
+                    _swOut.Close();
+                throw;
+            }
 
             try
             {
@@ -348,7 +359,15 @@ namespace CtrlFormatRSS
         {
             string line;
             _srIn   = new StreamReader(FichierIn, System.Text.Encoding.Default);
-            _swOut  = new StreamWriter(FichierOut, false, System.Text.Encoding.Default);
+            try
+            {
+                _swOut  = new StreamWriter(FichierOut, false, System.Text.Encoding.Default);
+            }
+            catch
+            {
+                _srIn.Close();
+                throw;
+            }
 
             try
             {
