@@ -275,7 +275,7 @@ namespace ETAPESTT
 					// statement text.
 					hashedName = UtilPOP.ControlIntegrite.CalculHashBuf(System.Text.Encoding.Default.GetBytes(dataReader["NOM_PATIENT"].ToString()));
 					patientId = dataReader["ID_PATIENT"].ToString();
-					db.doREQ_ACT(String.Format("UPDATE PASS_ANONYME SET (NOM_PATIENT, LIGNE_PASS) = ('{0}', CONCAT(SUBSTRING(LIGNE_PASS,1,8), '{1}', SUBSTRING(LIGNE_PASS,51))) WHERE (ID_PATIENT = '{2}')", EscapeSql(hashedName), EscapeSql(patientId), EscapeSql(patientId)));
+					db.doREQ_ACT(String.Format("UPDATE PASS_ANONYME SET NOM_PATIENT = '{0}', LIGNE_PASS = CONCAT(SUBSTRING(LIGNE_PASS,1,8), '{1}', SUBSTRING(LIGNE_PASS,51)) WHERE (ID_PATIENT = '{2}')", EscapeSql(hashedName), EscapeSql(patientId), EscapeSql(patientId)));
 				}
 				
 				// travaux sur les fichiers
@@ -294,7 +294,8 @@ namespace ETAPESTT
 					refNames.Add(dataReader["ID_REF"].ToString(), dataReader["NOM_REF"].ToString());
 				}
 				Hashtable ages = new Hashtable();
-				command.CommandText = "SELECT ID_PATIENT, SUPERADM FROM PASS_ANONYME";
+				// PASS_ANONYME holds only the id, name and line, so the ages are read from PATIENT.
+				command.CommandText = "SELECT ID_PATIENT, AG_MIN, AG_OURS FROM PATIENT";
 				connection.Close();
 				connection.Open();
 				command.Connection = connection;
@@ -314,7 +315,7 @@ namespace ETAPESTT
 				String patientKey = String.Empty;
 				String patientName = String.Empty;
 				String status = "R1";
-				String age = "  ";
+				String age = "    ";
 				String rsfaInfo = String.Empty.PadLeft(19, ' ');
 
 				// sauvegarde du fichier rsfa
@@ -392,16 +393,23 @@ namespace ETAPESTT
 						patientName = string.Empty.PadLeft(32, ' ');
 						status = "R1";
 					}
-					// Age and RSFA values are not reset between lines, so a key missing from these
-					// tables reuses the previous line's values, or the blank defaults on the first
-					// line.
+					// A key missing from these tables gets the blank defaults, never the previous
+					// line's values.
 					if (ages.ContainsKey(patientKey))
 					{
 						age = ages[patientKey].ToString();
 					}
+					else
+					{
+						age = "    ";
+					}
 					if (rsfaInfos.ContainsKey(patientKey))
 					{
 						rsfaInfo = rsfaInfos[patientKey].ToString();
+					}
+					else
+					{
+						rsfaInfo = String.Empty.PadLeft(19, ' ');
 					}
 					// Each RSA line is rebuilt from fixed columns of the saved copy: the name goes
 					// after column 176, then the status, the age after column 238, a literal "1"
