@@ -38,8 +38,8 @@ namespace ETAPESTT
 				Utilite.Util.Rename(OCnfCur.sDirWks + "\\etapesravel.ini", ifile.IniReadValue(Session.sSectionAppli, Session.sClentCourantDevant));
 				// The two log renames use the field paths as sources; their targets are the error
 				// and processing log keys that the first section reads back.
-				Utilite.Util.Rename(sLogSejDblTra, ifile.IniReadValue(Session.sSectionAppli, Session.sClentLogErreur));
-				Utilite.Util.Rename(sLogSejDblTraErr, ifile.IniReadValue(Session.sSectionAppli, Session.sClentLogTraitement));
+				Utilite.Util.Rename(sLogSejDblTraErr, ifile.IniReadValue(Session.sSectionAppli, Session.sClentLogErreur));
+				Utilite.Util.Rename(sLogSejDblTra, ifile.IniReadValue(Session.sSectionAppli, Session.sClentLogTraitement));
 
 
 				// The header lines keep the line="..." form with empty quoted pairs appended;

@@ -171,17 +171,18 @@ namespace ETAPESTT
         }
 
         /// <summary>
-        /// Both log paths sit under the temporary collection's base path, so they point into the
-        /// temporary working area and not into the log folder.
+        /// Both log paths start with the temporary collection's base path (a file name prefix, as
+        /// for the result files of Initialise), so they point into the temporary working area and
+        /// not into the log folder.
         /// </summary>
         public string sLogSejDblTra
         {
-            get { return tempFiles.BasePath + "\\Log_sej_avec_dbl_tra.txt"; }
+            get { return tempFiles.BasePath + "Log_sej_avec_dbl_tra.txt"; }
         }
 
         public string sLogSejDblTraErr
         {
-            get { return tempFiles.BasePath + "\\Log_sej_avec_dbl_tra_err.txt"; }
+            get { return tempFiles.BasePath + "Log_sej_avec_dbl_tra_err.txt"; }
         }
         
         public string sFicExp
@@ -264,7 +265,7 @@ namespace ETAPESTT
             }
             catch (Exception ex)
             {
-                throw (new commun.OException("erreur de'traitement : " + System.Environment.NewLine + ex.Message, ex.InnerException));
+                throw (new commun.OException("erreur de'traitement : " + System.Environment.NewLine + ex.Message, ex));
             }
             finally
             {
