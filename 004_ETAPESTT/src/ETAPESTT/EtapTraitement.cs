@@ -59,8 +59,16 @@ namespace ETAPESTT
           throw new Exception("Le fichier [" + sTable + "]");
         }//if (!bdlib.TableExists(sTable))       
 
-        //Supprimer les doublons
-        bdlib.doREQ_ACT("DELETE FROM (SELECT * FROM " + sTable + " group by ipp,nda, mode_sortie) as T");
+        //Supprimer les doublons : une ligne gardée par ipp, nda, mode_sortie
+        if (bdlib.TableExists(sTable + "_T"))
+        {
+           bdlib.doREQ_ACT("DROP TABLE " + sTable + "_T");
+        }
+        bdlib.doREQ_ACT("create TABLE " + sTable + "_T ([IPP] TEXT(20), [NDA] TEXT(20), [MODE_SORTIE] text(1),[RACINEFICHIER] TEXT(32))");
+        bdlib.doREQ_ACT("INSERT INTO " + sTable + "_T SELECT ipp, nda, mode_sortie, MIN(racinefichier) AS racinefichier FROM " + sTable + " group by ipp,nda, mode_sortie");
+        bdlib.doREQ_ACT("DELETE FROM " + sTable);
+        bdlib.doREQ_ACT("INSERT INTO " + sTable + " SELECT * FROM " + sTable + "_T");
+        bdlib.doREQ_ACT("DROP TABLE " + sTable + "_T");
 
         //supprimer les lignes dont la NDA est non renseignée
         bdlib.doREQ_ACT("DELETE FROM " + sTable + " WHERE NDA = '' OR NDA is null");
@@ -283,8 +291,7 @@ namespace ETAPESTT
 
     private void ExportTraitRows(string fichint, string TabIn)
     {
-      // The writer is opened before the try and closed only after it, so an exception while
-      // reading leaves it open and keeps the side file locked.
+      // The writer is opened before the try; the finally closes it when reading fails.
       StreamWriter stOut = new StreamWriter(fichint + "_v.txt", false, Encoding.Default);
       QUATEVIA.API.PP.UTILS.BD.BDLib bdlib = new QUATEVIA.API.PP.UTILS.BD.BDLib(OTraitCur.sDataConnexion);
       OleDbConnection cnacc = new OleDbConnection(OTraitCur.sDataConnexion);
@@ -327,6 +334,7 @@ namespace ETAPESTT
       {
         if (cmdacc != null) cmdacc.Dispose();
         if (cnacc != null) cnacc.Dispose();
+        stOut.Close();
       }
 
       // Reached only when reading succeeded; the final file is replaced only then.
