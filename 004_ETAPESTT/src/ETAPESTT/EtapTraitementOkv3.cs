@@ -28,6 +28,7 @@ namespace ETAPESTT
 
 
             int cpt = 1;
+            bool bFini = false;
             try
             {
                 oSSRIN = new StreamReader(sPathFichier, System.Text.Encoding.Default); 
@@ -275,12 +276,11 @@ namespace ETAPESTT
                 {
                     if (odr != null) odr.Close();
                 }
+                bFini = true;
             }
             catch (Exception ex)
             {
-                // Only the inner exception is passed on. The caught exception itself is reduced to
-                // its message text.
-                throw new commun.OException("Erreur :  VerifieSeparationLigne_Method" + Environment.NewLine + ex.Message, ex.InnerException);
+                throw new commun.OException("Erreur :  VerifieSeparationLigne_Method" + Environment.NewLine + ex.Message, ex);
             }
             finally
             {
@@ -305,12 +305,12 @@ namespace ETAPESTT
                 }
                 // When cpt is still 1, no common-parameter line was processed, so the input is
                 // copied unchanged to the output name. Otherwise the built final file is renamed
-                // to it. This also runs after an exception.
-                if (cpt == 1)
+                // to it. After an exception nothing is given the output name.
+                if (bFini && cpt == 1)
                 {
                     File.Copy(sPathFichier, sPathFichier + StringTable.StringTable.WNGeHV6jLL(52126));
                 }
-                else
+                else if (bFini)
                 {
                     Utilite.Util.Rename(sPathFichier + "_FINAL.TXT", sPathFichier + StringTable.StringTable.WNGeHV6jLL(52126));
                 }
@@ -336,6 +336,7 @@ namespace ETAPESTT
             OleDbCommand OCommand = null;
 
             int cpt = 1;
+            bool bFini = false;
 
             try
             {
@@ -499,10 +500,11 @@ namespace ETAPESTT
                     if (odr != null) odr.Close();
                 }
                 #endregion
+                bFini = true;
             }
             catch (Exception ex)
             {
-                throw new commun.OException("Erreur :  VerifieSeparationLigne_Method" + Environment.NewLine + ex.Message, ex.InnerException);
+                throw new commun.OException("Erreur :  VerifieSeparationLigne_Method" + Environment.NewLine + ex.Message, ex);
             }
             finally
             {
@@ -520,12 +522,12 @@ namespace ETAPESTT
                    File.Delete(csFichierSSR + StringTable.StringTable.WNGeHV6jLL(52126));
                }
                // Same fallback as in ExportTraitFile: if no common-parameter line was read, the
-               // untouched input is copied.
-               if (cpt == 1)
+               // untouched input is copied; after an exception nothing is.
+               if (bFini && cpt == 1)
                {
                    File.Copy(csFichierSSR, csFichierSSR + StringTable.StringTable.WNGeHV6jLL(52126));
                }
-               else
+               else if (bFini)
                {
                    Utilite.Util.Rename(csFichierSSR + "_FINAL.TXT", csFichierSSR + StringTable.StringTable.WNGeHV6jLL(52126));
                }
