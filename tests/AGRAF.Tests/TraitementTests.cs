@@ -218,6 +218,54 @@ namespace AGRAF.Tests
         }
 
         [Fact]
+        public void LeDiagnosticRangeChaqueJournalDesDoublonsSousSaCle()
+        {
+            // The logs of the stays with a duplicate (WriteTraitReport): the processing log and
+            // the error log, renamed by GestLog to the paths that the SESSION keys give.
+            var ini = new Ini.IniFile(config.IniFile);
+            ini.IniWriteValue(Session.sSectionAppli, Session.sClentLocalCourant, config.sDirApp + "ClientLocal.log");
+            ini.IniWriteValue(Session.sSectionAppli, Session.sClentLogErreur, config.sDirApp + "erreurs.log");
+            ini.IniWriteValue(Session.sSectionAppli, Session.sClentLogTraitement, config.sDirApp + "traitement.log");
+            File.WriteAllText(etap.sLogSejDblTra, "traitement");
+            File.WriteAllText(etap.sLogSejDblTraErr, "erreurs");
+
+            etap.GestLog();
+
+            Assert.Equal("erreurs", File.ReadAllText(config.sDirApp + "erreurs.log"));
+            Assert.Equal("traitement", File.ReadAllText(config.sDirApp + "traitement.log"));
+        }
+
+        [Fact]
+        public void LImportDesSejoursNonAutorisesGardeUneLigneParSejour()
+        {
+            etap.OTraitCur = TraitUm();
+            string fichier = config.sDirApp + "fSION.txt";
+            File.WriteAllLines(fichier, new[] { "IPP1*NDA1*8*RAC1", "IPP2*NDA2*9*RAC2", "IPP1*NDA1*8*RAC1", "IPP3**9*RAC3" }, Encoding.Default);
+
+            Appeler(etap, "ImportFileToTable", fichier, "DOSSIER_UM");
+
+            // One row per stay: the repeated one once, the one with no NDA dropped.
+            var dossiers = new QUATEVIA.API.PP.UTILS.BD.BDLib(etap.OTraitCur.sDataConnexion).doREQ_SEL_DT("SELECT IPP, NDA, RACINEFICHIER FROM DOSSIER_UM ORDER BY IPP", "DOSSIER_UM");
+            Assert.Equal(new[] { "IPP1 NDA1 RAC1", "IPP2 NDA2 RAC2" }, dossiers.Rows.Cast<System.Data.DataRow>().Select(r => string.Join(" ", r.ItemArray)));
+        }
+
+        [Theory]
+        [InlineData("ExportTraitFile")]
+        [InlineData("ExportTraitFileCompact")]
+        public void UnExportDeFacturesEnEchecNeLaissePasDeFichierDeSortie(string methode)
+        {
+            // The export's query is a hidden text: with the stand-in it fails, after the files of
+            // the export were opened.
+            etap.OTraitCur = TraitUm();
+            string rsf = config.sDirApp + "factures.rsf";
+            File.WriteAllLines(rsf, new[] { "A" + Finess + "0000000001" + new string(' ', 60) + "01032013" + "1" }, Encoding.Default);
+
+            Assert.Throws<OException>(() => Appeler(etap, methode, rsf));
+
+            Assert.False(File.Exists(rsf + StringTable.StringTable.WNGeHV6jLL(52126)));
+        }
+
+        [Fact]
         public void LesFichiersDeSortieDuFinessSontMisAuFormat()
         {
             string rsa = Finess + "219" + new string('x', 38) + "00" + new string('y', 71) + "0" + new string('z', 92);
