@@ -49,8 +49,7 @@ namespace DosDevices
             // unchanged and false is returned.
             if (sResQDD.StartsWith(@"\??\"))
             {
-                // false only means "already mapped". Success of the define call below is not
-                // reported.
+                // false also means "already mapped"; below, false means the define call failed.
                 return false;
             }
             else
@@ -60,10 +59,9 @@ namespace DosDevices
 
                 // Détecter les exceptions
                 Win32Exception oErrWin32 = new Win32Exception(Marshal.GetLastWin32Error());
-                // The result of ToString is discarded, so the Win32 error has no effect on the
-                // return value.
+                // The result of ToString is discarded; the define call's result is returned.
                 oErrWin32.ToString();
-                return true;
+                return bRc;
             }
         }
 

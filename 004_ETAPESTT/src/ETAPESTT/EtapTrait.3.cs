@@ -130,12 +130,11 @@ namespace ETAPESTT
                         if ((!((line.Length == 57) &&
                                 (lineNumber == 1))))
                         {
-                            if ((line.Length >= 30))
+                            if ((line.Length >= 47))
                             {
-                                // Substring(27, 20) needs at least 47 characters, which is more
-                                // than the 30 tested above. A line of 30 to 46 characters throws
-                                // and is reported as OException. The number is the physical line,
-                                // blank lines included.
+                                // Lines under 47 characters are skipped, because the key is taken
+                                // from positions 27 to 46. The number is the physical line, blank
+                                // lines included.
                                 writer.WriteLine(line.Substring(27, 20) + lineNumber);
                             }
                         }

@@ -61,9 +61,7 @@ namespace ETAPESTT
 			try
 			{
 				FileInfo fileInfo = new FileInfo(sFicEntree);
-				// The three counters are filled by reference and read after the try block, so they
-				// must stay initialised to zero for the return test to hold when the conversion
-				// throws.
+				// The three counters are filled by reference and read after the try block.
 				any2ansi.any2ansi(fileInfo.FullName, outputFile, logFile, true, signeDecimal, nbChiffreMax, ref readCount, ref otherCount, ref resultCount);
 				if (sParam == StringTable.StringTable.WNGeHV6jLL(69566))
 				{
@@ -87,14 +85,14 @@ namespace ETAPESTT
 				string message = StringTable.StringTable.WNGeHV6jLL(70070) + sParam;
 				message = message + Environment.NewLine + Environment.NewLine + ex.Message;
 				MessageBox.Show(message);
+				readCount = 0L;
 			}
 			// The out path is overwritten with the per-kind output file; when sParam matches none
 			// of the kinds, outputFile stays empty and the caller gets an empty path back.
 			sFicSortie = outputFile;
 			// Returns -1 both when nothing was read and when every record read was kept, so
 			// callers only see a positive count when the cleaning step produced a number different
-			// from the input; a failure caught above leaves the counters as they were and usually
-			// lands in the -1 case too.
+			// from the input; a failure caught above clears the read count, so it returns -1 too.
 			if (readCount == 0L || readCount == resultCount)
 			{
 				return -1L;
@@ -107,10 +105,6 @@ namespace ETAPESTT
 			string sFicResultSSEntete = OCnfCur.sDirWks + StringTable.StringTable.WNGeHV6jLL(70154);
 			IniFile iniFile = new IniFile(OCnfCur.IniFile);
 			QUATEVIA.API.PP.MCO.AGRAF.ControlRSF controlRSF = new QUATEVIA.API.PP.MCO.AGRAF.ControlRSF();
-			// The writer is opened in append mode, so results from earlier runs stay in the target
-			// file unless it is removed elsewhere; it is created before the try, so a failure
-			// while clearing the directory leaves it open.
-			StreamWriter streamWriter = new StreamWriter(iniFile.IniReadValue(StringTable.StringTable.WNGeHV6jLL(70166), StringTable.StringTable.WNGeHV6jLL(70180)), append: true, Encoding.Default);
 			g_Fact = OCnfCur.sDirApp + StringTable.StringTable.WNGeHV6jLL(33412);
 			// The output directory is emptied first so that the concatenation below only picks up
 			// files produced by this control run.
@@ -126,6 +120,10 @@ namespace ETAPESTT
 			{
 				Directory.CreateDirectory(sFicResultSSEntete);
 			}
+			// The writer is opened in append mode, so results from earlier runs stay in the target
+			// file unless it is removed elsewhere; it is created just before the try, so a failure
+			// while clearing the directory leaves nothing open.
+			StreamWriter streamWriter = new StreamWriter(iniFile.IniReadValue(StringTable.StringTable.WNGeHV6jLL(70166), StringTable.StringTable.WNGeHV6jLL(70180)), append: true, Encoding.Default);
 			try
 			{
 				controlRSF.FormatDescDir = OCnfCur.sDirFmt;
@@ -240,7 +238,7 @@ namespace ETAPESTT
 					streamWriter.WriteLine(line);
 				}
 			}
-			catch
+			catch (NullReferenceException)
 			{
 				return fileInfo2.FullName;
 			}

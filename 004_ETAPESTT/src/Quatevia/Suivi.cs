@@ -78,12 +78,11 @@ namespace Quatevia
                 int tempsCalc = Environment.TickCount / 1000 - Moteur.EntierTempsCalcule;
                 
                 string tempsDebut ;
-                // Worked example: tempsCalc = 3725 gives "1 heure 2 minutes 5 secondes ". When the
-                // seconds part is zero, " 0 minute " is appended instead, so 3600 gives "1 heure
-                // 0 minute ".
+                // Worked example: tempsCalc = 3725 gives "1 heure 2 minutes 5 secondes ". A zero part
+                // is left out, so 3600 gives "1 heure "; under a second gives " 0 minute ".
                 tempsDebut  = tempsCalc / 3600 > 0 ?  Convert.ToString(tempsCalc / 3600) + (tempsCalc/3600 > 1 ? " heures " : " heure " ) : "";
                 tempsDebut += tempsCalc % 3600 / 60 > 0 ? Convert.ToString(tempsCalc % 3600 / 60) + (tempsCalc%3600/60 > 1 ? " minutes " : " minute ") : "";
-                tempsDebut += tempsCalc % 3600 % 60 > 0 ? Convert.ToString(tempsCalc % 3600 % 60) + (tempsCalc%3600%60 > 1 ? " secondes " : " seconde ") : " 0 minute ";
+                tempsDebut += tempsCalc % 3600 % 60 > 0 ? Convert.ToString(tempsCalc % 3600 % 60) + (tempsCalc%3600%60 > 1 ? " secondes " : " seconde ") : (tempsDebut == "" ? " 0 minute " : "");
                 
                 // The baseline is reset only after the elapsed time is computed, so each line
                 // reports the time spent since the step before it.
