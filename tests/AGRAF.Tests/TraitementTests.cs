@@ -233,5 +233,20 @@ namespace AGRAF.Tests
             Assert.Equal("0123456789B" + new string('b', 10) + "   30" + new string('b', 90), File.ReadAllLines(config.sDirSauvOut + Finess + ".RSFA")[1]);
             Assert.Equal(rsa, File.ReadAllLines(config.sDirSauvOut + "999999999.RSA")[0]);
         }
+
+        // The export's bounds of the period (PmsiExporter): the WHERE clause follows the table,
+        // the stays' condition follows it, and the query's parentheses close.
+        [Fact]
+        public void LesBornesDeLaPeriodeSontDesRequetesCompletes()
+        {
+            foreach (string sql in new[] { Quatevia.Pmsi.Agraf.Utils.reqBorneHaute("MED_PAT_EXP", "DATEDISP", Periode, Annee),
+                                           Quatevia.Pmsi.Agraf.Utils.reqBorneBasse("MED_PAT_EXP", "DATEDISP", Periode, Annee) })
+            {
+                Assert.StartsWith("SELECT * FROM MED_PAT_EXP WHERE (DATEDISP", sql);
+                Assert.EndsWith("  AND cpteNR in (select cpteNR from med_pat where ((DATEDEBSEJ <= #2013-03-31# AND DATEDEBSEJ >= #2013-01-01#)))", sql);
+                Assert.Equal(sql.Count(c => c == '('), sql.Count(c => c == ')'));
+                Assert.DoesNotContain("#DATEDISP#", sql);
+            }
+        }
     }
 }

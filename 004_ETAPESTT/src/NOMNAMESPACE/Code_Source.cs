@@ -158,32 +158,37 @@ namespace Quatevia.Pmsi.Agraf
         /// table and champ are concatenated into the SQL unquoted, so they must be plain table and
         /// column names such as the Constants.Tables and Constants.Champs values. The string is
         /// assembled from fixed pieces in a set order, and reordering the parts array changes the
-        /// query.
+        /// query. For example, table MED_PAT_EXP, champ DATEDISP, periode "3" and annee "2015" give
+        /// "SELECT * FROM MED_PAT_EXP WHERE (DATEDISP <= #2015-03-31# AND DATEDISP <> #1968-05-01#)
+        ///   AND cpteNR in (select cpteNR from med_pat where ((DATEDEBSEJ <= #2015-03-31# AND
+        /// DATEDEBSEJ >= #2015-01-01#)))": the rows up to the end of the period, of the stays begun
+        /// in the year by then.
         /// </summary>
         public static string reqBorneHaute(string table, string champ, string periode, string annee)
         {
             string requete = string.Empty;
             string dateFin = DateFinPeriode(periode, annee);
+            string finPeriode = annee + "-" + dateFin.Substring(annee.Length + 2, 2) + "-" + dateFin.Substring(annee.Length, 2);
             requete = "SELECT * FROM " + table;
             string clauseWhere;
             string[] morceaux = new string[7];
             morceaux[0] = " WHERE (";
             morceaux[1] = champ;
-            morceaux[2] = " < DateSerial(";
-            morceaux[3] = champ;
-            morceaux[4] = ",1) AND ";
+            morceaux[2] = " <= #";
+            morceaux[3] = finPeriode;
+            morceaux[4] = "# AND ";
             morceaux[5] = champ;
             morceaux[6] = " <> #1968-05-01#)";
             clauseWhere = String.Concat(morceaux);
             string debut = requete;
             string[] parties = new string[8];
             parties[0] = debut;
-            parties[1] = "  AND cpteNR in (select cpteNR from med_pat where ((DATEDEBSEJ <= ";
-            parties[2] = clauseWhere;
-            parties[3] = " AND DATEDEBSEJ >= DateSerial(";
-            parties[4] = dateFin;
-            parties[5] = ",";
-            parties[6] = champ;
+            parties[1] = clauseWhere;
+            parties[2] = "  AND cpteNR in (select cpteNR from med_pat where ((DATEDEBSEJ <= #";
+            parties[3] = finPeriode;
+            parties[4] = "# AND DATEDEBSEJ >= #";
+            parties[5] = annee;
+            parties[6] = "-01-01#";
             parties[7] = ")))";
             requete = String.Concat(parties);
             return requete;
@@ -198,26 +203,27 @@ namespace Quatevia.Pmsi.Agraf
         {
             string requete = string.Empty;
             string dateFin = DateFinPeriode(periode, annee);
+            string finPeriode = annee + "-" + dateFin.Substring(annee.Length + 2, 2) + "-" + dateFin.Substring(annee.Length, 2);
             requete = "SELECT * FROM " + table;
             string clauseWhere;
             string[] morceaux = new string[7];
             morceaux[0] = " WHERE (";
             morceaux[1] = champ;
-            morceaux[2] = "-DATEDEBSEJ <= (Val(Format(#";
+            morceaux[2] = "-DATEDEBSEJ <= (Val(Format(";
             morceaux[3] = champ;
-            morceaux[4] = "#, \"y\")) - Val(Format(DATEDEBSEJ,\"y\")) AND ";
+            morceaux[4] = ", \"y\")) - Val(Format(DATEDEBSEJ,\"y\"))) AND ";
             morceaux[5] = champ;
             morceaux[6] = " <> #1968-05-01#)";
             clauseWhere = String.Concat(morceaux);
             string debut = requete;
             string[] parties = new string[8];
             parties[0] = debut;
-            parties[1] = "  AND cpteNR in (select cpteNR from med_pat where ((DATEDEBSEJ <= ";
-            parties[2] = clauseWhere;
-            parties[3] = " AND DATEDEBSEJ >= DateSerial(";
-            parties[4] = dateFin;
-            parties[5] = ",";
-            parties[6] = champ;
+            parties[1] = clauseWhere;
+            parties[2] = "  AND cpteNR in (select cpteNR from med_pat where ((DATEDEBSEJ <= #";
+            parties[3] = finPeriode;
+            parties[4] = "# AND DATEDEBSEJ >= #";
+            parties[5] = annee;
+            parties[6] = "-01-01#";
             parties[7] = ")))";
             requete = String.Concat(parties);
             return requete;
