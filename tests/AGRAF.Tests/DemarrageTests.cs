@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using commun;
 using configuration;
+using Quatevia.Pmsi.Agraf;
 using Xunit;
 using ParamSettings = Quatevia.Commun.ParametrageRepertoire.Properties.Settings;
 
@@ -76,6 +77,58 @@ namespace AGRAF.Tests
             Assert.Equal(Constantes.sReprecFmt, Assert.Throws<OException>(() => config.sDirFmt).Message);
             // Work folders are made on demand.
             Assert.True(Directory.Exists(config.sDirWks));
+        }
+
+        // The working folders as Moteur.InitialiseRepTravailSvg sets them: from the user's
+        // parameter file in the application data folder, else under that folder.
+        [Fact]
+        public void LesDossiersDeTravailSuiventLeFichierDeParametresDeLUtilisateur()
+        {
+            string svg = Path.Combine(Path.GetTempPath(), "agraf-" + Guid.NewGuid().ToString("N"));
+            string fichier = Path.Combine(Rep.AppData, "user.par");
+            Directory.CreateDirectory(Rep.AppData);
+            File.WriteAllText(fichier, "[CONFIG]\nREPSAUVEGARDE=" + svg + "\n");
+            bool initialise = false;
+            try
+            {
+                Fenetres.Executer(() => initialise = Moteur.InitialiseRepTravailSvg());
+                Assert.True(initialise);
+                Assert.Equal(svg + "\\", Rep.Agraf);
+                Assert.Equal(Rep.Bd + "geprorsa.mdb", Fic.bddAGraf);
+            }
+            finally
+            {
+                File.Delete(fichier);
+            }
+            Fenetres.Executer(() => initialise = Moteur.InitialiseRepTravailSvg());
+            Assert.True(initialise);
+            Assert.Equal(Rep.AppData + @"\QUATEVIA\AGRAF\", Rep.Agraf);
+            Assert.Equal(Rep.Bd + "geprorsa.mdb", Fic.bddAGraf);
+        }
+
+        // A reference period setting missing (a configuration without it, in a domain of its
+        // own): the period chosen is counted with the step the list was built with (CreaPeriode's
+        // fallback), not with 0.
+        [Fact]
+        public void LaPeriodeChoisieSeCompteAuPasDeLaListeSansReglage()
+        {
+            string fichier = Path.Combine(Path.GetTempPath(), "agraf-" + Guid.NewGuid().ToString("N") + ".config");
+            File.WriteAllText(fichier, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile)
+                .Replace("<add key=\"" + StringTable.StringTable.Get(41780) + "\"", "<add key=\"absent\""));
+            AppDomain domaine = AppDomain.CreateDomain("sans-reglage", null,
+                new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = fichier });
+            domaine.DoCallBack(PeriodeChoisie);
+            Assert.Equal((2 * Convert.ToInt32(StringTable.StringTable.Get(41468))).ToString(), domaine.GetData("periode"));
+            // The domain stays loaded: under Mono, unloading one that made a control ends the test host.
+            File.Delete(fichier);
+        }
+
+        static void PeriodeChoisie()
+        {
+            var periodes = new ComboBox();
+            periodes.Items.AddRange(new object[] { "1", "2", "3" });
+            periodes.SelectedIndex = 1;
+            AppDomain.CurrentDomain.SetData("periode", new OGestionInterface().RenvoiPer(periodes));
         }
     }
 }

@@ -174,17 +174,24 @@ namespace configuration
 		{
 			string sCurrPeriode = OPeriode.Text;
 			int iCurrPeriode;
+			string sPeriode = RecupPeriodeRef();
+
+			// Same fallback as CreaPeriode, so the step is the one the list was built with.
+			if (sPeriode!=StringTable.StringTable.Get(41456)&&sPeriode!=StringTable.StringTable.Get(41462)&&sPeriode!=StringTable.StringTable.Get(41468))
+			{
+				sPeriode = StringTable.StringTable.Get(41468);
+			}
 
 			if(sCurrPeriode.Trim()!=string.Empty && OPeriode.Items.Contains(sCurrPeriode))
 			{
 				// The result is the last month of the chosen period. With a step of 3, the third
 				// item (index 2) gives 9. Typed text that matches an item takes priority over
 				// SelectedIndex.
-				iCurrPeriode = (OPeriode.Items.IndexOf(sCurrPeriode)+1)*Convert.ToInt32(RecupPeriodeRef());
+				iCurrPeriode = (OPeriode.Items.IndexOf(sCurrPeriode)+1)*Convert.ToInt32(sPeriode);
 			} // if
 			else
 			{
-				iCurrPeriode = (OPeriode.SelectedIndex+1)*Convert.ToInt32(RecupPeriodeRef());
+				iCurrPeriode = (OPeriode.SelectedIndex+1)*Convert.ToInt32(sPeriode);
 			} // else
 
 			if(iCurrPeriode<0)

@@ -18,8 +18,8 @@ namespace Quatevia.Pmsi.Agraf
         /// </summary>
         public static string QUATEVIA = RepTravail + @"QUATEVIA\";
         /// <summary>
-        /// Computed once when the type is first used. None of the RecalculeRepertoire overloads
-        /// change it afterwards.
+        /// Computed when the type is first used, and again under AppData by the RecalculeRepertoire
+        /// overload without argument.
         /// </summary>
         public static string ATIHAGRAF = RepTravail + @"QUATEVIA\AGRAF";
         public static string Sys = Application.StartupPath + @"\Sys\";
@@ -35,13 +35,13 @@ namespace Quatevia.Pmsi.Agraf
         public static string Wks = Agraf + @"wks\";
 
         /// <summary>
-        /// Rebases the working folders under the user's roaming AppData. Svg comes from ATIHAGRAF,
-        /// so it keeps the value fixed at initialisation.
+        /// Rebases the working folders under the user's roaming AppData, in QUATEVIA\AGRAF.
         /// </summary>
         public static void RecalculeRepertoire()
         {
             RepTravail = AppData + "\\";
             QUATEVIA = RepTravail + @"QUATEVIA\";
+            ATIHAGRAF = RepTravail + @"QUATEVIA\AGRAF";
             Agraf = ATIHAGRAF + @"\";
             Svg = ATIHAGRAF + @"\Svg\";
             Bd = Agraf + @"BD\";
@@ -79,11 +79,10 @@ namespace Quatevia.Pmsi.Agraf
     public class Fic
     {
         /// <summary>
-        /// Read from Rep.Bd only once, when Fic is first used. Calling RecalculeRepertoire after
-        /// that leaves this path unchanged.
+        /// Read from Rep.Bd at each use, so it follows RecalculeRepertoire.
         /// </summary>
-        public static string bddAGraf = Rep.Bd + @"geprorsa.mdb";
+        public static string bddAGraf { get { return Rep.Bd + @"geprorsa.mdb"; } }
         public static string allUsers = Rep.Demarrage + @"allusers.par";
-        public static string user = Rep.AppData + @"user.par";
+        public static string user = Rep.AppData + @"\user.par";
     }
 }
