@@ -1919,6 +1919,7 @@ namespace traitement
 					{
 						// cas d'un traitement normal 
 						// ----------------------------
+						RsfInputFile = txtRsf.Text ;
 						LanceTraitement(RsfInputFile);
 					}
 
@@ -2112,11 +2113,15 @@ namespace traitement
 				{
 	                oConfig.VerifSig(signatureApp);
 
-					// The configuration is loaded from file only when none exists. The one created
-					// in the constructor already holds the user's saved settings.
+					// The configuration is created when none exists; the one created in the
+					// constructor reads again the settings saved since (parameters window, ePOP tab).
 					if(null == epopConfig)
 					{
 						epopConfig = new EPOPClientConfiguration();
+						epopConfig.LoadFromFile();
+					}
+					else
+					{
 						epopConfig.LoadFromFile();
 					}
 
