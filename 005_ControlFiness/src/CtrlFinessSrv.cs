@@ -437,7 +437,6 @@ namespace ControlFiness
                             // shorter row makes this indexing throw, and the catch below wraps
                             // that error like any other. The whole load then aborts.
                             R = new CtrlFiness(o[0], o[1], o[2], o[3], o[4], o[5], o[6], o[7], o[8], o[9], o[10]);
-                            if (this.m_LstFinessReferentiel == null) this.m_LstFinessReferentiel = new List<CtrlFiness>();
                             this.m_LstFinessReferentiel.Add(R);
                         }
                     }

@@ -125,6 +125,16 @@ namespace Quatevia.Pmsi.Agraf
             return annee + Constants.Bornes.datesFin[mois - 1];
         }
 
+        /// <summary>
+        /// The end of the period as a Jet date literal's text: periode "3" with annee "2015" gives
+        /// "2015-03-31".
+        /// </summary>
+        private static string DateFinPeriodeJet(string periode, string annee)
+        {
+            string dateFin = DateFinPeriode(periode, annee);
+            return annee + "-" + dateFin.Substring(annee.Length + 2, 2) + "-" + dateFin.Substring(annee.Length, 2);
+        }
+
         public static string reqBorneBasseMed()
         {
             string requete = string.Empty;
@@ -141,8 +151,7 @@ namespace Quatevia.Pmsi.Agraf
         /// </summary>
         public static string reqWhereBorneHaute(string champ, string periode, string annee)
         {
-            string dateFin = DateFinPeriode(periode, annee);
-            return " WHERE (" + champ + " > #" + annee + "-" + dateFin.Substring(annee.Length + 2, 2) + "-" + dateFin.Substring(annee.Length, 2) + "# AND " + champ + " <> #1968-05-01#)";
+            return " WHERE (" + champ + " > #" + DateFinPeriodeJet(periode, annee) + "# AND " + champ + " <> #1968-05-01#)";
         }
 
         public static string reqDelExistenceCodesUCD()
@@ -167,8 +176,7 @@ namespace Quatevia.Pmsi.Agraf
         public static string reqBorneHaute(string table, string champ, string periode, string annee)
         {
             string requete = string.Empty;
-            string dateFin = DateFinPeriode(periode, annee);
-            string finPeriode = annee + "-" + dateFin.Substring(annee.Length + 2, 2) + "-" + dateFin.Substring(annee.Length, 2);
+            string finPeriode = DateFinPeriodeJet(periode, annee);
             requete = "SELECT * FROM " + table;
             string clauseWhere;
             string[] morceaux = new string[7];
@@ -202,8 +210,7 @@ namespace Quatevia.Pmsi.Agraf
         public static string reqBorneBasse(string table, string champ, string periode, string annee)
         {
             string requete = string.Empty;
-            string dateFin = DateFinPeriode(periode, annee);
-            string finPeriode = annee + "-" + dateFin.Substring(annee.Length + 2, 2) + "-" + dateFin.Substring(annee.Length, 2);
+            string finPeriode = DateFinPeriodeJet(periode, annee);
             requete = "SELECT * FROM " + table;
             string clauseWhere;
             string[] morceaux = new string[7];
