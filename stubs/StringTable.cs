@@ -1,6 +1,5 @@
-// Stand-in for the program's hidden string table (StringTable.StringTable.Get(n) and its other
-// spelling WNGeHV6jLL(n)): the real texts are hidden, so each number gives its own decimal text
-// ("41456" for 41456). Nothing is decoded.
+// Stand-in for the program's hidden string table (StringTable.StringTable.Get(n)): the real texts
+// are hidden, so each number gives its own decimal text ("41456" for 41456). Nothing is decoded.
 namespace StringTable
 {
     public static class StringTable
@@ -9,20 +8,15 @@ namespace StringTable
         {
             return n.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
-
-        public static string WNGeHV6jLL(int n)
-        {
-            return Get(n);
-        }
     }
 }
 
 /// <summary>
-/// Stand-in for the hidden string lookup StringLookup.wGHBhgpbQ(n): the number's decimal text.
+/// Stand-in for the hidden string lookup StringLookup.Get(n): the number's decimal text.
 /// </summary>
 public static class StringLookup
 {
-    public static string wGHBhgpbQ(int n)
+    public static string Get(int n)
     {
         return StringTable.StringTable.Get(n);
     }

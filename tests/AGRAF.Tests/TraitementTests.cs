@@ -278,7 +278,7 @@ namespace AGRAF.Tests
 
             Assert.Throws<OException>(() => Appeler(etap, methode, rsf));
 
-            Assert.False(File.Exists(rsf + StringTable.StringTable.WNGeHV6jLL(52126)));
+            Assert.False(File.Exists(rsf + StringTable.StringTable.Get(52126)));
         }
 
         [Fact]

@@ -18,43 +18,43 @@ namespace ETAPESTT
 			int nbChiffreMax = 0;
 			string logFile = "";
 			string outputFile = "";
-			sFicSortie = OCnfCur.sDirWks + StringTable.StringTable.WNGeHV6jLL(69550);
+			sFicSortie = OCnfCur.sDirWks + StringTable.StringTable.Get(69550);
 			QUATEVIA.API.PP.UTILS.Any2ansi any2ansi = new QUATEVIA.API.PP.UTILS.Any2ansi();
 			// Each kind of input sets its own output name, log file and the two numeric limits
 			// passed to any2ansi; an unmatched sParam keeps both limits at zero and empty file
 			// names.
-			if (sParam == StringTable.StringTable.WNGeHV6jLL(69566))
+			if (sParam == StringTable.StringTable.Get(69566))
 			{
-				outputFile = sFicSortie + StringTable.StringTable.WNGeHV6jLL(69604);
-				logFile = OCnfCur.sDirLog + StringTable.StringTable.WNGeHV6jLL(69622);
+				outputFile = sFicSortie + StringTable.StringTable.Get(69604);
+				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69622);
 				signeDecimal = 143;
 				nbChiffreMax = 27723;
 			}
-			else if (sParam == StringTable.StringTable.WNGeHV6jLL(69576))
+			else if (sParam == StringTable.StringTable.Get(69576))
 			{
-				outputFile = sFicSortie + GetTtFileName() + StringTable.StringTable.WNGeHV6jLL(69662);
-				logFile = OCnfCur.sDirLog + StringTable.StringTable.WNGeHV6jLL(69694);
+				outputFile = sFicSortie + GetTtFileName() + StringTable.StringTable.Get(69662);
+				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69694);
 				signeDecimal = 28;
 				nbChiffreMax = 28;
 			}
-			else if (sParam == StringTable.StringTable.WNGeHV6jLL(69584))
+			else if (sParam == StringTable.StringTable.Get(69584))
 			{
-				outputFile = sFicSortie + GetTtFileName() + StringTable.StringTable.WNGeHV6jLL(69738);
-				logFile = OCnfCur.sDirLog + StringTable.StringTable.WNGeHV6jLL(69772);
+				outputFile = sFicSortie + GetTtFileName() + StringTable.StringTable.Get(69738);
+				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69772);
 				signeDecimal = 92;
 				nbChiffreMax = 92;
 			}
-			else if (sParam == StringTable.StringTable.WNGeHV6jLL(65588))
+			else if (sParam == StringTable.StringTable.Get(65588))
 			{
-				outputFile = sFicSortie + GetTtFileName() + StringTable.StringTable.WNGeHV6jLL(69818);
-				logFile = OCnfCur.sDirLog + StringTable.StringTable.WNGeHV6jLL(69852);
+				outputFile = sFicSortie + GetTtFileName() + StringTable.StringTable.Get(69818);
+				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69852);
 				signeDecimal = 105;
 				nbChiffreMax = 105;
 			}
-			else if (sParam == StringTable.StringTable.WNGeHV6jLL(69594))
+			else if (sParam == StringTable.StringTable.Get(69594))
 			{
-				outputFile = sFicSortie + StringTable.StringTable.WNGeHV6jLL(69898);
-				logFile = OCnfCur.sDirLog + StringTable.StringTable.WNGeHV6jLL(69916);
+				outputFile = sFicSortie + StringTable.StringTable.Get(69898);
+				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69916);
 				signeDecimal = 10;
 				nbChiffreMax = 300;
 			}
@@ -63,26 +63,26 @@ namespace ETAPESTT
 				FileInfo fileInfo = new FileInfo(sFicEntree);
 				// The three counters are filled by reference and read after the try block.
 				any2ansi.any2ansi(fileInfo.FullName, outputFile, logFile, true, signeDecimal, nbChiffreMax, ref readCount, ref otherCount, ref resultCount);
-				if (sParam == StringTable.StringTable.WNGeHV6jLL(69566))
+				if (sParam == StringTable.StringTable.Get(69566))
 				{
-					string checkedRssFile = OCnfCur.sDirWks + StringTable.StringTable.WNGeHV6jLL(69964);
+					string checkedRssFile = OCnfCur.sDirWks + StringTable.StringTable.Get(69964);
 					// The format check runs on the converted file and writes to a second file,
 					// which is then renamed over the converted output so later steps keep using
 					// the same path.
 					CtrlFormatRSS.CtrlRSS.rssEnMajuscules = false;
-					CtrlFormatRSS.CtrlRSS.CtrlFichierFormatRSS(outputFile, checkedRssFile, OCnfCur.sDirLog + StringTable.StringTable.WNGeHV6jLL(69994));
+					CtrlFormatRSS.CtrlRSS.CtrlFichierFormatRSS(outputFile, checkedRssFile, OCnfCur.sDirLog + StringTable.StringTable.Get(69994));
 					Utilite.Util.Rename(checkedRssFile, outputFile);
 				}
-				if (sParam == StringTable.StringTable.WNGeHV6jLL(69594))
+				if (sParam == StringTable.StringTable.Get(69594))
 				{
-					string checkedRsfFile = OCnfCur.sDirWks + StringTable.StringTable.WNGeHV6jLL(70040);
+					string checkedRsfFile = OCnfCur.sDirWks + StringTable.StringTable.Get(70040);
 					CtrlFormatRSS.CtrlRSS.CtrlFichierFormatRSF(outputFile, checkedRsfFile);
 					Utilite.Util.Rename(checkedRsfFile, outputFile);
 				}
 			}
 			catch (Exception ex)
 			{
-				string message = StringTable.StringTable.WNGeHV6jLL(70070) + sParam;
+				string message = StringTable.StringTable.Get(70070) + sParam;
 				message = message + Environment.NewLine + Environment.NewLine + ex.Message;
 				MessageBox.Show(message);
 				readCount = 0L;
@@ -102,10 +102,10 @@ namespace ETAPESTT
 
 		public void AppelFactureNewBis(string sFicFacture)
 		{
-			string sFicResultSSEntete = OCnfCur.sDirWks + StringTable.StringTable.WNGeHV6jLL(70154);
+			string sFicResultSSEntete = OCnfCur.sDirWks + StringTable.StringTable.Get(70154);
 			IniFile iniFile = new IniFile(OCnfCur.IniFile);
 			QUATEVIA.API.PP.MCO.AGRAF.ControlRSF controlRSF = new QUATEVIA.API.PP.MCO.AGRAF.ControlRSF();
-			g_Fact = OCnfCur.sDirApp + StringTable.StringTable.WNGeHV6jLL(33412);
+			g_Fact = OCnfCur.sDirApp + StringTable.StringTable.Get(33412);
 			// The output directory is emptied first so that the concatenation below only picks up
 			// files produced by this control run.
 			if (Directory.Exists(sFicResultSSEntete))
@@ -123,7 +123,7 @@ namespace ETAPESTT
 			// The writer is opened in append mode, so results from earlier runs stay in the target
 			// file unless it is removed elsewhere; it is created just before the try, so a failure
 			// while clearing the directory leaves nothing open.
-			StreamWriter streamWriter = new StreamWriter(iniFile.IniReadValue(StringTable.StringTable.WNGeHV6jLL(70166), StringTable.StringTable.WNGeHV6jLL(70180)), append: true, Encoding.Default);
+			StreamWriter streamWriter = new StreamWriter(iniFile.IniReadValue(StringTable.StringTable.Get(70166), StringTable.StringTable.Get(70180)), append: true, Encoding.Default);
 			try
 			{
 				controlRSF.FormatDescDir = OCnfCur.sDirFmt;
@@ -136,16 +136,16 @@ namespace ETAPESTT
 				controlRSF.VerifierRSF();
 				// The per-category result files are appended in a fixed order; the order here
 				// decides the layout of the combined file.
-				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.WNGeHV6jLL(70208), streamWriter);
-				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.WNGeHV6jLL(70250), streamWriter);
-				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.WNGeHV6jLL(70280), streamWriter);
-				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.WNGeHV6jLL(70310), streamWriter);
-				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.WNGeHV6jLL(70340), streamWriter);
-				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.WNGeHV6jLL(70370), streamWriter);
-				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.WNGeHV6jLL(70400), streamWriter);
-				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.WNGeHV6jLL(70430), streamWriter);
-				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.WNGeHV6jLL(70460), streamWriter);
-				Util.Rename(sFicResultSSEntete + StringTable.StringTable.WNGeHV6jLL(70490), iniFile.IniReadValue(StringTable.StringTable.WNGeHV6jLL(70166), StringTable.StringTable.WNGeHV6jLL(70528)));
+				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.Get(70208), streamWriter);
+				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.Get(70250), streamWriter);
+				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.Get(70280), streamWriter);
+				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.Get(70310), streamWriter);
+				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.Get(70340), streamWriter);
+				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.Get(70370), streamWriter);
+				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.Get(70400), streamWriter);
+				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.Get(70430), streamWriter);
+				Util.ConcatFic(sFicResultSSEntete + StringTable.StringTable.Get(70460), streamWriter);
+				Util.Rename(sFicResultSSEntete + StringTable.StringTable.Get(70490), iniFile.IniReadValue(StringTable.StringTable.Get(70166), StringTable.StringTable.Get(70528)));
 			}
 			catch (Exception ex)
 			{
@@ -166,17 +166,17 @@ namespace ETAPESTT
 		/// </summary>
 		private void EnsureFactProcessed(string sFicFacture)
 		{
-			g_Fact = OCnfCur.sDirApp + StringTable.StringTable.WNGeHV6jLL(33412);
+			g_Fact = OCnfCur.sDirApp + StringTable.StringTable.Get(33412);
 			if (!AppFact(OCnfCur.sDirApp, g_Fact))
 			{
-				throw new commun.OException(StringTable.StringTable.WNGeHV6jLL(70550));
+				throw new commun.OException(StringTable.StringTable.Get(70550));
 			}
 		}
 
 		public bool AppFact(string sEtapFolder, string sFact)
 		{
 			CEtape1 cEtape = new CEtape1();
-			int status = cEtape.lance_etape1(sEtapFolder + StringTable.StringTable.WNGeHV6jLL(26506), sFact, StringTable.StringTable.WNGeHV6jLL(70656), StringTable.StringTable.WNGeHV6jLL(65674));
+			int status = cEtape.lance_etape1(sEtapFolder + StringTable.StringTable.Get(26506), sFact, StringTable.StringTable.Get(70656), StringTable.StringTable.Get(65674));
 			// The step reports success with status 0; any other value is turned into false.
 			if (status != 0)
 			{
@@ -205,21 +205,21 @@ namespace ETAPESTT
 			}
 			catch (Exception ex)
 			{
-				throw new Exception(StringTable.StringTable.WNGeHV6jLL(70676) + Environment.NewLine + ex.Message);
+				throw new Exception(StringTable.StringTable.Get(70676) + Environment.NewLine + ex.Message);
 			}
 			finally
 			{
 				IniFile iniFile = new IniFile(OCnfCur.IniFile);
-				Util.Rename(OCnfCur.sDirLog + StringTable.StringTable.WNGeHV6jLL(70738), iniFile.IniReadValue(StringTable.StringTable.WNGeHV6jLL(70166), StringTable.StringTable.WNGeHV6jLL(70788)));
-				Util.Rename(OCnfCur.sDirLog + StringTable.StringTable.WNGeHV6jLL(70810), iniFile.IniReadValue(StringTable.StringTable.WNGeHV6jLL(70166), StringTable.StringTable.WNGeHV6jLL(70862)));
-				Util.Rename(OCnfCur.sDirWks + StringTable.StringTable.WNGeHV6jLL(65846), iniFile.IniReadValue(StringTable.StringTable.WNGeHV6jLL(70166), StringTable.StringTable.WNGeHV6jLL(70890)));
+				Util.Rename(OCnfCur.sDirLog + StringTable.StringTable.Get(70738), iniFile.IniReadValue(StringTable.StringTable.Get(70166), StringTable.StringTable.Get(70788)));
+				Util.Rename(OCnfCur.sDirLog + StringTable.StringTable.Get(70810), iniFile.IniReadValue(StringTable.StringTable.Get(70166), StringTable.StringTable.Get(70862)));
+				Util.Rename(OCnfCur.sDirWks + StringTable.StringTable.Get(65846), iniFile.IniReadValue(StringTable.StringTable.Get(70166), StringTable.StringTable.Get(70890)));
 			}
 		}
 
 		public string CreaFicSsEnTete(string sFicEntree)
 		{
 			FileInfo fileInfo = new FileInfo(sFicEntree);
-			FileInfo fileInfo2 = new FileInfo(OCnfCur.sDirWks + StringTable.StringTable.WNGeHV6jLL(70922));
+			FileInfo fileInfo2 = new FileInfo(OCnfCur.sDirWks + StringTable.StringTable.Get(70922));
 			StreamWriter streamWriter = new StreamWriter(fileInfo2.FullName, append: false, Encoding.Default);
 			StreamReader streamReader = new StreamReader(fileInfo.FullName, Encoding.Default);
 			try
@@ -253,14 +253,14 @@ namespace ETAPESTT
 		public string CreaFicRssVidesOK(string sFicEntree, string sAnnneeVide, string sPeriodeVide)
 		{
 			FileInfo fileInfo = new FileInfo(sFicEntree);
-			FileInfo fileInfo2 = new FileInfo(OCnfCur.sDirWks + StringTable.StringTable.WNGeHV6jLL(70964));
+			FileInfo fileInfo2 = new FileInfo(OCnfCur.sDirWks + StringTable.StringTable.Get(70964));
 			StreamWriter streamWriter = new StreamWriter(fileInfo2.FullName, append: false, Encoding.Default);
 			StreamReader streamReader = new StreamReader(fileInfo.FullName, Encoding.Default);
 			// One special period value is swapped for another before it is padded to two digits
 			// below.
-			if (sPeriodeVide == StringTable.StringTable.WNGeHV6jLL(60830))
+			if (sPeriodeVide == StringTable.StringTable.Get(60830))
 			{
-				sPeriodeVide = StringTable.StringTable.WNGeHV6jLL(71008);
+				sPeriodeVide = StringTable.StringTable.Get(71008);
 			}
 			try
 			{
@@ -275,7 +275,7 @@ namespace ETAPESTT
 						// A record whose characters 47 to 124 are blank is rebuilt as a
 						// fixed-width line, reusing the fields at 15 (9 characters) and 27 (20
 						// characters) and adding the given period and year.
-						streamWriter.WriteLine(blank.PadLeft(9, ' ') + StringTable.StringTable.WNGeHV6jLL(71016) + line.Substring(15, 9) + StringTable.StringTable.WNGeHV6jLL(71032) + line.Substring(27, 20).PadLeft(20, ' ') + blank.PadLeft(55, ' ') + StringTable.StringTable.WNGeHV6jLL(71042) + sPeriodeVide.PadLeft(2, '0') + sAnnneeVide + blank.PadLeft(21, ' ') + StringTable.StringTable.WNGeHV6jLL(71050) + blank.PadLeft(44, ' '));
+						streamWriter.WriteLine(blank.PadLeft(9, ' ') + StringTable.StringTable.Get(71016) + line.Substring(15, 9) + StringTable.StringTable.Get(71032) + line.Substring(27, 20).PadLeft(20, ' ') + blank.PadLeft(55, ' ') + StringTable.StringTable.Get(71042) + sPeriodeVide.PadLeft(2, '0') + sAnnneeVide + blank.PadLeft(21, ' ') + StringTable.StringTable.Get(71050) + blank.PadLeft(44, ' '));
 					}
 					else
 					{
@@ -298,8 +298,8 @@ namespace ETAPESTT
 		public string CreaFicDefEntete(string sDossierTemp, string sFicSsEnTete, string sEnTete)
 		{
 			string s = string.Empty;
-			FileInfo fileInfo = new FileInfo(sDossierTemp + StringTable.StringTable.WNGeHV6jLL(71088));
-			FileInfo fileInfo2 = new FileInfo(sDossierTemp + StringTable.StringTable.WNGeHV6jLL(26506) + sFicSsEnTete);
+			FileInfo fileInfo = new FileInfo(sDossierTemp + StringTable.StringTable.Get(71088));
+			FileInfo fileInfo2 = new FileInfo(sDossierTemp + StringTable.StringTable.Get(26506) + sFicSsEnTete);
 			StreamReader streamReader = new StreamReader(fileInfo2.FullName, Encoding.Default);
 			StreamWriter streamWriter = new StreamWriter(fileInfo.FullName, append: false, Encoding.Default);
 			// The header line is written only when it is not blank; the source file is deleted
@@ -323,7 +323,7 @@ namespace ETAPESTT
 			IniFile iniFile = new IniFile(OCnfCur.IniFile);
 			try
 			{
-				if (File.Exists(StringTable.StringTable.WNGeHV6jLL(71116)))
+				if (File.Exists(StringTable.StringTable.Get(71116)))
 				{
 					// Step 2 runs only when the checked file exists; status codes 1 to 4 stop
 					// processing, and any other value continues.
@@ -331,24 +331,24 @@ namespace ETAPESTT
 					switch (status)
 					{
 					case 1:
-						throw new commun.OException(StringTable.StringTable.WNGeHV6jLL(71136));
+						throw new commun.OException(StringTable.StringTable.Get(71136));
 					case 2:
-						MessageBox.Show(StringTable.StringTable.WNGeHV6jLL(71238) + Environment.NewLine + StringTable.StringTable.WNGeHV6jLL(71444), StringTable.StringTable.WNGeHV6jLL(32646), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-						throw new commun.OException(StringTable.StringTable.WNGeHV6jLL(71546));
+						MessageBox.Show(StringTable.StringTable.Get(71238) + Environment.NewLine + StringTable.StringTable.Get(71444), StringTable.StringTable.Get(32646), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+						throw new commun.OException(StringTable.StringTable.Get(71546));
 					case 3:
-						MessageBox.Show(StringTable.StringTable.WNGeHV6jLL(71590) + Environment.NewLine + StringTable.StringTable.WNGeHV6jLL(71444), StringTable.StringTable.WNGeHV6jLL(32646), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-						throw new commun.OException(StringTable.StringTable.WNGeHV6jLL(71808));
+						MessageBox.Show(StringTable.StringTable.Get(71590) + Environment.NewLine + StringTable.StringTable.Get(71444), StringTable.StringTable.Get(32646), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+						throw new commun.OException(StringTable.StringTable.Get(71808));
 					case 4:
-						MessageBox.Show(StringTable.StringTable.WNGeHV6jLL(71868) + Environment.NewLine + StringTable.StringTable.WNGeHV6jLL(72064) + Environment.NewLine + StringTable.StringTable.WNGeHV6jLL(71444), StringTable.StringTable.WNGeHV6jLL(32646), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-						throw new commun.OException(StringTable.StringTable.WNGeHV6jLL(72222));
+						MessageBox.Show(StringTable.StringTable.Get(71868) + Environment.NewLine + StringTable.StringTable.Get(72064) + Environment.NewLine + StringTable.StringTable.Get(71444), StringTable.StringTable.Get(32646), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+						throw new commun.OException(StringTable.StringTable.Get(72222));
 					default:
 						{
-							string setting = iniFile.IniReadValue(StringTable.StringTable.WNGeHV6jLL(72356), StringTable.StringTable.WNGeHV6jLL(72370));
+							string setting = iniFile.IniReadValue(StringTable.StringTable.Get(72356), StringTable.StringTable.Get(72370));
 							// A setting other than the expected value only triggers a warning and
 							// does not stop processing.
-							if (setting != StringTable.StringTable.WNGeHV6jLL(60830))
+							if (setting != StringTable.StringTable.Get(60830))
 							{
-								MessageBox.Show(StringTable.StringTable.WNGeHV6jLL(72384), StringTable.StringTable.WNGeHV6jLL(32646), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+								MessageBox.Show(StringTable.StringTable.Get(72384), StringTable.StringTable.Get(32646), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 							}
 							break;
 						}
@@ -356,20 +356,20 @@ namespace ETAPESTT
 				}
 				else
 				{
-					MessageBox.Show(StringTable.StringTable.WNGeHV6jLL(72538), StringTable.StringTable.WNGeHV6jLL(32646), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+					MessageBox.Show(StringTable.StringTable.Get(72538), StringTable.StringTable.Get(32646), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				}
 				// Steps 3 and 4 run in order, and step 4 is skipped when step 3 fails.
 				if (!RunStep3(OCnfCur.sDirApp) || !RunStep4(OCnfCur.sDirApp))
 				{
-					throw new commun.OException(StringTable.StringTable.WNGeHV6jLL(72692));
+					throw new commun.OException(StringTable.StringTable.Get(72692));
 				}
-				ReformatDateLines(OCnfCur.sDirApp + StringTable.StringTable.WNGeHV6jLL(33384), iniFile.IniReadValue(StringTable.StringTable.WNGeHV6jLL(70166), StringTable.StringTable.WNGeHV6jLL(72802)));
+				ReformatDateLines(OCnfCur.sDirApp + StringTable.StringTable.Get(33384), iniFile.IniReadValue(StringTable.StringTable.Get(70166), StringTable.StringTable.Get(72802)));
 			}
 			catch (Exception ex)
 			{
 				// The inner exception of the caught error is passed on, not the caught error
 				// itself.
-				throw new commun.OException(StringTable.StringTable.WNGeHV6jLL(72826) + Environment.NewLine + ex.Message, ex.InnerException);
+				throw new commun.OException(StringTable.StringTable.Get(72826) + Environment.NewLine + ex.Message, ex.InnerException);
 			}
 		}
 
@@ -385,7 +385,7 @@ namespace ETAPESTT
 			// ReadLine appends nothing.
 			while (stringBuilder.ToString().Trim() != "")
 			{
-				streamWriter.WriteLine(StringTable.StringTable.WNGeHV6jLL(72840), parts[0], parts[1], parts[2].PadLeft(2, '0'), stringBuilder.ToString());
+				streamWriter.WriteLine(StringTable.StringTable.Get(72840), parts[0], parts[1], parts[2].PadLeft(2, '0'), stringBuilder.ToString());
 				stringBuilder.Remove(0, stringBuilder.Length);
 				stringBuilder.Append(streamReader.ReadLine());
 			}
@@ -396,15 +396,15 @@ namespace ETAPESTT
 		private int PrepareAndRunStep2(string sEtapFolder)
 		{
 			CEtape2 cEtape = new CEtape2();
-			StreamWriter streamWriter = new StreamWriter(sEtapFolder + StringTable.StringTable.WNGeHV6jLL(32830), append: false, Encoding.Default);
-			StreamReader streamReader = new StreamReader(sEtapFolder + StringTable.StringTable.WNGeHV6jLL(32852), Encoding.Default);
+			StreamWriter streamWriter = new StreamWriter(sEtapFolder + StringTable.StringTable.Get(32830), append: false, Encoding.Default);
+			StreamReader streamReader = new StreamReader(sEtapFolder + StringTable.StringTable.Get(32852), Encoding.Default);
 			try
 			{
 				// A blank header is replaced by a default line, so the step-2 input file always
 				// starts with a header.
 				if (sEntete.Trim() == string.Empty)
 				{
-					streamWriter.WriteLine(StringTable.StringTable.WNGeHV6jLL(72868));
+					streamWriter.WriteLine(StringTable.StringTable.Get(72868));
 				}
 				else
 				{
@@ -414,11 +414,11 @@ namespace ETAPESTT
 				// The writer is closed before step 2 runs so that it reads the complete file; it
 				// stays open if copying throws.
 				streamWriter.Close();
-				return cEtape.lance_etape2(sEtapFolder + StringTable.StringTable.WNGeHV6jLL(26506), StringTable.StringTable.WNGeHV6jLL(72986), StringTable.StringTable.WNGeHV6jLL(70656), StringTable.StringTable.WNGeHV6jLL(73006), StringTable.StringTable.WNGeHV6jLL(73024));
+				return cEtape.lance_etape2(sEtapFolder + StringTable.StringTable.Get(26506), StringTable.StringTable.Get(72986), StringTable.StringTable.Get(70656), StringTable.StringTable.Get(73006), StringTable.StringTable.Get(73024));
 			}
 			catch (commun.OException ex)
 			{
-				throw new commun.OException(StringTable.StringTable.WNGeHV6jLL(73044) + Environment.NewLine + ex.Message);
+				throw new commun.OException(StringTable.StringTable.Get(73044) + Environment.NewLine + ex.Message);
 			}
 			finally
 			{
@@ -429,13 +429,13 @@ namespace ETAPESTT
 		private bool RunStep3(string sEtapFolder)
 		{
 			CEtape3 cEtape = new CEtape3();
-			return cEtape.lance_etape3(sEtapFolder + StringTable.StringTable.WNGeHV6jLL(26506), StringTable.StringTable.WNGeHV6jLL(73066), StringTable.StringTable.WNGeHV6jLL(73086));
+			return cEtape.lance_etape3(sEtapFolder + StringTable.StringTable.Get(26506), StringTable.StringTable.Get(73066), StringTable.StringTable.Get(73086));
 		}
 
 		private bool RunStep4(string sEtapFolder)
 		{
 			CEtape4 cEtape = new CEtape4();
-			return cEtape.lance_etape4(sEtapFolder + StringTable.StringTable.WNGeHV6jLL(26506), StringTable.StringTable.WNGeHV6jLL(73106), StringTable.StringTable.WNGeHV6jLL(73138));
+			return cEtape.lance_etape4(sEtapFolder + StringTable.StringTable.Get(26506), StringTable.StringTable.Get(73106), StringTable.StringTable.Get(73138));
 		}
 	}
 }

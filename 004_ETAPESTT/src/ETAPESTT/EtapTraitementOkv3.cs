@@ -65,7 +65,7 @@ namespace ETAPESTT
                 OCommand = new OleDbCommand();
                 OConnection.Open();
                 OCommand.Connection = OConnection;
-                OCommand.CommandText = StringTable.StringTable.WNGeHV6jLL(65430);
+                OCommand.CommandText = StringTable.StringTable.Get(65430);
                 OleDbDataReader odr = OCommand.ExecuteReader();
 
                 #endregion
@@ -299,20 +299,20 @@ namespace ETAPESTT
                 if (oSSRIN_674 != null) oSSRIN_674.Close();
 
                 // The output must not exist before File.Copy, which fails on an existing target.
-                if (File.Exists(sPathFichier + StringTable.StringTable.WNGeHV6jLL(52126)))
+                if (File.Exists(sPathFichier + StringTable.StringTable.Get(52126)))
                 {
-                    File.Delete(sPathFichier + StringTable.StringTable.WNGeHV6jLL(52126));
+                    File.Delete(sPathFichier + StringTable.StringTable.Get(52126));
                 }
                 // When cpt is still 1, no common-parameter line was processed, so the input is
                 // copied unchanged to the output name. Otherwise the built final file is renamed
                 // to it. After an exception nothing is given the output name.
                 if (bFini && cpt == 1)
                 {
-                    File.Copy(sPathFichier, sPathFichier + StringTable.StringTable.WNGeHV6jLL(52126));
+                    File.Copy(sPathFichier, sPathFichier + StringTable.StringTable.Get(52126));
                 }
                 else if (bFini)
                 {
-                    Utilite.Util.Rename(sPathFichier + "_FINAL.TXT", sPathFichier + StringTable.StringTable.WNGeHV6jLL(52126));
+                    Utilite.Util.Rename(sPathFichier + "_FINAL.TXT", sPathFichier + StringTable.StringTable.Get(52126));
                 }
             }
 
@@ -375,7 +375,7 @@ namespace ETAPESTT
                 OCommand = new OleDbCommand();
                 OConnection.Open();
                 OCommand.Connection = OConnection;
-                OCommand.CommandText = StringTable.StringTable.WNGeHV6jLL(65430);
+                OCommand.CommandText = StringTable.StringTable.Get(65430);
                 OleDbDataReader odr = OCommand.ExecuteReader();
 
                 try
@@ -517,19 +517,19 @@ namespace ETAPESTT
                if (oSSRIN_675 != null) oSSRIN_675.Close();
                if (oSSRIN_674 != null) oSSRIN_674.Close();
 
-               if (File.Exists(csFichierSSR + StringTable.StringTable.WNGeHV6jLL(52126)))
+               if (File.Exists(csFichierSSR + StringTable.StringTable.Get(52126)))
                {
-                   File.Delete(csFichierSSR + StringTable.StringTable.WNGeHV6jLL(52126));
+                   File.Delete(csFichierSSR + StringTable.StringTable.Get(52126));
                }
                // Same fallback as in ExportTraitFile: if no common-parameter line was read, the
                // untouched input is copied; after an exception nothing is.
                if (bFini && cpt == 1)
                {
-                   File.Copy(csFichierSSR, csFichierSSR + StringTable.StringTable.WNGeHV6jLL(52126));
+                   File.Copy(csFichierSSR, csFichierSSR + StringTable.StringTable.Get(52126));
                }
                else if (bFini)
                {
-                   Utilite.Util.Rename(csFichierSSR + "_FINAL.TXT", csFichierSSR + StringTable.StringTable.WNGeHV6jLL(52126));
+                   Utilite.Util.Rename(csFichierSSR + "_FINAL.TXT", csFichierSSR + StringTable.StringTable.Get(52126));
                }
             }
         }
@@ -547,19 +547,19 @@ namespace ETAPESTT
             StreamReader sConsommationRead = null;
             StreamWriter wSupNCritereMedecin = null;
             string sRead = string.Empty;
-            string sWrite = StringTable.StringTable.WNGeHV6jLL(65748);
+            string sWrite = StringTable.StringTable.Get(65748);
 
             try
             {
                 // File.Delete does nothing when the file does not exist. The delete is needed
                 // because File.Copy will not overwrite.
-                File.Delete(csPathFichierERN + StringTable.StringTable.WNGeHV6jLL(52126));
-                File.Copy(csPathFichierERN, csPathFichierERN + StringTable.StringTable.WNGeHV6jLL(52126));
+                File.Delete(csPathFichierERN + StringTable.StringTable.Get(52126));
+                File.Copy(csPathFichierERN, csPathFichierERN + StringTable.StringTable.Get(52126));
 
 
 
                 // The writer appends after the copied ERN content.
-                wSupNCritereMedecin = File.AppendText(csPathFichierERN + StringTable.StringTable.WNGeHV6jLL(52126));
+                wSupNCritereMedecin = File.AppendText(csPathFichierERN + StringTable.StringTable.Get(52126));
 
                 if (File.Exists(csPathFichierSource + "_M_S_CO.TXT"))
                 {
@@ -569,7 +569,7 @@ namespace ETAPESTT
                     sConsommationRead = new StreamReader(csPathFichierSource + "_M_S_CO.TXT", System.Text.Encoding.Default);
                     // Each side file passes its own value to WriteFormattedRecord, one for M_S_CO,
                     // one for 675 and one for 674.
-                    sWrite = StringTable.StringTable.WNGeHV6jLL(65748);
+                    sWrite = StringTable.StringTable.Get(65748);
 
                     while ((sRead = sConsommationRead.ReadLine()) != null)
                     {
@@ -581,7 +581,7 @@ namespace ETAPESTT
                 {
                     if (sConsommationRead != null) sConsommationRead.Close();
                     sConsommationRead = new StreamReader(csPathFichierSource + "_675.TXT", System.Text.Encoding.Default);
-                    sWrite = StringTable.StringTable.WNGeHV6jLL(65764);
+                    sWrite = StringTable.StringTable.Get(65764);
                     while ((sRead = sConsommationRead.ReadLine()) != null)
                     {
                         WriteFormattedRecord(sRead, sWrite, wSupNCritereMedecin);
@@ -595,7 +595,7 @@ namespace ETAPESTT
 
                     sConsommationRead = new StreamReader(csPathFichierSource + "_674.TXT", System.Text.Encoding.Default);
 
-                    sWrite = StringTable.StringTable.WNGeHV6jLL(65780);
+                    sWrite = StringTable.StringTable.Get(65780);
                     while ((sRead = sConsommationRead.ReadLine()) != null)
                     {
                         WriteFormattedRecord(sRead, sWrite, wSupNCritereMedecin);

@@ -46,10 +46,10 @@ namespace PmsiExport
           // File.Delete does not throw when a file is absent, so a first run succeeds. It does
           // throw on a locked file or a missing directory, and then the caller stops with code 7
           // before touching anything.
-          File.Delete(pSortie + StringTable.WNGeHV6jLL(90));
-	  File.Delete(pSortie + StringTable.WNGeHV6jLL(120));
-	  File.Delete(pSortie + StringTable.WNGeHV6jLL(158));
-	  File.Delete(pSortie + StringTable.WNGeHV6jLL(186));
+          File.Delete(pSortie + StringTable.Get(90));
+	  File.Delete(pSortie + StringTable.Get(120));
+	  File.Delete(pSortie + StringTable.Get(158));
+	  File.Delete(pSortie + StringTable.Get(186));
                      return true;
          }
          catch(Exception)
@@ -65,10 +65,10 @@ namespace PmsiExport
       try{
           // These are the same rules as the full report, applied to the four files of the simple
           // report.
-          File.Delete(pSortie + StringTable.WNGeHV6jLL(222));
-	  File.Delete(pSortie + StringTable.WNGeHV6jLL(252));
-	  File.Delete(pSortie + StringTable.WNGeHV6jLL(290));
-	  File.Delete(pSortie + StringTable.WNGeHV6jLL(318));
+          File.Delete(pSortie + StringTable.Get(222));
+	  File.Delete(pSortie + StringTable.Get(252));
+	  File.Delete(pSortie + StringTable.Get(290));
+	  File.Delete(pSortie + StringTable.Get(318));
                      return true;
          }
          catch(Exception)
@@ -98,8 +98,8 @@ namespace PmsiExport
       // existence check with code 1.
       if (INimport == string.Empty)
       {
-	EnsureFileExists(rep_sortie + StringTable.WNGeHV6jLL(354));
-	EnsureFileExists(rep_sortie + StringTable.WNGeHV6jLL(396));
+	EnsureFileExists(rep_sortie + StringTable.Get(354));
+	EnsureFileExists(rep_sortie + StringTable.Get(396));
         return 0;
       }
       // API pour conversion fichier donnees d'entree en ansi
@@ -110,9 +110,9 @@ namespace PmsiExport
       // Verif existence  fichier UCD
       if (File.Exists(UCD) == false)
           return 2;
-      string in0 = rep_sortie + StringTable.WNGeHV6jLL(90);
-      string out0 = rep_sortie + StringTable.WNGeHV6jLL(120);
-      string pOut0 = rep_sortie + StringTable.WNGeHV6jLL(446);
+      string in0 = rep_sortie + StringTable.Get(90);
+      string out0 = rep_sortie + StringTable.Get(120);
+      string pOut0 = rep_sortie + StringTable.Get(446);
       // The two 105 values are specific to this format; the simple report passes 92 at the same
       // place. The counters are filled by reference and read just below.
       if (any2ansiAPI.any2ansi(INimport, in0, out0, true,105,105,ref tailleFichier,ref NbEnreg,ref NbAnom) != 0)
@@ -125,200 +125,200 @@ namespace PmsiExport
       // rather than the raw ANSI file.
       NormalizeInputFile(in0, pOut0);
 
-      if (any2csvcpt(pOut0, StringTable.WNGeHV6jLL(486), rep_sortie, UCD)!=0)
+      if (any2csvcpt(pOut0, StringTable.Get(486), rep_sortie, UCD)!=0)
           return 4;
       QUATEVIA.API.PP.UTILS.BD.AccesBD accBD = new QUATEVIA.API.PP.UTILS.BD.AccesBD(connectionString);
-      if (!accBD.ImporterFichier(rep_sortie + StringTable.WNGeHV6jLL(158), StringTable.WNGeHV6jLL(512), 1)) // 1 pour pas blinder clé primaire
+      if (!accBD.ImporterFichier(rep_sortie + StringTable.Get(158), StringTable.Get(512), 1)) // 1 pour pas blinder clé primaire
           return 5;
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(530));
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(578));
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(938));
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(1058));
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(1182));
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(1688));
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(1816));
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(1946));
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(2080));
+      accBD.doREQ_ACT(StringTable.Get(530));
+      accBD.doREQ_ACT(StringTable.Get(578));
+      accBD.doREQ_ACT(StringTable.Get(938));
+      accBD.doREQ_ACT(StringTable.Get(1058));
+      accBD.doREQ_ACT(StringTable.Get(1182));
+      accBD.doREQ_ACT(StringTable.Get(1688));
+      accBD.doREQ_ACT(StringTable.Get(1816));
+      accBD.doREQ_ACT(StringTable.Get(1946));
+      accBD.doREQ_ACT(StringTable.Get(2080));
 	OleDbConnection conn;
 	conn = new OleDbConnection(connectionString);
-	string sql = StringTable.WNGeHV6jLL(2212);
+	string sql = StringTable.Get(2212);
 	conn.Open();
 	OleDbCommand cmd = new OleDbCommand(sql, conn);
 	NbUCD = Convert.ToInt32(cmd.ExecuteScalar());
 	conn.Close();
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(2272));
-    string req0 = StringTable.WNGeHV6jLL(2320);
-    req0 += StringTable.WNGeHV6jLL(2580);
+      accBD.doREQ_ACT(StringTable.Get(2272));
+    string req0 = StringTable.Get(2320);
+    req0 += StringTable.Get(2580);
       accBD.doREQ_ACT(req0);
     // Doubling single quotes keeps s inside the SQL literal; for example O'B becomes O''B. A null
     // s is treated as empty.
     string sSql = (s ?? string.Empty).Replace("'", "''");
-    req0 = StringTable.WNGeHV6jLL(2726);
-    req0 += StringTable.WNGeHV6jLL(2970);
-     req0 += StringTable.WNGeHV6jLL(3194) + sSql + StringTable.WNGeHV6jLL(3228);
+    req0 = StringTable.Get(2726);
+    req0 += StringTable.Get(2970);
+     req0 += StringTable.Get(3194) + sSql + StringTable.Get(3228);
       accBD.doREQ_ACT(req0);
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(3234) + sSql + StringTable.WNGeHV6jLL(3228));
-    req0 = StringTable.WNGeHV6jLL(2726);
-    req0 += StringTable.WNGeHV6jLL(3320);
-    req0 += StringTable.WNGeHV6jLL(3546);
+      accBD.doREQ_ACT(StringTable.Get(3234) + sSql + StringTable.Get(3228));
+    req0 = StringTable.Get(2726);
+    req0 += StringTable.Get(3320);
+    req0 += StringTable.Get(3546);
       accBD.doREQ_ACT(req0);
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(3596));
+      accBD.doREQ_ACT(StringTable.Get(3596));
       try
       {
 	  // Any failure in these three statements is swallowed and the run carries on with the next
 	  // statement.
-	  accBD.doREQ_ACT(StringTable.WNGeHV6jLL(3698));
-	  accBD.doREQ_ACT(StringTable.WNGeHV6jLL(3744));
-	  accBD.doREQ_ACT(StringTable.WNGeHV6jLL(3784));
+	  accBD.doREQ_ACT(StringTable.Get(3698));
+	  accBD.doREQ_ACT(StringTable.Get(3744));
+	  accBD.doREQ_ACT(StringTable.Get(3784));
       }
       catch
       {
       }
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(3832));
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(3946));
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(4174));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(5022));
-    req0 = StringTable.WNGeHV6jLL(2726);
-    req0 += StringTable.WNGeHV6jLL(5712);
-    req0 += StringTable.WNGeHV6jLL(5938);
+      accBD.doREQ_ACT(StringTable.Get(3832));
+      accBD.doREQ_ACT(StringTable.Get(3946));
+      accBD.doREQ_ACT(StringTable.Get(4174));
+	accBD.doREQ_ACT(StringTable.Get(5022));
+    req0 = StringTable.Get(2726);
+    req0 += StringTable.Get(5712);
+    req0 += StringTable.Get(5938);
       accBD.doREQ_ACT(req0);
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(6252));
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(6618));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(6740));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(6928));
-	req0 = StringTable.WNGeHV6jLL(2726);
-    req0 += StringTable.WNGeHV6jLL(7070);
-	req0 += StringTable.WNGeHV6jLL(7296);
+      accBD.doREQ_ACT(StringTable.Get(6252));
+      accBD.doREQ_ACT(StringTable.Get(6618));
+	accBD.doREQ_ACT(StringTable.Get(6740));
+	accBD.doREQ_ACT(StringTable.Get(6928));
+	req0 = StringTable.Get(2726);
+    req0 += StringTable.Get(7070);
+	req0 += StringTable.Get(7296);
       accBD.doREQ_ACT(req0);
       // Requete d'ajout correcte de la borne basse :  
       req0 = Quatevia.Pmsi.Agraf.Utils.reqBorneBasseMed();
       accBD.doREQ_ACT(req0);
        
-    req0 = StringTable.WNGeHV6jLL(2726);
-    req0 += StringTable.WNGeHV6jLL(7704);
-      string tmp3 = Quatevia.Pmsi.Agraf.Utils.reqWhereBorneHaute(StringTable.WNGeHV6jLL(7930), month, year);
+    req0 = StringTable.Get(2726);
+    req0 += StringTable.Get(7704);
+      string tmp3 = Quatevia.Pmsi.Agraf.Utils.reqWhereBorneHaute(StringTable.Get(7930), month, year);
      req0 += tmp3;
       accBD.doREQ_ACT(req0);
-      req0 = Quatevia.Pmsi.Agraf.Utils.reqBorneHaute(StringTable.WNGeHV6jLL(7948) ,StringTable.WNGeHV6jLL(7930), month, year);
+      req0 = Quatevia.Pmsi.Agraf.Utils.reqBorneHaute(StringTable.Get(7948) ,StringTable.Get(7930), month, year);
       accBD.doREQ_ACT(req0);
 
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(7974));
-	  accBD.doREQ_ACT(StringTable.WNGeHV6jLL(8018));
-	  accBD.doREQ_ACT(StringTable.WNGeHV6jLL(8140));
-	  accBD.doREQ_ACT(StringTable.WNGeHV6jLL(8312));
-	  accBD.doREQ_ACT(StringTable.WNGeHV6jLL(8492));
-	  accBD.doREQ_ACT(StringTable.WNGeHV6jLL(8626));
-	req0 = StringTable.WNGeHV6jLL(2726);
-	req0 += StringTable.WNGeHV6jLL(8764);
-	req0 += StringTable.WNGeHV6jLL(8990);
-	req0 += StringTable.WNGeHV6jLL(9188);
+      accBD.doREQ_ACT(StringTable.Get(7974));
+	  accBD.doREQ_ACT(StringTable.Get(8018));
+	  accBD.doREQ_ACT(StringTable.Get(8140));
+	  accBD.doREQ_ACT(StringTable.Get(8312));
+	  accBD.doREQ_ACT(StringTable.Get(8492));
+	  accBD.doREQ_ACT(StringTable.Get(8626));
+	req0 = StringTable.Get(2726);
+	req0 += StringTable.Get(8764);
+	req0 += StringTable.Get(8990);
+	req0 += StringTable.Get(9188);
       accBD.doREQ_ACT(req0);
 
       string tmp5 = Quatevia.Pmsi.Agraf.Utils.reqDelExistenceCodesUCD();
       accBD.doREQ_ACT(tmp5);
-	  accBD.doREQ_ACT(StringTable.WNGeHV6jLL(9494));
-	  accBD.doREQ_ACT(StringTable.WNGeHV6jLL(9592));
+	  accBD.doREQ_ACT(StringTable.Get(9494));
+	  accBD.doREQ_ACT(StringTable.Get(9592));
 
-	  accBD.doREQ_ACT(StringTable.WNGeHV6jLL(9640));
+	  accBD.doREQ_ACT(StringTable.Get(9640));
 
-	  accBD.doREQ_ACT(StringTable.WNGeHV6jLL(10026));
+	  accBD.doREQ_ACT(StringTable.Get(10026));
       
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(11002));
-      req0 = StringTable.WNGeHV6jLL(11140);
+      accBD.doREQ_ACT(StringTable.Get(11002));
+      req0 = StringTable.Get(11140);
       accBD.doREQ_ACT(req0);
-      req0 = StringTable.WNGeHV6jLL(11450);
+      req0 = StringTable.Get(11450);
       accBD.doREQ_ACT(req0);
        // This first count is overwritten at line 256 after more updates have run, and the report
        // uses only the later value.
-       sql = StringTable.WNGeHV6jLL(11632);
+       sql = StringTable.Get(11632);
 	conn.Open();
 	cmd = new OleDbCommand(sql, conn);
 	NbUCDSansTarif = Convert.ToInt32(cmd.ExecuteScalar());
 	conn.Close();
-      req0 = StringTable.WNGeHV6jLL(11700);
+      req0 = StringTable.Get(11700);
       accBD.doREQ_ACT(req0);
-      req0 = StringTable.WNGeHV6jLL(11834);
+      req0 = StringTable.Get(11834);
       accBD.doREQ_ACT(req0);
-      req0 = StringTable.WNGeHV6jLL(11966);
+      req0 = StringTable.Get(11966);
       accBD.doREQ_ACT(req0);
-      req0 = StringTable.WNGeHV6jLL(12092);
+      req0 = StringTable.Get(12092);
       accBD.doREQ_ACT(req0);
-      req0 = StringTable.WNGeHV6jLL(12218);
+      req0 = StringTable.Get(12218);
       accBD.doREQ_ACT(req0);
-      req0 = StringTable.WNGeHV6jLL(12348);
+      req0 = StringTable.Get(12348);
       accBD.doREQ_ACT(req0);
-      req0 = StringTable.WNGeHV6jLL(12474);
+      req0 = StringTable.Get(12474);
       accBD.doREQ_ACT(req0);
-      req0 = StringTable.WNGeHV6jLL(12598);
+      req0 = StringTable.Get(12598);
       accBD.doREQ_ACT(req0);
-      req0 = StringTable.WNGeHV6jLL(12738);
+      req0 = StringTable.Get(12738);
       accBD.doREQ_ACT(req0);
-      req0 = StringTable.WNGeHV6jLL(12874);
+      req0 = StringTable.Get(12874);
       accBD.doREQ_ACT(req0);
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(12922));
-    req0 = StringTable.WNGeHV6jLL(13308);
-    req0 += StringTable.WNGeHV6jLL(13564);
-    req0 += StringTable.WNGeHV6jLL(13830);
-    req0 += StringTable.WNGeHV6jLL(14080);
+      accBD.doREQ_ACT(StringTable.Get(12922));
+    req0 = StringTable.Get(13308);
+    req0 += StringTable.Get(13564);
+    req0 += StringTable.Get(13830);
+    req0 += StringTable.Get(14080);
       accBD.doREQ_ACT(req0);
-	  req0 = StringTable.WNGeHV6jLL(14240);
+	  req0 = StringTable.Get(14240);
 	  accBD.doREQ_ACT(req0);
-	req0 = StringTable.WNGeHV6jLL(14546);
+	req0 = StringTable.Get(14546);
 	accBD.doREQ_ACT(req0);
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(14728));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(14864));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(14998));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(15126));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(15254));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(15386));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(15514));
+	accBD.doREQ_ACT(StringTable.Get(14728));
+	accBD.doREQ_ACT(StringTable.Get(14864));
+	accBD.doREQ_ACT(StringTable.Get(14998));
+	accBD.doREQ_ACT(StringTable.Get(15126));
+	accBD.doREQ_ACT(StringTable.Get(15254));
+	accBD.doREQ_ACT(StringTable.Get(15386));
+	accBD.doREQ_ACT(StringTable.Get(15514));
       // écriture du fichier de sortie
-      StreamWriter sw = new StreamWriter(rep_sortie + StringTable.WNGeHV6jLL(354), false, Encoding.Default);
+      StreamWriter sw = new StreamWriter(rep_sortie + StringTable.Get(354), false, Encoding.Default);
       // This update runs before the counts are read, so the counts reflect its result.
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(15640));
+      accBD.doREQ_ACT(StringTable.Get(15640));
       conn.Open();
-	sql = StringTable.WNGeHV6jLL(11632);
+	sql = StringTable.Get(11632);
 	cmd = new OleDbCommand(sql, conn);
 	NbUCDSansTarif = Convert.ToInt32(cmd.ExecuteScalar());
 	conn.Close();
 	conn.Open();
-	sql = StringTable.WNGeHV6jLL(15804);
+	sql = StringTable.Get(15804);
 	cmd = new OleDbCommand(sql, conn);
 	// Each count is converted to Int32 and only decides whether its report section is written;
 	// zero skips that section entirely.
 	long0 = Convert.ToInt32(cmd.ExecuteScalar());
 	
-	sql = StringTable.WNGeHV6jLL(15914);
+	sql = StringTable.Get(15914);
 	cmd = new OleDbCommand(sql, conn);
 	long1 = Convert.ToInt32(cmd.ExecuteScalar());
 	
-	sql = StringTable.WNGeHV6jLL(16024);
+	sql = StringTable.Get(16024);
 	cmd = new OleDbCommand(sql, conn);
 	long2 = Convert.ToInt32(cmd.ExecuteScalar());
 	
 	int long3 = 0;
 	int long4 = 0;
 
-	sql = StringTable.WNGeHV6jLL(16134);
+	sql = StringTable.Get(16134);
 	cmd = new OleDbCommand(sql, conn);
 	long3 = Convert.ToInt32(cmd.ExecuteScalar());
 
-	sql = StringTable.WNGeHV6jLL(16244);
+	sql = StringTable.Get(16244);
 	cmd = new OleDbCommand(sql, conn);
 	long4 = Convert.ToInt32(cmd.ExecuteScalar());
 
 	int long5 = 0;
 	int long6 = 0;
 
-	sql = StringTable.WNGeHV6jLL(16354);
+	sql = StringTable.Get(16354);
 	cmd = new OleDbCommand(sql, conn);
 	long5 = Convert.ToInt32(cmd.ExecuteScalar());
 
-	sql = StringTable.WNGeHV6jLL(16464);
+	sql = StringTable.Get(16464);
 	cmd = new OleDbCommand(sql, conn);
 	long6 = Convert.ToInt32(cmd.ExecuteScalar());
 	conn.Close();
-	sql = StringTable.WNGeHV6jLL(16838);
+	sql = StringTable.Get(16838);
 	conn = new OleDbConnection(connectionString);
 	cmd = new OleDbCommand(sql, conn);
 	conn.Open();
@@ -336,30 +336,30 @@ namespace PmsiExport
 		// The year is capped at 9999 so that it always fits four characters. For example, 12345 is
 		// written as 9999 and 7 is written as 0007, while a negative value gets a fixed text
 		// instead.
-		year1 = System.Math.Min(9999, System.Convert.ToInt32(dr[StringTable.WNGeHV6jLL(17040)]));
+		year1 = System.Math.Min(9999, System.Convert.ToInt32(dr[StringTable.Get(17040)]));
 		if (year1 >= 0)
 		{
 		  tmp0 = year1.ToString().PadLeft(4,'0');
-		  tmp1 = dr[StringTable.WNGeHV6jLL(17054)].ToString().PadLeft(2,'0');
-		  tmp2 = dr[StringTable.WNGeHV6jLL(17066)].ToString();
+		  tmp1 = dr[StringTable.Get(17054)].ToString().PadLeft(2,'0');
+		  tmp2 = dr[StringTable.Get(17066)].ToString();
 		}
 		else
 		{
-		  tmp0 = StringTable.WNGeHV6jLL(17080);
-		  tmp1 = dr[StringTable.WNGeHV6jLL(17054)].ToString().PadLeft(2,'0');
-		  tmp2 = dr[StringTable.WNGeHV6jLL(17066)].ToString();
+		  tmp0 = StringTable.Get(17080);
+		  tmp1 = dr[StringTable.Get(17054)].ToString().PadLeft(2,'0');
+		  tmp2 = dr[StringTable.Get(17066)].ToString();
 		}
 		// PadLeft only widens a value and never cuts it, so a value longer than its width makes
 		// the line longer than fixed width. An empty value in this column is replaced by a fixed
 		// default.
-		sw.WriteLine(StringTable.WNGeHV6jLL(17092), s, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.WNGeHV6jLL(17234)].ToString().PadLeft(10,'0'), dr[StringTable.WNGeHV6jLL(17248)].ToString().PadLeft(6,'0'), dr[StringTable.WNGeHV6jLL(17262)].ToString().PadLeft(13,' '), dr[StringTable.WNGeHV6jLL(17280)].ToString().PadLeft(10,'0'), dr[StringTable.WNGeHV6jLL(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, tmp0, dr[StringTable.WNGeHV6jLL(17318)].ToString()==""?StringTable.WNGeHV6jLL(17340):dr[StringTable.WNGeHV6jLL(17318)].ToString(), dr[StringTable.WNGeHV6jLL(17346)].ToString().PadLeft(1,' '));
+		sw.WriteLine(StringTable.Get(17092), s, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(13,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, tmp0, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
 	}
 	dr.Close();
 	sw.Close();
       // Ouverture fichier pour aller avec fichier ucd
-      StreamWriter sout = new StreamWriter(rep_sortie + StringTable.WNGeHV6jLL(396), false, Encoding.Default);
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(17370));
-	sql = StringTable.WNGeHV6jLL(17526);
+      StreamWriter sout = new StreamWriter(rep_sortie + StringTable.Get(396), false, Encoding.Default);
+      accBD.doREQ_ACT(StringTable.Get(17370));
+	sql = StringTable.Get(17526);
 	cmd = new OleDbCommand(sql, conn);
 	dr = cmd.ExecuteReader();
 	enr = 0;
@@ -370,172 +370,172 @@ namespace PmsiExport
 	while (dr.Read())
 	{
 		enr = enr + 1;
-		year1 = System.Math.Min(9999, System.Convert.ToInt32(dr[StringTable.WNGeHV6jLL(17040)]));
+		year1 = System.Math.Min(9999, System.Convert.ToInt32(dr[StringTable.Get(17040)]));
 		if (year1 >= 0)
 		{
 		  tmp0 = year1.ToString().PadLeft(4,'0');
-		  tmp1 = dr[StringTable.WNGeHV6jLL(17054)].ToString().PadLeft(2,'0');
-		  tmp2 = dr[StringTable.WNGeHV6jLL(17066)].ToString();
+		  tmp1 = dr[StringTable.Get(17054)].ToString().PadLeft(2,'0');
+		  tmp2 = dr[StringTable.Get(17066)].ToString();
 		}
 		else
 		{
-		  tmp0 = StringTable.WNGeHV6jLL(17080);
-		  tmp1 = dr[StringTable.WNGeHV6jLL(17054)].ToString().PadLeft(2,'0');
-		  tmp2 = dr[StringTable.WNGeHV6jLL(17066)].ToString();
+		  tmp0 = StringTable.Get(17080);
+		  tmp1 = dr[StringTable.Get(17054)].ToString().PadLeft(2,'0');
+		  tmp2 = dr[StringTable.Get(17066)].ToString();
 		}
 
 		// This layout matches the first file except that this column is padded to 9 characters
 		// instead of 13.
-		sout.WriteLine(StringTable.WNGeHV6jLL(17714), s, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.WNGeHV6jLL(17234)].ToString().PadLeft(10,'0'), dr[StringTable.WNGeHV6jLL(17248)].ToString().PadLeft(6,'0'), dr[StringTable.WNGeHV6jLL(17262)].ToString().PadLeft(9,' '), dr[StringTable.WNGeHV6jLL(17280)].ToString().PadLeft(10,'0'), dr[StringTable.WNGeHV6jLL(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, tmp0, dr[StringTable.WNGeHV6jLL(17318)].ToString()==""?StringTable.WNGeHV6jLL(17340):dr[StringTable.WNGeHV6jLL(17318)].ToString(), dr[StringTable.WNGeHV6jLL(17346)].ToString().PadLeft(1,' '));
+		sout.WriteLine(StringTable.Get(17714), s, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(9,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, tmp0, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
 	}
 	dr.Close();
 	sout.Close();
 
-      StreamWriter srep2 = new StreamWriter(rep_sortie + StringTable.WNGeHV6jLL(186), false, Encoding.Default);
+      StreamWriter srep2 = new StreamWriter(rep_sortie + StringTable.Get(186), false, Encoding.Default);
       try
       {
-	   srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-	   srep2.WriteLine(StringTable.WNGeHV6jLL(18022));
-	   srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-	   srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-	   srep2.WriteLine(StringTable.WNGeHV6jLL(18188) + NbUCD);
-	   srep2.WriteLine(StringTable.WNGeHV6jLL(18270) + NbUCDSansTarif);
-	   srep2.WriteLine(StringTable.WNGeHV6jLL(18326) + (NbUCD-NbUCDSansTarif));
-	   srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-	   srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-	   srep2.WriteLine(StringTable.WNGeHV6jLL(18382));
-	   srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-	   srep2.WriteLine(StringTable.WNGeHV6jLL(18548));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(18698));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(18808));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(18926));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(19030));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(19146));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(19258));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(19366));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(19474));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(19578));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(19686));
+	   srep2.WriteLine(StringTable.Get(17856));
+	   srep2.WriteLine(StringTable.Get(18022));
+	   srep2.WriteLine(StringTable.Get(17856));
+	   srep2.WriteLine(StringTable.Get(17856));
+	   srep2.WriteLine(StringTable.Get(18188) + NbUCD);
+	   srep2.WriteLine(StringTable.Get(18270) + NbUCDSansTarif);
+	   srep2.WriteLine(StringTable.Get(18326) + (NbUCD-NbUCDSansTarif));
+	   srep2.WriteLine(StringTable.Get(17856));
+	   srep2.WriteLine(StringTable.Get(17856));
+	   srep2.WriteLine(StringTable.Get(18382));
+	   srep2.WriteLine(StringTable.Get(17856));
+	   srep2.WriteLine(StringTable.Get(18548));
+	accBD.doREQ_ACT(StringTable.Get(18698));
+	accBD.doREQ_ACT(StringTable.Get(18808));
+	accBD.doREQ_ACT(StringTable.Get(18926));
+	accBD.doREQ_ACT(StringTable.Get(19030));
+	accBD.doREQ_ACT(StringTable.Get(19146));
+	accBD.doREQ_ACT(StringTable.Get(19258));
+	accBD.doREQ_ACT(StringTable.Get(19366));
+	accBD.doREQ_ACT(StringTable.Get(19474));
+	accBD.doREQ_ACT(StringTable.Get(19578));
+	accBD.doREQ_ACT(StringTable.Get(19686));
 	// The command is reused with new SQL for each section. Every earlier reader is closed first,
 	// since a connection allows only one open reader.
-	cmd.CommandText = StringTable.WNGeHV6jLL(19802);
+	cmd.CommandText = StringTable.Get(19802);
 	dr = cmd.ExecuteReader();
          while(dr.Read())
            {
-	     srep2.WriteLine(StringTable.WNGeHV6jLL(20142), dr[StringTable.WNGeHV6jLL(20200)].ToString(),  dr[StringTable.WNGeHV6jLL(20216)].ToString(), dr[StringTable.WNGeHV6jLL(20238)].ToString(), dr[StringTable.WNGeHV6jLL(7930)].ToString(), dr[StringTable.WNGeHV6jLL(17262)].ToString(), dr[StringTable.WNGeHV6jLL(20258)].ToString(), dr[StringTable.WNGeHV6jLL(17300)].ToString());
+	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
            }
            // Sections are written only when their count is positive. Their order here puts long6
            // before long3, long4 and long5, so reordering these blocks changes the report layout.
            if(long0 > 0)
            {
 		srep2.WriteLine("");
-		srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-		srep2.WriteLine(StringTable.WNGeHV6jLL(20274));
-		srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-		srep2.WriteLine(StringTable.WNGeHV6jLL(18548));
+		srep2.WriteLine(StringTable.Get(17856));
+		srep2.WriteLine(StringTable.Get(20274));
+		srep2.WriteLine(StringTable.Get(17856));
+		srep2.WriteLine(StringTable.Get(18548));
              dr.Close();
-             cmd.CommandText = StringTable.WNGeHV6jLL(20440);
+             cmd.CommandText = StringTable.Get(20440);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.WNGeHV6jLL(20142), dr[StringTable.WNGeHV6jLL(20200)].ToString(),  dr[StringTable.WNGeHV6jLL(20216)].ToString(), dr[StringTable.WNGeHV6jLL(20238)].ToString(), dr[StringTable.WNGeHV6jLL(7930)].ToString(), dr[StringTable.WNGeHV6jLL(17262)].ToString(), dr[StringTable.WNGeHV6jLL(20258)].ToString(), dr[StringTable.WNGeHV6jLL(17300)].ToString());
+	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
 	      }
              dr.Close();
 	   }
            if(long1 > 0)
            {
                   srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(20536));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(18548));
+                  srep2.WriteLine(StringTable.Get(17856));
+                  srep2.WriteLine(StringTable.Get(20536));
+                  srep2.WriteLine(StringTable.Get(17856));
+                  srep2.WriteLine(StringTable.Get(18548));
              dr.Close();
-             cmd.CommandText = StringTable.WNGeHV6jLL(20702);
+             cmd.CommandText = StringTable.Get(20702);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.WNGeHV6jLL(20142), dr[StringTable.WNGeHV6jLL(20200)].ToString(),  dr[StringTable.WNGeHV6jLL(20216)].ToString(), dr[StringTable.WNGeHV6jLL(20238)].ToString(), dr[StringTable.WNGeHV6jLL(7930)].ToString(), dr[StringTable.WNGeHV6jLL(17262)].ToString(), dr[StringTable.WNGeHV6jLL(20258)].ToString(), dr[StringTable.WNGeHV6jLL(17300)].ToString());
+	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
                   }
              dr.Close();
            }
            if(long2 > 0)
            {
                   srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(20798));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(18548));
+                  srep2.WriteLine(StringTable.Get(17856));
+                  srep2.WriteLine(StringTable.Get(20798));
+                  srep2.WriteLine(StringTable.Get(17856));
+                  srep2.WriteLine(StringTable.Get(18548));
              dr.Close();
-             cmd.CommandText = StringTable.WNGeHV6jLL(20964);
+             cmd.CommandText = StringTable.Get(20964);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.WNGeHV6jLL(20142), dr[StringTable.WNGeHV6jLL(20200)].ToString(),  dr[StringTable.WNGeHV6jLL(20216)].ToString(), dr[StringTable.WNGeHV6jLL(20238)].ToString(), dr[StringTable.WNGeHV6jLL(7930)].ToString(), dr[StringTable.WNGeHV6jLL(17262)].ToString(), dr[StringTable.WNGeHV6jLL(20258)].ToString(), dr[StringTable.WNGeHV6jLL(17300)].ToString());
+	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
                   }
              dr.Close();
            }
            if(long6 > 0)
            {
                   srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(21060));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(21226));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(18548));
+                  srep2.WriteLine(StringTable.Get(17856));
+                  srep2.WriteLine(StringTable.Get(21060));
+                  srep2.WriteLine(StringTable.Get(21226));
+                  srep2.WriteLine(StringTable.Get(17856));
+                  srep2.WriteLine(StringTable.Get(18548));
              dr.Close();
-             cmd.CommandText = StringTable.WNGeHV6jLL(21392);
+             cmd.CommandText = StringTable.Get(21392);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.WNGeHV6jLL(20142), dr[StringTable.WNGeHV6jLL(20200)].ToString(),  dr[StringTable.WNGeHV6jLL(20216)].ToString(), dr[StringTable.WNGeHV6jLL(20238)].ToString(), dr[StringTable.WNGeHV6jLL(7930)].ToString(), dr[StringTable.WNGeHV6jLL(17262)].ToString(), dr[StringTable.WNGeHV6jLL(20258)].ToString(), dr[StringTable.WNGeHV6jLL(17300)].ToString());
+	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
 	      }
              dr.Close();
 	   }
            if(long3 > 0)
            {
                   srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(21744));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(18548));
+                  srep2.WriteLine(StringTable.Get(17856));
+                  srep2.WriteLine(StringTable.Get(21744));
+                  srep2.WriteLine(StringTable.Get(17856));
+                  srep2.WriteLine(StringTable.Get(18548));
              dr.Close();
-             cmd.CommandText = StringTable.WNGeHV6jLL(21910);
+             cmd.CommandText = StringTable.Get(21910);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.WNGeHV6jLL(20142), dr[StringTable.WNGeHV6jLL(20200)].ToString(),  dr[StringTable.WNGeHV6jLL(20216)].ToString(), dr[StringTable.WNGeHV6jLL(20238)].ToString(), dr[StringTable.WNGeHV6jLL(7930)].ToString(), dr[StringTable.WNGeHV6jLL(17262)].ToString(), dr[StringTable.WNGeHV6jLL(20258)].ToString(), dr[StringTable.WNGeHV6jLL(17300)].ToString());
+	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
                   }
              dr.Close();
            }
            if(long4 > 0)
            {
                   srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(22006));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(18548));
+                  srep2.WriteLine(StringTable.Get(17856));
+                  srep2.WriteLine(StringTable.Get(22006));
+                  srep2.WriteLine(StringTable.Get(17856));
+                  srep2.WriteLine(StringTable.Get(18548));
              dr.Close();
-             cmd.CommandText = StringTable.WNGeHV6jLL(22172);
+             cmd.CommandText = StringTable.Get(22172);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.WNGeHV6jLL(20142), dr[StringTable.WNGeHV6jLL(20200)].ToString(),  dr[StringTable.WNGeHV6jLL(20216)].ToString(), dr[StringTable.WNGeHV6jLL(20238)].ToString(), dr[StringTable.WNGeHV6jLL(7930)].ToString(), dr[StringTable.WNGeHV6jLL(17262)].ToString(), dr[StringTable.WNGeHV6jLL(20258)].ToString(), dr[StringTable.WNGeHV6jLL(17300)].ToString());
+	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
                   }
              dr.Close();
            }
            if(long5 > 0)
            {
                   srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(22268));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(17856));
-                  srep2.WriteLine(StringTable.WNGeHV6jLL(18548));
+                  srep2.WriteLine(StringTable.Get(17856));
+                  srep2.WriteLine(StringTable.Get(22268));
+                  srep2.WriteLine(StringTable.Get(17856));
+                  srep2.WriteLine(StringTable.Get(18548));
              dr.Close();
-             cmd.CommandText = StringTable.WNGeHV6jLL(22434);
+             cmd.CommandText = StringTable.Get(22434);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.WNGeHV6jLL(20142), dr[StringTable.WNGeHV6jLL(20200)].ToString(),  dr[StringTable.WNGeHV6jLL(20216)].ToString(), dr[StringTable.WNGeHV6jLL(20238)].ToString(), dr[StringTable.WNGeHV6jLL(7930)].ToString(), dr[StringTable.WNGeHV6jLL(17262)].ToString(), dr[StringTable.WNGeHV6jLL(20258)].ToString(), dr[StringTable.WNGeHV6jLL(17300)].ToString());
+	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
 	      }
 	   }
 
@@ -580,7 +580,7 @@ namespace PmsiExport
          return 7;
       if (INimport == string.Empty)
       {
-	EnsureFileExists(rep_sortie + StringTable.WNGeHV6jLL(22962));
+	EnsureFileExists(rep_sortie + StringTable.Get(22962));
         return 0;
       }
       // API pour conversion fichier donnees d'entree en ansi
@@ -591,35 +591,35 @@ namespace PmsiExport
       // Verif existence  fichier UCD
       if (File.Exists(UCD) == false)
           return 2;
-      string in0 = rep_sortie + StringTable.WNGeHV6jLL(222);
-      string out0 = rep_sortie + StringTable.WNGeHV6jLL(252);
-      string pOut0 = rep_sortie + StringTable.WNGeHV6jLL(22998);
+      string in0 = rep_sortie + StringTable.Get(222);
+      string out0 = rep_sortie + StringTable.Get(252);
+      string pOut0 = rep_sortie + StringTable.Get(22998);
       // These are the record-length values for this format; the full report uses 105.
       if (any2ansiAPI.any2ansi(INimport, in0, out0, true,92,92,ref tailleFichier,ref NbEnreg,ref NbAnom) != 0)
           return 3;
       if (NbEnreg+NbAnom == tailleFichier)
 	return -1;
       NormalizeInputFile(in0, pOut0);
-      if (any2csvcpt(pOut0, StringTable.WNGeHV6jLL(23038), rep_sortie, UCD)!=0)
+      if (any2csvcpt(pOut0, StringTable.Get(23038), rep_sortie, UCD)!=0)
           return 4;
       QUATEVIA.API.PP.UTILS.BD.AccesBD accBD = new QUATEVIA.API.PP.UTILS.BD.AccesBD(connectionString);
-      if (!accBD.ImporterFichier(rep_sortie + StringTable.WNGeHV6jLL(290), StringTable.WNGeHV6jLL(23064), 1)) // 1 pour pas blinder clé primaire
+      if (!accBD.ImporterFichier(rep_sortie + StringTable.Get(290), StringTable.Get(23064), 1)) // 1 pour pas blinder clé primaire
           return 5;
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(23082));
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(23130));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(23348));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(23438));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(23612));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(23740));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(23868));
+      accBD.doREQ_ACT(StringTable.Get(23082));
+      accBD.doREQ_ACT(StringTable.Get(23130));
+	accBD.doREQ_ACT(StringTable.Get(23348));
+	accBD.doREQ_ACT(StringTable.Get(23438));
+	accBD.doREQ_ACT(StringTable.Get(23612));
+	accBD.doREQ_ACT(StringTable.Get(23740));
+	accBD.doREQ_ACT(StringTable.Get(23868));
 	// The quote escaping matches the full report, so single quotes in s are doubled here too.
 	string sSql = (s ?? string.Empty).Replace("'", "''");
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(24000) + sSql + StringTable.WNGeHV6jLL(3228));
-      accBD.doREQ_ACT(StringTable.WNGeHV6jLL(24086));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(24184));
+	accBD.doREQ_ACT(StringTable.Get(24000) + sSql + StringTable.Get(3228));
+      accBD.doREQ_ACT(StringTable.Get(24086));
+	accBD.doREQ_ACT(StringTable.Get(24184));
       // écriture du fichier de sortie
-      StreamWriter sw = new StreamWriter(rep_sortie + StringTable.WNGeHV6jLL(22962), false, Encoding.Default);
-	string sql = StringTable.WNGeHV6jLL(24600);
+      StreamWriter sw = new StreamWriter(rep_sortie + StringTable.Get(22962), false, Encoding.Default);
+	string sql = StringTable.Get(24600);
 	OleDbConnection conn=new OleDbConnection(connectionString);
 	OleDbCommand cmd=new OleDbCommand(sql, conn);
 	conn.Open();
@@ -628,28 +628,28 @@ namespace PmsiExport
       while(dr.Read())
       {
 	         enr = enr + 1;
-		 sw.WriteLine(StringTable.WNGeHV6jLL(24924), s, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.WNGeHV6jLL(24962)].ToString().PadLeft(10,'0'),dr[StringTable.WNGeHV6jLL(24976)].ToString().PadLeft(15,' '));
+		 sw.WriteLine(StringTable.Get(24924), s, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(24962)].ToString().PadLeft(10,'0'),dr[StringTable.Get(24976)].ToString().PadLeft(15,' '));
       }
 	dr.Close();
 	sw.Close();
-      StreamWriter sw2 = new StreamWriter(rep_sortie + StringTable.WNGeHV6jLL(318), false, Encoding.Default);
+      StreamWriter sw2 = new StreamWriter(rep_sortie + StringTable.Get(318), false, Encoding.Default);
       try
       {
-	   sw2.WriteLine(StringTable.WNGeHV6jLL(24988));
-	   sw2.WriteLine(StringTable.WNGeHV6jLL(25128));
-	   sw2.WriteLine(StringTable.WNGeHV6jLL(24988));
-	   sw2.WriteLine(StringTable.WNGeHV6jLL(25262));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(25366));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(25478));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(25598));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(25702));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(25818));
-	accBD.doREQ_ACT(StringTable.WNGeHV6jLL(25930));
-	cmd.CommandText = StringTable.WNGeHV6jLL(26026);
+	   sw2.WriteLine(StringTable.Get(24988));
+	   sw2.WriteLine(StringTable.Get(25128));
+	   sw2.WriteLine(StringTable.Get(24988));
+	   sw2.WriteLine(StringTable.Get(25262));
+	accBD.doREQ_ACT(StringTable.Get(25366));
+	accBD.doREQ_ACT(StringTable.Get(25478));
+	accBD.doREQ_ACT(StringTable.Get(25598));
+	accBD.doREQ_ACT(StringTable.Get(25702));
+	accBD.doREQ_ACT(StringTable.Get(25818));
+	accBD.doREQ_ACT(StringTable.Get(25930));
+	cmd.CommandText = StringTable.Get(26026);
 	dr = cmd.ExecuteReader();
 	   while(dr.Read())
 	   {
-		 sw2.WriteLine(StringTable.WNGeHV6jLL(26448), dr[StringTable.WNGeHV6jLL(26490)].ToString(), dr[StringTable.WNGeHV6jLL(20200)].ToString(), dr[StringTable.WNGeHV6jLL(20216)].ToString(), dr[StringTable.WNGeHV6jLL(20238)].ToString(), dr[StringTable.WNGeHV6jLL(24976)].ToString());
+		 sw2.WriteLine(StringTable.Get(26448), dr[StringTable.Get(26490)].ToString(), dr[StringTable.Get(20200)].ToString(), dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(24976)].ToString());
 	   }
 	   sw2.WriteLine("");
 	   sw2.Close();
@@ -697,7 +697,7 @@ namespace PmsiExport
       // is.
       if (sTable == string.Empty)
       {
-        File.Copy(sReference, sRepTravail + StringTable.WNGeHV6jLL(26506) + new FileInfo(sReference).Name, true);
+        File.Copy(sReference, sRepTravail + StringTable.Get(26506) + new FileInfo(sReference).Name, true);
       }
       else
       {
@@ -714,41 +714,41 @@ namespace PmsiExport
           System.IO.FileInfo fileinfo2 = new System.IO.FileInfo(UCD);
 	  // File.Copy without overwrite throws if the copy already exists, and that error reaches the
 	  // caller wrapped in the exception below.
-	  File.Copy(UCD, s + StringTable.WNGeHV6jLL(26506) +  fileinfo2.Name);
-	  sw = new StreamWriter(s + StringTable.WNGeHV6jLL(26512), false, Encoding.Default);
+	  File.Copy(UCD, s + StringTable.Get(26506) +  fileinfo2.Name);
+	  sw = new StreamWriter(s + StringTable.Get(26512), false, Encoding.Default);
 	  // The descriptor written next to the copy is closed before the import starts, so it can be
 	  // read.
-	  sw.WriteLine(StringTable.WNGeHV6jLL(26538) + fileinfo2.Name + StringTable.WNGeHV6jLL(26544));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(26550));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(26592));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(26634));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(26666));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(26704));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(26762));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(26822));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(26880));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(26924));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(26968));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(27012));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(27056));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(27100));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(27144));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(27190));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(27236));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(27282));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(27330));
-	  sw.WriteLine(StringTable.WNGeHV6jLL(27378));
+	  sw.WriteLine(StringTable.Get(26538) + fileinfo2.Name + StringTable.Get(26544));
+	  sw.WriteLine(StringTable.Get(26550));
+	  sw.WriteLine(StringTable.Get(26592));
+	  sw.WriteLine(StringTable.Get(26634));
+	  sw.WriteLine(StringTable.Get(26666));
+	  sw.WriteLine(StringTable.Get(26704));
+	  sw.WriteLine(StringTable.Get(26762));
+	  sw.WriteLine(StringTable.Get(26822));
+	  sw.WriteLine(StringTable.Get(26880));
+	  sw.WriteLine(StringTable.Get(26924));
+	  sw.WriteLine(StringTable.Get(26968));
+	  sw.WriteLine(StringTable.Get(27012));
+	  sw.WriteLine(StringTable.Get(27056));
+	  sw.WriteLine(StringTable.Get(27100));
+	  sw.WriteLine(StringTable.Get(27144));
+	  sw.WriteLine(StringTable.Get(27190));
+	  sw.WriteLine(StringTable.Get(27236));
+	  sw.WriteLine(StringTable.Get(27282));
+	  sw.WriteLine(StringTable.Get(27330));
+	  sw.WriteLine(StringTable.Get(27378));
 	  sw.Close();
-	  if (accBD.ImporterFichier(s + StringTable.WNGeHV6jLL(26506) + fileinfo2.Name, rep_IN, 1) == false) // 1 pour pas blinder
+	  if (accBD.ImporterFichier(s + StringTable.Get(26506) + fileinfo2.Name, rep_IN, 1) == false) // 1 pour pas blinder
 	  {
-		  throw new Exception(StringTable.WNGeHV6jLL(27426) + s + StringTable.WNGeHV6jLL(26506) + fileinfo2.Name + StringTable.WNGeHV6jLL(27540));
+		  throw new Exception(StringTable.Get(27426) + s + StringTable.Get(26506) + fileinfo2.Name + StringTable.Get(27540));
  	  }
 	}
 	catch (Exception _e)
 	{
 		// Every failure, including the import failure thrown just above, is rethrown with the
 		// original kept as the inner exception.
-		throw new Exception(StringTable.WNGeHV6jLL(27546), _e);
+		throw new Exception(StringTable.Get(27546), _e);
 	}
 	finally
 	{
@@ -788,7 +788,7 @@ namespace PmsiExport
 	}
 	catch(Exception _e)
 	{
-		throw new Exception(StringTable.WNGeHV6jLL(27640) + pIn , _e);
+		throw new Exception(StringTable.Get(27640) + pIn , _e);
 	}
 	finally
 	{

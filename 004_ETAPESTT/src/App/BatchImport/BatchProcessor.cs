@@ -79,10 +79,10 @@ namespace App.BatchImport
 			currentLine = string.Empty;
 			fileNames = new ArrayList();
 			rssLine = string.Empty;
-			culture = new CultureInfo(StringLookup.wGHBhgpbQ(68136));
-			Institution = StringLookup.wGHBhgpbQ(68150);
-			Branch = StringLookup.wGHBhgpbQ(68172);
-			Month = StringLookup.wGHBhgpbQ(68184);
+			culture = new CultureInfo(StringLookup.Get(68136));
+			Institution = StringLookup.Get(68150);
+			Branch = StringLookup.Get(68172);
+			Month = StringLookup.Get(68184);
 			InputDirectory = string.Empty;
 			InputFile = string.Empty;
 		}
@@ -148,7 +148,7 @@ namespace App.BatchImport
 				BDLib db = new BDLib(connectionString);
 				// The working table is dropped before each run and rebuilt from the freshly
 				// written temporary files.
-				db.doREQ_ACT(StringLookup.wGHBhgpbQ(68202));
+				db.doREQ_ACT(StringLookup.Get(68202));
 				db.doREQ_ACT("drop table FCT$;");
 				CreateGcrScript();
 				// fileNames is rebuilt on every run so that the index stored with each row lines
@@ -171,7 +171,7 @@ namespace App.BatchImport
 					// includes an empty file, where 0 + 0 equals 0 lines read.
 					if (ignoredCount + errorCount == readCount)
 					{
-						throw new OException(StringLookup.wGHBhgpbQ(70212) + file.Name);
+						throw new OException(StringLookup.Get(70212) + file.Name);
 					}
 					reader = new StreamReader(workDir + "##Tmp##", Encoding.Default);
 					tmpWriter = new StreamWriter(workDir + "##Tmp2##", append: false, Encoding.Default);
@@ -442,9 +442,9 @@ namespace App.BatchImport
 								{
 									// The reference dates come from the first row the database
 									// returns for the stay, not from the rows collected in memory.
-									DataSet stayData = db.doREQ_SEL_DS("select DateEntreePrevue, DateEntreeEffective from gcs where SejourNum = " + currentStay, StringLookup.wGHBhgpbQ(75958));
-									DateTime.TryParse(stayData.Tables[StringLookup.wGHBhgpbQ(75976)].Rows[0]["DateEntreePrevue"].ToString(), out stayStart);
-									DateTime.TryParse(stayData.Tables[StringLookup.wGHBhgpbQ(76010)].Rows[0]["DateEntreeEffective"].ToString(), out stayEnd);
+									DataSet stayData = db.doREQ_SEL_DS("select DateEntreePrevue, DateEntreeEffective from gcs where SejourNum = " + currentStay, StringLookup.Get(75958));
+									DateTime.TryParse(stayData.Tables[StringLookup.Get(75976)].Rows[0]["DateEntreePrevue"].ToString(), out stayStart);
+									DateTime.TryParse(stayData.Tables[StringLookup.Get(76010)].Rows[0]["DateEntreeEffective"].ToString(), out stayEnd);
 									TimeSpan stayLength = stayEnd - stayStart;
 									stayDays = (int)stayLength.TotalDays;
 									// If the hospital days summed over the group exceed the whole
@@ -551,29 +551,29 @@ namespace App.BatchImport
 					dataReader = command.ExecuteReader();
 					while (dataReader.Read())
 					{
-						monoWriter.WriteLine(StringLookup.wGHBhgpbQ(77184), new object[]
+						monoWriter.WriteLine(StringLookup.Get(77184), new object[]
 						{
-							dataReader[StringLookup.wGHBhgpbQ(77376)],
+							dataReader[StringLookup.Get(77376)],
 							Month.PadLeft(2, '0'),
 							Branch.PadLeft(4, '0'),
-							dataReader[StringLookup.wGHBhgpbQ(77392)].ToString().PadLeft(10, '0'),
-							dataReader[StringLookup.wGHBhgpbQ(77408)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77416)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77440)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77472)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77504)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77538)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77568)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77596)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77624)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77646)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77680)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77708)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77738)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77762)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77788)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77820)].ToString(),
-							dataReader[StringLookup.wGHBhgpbQ(77850)].ToString()
+							dataReader[StringLookup.Get(77392)].ToString().PadLeft(10, '0'),
+							dataReader[StringLookup.Get(77408)].ToString(),
+							dataReader[StringLookup.Get(77416)].ToString(),
+							dataReader[StringLookup.Get(77440)].ToString(),
+							dataReader[StringLookup.Get(77472)].ToString(),
+							dataReader[StringLookup.Get(77504)].ToString(),
+							dataReader[StringLookup.Get(77538)].ToString(),
+							dataReader[StringLookup.Get(77568)].ToString(),
+							dataReader[StringLookup.Get(77596)].ToString(),
+							dataReader[StringLookup.Get(77624)].ToString(),
+							dataReader[StringLookup.Get(77646)].ToString(),
+							dataReader[StringLookup.Get(77680)].ToString(),
+							dataReader[StringLookup.Get(77708)].ToString(),
+							dataReader[StringLookup.Get(77738)].ToString(),
+							dataReader[StringLookup.Get(77762)].ToString(),
+							dataReader[StringLookup.Get(77788)].ToString(),
+							dataReader[StringLookup.Get(77820)].ToString(),
+							dataReader[StringLookup.Get(77850)].ToString()
 						});
 						billedCount++;
 					}
@@ -650,33 +650,33 @@ namespace App.BatchImport
 					}
 					// Percentages use double division. A total of zero gives NaN or infinity text
 					// instead of an exception.
-					reportWriter.WriteLine("Nombre de séjour total........: " + billedCount + " / " + totalRecords + " soit " + (billedCount * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(80892)) + "% des enregistrements");
+					reportWriter.WriteLine("Nombre de séjour total........: " + billedCount + " / " + totalRecords + " soit " + (billedCount * 100d / totalRecords).ToString(StringLookup.Get(80892)) + "% des enregistrements");
 					// The remaining count subtracts the rows with AFacturer = 0 in the GCR table.
 					reportWriter.WriteLine("Nombre de séjours restant....: " + (billedCount - remainingCount) + " car les autres répondent aux critères d'éligibilité à une nouvelle séquence.");
 					reportWriter.WriteLine();
-					reportWriter.WriteLine("Nombre d'enregistrements avec nouvelle séquence : " + (totalRecords - billedCount) + " soit " + ((totalRecords - billedCount) * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(81188)) + "% des enregistrements Agraf");
+					reportWriter.WriteLine("Nombre d'enregistrements avec nouvelle séquence : " + (totalRecords - billedCount) + " soit " + ((totalRecords - billedCount) * 100d / totalRecords).ToString(StringLookup.Get(81188)) + "% des enregistrements Agraf");
 					reportWriter.WriteLine("");
 					reportWriter.WriteLine("");
 					reportWriter.WriteLine("Recenssement des séjours retraitables");
 					if (monoCount > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", monoCount.ToString(), 20.ToString(), (monoCount * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(81604)));
+						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", monoCount.ToString(), 20.ToString(), (monoCount * 100d / totalRecords).ToString(StringLookup.Get(81604)));
 					}
 					if (multiCount > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", multiCount.ToString(), ExpectedFieldCount.ToString(), (multiCount * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(81714)));
+						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", multiCount.ToString(), ExpectedFieldCount.ToString(), (multiCount * 100d / totalRecords).ToString(StringLookup.Get(81714)));
 					}
 					if (hsOut > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", hsOut.ToString(), 22.ToString(), (hsOut * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(81824)));
+						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", hsOut.ToString(), 22.ToString(), (hsOut * 100d / totalRecords).ToString(StringLookup.Get(81824)));
 					}
 					if (hcOut > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", hcOut.ToString(), 23.ToString(), (hcOut * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(81934)));
+						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", hcOut.ToString(), 23.ToString(), (hcOut * 100d / totalRecords).ToString(StringLookup.Get(81934)));
 					}
 					if (amOut > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", amOut.ToString(), 24.ToString(), (amOut * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(82044)));
+						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", amOut.ToString(), 24.ToString(), (amOut * 100d / totalRecords).ToString(StringLookup.Get(82044)));
 					}
 					if (monoCount == 0 && multiCount == 0 && hsOut == 0 && hcOut == 0 && amOut == 0)
 					{
@@ -686,35 +686,35 @@ namespace App.BatchImport
 					reportWriter.WriteLine("Recensement des non séjours");
 					if (nnOut > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} ({1, 2}) Ambulatoire soit {2}% des sous-séjours.", nnOut.ToString(), 1.ToString(), (nnOut * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(82408)));
+						reportWriter.WriteLine("  {0, 4} ({1, 2}) Ambulatoire soit {2}% des sous-séjours.", nnOut.ToString(), 1.ToString(), (nnOut * 100d / totalRecords).ToString(StringLookup.Get(82408)));
 					}
 					if (nn1Out > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} ({1, 2}) Hospit. courte durée soit {2}% des sous-séjours.", nn1Out.ToString(), 2.ToString(), (nn1Out * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(82518)));
+						reportWriter.WriteLine("  {0, 4} ({1, 2}) Hospit. courte durée soit {2}% des sous-séjours.", nn1Out.ToString(), 2.ToString(), (nn1Out * 100d / totalRecords).ToString(StringLookup.Get(82518)));
 					}
 					if (nn2Out > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} ({1, 2}) Hospit. partielle soit {2}% des sous-séjours.", nn2Out.ToString(), 3.ToString(), (nn2Out * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(82628)));
+						reportWriter.WriteLine("  {0, 4} ({1, 2}) Hospit. partielle soit {2}% des sous-séjours.", nn2Out.ToString(), 3.ToString(), (nn2Out * 100d / totalRecords).ToString(StringLookup.Get(82628)));
 					}
 					if (nn3Out > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} ({1, 2}) Soins continus soit {2}% des sous-séjours.", nn3Out.ToString(), 4.ToString(), (nn3Out * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(82738)));
+						reportWriter.WriteLine("  {0, 4} ({1, 2}) Soins continus soit {2}% des sous-séjours.", nn3Out.ToString(), 4.ToString(), (nn3Out * 100d / totalRecords).ToString(StringLookup.Get(82738)));
 					}
 					if (cmd28Out > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} ({1, 2}) CMD 28 soit {2}% des sous-séjours.", cmd28Out.ToString(), 5.ToString(), (cmd28Out * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(82848)));
+						reportWriter.WriteLine("  {0, 4} ({1, 2}) CMD 28 soit {2}% des sous-séjours.", cmd28Out.ToString(), 5.ToString(), (cmd28Out * 100d / totalRecords).ToString(StringLookup.Get(82848)));
 					}
 					if (rdsOut > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} ({1, 2}) RDS soit {2}% des sous-séjours.", rdsOut.ToString(), 6.ToString(), (rdsOut * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(82958)));
+						reportWriter.WriteLine("  {0, 4} ({1, 2}) RDS soit {2}% des sous-séjours.", rdsOut.ToString(), 6.ToString(), (rdsOut * 100d / totalRecords).ToString(StringLookup.Get(82958)));
 					}
 					if (cd3Out > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} ({1, 2}) CD3 soit {2}% des sous-séjours.", cd3Out.ToString(), 7.ToString(), (cd3Out * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(83068)));
+						reportWriter.WriteLine("  {0, 4} ({1, 2}) CD3 soit {2}% des sous-séjours.", cd3Out.ToString(), 7.ToString(), (cd3Out * 100d / totalRecords).ToString(StringLookup.Get(83068)));
 					}
 					if (ghmOut > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} ({1, 2}) GHM soit {2}% des sous-séjours.", ghmOut.ToString(), 8.ToString(), (ghmOut * 100d / totalRecords).ToString(StringLookup.wGHBhgpbQ(83214)));
+						reportWriter.WriteLine("  {0, 4} ({1, 2}) GHM soit {2}% des sous-séjours.", ghmOut.ToString(), 8.ToString(), (ghmOut * 100d / totalRecords).ToString(StringLookup.Get(83214)));
 					}
 					if (nnOut == 0 && nn1Out == 0 && nn2Out == 0 && nn3Out == 0 && cmd28Out == 0 && rdsOut == 0 && cd3Out == 0 && ghmOut == 0)
 					{
@@ -733,7 +733,7 @@ namespace App.BatchImport
 				}
 				multiWriter = new StreamWriter(workDir + "Details_Multi.txt", append: false, Encoding.Default);
 				multiWriter.WriteLine("Détail séquences");
-				query = StringLookup.wGHBhgpbQ(83406);
+				query = StringLookup.Get(83406);
 				try
 				{
 					connection = new OleDbConnection(connectionString);
@@ -750,43 +750,43 @@ namespace App.BatchImport
 						{
 							string code = string.Empty;
 							string columnName = dataReader.GetName(column);
-							if (columnName == StringLookup.wGHBhgpbQ(84196))
+							if (columnName == StringLookup.Get(84196))
 							{
 								code = 1.ToString();
 							}
-							else if (columnName == StringLookup.wGHBhgpbQ(84224))
+							else if (columnName == StringLookup.Get(84224))
 							{
 								code = 2.ToString();
 							}
-							else if (columnName == StringLookup.wGHBhgpbQ(84258))
+							else if (columnName == StringLookup.Get(84258))
 							{
 								code = 3.ToString();
 							}
-							else if (columnName == StringLookup.wGHBhgpbQ(84302))
+							else if (columnName == StringLookup.Get(84302))
 							{
 								code = 4.ToString();
 							}
-							else if (columnName == StringLookup.wGHBhgpbQ(84346))
+							else if (columnName == StringLookup.Get(84346))
 							{
 								code = 5.ToString();
 							}
-							else if (columnName == StringLookup.wGHBhgpbQ(84390))
+							else if (columnName == StringLookup.Get(84390))
 							{
 								code = 6.ToString();
 							}
-							else if (columnName == StringLookup.wGHBhgpbQ(84442))
+							else if (columnName == StringLookup.Get(84442))
 							{
 								code = 7.ToString();
 							}
-							else if (columnName == StringLookup.wGHBhgpbQ(84494))
+							else if (columnName == StringLookup.Get(84494))
 							{
 								code = 8.ToString();
 							}
-							else if (columnName == StringLookup.wGHBhgpbQ(84532))
+							else if (columnName == StringLookup.Get(84532))
 							{
 								code = 20.ToString();
 							}
-							else if (columnName == StringLookup.wGHBhgpbQ(84578))
+							else if (columnName == StringLookup.Get(84578))
 							{
 								code = ExpectedFieldCount.ToString();
 							}
@@ -819,7 +819,7 @@ namespace App.BatchImport
 						sequence = Convert.ToInt32(dataReader["Nbocc"]) + ";" + sequence;
 						// The stored file index is 1-based, so 1 is subtracted to read fileNames.
 						// An index outside the files of this run would throw.
-						sequence = fileNames[Convert.ToInt32(dataReader[StringLookup.wGHBhgpbQ(84846)]) - 1].ToString() + StringLookup.wGHBhgpbQ(84868) + sequence;
+						sequence = fileNames[Convert.ToInt32(dataReader[StringLookup.Get(84846)]) - 1].ToString() + StringLookup.Get(84868) + sequence;
 						multiWriter.WriteLine(sequence);
 					}
 				}
@@ -879,7 +879,7 @@ namespace App.BatchImport
 				}
 				if (ignoredCount + errorCount == readCount)
 				{
-					throw new OException(StringLookup.wGHBhgpbQ(85762) + InputFile);
+					throw new OException(StringLookup.Get(85762) + InputFile);
 				}
 				reader = new StreamReader(workDir + "##Tmp##", Encoding.Default);
 				tmpWriter = new StreamWriter(workDir + "##Tmp2##", append: false, Encoding.Default);
@@ -977,11 +977,11 @@ namespace App.BatchImport
 				// mode and destination columns are recoded through the fixed tables, and values
 				// not listed there become '' or '0'.
 				db.doREQ_ACT("UPDATE RSSEXPERTS SET\r\n\r\n  CD2_temp = CASE WHEN LEN(TRIM(CD2_temp)) < 3 THEN LEFT(TRIM(CD2_temp) + '000', 3) ELSE LEFT(TRIM(CD2_temp), 3) END,\r\n\r\n  CD4_temp = CASE WHEN LEN(TRIM(CD4_temp)) < 3 THEN LEFT(TRIM(CD4_temp) + '000', 3) ELSE LEFT(TRIM(CD4_temp), 3) END,\r\n\r\n  CD2 = IIF(cGenre = (SELECT [No Sexe] FROM [Correspondances CMS/AGRAF]\r\n                        WHERE [Type d'éléments] = 'BALM'\r\n                          AND [Elements1] = 'PSEUDO_SEX_CODE_FEMALE'),\r\n            IIF(LEFT(CD2_temp, 1) = 'Z' OR LEFT(CD2_temp, 1) = 'z',\r\n                RIGHT(CD2_temp, 2),\r\n                CD2_temp),\r\n            CD2_temp),\r\n  CD3 = IIF(cActiventree = ?TRUE? OR (NOT (cActiventree <> '' AND cActiventree IS NOT NULL)), '01', '0'),\r\n  cAgeMere = CASE WHEN fResponsable IS NULL THEN NULL WHEN fResponsable = 1 THEN cAge2 ELSE cAge END,\r\n  cHasarencephalie = nHasarencephalie,\r\n  cLaticAutor = cLaticAutor,\r\n  entree_AGE = CASE\r\n      WHEN entree_AGE IS NULL THEN ''\r\n      WHEN entree_AGE > 9999 THEN '9999'\r\n      WHEN entree_AGE > 30 THEN RIGHT(ENTREE_AGE, 2)\r\n      WHEN entree_AGE > 9 THEN LPAD(ENTREE_AGE, 2, '0')\r\n      ELSE LPAD(entree_AGE, 4, '0') END,\r\n\r\n  cModesort = CASE cmodesort\r\n    WHEN '0' THEN '6'\r\n    WHEN '1' THEN '6'\r\n    WHEN '2' THEN '4'\r\n    WHEN '3' THEN '4'\r\n    WHEN '4' THEN '4'\r\n    WHEN '5' THEN '5'\r\n    WHEN '6' THEN '4'\r\n    WHEN '7' THEN '6'\r\n    WHEN '8' THEN '6'\r\n    WHEN '9' THEN '9' ELSE '' END,\r\n\r\n  cModeentree = CASE\r\n    WHEN cmodeentree IS NULL THEN ''\r\n    WHEN cmodeentree = '0' THEN '6'\r\n    WHEN cmodeentree = '1' THEN '6'\r\n    WHEN cmodeentree = '2' THEN '2'\r\n    WHEN cmodeentree = '3' THEN '1'\r\n    WHEN cmodeentree = '4' THEN 'C'\r\n    WHEN cmodeentree = '6' THEN 'G'\r\n    WHEN cmodeentree = '7' THEN 'S'\r\n    WHEN cmodeentree = '8' THEN '7'\r\n    WHEN cmodeentree = '9' THEN '9' ELSE '' END,\r\n\r\n  cmodeorigine = CASE\r\n    WHEN cmodeorigine IS NULL THEN ''\r\n    WHEN cmodeorigine = '0' THEN '8'\r\n    WHEN cmodeorigine = '2' THEN '1' ELSE '8' END,\r\n\r\n  cmodedest = CASE cmodedest\r\n    WHEN '0' THEN '0'\r\n    WHEN '1' THEN '2'\r\n    WHEN '2' THEN '6'\r\n    WHEN '3' THEN '3'\r\n    WHEN '4' THEN '4'\r\n    WHEN '5' THEN '5'\r\n    WHEN '6' THEN '5'\r\n    WHEN '7' THEN '6'\r\n    WHEN '8' THEN '6'\r\n    WHEN '9' THEN '9' ELSE '0' END,\r\n\r\n  CODE = certf + cpostal + '/'");
-				db.doREQ_ACT(StringLookup.wGHBhgpbQ(87554));
-				db.doREQ_ACT(StringLookup.wGHBhgpbQ(88046));
-				db.doREQ_ACT(StringLookup.wGHBhgpbQ(88678));
+				db.doREQ_ACT(StringLookup.Get(87554));
+				db.doREQ_ACT(StringLookup.Get(88046));
+				db.doREQ_ACT(StringLookup.Get(88678));
 				exportWriter = new StreamWriter(workDir + "Details_Testxpert.txt", append: false, Encoding.Default);
-				string query = StringLookup.wGHBhgpbQ(89262);
+				string query = StringLookup.Get(89262);
 				OleDbCommand command = null;
 				OleDbDataReader dataReader = null;
 				OleDbConnection connection = null;
@@ -996,13 +996,13 @@ namespace App.BatchImport
 					dataReader = command.ExecuteReader();
 					while (dataReader.Read())
 					{
-						exportWriter.WriteLine(StringLookup.wGHBhgpbQ(89630), new object[]
+						exportWriter.WriteLine(StringLookup.Get(89630), new object[]
 						{
 							Institution,
 							Month.PadLeft(2, '0'),
 							Branch.PadLeft(4, '0'),
 							dataReader["L"].ToString().PadLeft(10, '0'),
-							dataReader[StringLookup.wGHBhgpbQ(89688)].ToString()
+							dataReader[StringLookup.Get(89688)].ToString()
 						});
 						exportedCount++;
 					}
@@ -1030,7 +1030,7 @@ namespace App.BatchImport
 				reportWriter.WriteLine("   Nom du fichier par défaut Testxpert_export.acs contenant tous les séjours selon la noation de RomsAcsFormat, fichier exploitable dans Testxpert.");
 				reportWriter.WriteLine("   Une copie du fichier par defaut nommée Testxpert_progiciel pour la conservation des informations du progiciel.");
 				reportWriter.WriteLine();
-				query = StringLookup.wGHBhgpbQ(90296);
+				query = StringLookup.Get(90296);
 				try
 				{
 					connection = new OleDbConnection(connectionString);
@@ -1062,10 +1062,10 @@ namespace App.BatchImport
 					{
 						inconsistentCount = (int)countResult;
 					}
-					reportWriter.WriteLine("Nombre de séjour total........: " + exportedCount + " / " + rssTotal + " soit " + (exportedCount * 100d / rssTotal).ToString(StringLookup.wGHBhgpbQ(91486)) + "% des enregistrements");
+					reportWriter.WriteLine("Nombre de séjour total........: " + exportedCount + " / " + rssTotal + " soit " + (exportedCount * 100d / rssTotal).ToString(StringLookup.Get(91486)) + "% des enregistrements");
 					reportWriter.WriteLine("Nombre de séjours restant....: " + (exportedCount - inconsistentCount) + " car les autres ont une incohérence");
 					reportWriter.WriteLine();
-					reportWriter.WriteLine("Nombre de séjours avec incohérence : " + (rssTotal - exportedCount) + " soit " + ((rssTotal - exportedCount) * 100d / rssTotal).ToString(StringLookup.wGHBhgpbQ(91806)) + "% des enregistrements RSS");
+					reportWriter.WriteLine("Nombre de séjours avec incohérence : " + (rssTotal - exportedCount) + " soit " + ((rssTotal - exportedCount) * 100d / rssTotal).ToString(StringLookup.Get(91806)) + "% des enregistrements RSS");
 					reportWriter.WriteLine();
 					reportWriter.WriteLine();
 					reportWriter.WriteLine("Recenssement des séjours par population");
@@ -1074,23 +1074,23 @@ namespace App.BatchImport
 					reportWriter.WriteLine("Recensement par catégorie de séjours");
 					if (category1 > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} soit {2}% des séjours en catégorie {1}.", category1.ToString(), 41.ToString(), (category1 * 100d / rssTotal).ToString(StringLookup.wGHBhgpbQ(92524)));
+						reportWriter.WriteLine("  {0, 4} soit {2}% des séjours en catégorie {1}.", category1.ToString(), 41.ToString(), (category1 * 100d / rssTotal).ToString(StringLookup.Get(92524)));
 					}
 					if (category2 > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} soit {2}% des séjours en catégorie {1}.", category2.ToString(), 42.ToString(), (category2 * 100d / rssTotal).ToString(StringLookup.wGHBhgpbQ(92634)));
+						reportWriter.WriteLine("  {0, 4} soit {2}% des séjours en catégorie {1}.", category2.ToString(), 42.ToString(), (category2 * 100d / rssTotal).ToString(StringLookup.Get(92634)));
 					}
 					if (category3 > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} soit {2}% des séjours en catégorie {1}.", category3.ToString(), 43.ToString(), (category3 * 100d / rssTotal).ToString(StringLookup.wGHBhgpbQ(92744)));
+						reportWriter.WriteLine("  {0, 4} soit {2}% des séjours en catégorie {1}.", category3.ToString(), 43.ToString(), (category3 * 100d / rssTotal).ToString(StringLookup.Get(92744)));
 					}
 					if (category4 > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} soit {2}% des séjours en catégorie {1}.", category4.ToString(), 44.ToString(), (category4 * 100d / rssTotal).ToString(StringLookup.wGHBhgpbQ(92854)));
+						reportWriter.WriteLine("  {0, 4} soit {2}% des séjours en catégorie {1}.", category4.ToString(), 44.ToString(), (category4 * 100d / rssTotal).ToString(StringLookup.Get(92854)));
 					}
 					if (category5 > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} soit {2}% des séjours en catégorie {1}.", category5.ToString(), 45.ToString(), (category5 * 100d / rssTotal).ToString(StringLookup.wGHBhgpbQ(92964)));
+						reportWriter.WriteLine("  {0, 4} soit {2}% des séjours en catégorie {1}.", category5.ToString(), 45.ToString(), (category5 * 100d / rssTotal).ToString(StringLookup.Get(92964)));
 					}
 					if (category1 == 0 && category2 == 0 && category3 == 0 && category4 == 0 && category5 == 0)
 					{
@@ -1216,22 +1216,22 @@ namespace App.BatchImport
 				writer.WriteLine("    [cNbParJourHospiMut]   Text(20), ");
 				writer.WriteLine("    [liReference]          Text(50), ");
 				writer.WriteLine("    [CodeCat]              Long ");
-				writer.WriteLine(StringLookup.wGHBhgpbQ(94810));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(94872));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(94928));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(94988));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(95042));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(95098));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(95160));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(95220));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(95268));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(95326));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(95390));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(95464));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(95518));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(95592));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(95668));
-				writer.WriteLine(StringLookup.wGHBhgpbQ(95746));
+				writer.WriteLine(StringLookup.Get(94810));
+				writer.WriteLine(StringLookup.Get(94872));
+				writer.WriteLine(StringLookup.Get(94928));
+				writer.WriteLine(StringLookup.Get(94988));
+				writer.WriteLine(StringLookup.Get(95042));
+				writer.WriteLine(StringLookup.Get(95098));
+				writer.WriteLine(StringLookup.Get(95160));
+				writer.WriteLine(StringLookup.Get(95220));
+				writer.WriteLine(StringLookup.Get(95268));
+				writer.WriteLine(StringLookup.Get(95326));
+				writer.WriteLine(StringLookup.Get(95390));
+				writer.WriteLine(StringLookup.Get(95464));
+				writer.WriteLine(StringLookup.Get(95518));
+				writer.WriteLine(StringLookup.Get(95592));
+				writer.WriteLine(StringLookup.Get(95668));
+				writer.WriteLine(StringLookup.Get(95746));
 				writer.WriteLine("  );");
 				writer.Close();
 			}
@@ -1374,36 +1374,36 @@ namespace App.BatchImport
 						// empty stays true only when the query returns no rows at all.
 						empty = false;
 						codes = string.Empty;
-						count20 = (dataReader.IsDBNull(2) ? 0 : Convert.ToInt32(dataReader[StringLookup.wGHBhgpbQ(97484)]));
+						count20 = (dataReader.IsDBNull(2) ? 0 : Convert.ToInt32(dataReader[StringLookup.Get(97484)]));
 						for (int i = 0; i < count20; i++)
 						{
-							codes = codes + StringLookup.wGHBhgpbQ(97498) + 20.ToString();
+							codes = codes + StringLookup.Get(97498) + 20.ToString();
 						}
-						count21 = (dataReader.IsDBNull(3) ? 0 : Convert.ToInt32(dataReader[StringLookup.wGHBhgpbQ(97504)]));
+						count21 = (dataReader.IsDBNull(3) ? 0 : Convert.ToInt32(dataReader[StringLookup.Get(97504)]));
 						for (int i = 0; i < count21; i++)
 						{
-							codes = codes + StringLookup.wGHBhgpbQ(97520) + ExpectedFieldCount.ToString();
+							codes = codes + StringLookup.Get(97520) + ExpectedFieldCount.ToString();
 						}
-						count22 = (dataReader.IsDBNull(4) ? 0 : Convert.ToInt32(dataReader[StringLookup.wGHBhgpbQ(97526)]));
+						count22 = (dataReader.IsDBNull(4) ? 0 : Convert.ToInt32(dataReader[StringLookup.Get(97526)]));
 						for (int i = 0; i < count22; i++)
 						{
-							codes = codes + StringLookup.wGHBhgpbQ(97550) + 22.ToString();
+							codes = codes + StringLookup.Get(97550) + 22.ToString();
 						}
-						count23 = (dataReader.IsDBNull(5) ? 0 : Convert.ToInt32(dataReader[StringLookup.wGHBhgpbQ(97556)]));
+						count23 = (dataReader.IsDBNull(5) ? 0 : Convert.ToInt32(dataReader[StringLookup.Get(97556)]));
 						for (int i = 0; i < count23; i++)
 						{
-							codes = codes + StringLookup.wGHBhgpbQ(97572) + 23.ToString();
+							codes = codes + StringLookup.Get(97572) + 23.ToString();
 						}
-						count24 = (dataReader.IsDBNull(6) ? 0 : Convert.ToInt32(dataReader[StringLookup.wGHBhgpbQ(97578)]));
+						count24 = (dataReader.IsDBNull(6) ? 0 : Convert.ToInt32(dataReader[StringLookup.Get(97578)]));
 						for (int i = 0; i < count24; i++)
 						{
-							codes = codes + StringLookup.wGHBhgpbQ(97602) + 24.ToString();
+							codes = codes + StringLookup.Get(97602) + 24.ToString();
 						}
 						total = count20 + count21 + count22 + count23 + count24;
 						// The total is placed before the repeated codes. With counts 2 and 1 for
 						// codes 20 and 21, the total is 3.
 						codes = total.ToString() + codes;
-						writer.WriteLine(StringLookup.wGHBhgpbQ(97608), new object[]
+						writer.WriteLine(StringLookup.Get(97608), new object[]
 						{
 							dataReader["Etablissement"],
 							Month.PadLeft(2, '0'),
