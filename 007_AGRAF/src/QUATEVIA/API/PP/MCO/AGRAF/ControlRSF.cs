@@ -58,18 +58,17 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			StreamReader srRSF = new StreamReader(this.FileToControl,Encoding.Default);
 			// rsf.tmp holds only the 59-character header line at this stage. ReconstituerRSF later
 			// appends every checked record to it, and that combined file is what gets sorted.
-			StreamWriter swRSFc = new StreamWriter(this.TemporyDir + @"\rsf.tmp",false,Encoding.Default);
+			StreamWriter swRSF = new StreamWriter(this.TemporyDir + @"\rsf.tmp",false,Encoding.Default);
 			StreamWriter swRSFa = new StreamWriter(this.TemporyDir + @"\rsfa.tmp",false,Encoding.Default);
 			StreamWriter swRSFb = new StreamWriter(this.TemporyDir + @"\rsfb.tmp",false,Encoding.Default);
 			// The type files are named rsf plus the lowercase letter (C records go to rsfc.tmp).
-			// ControlerRSF_X and RecupRSF_X build the same names from the type, so go by the file
-			// names, not the variable names.
-			StreamWriter swRSFh = new StreamWriter(this.TemporyDir + @"\rsfc.tmp",false,Encoding.Default);
-			StreamWriter swRSFi = new StreamWriter(this.TemporyDir + @"\rsfh.tmp",false,Encoding.Default);
-			StreamWriter swRSFm = new StreamWriter(this.TemporyDir + @"\rsfi.tmp",false,Encoding.Default);
-			StreamWriter swRSFp = new StreamWriter(this.TemporyDir + @"\rsfm.tmp",false,Encoding.Default);
-			StreamWriter swRSFl = new StreamWriter(this.TemporyDir + @"\rsfp.tmp",false,Encoding.Default);
-			StreamWriter swRSFL = new StreamWriter(this.TemporyDir + @"\rsfl.tmp",false,Encoding.Default);
+			// ControlerRSF_X and RecupRSF_X build the same names from the type.
+			StreamWriter swRSFc = new StreamWriter(this.TemporyDir + @"\rsfc.tmp",false,Encoding.Default);
+			StreamWriter swRSFh = new StreamWriter(this.TemporyDir + @"\rsfh.tmp",false,Encoding.Default);
+			StreamWriter swRSFi = new StreamWriter(this.TemporyDir + @"\rsfi.tmp",false,Encoding.Default);
+			StreamWriter swRSFm = new StreamWriter(this.TemporyDir + @"\rsfm.tmp",false,Encoding.Default);
+			StreamWriter swRSFp = new StreamWriter(this.TemporyDir + @"\rsfp.tmp",false,Encoding.Default);
+			StreamWriter swRSFl = new StreamWriter(this.TemporyDir + @"\rsfl.tmp",false,Encoding.Default);
 			StreamWriter swRSFInc = new StreamWriter(this.OutputDir + @"\rsfinconnu.log.txt",false,Encoding.Default);
 
 			try
@@ -86,7 +85,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 						// Each record gets its 1-based line number, left-padded with zeros to 10
 						// digits (line 7 becomes "0000000007"). The sort key and the Substring(10)
 						// in CreerRSFFinal both depend on this exact width.
-						swRSFc.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
+						swRSF.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
 						continue;
 					}
 					#region "Contrôle enregistrement suivant le 1er caractère"
@@ -100,22 +99,22 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 							swRSFb.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
 							break;
 						case "C":
-							swRSFh.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
+							swRSFc.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
 							break;
 						case "H":
-							swRSFi.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
+							swRSFh.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
 							break;
 						case "I":
-							swRSFm.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
+							swRSFi.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
 							break;
 						case "M":
-							swRSFp.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
+							swRSFm.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
 							break;
 						case "P":
-							swRSFl.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
+							swRSFp.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
 							break;
 						case "L":
-							swRSFL.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
+							swRSFl.WriteLine("{0}{1}",Convert.ToString(CpLigne).PadLeft(10,'0'),Ligne);
 							break;
 						default:
 							// Unknown record types are logged with their line number and are never
@@ -133,15 +132,15 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			finally
 			{
 				swRSFInc.Close();
-				swRSFL.Close();
 				swRSFl.Close();
 				swRSFp.Close();
 				swRSFm.Close();
 				swRSFi.Close();
 				swRSFh.Close();
+				swRSFc.Close();
 				swRSFb.Close();
 				swRSFa.Close();
-				swRSFc.Close();
+				swRSF.Close();
 				srRSF.Close();
 			}
 		}
