@@ -295,8 +295,8 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
         private void InitRef(String Ref, out String ChRef)
         {
             StreamReader refFic = new StreamReader(Ref, System.Text.Encoding.Default);
-            // The whole file, line breaks included, becomes one string, so IsValDansRef can match
-            // text that spans two lines.
+            // The whole file, line breaks included, becomes one string. Like the ArrayList
+            // overload, this one is not called by the constructor.
             ChRef = refFic.ReadToEnd();
             refFic.Close();
         }
