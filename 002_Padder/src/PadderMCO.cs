@@ -171,25 +171,25 @@ namespace Padder
             try
             {
                 _SWFichier = new StreamWriter(sFichierIn, false, Encoding.Default);
-                int strFormat = 216;
+                int iLongueurAttendue = 216;
                 string sLigne;
                 string strLigneTransposee = string.Empty;
                 
 
                 if (Annee == "2013")
                 {
-                    strFormat = 216;
+                    iLongueurAttendue = 216;
                 }
                 else
                 {
-                    strFormat = 214;
+                    iLongueurAttendue = 214;
                 }
 
                 //boucle de lecture des lignes du DA
                 while ((sLigne = _SRFichier.ReadLine()) != null)
                 {
                     //on vérifie que la ligne à la longueur attendue
-                    if (sLigne.Length != strFormat)
+                    if (sLigne.Length != iLongueurAttendue)
                     {
                         //on pad la ligne uniquement si le numero de dossier a 9 caractères au lieu de 8
                         TransposeANO(sLigne, out strLigneTransposee);
