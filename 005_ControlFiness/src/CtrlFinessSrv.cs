@@ -359,7 +359,6 @@ namespace ControlFiness
             try
             {
                 string l = string.Empty;
-                CtrlFiness R;
                 RijndaelSimple aes = new RijndaelSimple();
                 using (sr = new StreamReader(nomCheminRefFiness, System.Text.Encoding.Default))
                 {
@@ -436,8 +435,7 @@ namespace ControlFiness
                             // Each row must hold at least eleven fields, indexes 0 to 10. A
                             // shorter row makes this indexing throw, and the catch below wraps
                             // that error like any other. The whole load then aborts.
-                            R = new CtrlFiness(o[0], o[1], o[2], o[3], o[4], o[5], o[6], o[7], o[8], o[9], o[10]);
-                            this.m_LstFinessReferentiel.Add(R);
+                            this.m_LstFinessReferentiel.Add(new CtrlFiness(o[0], o[1], o[2], o[3], o[4], o[5], o[6], o[7], o[8], o[9], o[10]));
                         }
                     }
                 }
