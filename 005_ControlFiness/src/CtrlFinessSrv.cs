@@ -8,7 +8,7 @@ using Quatevia.Cryptographie;
 
 namespace ControlFiness
 {
-    /// Klasse du contrôleur du FINESS PMSI (description supplémentaire dans le module correspondant CtrlFinessSrv.cs)
+    /// Classe du contrôleur du FINESS PMSI (description supplémentaire dans le module correspondant CtrlFinessSrv.cs)
     /// <summary>
     /// Contrôleur du FINESS PMSI
     /// </summary>
