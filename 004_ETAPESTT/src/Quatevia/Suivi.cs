@@ -65,7 +65,7 @@ namespace Quatevia
             // Value must stay within 0..Maximum, otherwise ProgressBar throws
             // ArgumentOutOfRangeException. This assignment sits outside the try, so that exception
             // reaches the caller.
-            _progressBarMainForm.Value = Convert.ToInt32(noEtape);
+            _progressBarMainForm.Value = noEtape;
             _labelMainForm.Text = titre;
             System.Windows.Forms.Application.DoEvents();
 
@@ -87,7 +87,7 @@ namespace Quatevia
                 // The baseline is reset only after the elapsed time is computed, so each line
                 // reports the time spent since the step before it.
                 Moteur.EntierTempsCalcule = Environment.TickCount / 1000;
-                ligne = "Etape : " + Convert.ToInt32(noEtape) + " - " + titre + " /heureDebut: " + DateHeureDebut.ToLongTimeString() + " /Temps calcul depuis demarrage :" + tempsDebut;
+                ligne = "Etape : " + noEtape + " - " + titre + " /heureDebut: " + DateHeureDebut.ToLongTimeString() + " /Temps calcul depuis demarrage :" + tempsDebut;
                 sw.WriteLine(ligne);
             }
             catch (Exception ex)
@@ -113,7 +113,7 @@ namespace Quatevia
                 // This writes the step to the trace file only, without touching the progress bar,
                 // label or timing baseline.
                 sw = new StreamWriter(_fichierSuivi, true, Encoding.Default);
-                string ligne = "Etape : " + Convert.ToInt32(noEtape) + " - " + titre;
+                string ligne = "Etape : " + noEtape + " - " + titre;
                 sw.WriteLine(ligne);
             }
             catch (Exception ex)
