@@ -29,7 +29,7 @@ namespace Quatevia.Pmsi.Agraf
         static bool _exportPossible;
         static string _ficRssIface;
         static string _signAppli;
-        static string _signReporting;
+        static string _signCNAM;
         static string _signDatim;
         static bool   _OKpourLancement;
 
@@ -167,8 +167,8 @@ namespace Quatevia.Pmsi.Agraf
         }
         public static string SignatureCNAM
         {
-            get { return _signReporting; }
-            set { _signReporting = value; }
+            get { return _signCNAM; }
+            set { _signCNAM = value; }
         }
         public static string SignatureDatim
         {
