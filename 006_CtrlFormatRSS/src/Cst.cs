@@ -2,8 +2,8 @@ namespace CtrlFormatRSS
 {
     /// <summary>
     /// Zero-based character offsets and widths of fixed-width fields in one summary line; every
-    /// Substring, Remove and Insert in the control routine uses these same numbers written as
-    /// literals.
+    /// Substring, Remove and Insert in the control routine takes its offset and width from
+    /// here.
     /// </summary>
     class Cst
     {

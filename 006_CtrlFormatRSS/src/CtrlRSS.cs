@@ -88,7 +88,7 @@ namespace CtrlFormatRSS
 
                 // The first line opens the first group; a file with fewer than 47 characters on
                 // it, or an empty file (null line), ends in the outer catch.
-                wnoRSS = _noRssPrecedent = _uneLigneRSS.Substring(/*Cst.Positions.Rss.noRss*/ 27, /*Cst.Tailles.Rss.noRSS*/ 20);
+                wnoRSS = _noRssPrecedent = _uneLigneRSS.Substring(Cst.Positions.Rss.noRss, Cst.Tailles.Rss.noRSS);
                 _derniereLigneLue = _uneLigneRSS;
                 _mesRSS.Add(_uneLigneRSS);
                 
@@ -96,7 +96,7 @@ namespace CtrlFormatRSS
                 {
                     iNbLues++;
 
-                    wnoRSS = _uneLigneRSS.Substring(/*Cst.Positions.Rss.noRss*/ 27, /*Cst.Tailles.Rss.noRSS*/ 20);
+                    wnoRSS = _uneLigneRSS.Substring(Cst.Positions.Rss.noRss, Cst.Tailles.Rss.noRSS);
 
                     // A change of summary number closes the previous group; its last line is still
                     // in _derniereLigneLue, while _uneLigneRSS already holds the first line of the
@@ -106,7 +106,7 @@ namespace CtrlFormatRSS
                         // The exit date is taken from the last line of the group only; the line
                         // must be at least 110 characters long or Substring throws into the outer
                         // catch.
-                        wdate = _derniereLigneLue.Substring(/*Cst.Positions.Rss.dateSortieUM*/ 102, /*Cst.Tailles.Rss.dateSortieUM*/ 8).Trim();
+                        wdate = _derniereLigneLue.Substring(Cst.Positions.Rss.dateSortieUM, Cst.Tailles.Rss.dateSortieUM).Trim();
                         
                         // Both branches of this condition pass "117", because the version width
                         // constant is 3.
@@ -160,7 +160,7 @@ namespace CtrlFormatRSS
                 // Set before the last group is processed so TraiteRSS adjusts its line numbers for
                 // it.
                 fin = true;
-                wdate = _derniereLigneLue.Substring(/*Cst.Positions.Rss.dateSortieUM*/ 102, /*Cst.Tailles.Rss.dateSortieUM*/ 8).Trim();
+                wdate = _derniereLigneLue.Substring(Cst.Positions.Rss.dateSortieUM, Cst.Tailles.Rss.dateSortieUM).Trim();
                 if (wdate == String.Empty)
                 {
                     TraiteRSS(_mesRSS, out _mesRSSTraites, Cst.Tailles.Rss.noVersionFormatRss == 3 ? "117" : "128");
@@ -250,7 +250,7 @@ namespace CtrlFormatRSS
             _mesRSS.Clear();
             _mesRSS.Add(_uneLigneRSS);
             _mesRSSTraites.Clear();
-            _noRssPrecedent   = _uneLigneRSS.Substring(/*Cst.Positions.Rss.noRss*/ 27, /*Cst.Tailles.Rss.noRSS*/ 20);
+            _noRssPrecedent   = _uneLigneRSS.Substring(Cst.Positions.Rss.noRss, Cst.Tailles.Rss.noRSS);
             _derniereLigneLue = _uneLigneRSS;
         }
 
@@ -283,7 +283,7 @@ namespace CtrlFormatRSS
                 formatCible = maLigne;
                 // Throws if the line is shorter than 12 characters; the outer catch then ends the
                 // run.
-                format_maLigne = maLigne.Substring(/*Cst.Positions.Rss.noVersionFormatRss*/ 9).Substring(0, /*Cst.Tailles.Rss.noVersionFormatRss*/ 3);
+                format_maLigne = maLigne.Substring(Cst.Positions.Rss.noVersionFormatRss).Substring(0, Cst.Tailles.Rss.noVersionFormatRss);
                 if (format_maLigne != "117")
                 {
                     logError = "Ligne n°" + (iNbLues - compteRSS).ToString() + " : format RSS non 117 [" + maLigne + "]" + Environment.NewLine;
@@ -331,21 +331,21 @@ namespace CtrlFormatRSS
             string noRSS     = string.Empty;
             string numAdSej = string.Empty;
 
-            admin = rss.Substring(/* Cst.Positions.Rss.noUM */ 86, /* Cst.Tailles.Rss.noUM */ 4);
-            noRSS = rss.Substring(/* Cst.Positions.Rss.noRss */ 27, /* Cst.Tailles.Rss.noRSS */ 20).Trim().ToUpper().PadRight(20, ' ');
-            numAdSej = rss.Substring(/* Cst.Positions.Rss.noAdminSej */ 47, /* Cst.Tailles.Rss.noAdminSej */ 20).Trim().ToUpper().PadRight(20, ' ');
+            admin = rss.Substring(Cst.Positions.Rss.noUM, Cst.Tailles.Rss.noUM);
+            noRSS = rss.Substring(Cst.Positions.Rss.noRss, Cst.Tailles.Rss.noRSS).Trim().ToUpper().PadRight(Cst.Tailles.Rss.noRSS, ' ');
+            numAdSej = rss.Substring(Cst.Positions.Rss.noAdminSej, Cst.Tailles.Rss.noAdminSej).Trim().ToUpper().PadRight(Cst.Tailles.Rss.noAdminSej, ' ');
 
             rss = rss.ToUpper();
 
             // Remove then Insert of the same width keeps every later field at its offset.
-            rss = rss.Remove(/* Cst.Positions.Rss.noUM */ 86, /* Cst.Tailles.Rss.noUM */ 4);
-            rss = rss.Insert(/* Cst.Positions.Rss.noUM */ 86, admin);
+            rss = rss.Remove(Cst.Positions.Rss.noUM, Cst.Tailles.Rss.noUM);
+            rss = rss.Insert(Cst.Positions.Rss.noUM, admin);
 
-            rss = rss.Remove(/* Cst.Positions.Rss.noRss */ 27, /* Cst.Tailles.Rss.noRSS */ 20);
-            rss = rss.Insert(/* Cst.Positions.Rss.noRss */ 27, noRSS);
+            rss = rss.Remove(Cst.Positions.Rss.noRss, Cst.Tailles.Rss.noRSS);
+            rss = rss.Insert(Cst.Positions.Rss.noRss, noRSS);
 
-            rss = rss.Remove(/*Cst.Positions.Rss.noAdminSej */ 47, /* Cst.Tailles.Rss.noAdminSej */ 20);
-            rss = rss.Insert(/* Cst.Positions.Rss.noAdminSej */ 47, numAdSej);
+            rss = rss.Remove(Cst.Positions.Rss.noAdminSej, Cst.Tailles.Rss.noAdminSej);
+            rss = rss.Insert(Cst.Positions.Rss.noAdminSej, numAdSej);
 
             return rss;
         }
