@@ -327,11 +327,11 @@ namespace CtrlFormatRSS
         /// </summary>
         private static string MiseEnMajuscule(string rss)
         {
-            string admin     = string.Empty;
+            string noUM      = string.Empty;
             string noRSS     = string.Empty;
             string numAdSej = string.Empty;
 
-            admin = rss.Substring(Cst.Positions.Rss.noUM, Cst.Tailles.Rss.noUM);
+            noUM = rss.Substring(Cst.Positions.Rss.noUM, Cst.Tailles.Rss.noUM);
             noRSS = rss.Substring(Cst.Positions.Rss.noRss, Cst.Tailles.Rss.noRSS).Trim().ToUpper().PadRight(Cst.Tailles.Rss.noRSS, ' ');
             numAdSej = rss.Substring(Cst.Positions.Rss.noAdminSej, Cst.Tailles.Rss.noAdminSej).Trim().ToUpper().PadRight(Cst.Tailles.Rss.noAdminSej, ' ');
 
@@ -339,7 +339,7 @@ namespace CtrlFormatRSS
 
             // Remove then Insert of the same width keeps every later field at its offset.
             rss = rss.Remove(Cst.Positions.Rss.noUM, Cst.Tailles.Rss.noUM);
-            rss = rss.Insert(Cst.Positions.Rss.noUM, admin);
+            rss = rss.Insert(Cst.Positions.Rss.noUM, noUM);
 
             rss = rss.Remove(Cst.Positions.Rss.noRss, Cst.Tailles.Rss.noRSS);
             rss = rss.Insert(Cst.Positions.Rss.noRss, noRSS);
