@@ -23,8 +23,8 @@ namespace CtrlFormatRSS
         /// Counts every line read, so after the loop it equals the 1-based number of the last line;
         /// error messages compute line numbers from it.
         /// </summary>
-        public static int        iNbLues        = 0;         // Number de RSS du fichier RSS vues par le programme
-        public static int        iNbTransposees = 0;         // Number de RSS 119 transposées en 117
+        public static int        iNbLues        = 0;         // Nombre de RSS du fichier RSS vues par le programme
+        public static int        iNbTransposees = 0;         // Nombre de RSS 119 transposées en 117
         public static int        iNbErreur      = 0;         // Nombre d'erreurs relevées dans le fichier RSS
         public static int        iNbIgnorees    = 0;         // Nombre d'autres RSS qui ne sont ni des 119, ni des 117
         public static bool       rssEnMajuscules=false;      // Permet de savoir si on a opté pour la mise en majuscules des RSS
