@@ -16,9 +16,9 @@ namespace QUATEVIA.API.PP.UTILS
 		/// Returns 0 on success, 1 if the input cannot be opened, 2 if the output cannot be created
 		/// or a read or write fails outside the log block, 3 if the log cannot be created or the
 		/// copy loop fails. Lines whose length is within iLgMin..iLgMax inclusive go to sFicSor,
-		/// and out-of-range lines go to the log; with bWithoutTime, out-of-range empty lines are only counted in lNbIgnore.
+		/// and out-of-range lines go to the log; with bIgnoreVide, out-of-range empty lines are only counted in lNbIgnore.
 		/// </summary>
-		public int any2ansi(string sFicEnt, string sFicSor, string sFicLog, bool bWithoutTime,int iLgMin,int iLgMax,
+		public int any2ansi(string sFicEnt, string sFicSor, string sFicLog, bool bIgnoreVide,int iLgMin,int iLgMax,
 		ref long lNbLu, ref long lNbIgnore, ref long lNbErr)
 		{
 			lNbLu = 0;
@@ -48,7 +48,7 @@ namespace QUATEVIA.API.PP.UTILS
 									{
 										sw.WriteLine(sEnr);
 									}
-									else if (bWithoutTime && sEnr.Length == 0)
+									else if (bIgnoreVide && sEnr.Length == 0)
 									{
 										lNbIgnore ++;
 									}
