@@ -450,26 +450,26 @@ namespace QUATEVIA.API.PP.UTILS
 				if (cool) sbRes.Append(this.ResFmt);
 				if (this[i].ErrMessage.Trim() != string.Empty)
 				{
-					string sNom;
+					string sMsg;
 					if (this[i].Optionnel)
 					{
-						sNom = "[NON BLOQUANT]";
+						sMsg = "[NON BLOQUANT]";
 					}
 					else
 					{
-						sNom = "[BLOQUANT]";
+						sMsg = "[BLOQUANT]";
 					}
 
 					// Optional fields are tagged non-blocking because their failure does not stop
 					// the record. Messages are joined with "\n" and carry no trailing newline.
-					sNom += "[Format : " + this.CodeFmt + " (" + this.Libelle + ")]" + "[Champs : " + this[i].NomChamp + "]->" + this[i].ErrMessage;
+					sMsg += "[Format : " + this.CodeFmt + " (" + this.Libelle + ")]" + "[Champs : " + this[i].NomChamp + "]->" + this[i].ErrMessage;
 					if (this.MsgErr.Trim() != string.Empty)
 					{
-						this.MsgErr += "\n" + sNom;
+						this.MsgErr += "\n" + sMsg;
 					}
 					else
 					{
-						this.MsgErr = sNom;
+						this.MsgErr = sMsg;
 					}
 				}
 				i ++;
