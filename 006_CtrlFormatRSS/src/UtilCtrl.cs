@@ -35,8 +35,7 @@ namespace CtrlFormatRSS
             }
             else
             {
-                string message = "Le fichier " + fichier + " n'existe pas.";
-                MessageBox.Show(message, "Affichage du fichiers de log ", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                MessageBox.Show("Le fichier " + fichier + " n'existe pas.", "Affichage du fichiers de log ", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
         }
     }
