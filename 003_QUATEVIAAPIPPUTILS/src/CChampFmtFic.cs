@@ -260,8 +260,7 @@ namespace QUATEVIA.API.PP.UTILS
 		public CCtrlFmtFicSep(string sFicFmt)
 		{
 			aFmtFic = new ArrayList();
-			FileInfo fi = new FileInfo(sFicFmt);
-			if (fi.Exists)
+			if (new FileInfo(sFicFmt).Exists)
 			{
 				StreamReader sr = new StreamReader(sFicFmt,Encoding.Default);
 				XmlTextReader r = new XmlTextReader(sr);
@@ -800,14 +799,12 @@ namespace QUATEVIA.API.PP.UTILS
 					}
 					break;
 				case "regex" :
-					Regex r = new Regex(fmt.RefCtl);
-					bRetour = r.IsMatch(val);
+					bRetour = new Regex(fmt.RefCtl).IsMatch(val);
 					break;
 				case "ref" :
 					// Reference files are found by joining the directory and RefCtl with a
 					// backslash. A missing file throws out of the whole record and file check.
-					FileInfo fi = new FileInfo(sRepBaseRef+"\\"+fmt.RefCtl);
-					if (fi.Exists)
+					if (new FileInfo(sRepBaseRef+"\\"+fmt.RefCtl).Exists)
 					{
 						if (fmt.TailleRefCtl == -1)
 						{
