@@ -255,29 +255,29 @@ namespace configuration
 		/// <summary>
 		/// renvoi la valeur du combobox soit en mémoire soit en chargement
 		/// </summary>
-		/// <param name="o">combobox</param>
+		/// <param name="OCombo">combobox</param>
 		/// <returns></returns>
-		private string RenvoiValeurCombo(System.Windows.Forms.ComboBox o)
+		private string RenvoiValeurCombo(System.Windows.Forms.ComboBox OCombo)
 		{
-			string sLePourcentage = o.Text;
-			int iPourScore = o.SelectedIndex;
+			string sValeur = OCombo.Text;
+			int iIndex = OCombo.SelectedIndex;
 
 			// Matching text wins. With no selection, the first item is used, which throws if the
 			// list is empty.
-			if(sLePourcentage.Trim()!=string.Empty && o.Items.Contains(sLePourcentage))
+			if(sValeur.Trim()!=string.Empty && OCombo.Items.Contains(sValeur))
 			{
-				sLePourcentage = o.Items[o.Items.IndexOf(sLePourcentage)].ToString();
+				sValeur = OCombo.Items[OCombo.Items.IndexOf(sValeur)].ToString();
 			} // if
-			else if (iPourScore<0)
+			else if (iIndex<0)
 			{
-				sLePourcentage = o.Items[0].ToString();
+				sValeur = OCombo.Items[0].ToString();
 			}//if
 			else 
 			{
-				sLePourcentage = o.Items[o.SelectedIndex].ToString();
+				sValeur = OCombo.Items[OCombo.SelectedIndex].ToString();
 			} // else
 			
-			return sLePourcentage;
+			return sValeur;
 		} // RenvoiValeurCombo
 		
 		#endregion
