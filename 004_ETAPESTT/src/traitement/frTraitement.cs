@@ -2258,22 +2258,22 @@ namespace traitement
         {
 	    	string _sFiness = oGestInterface.RenvoiVariableIni(AGRAF.Properties.Resources._101);
 
-			string _DateD   = oGestInterface.RenvoiVariableIni(AGRAF.Properties.Resources._93);
+			string _sPeriode = oGestInterface.RenvoiVariableIni(AGRAF.Properties.Resources._93);
 			// A period value starting with "1753" is treated as unset. It is wiped from the INI
 			// file so the title shows no period. VerifParametres rejects the same value.
-			if(_DateD.StartsWith("1753"))
+			if(_sPeriode.StartsWith("1753"))
 			{
 				oGestInterface.EcritVariableIni(AGRAF.Properties.Resources._93, string.Empty);
-				_DateD = string.Empty;
+				_sPeriode = string.Empty;
 			}
-            string _DateF = oGestInterface.RenvoiVariableIni(AGRAF.Properties.Resources._59);
+            string _sAnnee = oGestInterface.RenvoiVariableIni(AGRAF.Properties.Resources._59);
 			string _Appl = oConfig.RenvoiNomLogiciel() + " " + oConfig.RenvoiVersionLogiciel();
-			if(_sFiness != "" && _DateD != "" && _DateF != "")
+			if(_sFiness != "" && _sPeriode != "" && _sAnnee != "")
 			{
 				_Appl = _Appl + AGRAF.Properties.Resources._176 +_sFiness+
 					AGRAF.Properties.Resources._99 +
-					_DateD + AGRAF.Properties.Resources._99 +
-					_DateF + AGRAF.Properties.Resources._178 ;
+					_sPeriode + AGRAF.Properties.Resources._99 +
+					_sAnnee + AGRAF.Properties.Resources._178 ;
 			}
 			return _Appl;
 		}
@@ -2305,14 +2305,14 @@ namespace traitement
 			IniFile _myIni = new IniFile(oConfig.IniFile);
 
 			string _ActualFiness = _myIni.IniReadValue(AGRAF.Properties.Resources._393, AGRAF.Properties.Resources._101);
-			string _ActualDebut  = _myIni.IniReadValue(AGRAF.Properties.Resources._393, AGRAF.Properties.Resources._92);
-			string _ActualFin    = _myIni.IniReadValue(AGRAF.Properties.Resources._393, AGRAF.Properties.Resources._59);
+			string _ActualPeriode = _myIni.IniReadValue(AGRAF.Properties.Resources._393, AGRAF.Properties.Resources._92);
+			string _ActualAnnee   = _myIni.IniReadValue(AGRAF.Properties.Resources._393, AGRAF.Properties.Resources._59);
 
 			// Builds "identifier.year.period", with the year read from the _59 key before the
 			// period from the _92 key. Callers split on '.' and read index 0 as identifier, 1 as
 			// year and 2 as period. For "A.B.C", index 1 is "B". A dot inside any of the values
 			// would shift these indexes.
-			return _ActualFiness + @"." + _ActualFin + @"." + _ActualDebut;
+			return _ActualFiness + @"." + _ActualAnnee + @"." + _ActualPeriode;
 
 		}
 
