@@ -337,9 +337,9 @@ namespace configuration
                 throw new OException(Constantes.sMessAppli);
             }
 
-            DirectoryInfo oRepdWks = new DirectoryInfo(sDirBd);
+            DirectoryInfo oRepBd = new DirectoryInfo(sDirBd);
             // The database looked for is the file DatabaseFile names (names differ in case on Linux).
-            if (oRepdWks.GetFiles(Path.GetFileName(sFicBdAgraf)).Length < 1)
+            if (oRepBd.GetFiles(Path.GetFileName(sFicBdAgraf)).Length < 1)
             {
                 throw new OException(Constantes.sMessAppliI);
             }
