@@ -18,7 +18,7 @@ namespace exportation
         /// </summary>
         private string[] _sParams = new string[]{"","","",};
         private string _sNomDepart = string.Empty;
-        private bool _sDialyse = false;
+        private bool _bDialyse = false;
         private string _sFicAExport;
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace exportation
             _sParams = new string[]{string.Empty,string.Empty,string.Empty};
             _sNomDepart = string.Empty;
             _sNomFichExport = string.Empty;
-            _sDialyse = false;
+            _bDialyse = false;
             _oEpopArch = new GestionArchivePop.ePOPArchive();  
         }
         #endregion
@@ -94,7 +94,7 @@ namespace exportation
         /// méthode permettant de mettre à jour les paramètres de l'export
         /// </summary>
         /// <param name="sParametres"></param>
-        public void MajParam(string sParametres, bool sDialyse)
+        public void MajParam(string sParametres, bool bDialyse)
         {
             // A null or empty string keeps the previous parameters and base name; only the
             // dialysis flag is updated.
@@ -105,7 +105,7 @@ namespace exportation
                 // the third are ignored.
                 _sNomDepart = sValFiness + "." + sValAnnee + "." + sValPeriode;
             }
-            _sDialyse = sDialyse;
+            _bDialyse = bDialyse;
         }
 
         /// <summary>
