@@ -291,7 +291,7 @@ namespace sauvegarde
                 swOut.Close();
 
                 // Suppression du répertoire temp
-                DirectoryInfo dirInfoTemp = new DirectoryInfo(dirTemp.ToString());
+                DirectoryInfo dirInfoTemp = new DirectoryInfo(dirTemp);
                 FileInfo[] lstFicInfo = dirInfoTemp.GetFiles("*.*");
 
                 foreach (FileInfo ficInfo in lstFicInfo)
@@ -326,7 +326,7 @@ namespace sauvegarde
                     && (!sZipSauvOut[i].EndsWith("SIGDATIM.txt"))
 		            && (!sZipSauvOut[i].EndsWith("TRAME.txt")))   
                 {
-                    sFicAnomImport = sZipSauvOut[i].ToString();
+                    sFicAnomImport = sZipSauvOut[i];
 					break; // import d'un fichier anomalie unique 
                 }
 
