@@ -7,8 +7,6 @@ using System.Text;
 using QUATEVIA.API.PP.Commun.Utils;
 using System.Collections;
 
-using QuateviaRZLib = Quatevia.Commun.ParametrageRepertoire;
-
 #endregion
 
 namespace sauvegarde
@@ -176,7 +174,7 @@ namespace sauvegarde
                 // Initialisations des attributs de la classe ZIP.
                 // Récupération du référentiel de sauvegarde depuis le fichier de configuration de l'application Quatevia.Commun.ParametrageRepertoire.
                 // La clé est RepertoireSauvegarde.
-				string sRepSauvegarde = QuateviaRZLib.Properties.Settings.Default.RepertoireSauvegarde;
+				string sRepSauvegarde = Quatevia.Commun.ParametrageRepertoire.Properties.Settings.Default.RepertoireSauvegarde;
 
 				//' Sauvegarde du fichier DATxxxx.TXT
 				//' Appel de la méthode qui zippe
