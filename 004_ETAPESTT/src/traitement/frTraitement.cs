@@ -1729,7 +1729,7 @@ namespace traitement
 
 
 
-		private string AjoutEnteteRsf(string _Returnc, string _Pathd)
+		private string AjoutEnteteRsf(string _sFiness, string _sFicRsf)
 		{
 			string _sFactEpur = oConfig.sDirWks + AGRAF.Properties.Resources._148;
 
@@ -1739,7 +1739,7 @@ namespace traitement
 
 			try
 			{
-				_SR2 = new System.IO.StreamReader(_Pathd, System.Text.Encoding.Default);
+				_SR2 = new System.IO.StreamReader(_sFicRsf, System.Text.Encoding.Default);
 				_SW2 = new System.IO.StreamWriter(_sFactEpur, false, System.Text.Encoding.Default);
                 _Stemp = _SR2.ReadLine();
 
@@ -1754,7 +1754,7 @@ namespace traitement
                     // The new header is the identifier followed by 50 spaces. With a 9-character
                     // identifier this is 59 characters, the same length the test above accepts as
                     // a header.
-                    _SW2.WriteLine(_Returnc + " ".PadLeft(50, ' '));
+                    _SW2.WriteLine(_sFiness + " ".PadLeft(50, ' '));
                     _SW2.WriteLine(_Stemp);
                 }
 
@@ -1948,7 +1948,7 @@ namespace traitement
 			}
 		}
 
-        public void GestLoggeneral(bool Tt) {
+        public void GestLoggeneral(bool bCheminsOk) {
             IniFile _myIni = new IniFile(oConfig.IniFile);
 
             string _sFicIniTest = _myIni.IniReadValue(AGRAF.Properties.Resources._54, AGRAF.Properties.Resources._75);
@@ -1956,16 +1956,16 @@ namespace traitement
             // no HTML is produced or shown.
             if (_sFicIniTest.Trim().Length == 0) { return; } 
             FileInfo _fiTest = new System.IO.FileInfo(_sFicIniTest);
-            System.IO.StreamWriter _White = new System.IO.StreamWriter(_fiTest.DirectoryName + @"\AgrafLog.html", false, System.Text.Encoding.Default);
+            System.IO.StreamWriter _SW = new System.IO.StreamWriter(_fiTest.DirectoryName + @"\AgrafLog.html", false, System.Text.Encoding.Default);
 
             // construction du fichier de synthese html
             // ----------------------------------------
             try
             {
-                _White.WriteLine(AGRAF.Properties.Resources._153);
-                _White.WriteLine(AGRAF.Properties.Resources._154);
+                _SW.WriteLine(AGRAF.Properties.Resources._153);
+                _SW.WriteLine(AGRAF.Properties.Resources._154);
 
-                if( Tt )
+                if( bCheminsOk )
                 {
                     // si on a bien des fichiers de suivi
                     // on les récupère
@@ -1974,15 +1974,15 @@ namespace traitement
 
                     foreach (string _rFichier in _fichiersSuivi)
                     {
-                        _White.WriteLine( AGRAF.Properties.Resources._158 + _rFichier + AGRAF.Properties.Resources._159);
+                        _SW.WriteLine( AGRAF.Properties.Resources._158 + _rFichier + AGRAF.Properties.Resources._159);
                         // Takes 9 characters starting 5 past the marker. If the marker is found at
                         // index 20, the characters at indices 25 to 33 are written.
                         _sEntm = _rFichier.Substring(_rFichier.IndexOf(AGRAF.Properties.Resources._408) + 5, 9);
-                        _White.WriteLine( AGRAF.Properties.Resources._160 + _sEntm + AGRAF.Properties.Resources._161);
+                        _SW.WriteLine( AGRAF.Properties.Resources._160 + _sEntm + AGRAF.Properties.Resources._161);
                     }
                 }
                 // fin du retour html
-                _White.WriteLine(AGRAF.Properties.Resources._162);
+                _SW.WriteLine(AGRAF.Properties.Resources._162);
                 
             }
             catch (Exception ex)
@@ -1991,7 +1991,7 @@ namespace traitement
             }
             finally
             {
-                if (_White != null) { _White.Close(); }
+                if (_SW != null) { _SW.Close(); }
                 // Runs in finally, so the summary page is opened even when writing it failed
                 // part-way.
                 Utilite.Util.Affiche(_fiTest.DirectoryName + @"\AgrafLog.html");
