@@ -112,7 +112,7 @@ namespace traitement
         private System.Windows.Forms.Button btnEffacerOrp;
         private System.Windows.Forms.GroupBox grpExport;
         private System.Windows.Forms.GroupBox grpProgression;
-        public System.Windows.Forms.ProgressBar progressBar1;
+        public System.Windows.Forms.ProgressBar progressBar;
         public System.Windows.Forms.Label lblMessage;
         private System.Windows.Forms.GroupBox grpRss;
         private System.Windows.Forms.GroupBox grpAtuOrp;
@@ -360,7 +360,7 @@ namespace traitement
             this.btnEffacerOrp = new System.Windows.Forms.Button();
             this.grpExport = new System.Windows.Forms.GroupBox();
             this.grpProgression = new System.Windows.Forms.GroupBox();
-            this.progressBar1 = new System.Windows.Forms.ProgressBar();
+            this.progressBar = new System.Windows.Forms.ProgressBar();
             this.lblMessage = new System.Windows.Forms.Label();
             this.grpRss = new System.Windows.Forms.GroupBox();
             this.grpAtuOrp = new System.Windows.Forms.GroupBox();
@@ -912,7 +912,7 @@ namespace traitement
             // 
             // grpProgression
             // 
-            this.grpProgression.Controls.Add(this.progressBar1);
+            this.grpProgression.Controls.Add(this.progressBar);
             this.grpProgression.Controls.Add(this.lblMessage);
             this.grpProgression.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.grpProgression.Location = new System.Drawing.Point(12, 552);
@@ -922,14 +922,14 @@ namespace traitement
             this.grpProgression.TabStop = false;
             this.grpProgression.Text = global::AGRAF.Properties.Resources._39;
             // 
-            // progressBar1
+            // progressBar
             // 
-            this.progressBar1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            this.progressBar.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.progressBar1.Location = new System.Drawing.Point(6, 51);
-            this.progressBar1.Name = "progressBar1";
-            this.progressBar1.Size = new System.Drawing.Size(697, 20);
-            this.progressBar1.TabIndex = 12;
+            this.progressBar.Location = new System.Drawing.Point(6, 51);
+            this.progressBar.Name = "progressBar";
+            this.progressBar.Size = new System.Drawing.Size(697, 20);
+            this.progressBar.TabIndex = 12;
             // 
             // lblMessage
             // 
@@ -1834,7 +1834,7 @@ namespace traitement
                 {
                     // Progress display is attached to this form's controls before the engine
                     // starts, so the engine can report into them.
-                    Quatevia.Suivi.ProgressBarMainForm = this.progressBar1;
+                    Quatevia.Suivi.ProgressBarMainForm = this.progressBar;
                     Quatevia.Suivi.MsgLabel = this.lblMessage;
                     Quatevia.Suivi.Init();
 
