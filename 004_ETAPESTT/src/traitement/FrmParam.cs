@@ -102,8 +102,7 @@ namespace traitement
 				System.Windows.Forms.FolderBrowserDialog FDLG = new System.Windows.Forms.FolderBrowserDialog();
 				FDLG.Description = "Répertoire d'échange des fichiers PMSI.";
 				FDLG.RootFolder = System.Environment.SpecialFolder.Desktop;
-				System.Windows.Forms.DialogResult Result = FDLG.ShowDialog();
-				if (Result == System.Windows.Forms.DialogResult.OK) {
+				if (FDLG.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
 					// Adding a backslash and then cutting at the last one leaves SelectedPath
 					// unchanged. "C:\Data" becomes "C:\Data\", then "C:\Data". A drive root also
 					// survives: "C:\" becomes "C:\\", the cut at index 3 gives "C:\".
@@ -122,8 +121,7 @@ namespace traitement
 				System.Windows.Forms.FolderBrowserDialog FDLG = new System.Windows.Forms.FolderBrowserDialog();
 				FDLG.Description = "Répertoire de sauvegarde des fichiers PMSI.";
 				FDLG.RootFolder = System.Environment.SpecialFolder.Desktop;
-				System.Windows.Forms.DialogResult Result = FDLG.ShowDialog();
-				if (Result == System.Windows.Forms.DialogResult.OK) {
+				if (FDLG.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
 					// Same trailing-backslash round trip as the other folder picker; the selected
 					// path comes back as it was.
 					string LeRepertoire = FDLG.SelectedPath + "\\";
