@@ -1127,8 +1127,7 @@ namespace traitement
 				FolderBrowserDialog _formFolder = new FolderBrowserDialog();
 				_formFolder.Description = AGRAF.Properties.Resources._43;
                 _formFolder.RootFolder = System.Environment.SpecialFolder.Desktop;
-				DialogResult _rest = _formFolder.ShowDialog();
-				if(_rest == DialogResult.OK)
+				if(_formFolder.ShowDialog() == DialogResult.OK)
 				{
 					// Appending a separator and then cutting at the last one returns the selected
 					// path unchanged. For example, "C:\data" becomes "C:\data\" and then "C:\data"
@@ -1223,10 +1222,9 @@ namespace traitement
 				_BrowDial = folderBrowserDialog;
 				_BrowDial.Description  = AGRAF.Properties.Resources._52;
                 _BrowDial.SelectedPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-				DialogResult _rDiag = _BrowDial.ShowDialog(this);
 				// Cancelling the folder dialog is reported through the same exception path as an
 				// error, which sets the cancelled status text.
-				if(_rDiag == DialogResult.Cancel)
+				if(_BrowDial.ShowDialog(this) == DialogResult.Cancel)
 				{
 					throw new commun.OException(AGRAF.Properties.Resources._55);
 				}
