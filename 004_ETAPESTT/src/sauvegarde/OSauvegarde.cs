@@ -20,7 +20,7 @@ namespace sauvegarde
 
         private string sFicSignDATIM;
         private string sFicSignCNAM;
-        private string sSingTypeFic;
+        private string sNomSauvegarde;
         private string sSignatureDATIM;
         private string sSignatureCNAM;
 
@@ -116,7 +116,7 @@ namespace sauvegarde
             // CNAMABC_05032024140709.zip.
             sFicSignDATIM = @"\DAT" + sNomFichier + ".zip";
             sFicSignCNAM = @"\CNAM" + sNomFichier + ".zip";
-			sSingTypeFic = sNomFichier;
+			sNomSauvegarde = sNomFichier;
         }
 
 		public void Initialise()
@@ -273,7 +273,7 @@ namespace sauvegarde
 				swOut.WriteLine( sSngCNAM ); // Signature du fichier CNAM produit
 				// Written bare, with no label, as the third line of the signature file.
 				swOut.WriteLine(nbNumerosAnonymes);
-				swOut.WriteLine("Fichier de sauvegarde correspondant au traitement " + sSingTypeFic);
+				swOut.WriteLine("Fichier de sauvegarde correspondant au traitement " + sNomSauvegarde);
 				// Reads the anomaly report from the OUT list, so a missing report gives 0 rather
 				// than an error.
 				swOut.WriteLine("Nombre d'enregistrements rejetés pour non conformité : " + NbEnregRejetesNonConformes(zipSauvOut).ToString()); // Ligne ajoutée pour la version 7.3.9.0
