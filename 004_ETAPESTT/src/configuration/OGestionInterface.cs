@@ -290,7 +290,7 @@ namespace configuration
 		/// <returns></returns>
 		public System.Drawing.Color RecupBackGrdCfg()
 		{
-			System.Drawing.Color ColoSkyColor = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Control);
+			System.Drawing.Color oCouleurFond = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Control);
 			try
 			{
 				string sMonBackGround = RecupVariableSetting(StringTable.StringTable.Get(41852));
@@ -298,10 +298,10 @@ namespace configuration
 				// The setting is expected as "r,g,b" with each part from 0 to 255, for example
 				// "240,240,255". Parts after the third are ignored. A missing value, too few parts
 				// or an out-of-range part falls back to the Control colour.
-				ColoSkyColor = Color.FromArgb(Convert.ToByte(MesBackGround[0]), Convert.ToByte(MesBackGround[1]), Convert.ToByte(MesBackGround[2]));
+				oCouleurFond = Color.FromArgb(Convert.ToByte(MesBackGround[0]), Convert.ToByte(MesBackGround[1]), Convert.ToByte(MesBackGround[2]));
 			} // try
 			catch{}
-			return ColoSkyColor;
+			return oCouleurFond;
 		} // RecupBackGrdCfg
 		
 		/// <summary>
