@@ -19,7 +19,7 @@ namespace traitement
 {
 	public class frTraitement : System.Windows.Forms.Form
 	{
-        public bool cBoxDialyse;
+        public bool bDialyse;
 
         private bool     bResTraitem;
         private bool     bLogDispo;
@@ -1802,7 +1802,7 @@ namespace traitement
 
 			Quatevia.Pmsi.Agraf.Moteur.Finess =  sFiness;
             oEtapTrait.SuppFicGen();
-            cBoxDialyse = false; //false par défaut
+            bDialyse = false; //false par défaut
 			//
 			// VERIFIER les chemins des fichiers en entrée  
 			//
@@ -1846,7 +1846,7 @@ namespace traitement
 					// traitement sans RSS
 					if(chkSansRss.Checked)
 					{
-					    cBoxDialyse = true;
+					    bDialyse = true;
 						//
 						// création des fichiers d'entrée vierges : le rss
 						// doit être le premier fichier généré 
@@ -2033,7 +2033,7 @@ namespace traitement
 					return;
 				}
 
-                oEtapTrait.MajParam(cBoxDialyse);
+                oEtapTrait.MajParam(bDialyse);
 
  				oEtapTrait.Initialise();
 									
