@@ -255,29 +255,29 @@ namespace configuration
 		/// <summary>
 		/// renvoi la valeur du combobox soit en mémoire soit en chargement
 		/// </summary>
-		/// <param name="o">combobox</param>
+		/// <param name="OCombo">combobox</param>
 		/// <returns></returns>
-		private string RenvoiValeurCombo(System.Windows.Forms.ComboBox o)
+		private string RenvoiValeurCombo(System.Windows.Forms.ComboBox OCombo)
 		{
-			string sLePourcentage = o.Text;
-			int iPourScore = o.SelectedIndex;
+			string sValeur = OCombo.Text;
+			int iIndex = OCombo.SelectedIndex;
 
 			// Matching text wins. With no selection, the first item is used, which throws if the
 			// list is empty.
-			if(sLePourcentage.Trim()!=string.Empty && o.Items.Contains(sLePourcentage))
+			if(sValeur.Trim()!=string.Empty && OCombo.Items.Contains(sValeur))
 			{
-				sLePourcentage = o.Items[o.Items.IndexOf(sLePourcentage)].ToString();
+				sValeur = OCombo.Items[OCombo.Items.IndexOf(sValeur)].ToString();
 			} // if
-			else if (iPourScore<0)
+			else if (iIndex<0)
 			{
-				sLePourcentage = o.Items[0].ToString();
+				sValeur = OCombo.Items[0].ToString();
 			}//if
 			else 
 			{
-				sLePourcentage = o.Items[o.SelectedIndex].ToString();
+				sValeur = OCombo.Items[OCombo.SelectedIndex].ToString();
 			} // else
 			
-			return sLePourcentage;
+			return sValeur;
 		} // RenvoiValeurCombo
 		
 		#endregion
@@ -290,7 +290,7 @@ namespace configuration
 		/// <returns></returns>
 		public System.Drawing.Color RecupBackGrdCfg()
 		{
-			System.Drawing.Color ColoSkyColor = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Control);
+			System.Drawing.Color oCouleurFond = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Control);
 			try
 			{
 				string sMonBackGround = RecupVariableSetting(StringTable.StringTable.Get(41852));
@@ -298,10 +298,10 @@ namespace configuration
 				// The setting is expected as "r,g,b" with each part from 0 to 255, for example
 				// "240,240,255". Parts after the third are ignored. A missing value, too few parts
 				// or an out-of-range part falls back to the Control colour.
-				ColoSkyColor = Color.FromArgb(Convert.ToByte(MesBackGround[0]), Convert.ToByte(MesBackGround[1]), Convert.ToByte(MesBackGround[2]));
+				oCouleurFond = Color.FromArgb(Convert.ToByte(MesBackGround[0]), Convert.ToByte(MesBackGround[1]), Convert.ToByte(MesBackGround[2]));
 			} // try
 			catch{}
-			return ColoSkyColor;
+			return oCouleurFond;
 		} // RecupBackGrdCfg
 		
 		/// <summary>

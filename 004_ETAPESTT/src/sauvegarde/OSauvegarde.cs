@@ -7,8 +7,6 @@ using System.Text;
 using QUATEVIA.API.PP.Commun.Utils;
 using System.Collections;
 
-using QuateviaRZLib = Quatevia.Commun.ParametrageRepertoire;
-
 #endregion
 
 namespace sauvegarde
@@ -22,7 +20,7 @@ namespace sauvegarde
 
         private string sFicSignDATIM;
         private string sFicSignCNAM;
-        private string sSingTypeFic;
+        private string sNomSauvegarde;
         private string sSignatureDATIM;
         private string sSignatureCNAM;
 
@@ -118,7 +116,7 @@ namespace sauvegarde
             // CNAMABC_05032024140709.zip.
             sFicSignDATIM = @"\DAT" + sNomFichier + ".zip";
             sFicSignCNAM = @"\CNAM" + sNomFichier + ".zip";
-			sSingTypeFic = sNomFichier;
+			sNomSauvegarde = sNomFichier;
         }
 
 		public void Initialise()
@@ -176,7 +174,7 @@ namespace sauvegarde
                 // Initialisations des attributs de la classe ZIP.
                 // Récupération du référentiel de sauvegarde depuis le fichier de configuration de l'application Quatevia.Commun.ParametrageRepertoire.
                 // La clé est RepertoireSauvegarde.
-				string sRepSauvegarde = QuateviaRZLib.Properties.Settings.Default.RepertoireSauvegarde;
+				string sRepSauvegarde = Quatevia.Commun.ParametrageRepertoire.Properties.Settings.Default.RepertoireSauvegarde;
 
 				//' Sauvegarde du fichier DATxxxx.TXT
 				//' Appel de la méthode qui zippe
@@ -275,7 +273,7 @@ namespace sauvegarde
 				swOut.WriteLine( sSngCNAM ); // Signature du fichier CNAM produit
 				// Written bare, with no label, as the third line of the signature file.
 				swOut.WriteLine(nbNumerosAnonymes);
-				swOut.WriteLine("Fichier de sauvegarde correspondant au traitement " + sSingTypeFic);
+				swOut.WriteLine("Fichier de sauvegarde correspondant au traitement " + sNomSauvegarde);
 				// Reads the anomaly report from the OUT list, so a missing report gives 0 rather
 				// than an error.
 				swOut.WriteLine("Nombre d'enregistrements rejetés pour non conformité : " + NbEnregRejetesNonConformes(zipSauvOut).ToString()); // Ligne ajoutée pour la version 7.3.9.0
@@ -291,7 +289,7 @@ namespace sauvegarde
                 swOut.Close();
 
                 // Suppression du répertoire temp
-                DirectoryInfo dirInfoTemp = new DirectoryInfo(dirTemp.ToString());
+                DirectoryInfo dirInfoTemp = new DirectoryInfo(dirTemp);
                 FileInfo[] lstFicInfo = dirInfoTemp.GetFiles("*.*");
 
                 foreach (FileInfo ficInfo in lstFicInfo)
@@ -326,7 +324,7 @@ namespace sauvegarde
                     && (!sZipSauvOut[i].EndsWith("SIGDATIM.txt"))
 		            && (!sZipSauvOut[i].EndsWith("TRAME.txt")))   
                 {
-                    sFicAnomImport = sZipSauvOut[i].ToString();
+                    sFicAnomImport = sZipSauvOut[i];
 					break; // import d'un fichier anomalie unique 
                 }
 

@@ -19,7 +19,7 @@ namespace traitement
 {
 	public class frTraitement : System.Windows.Forms.Form
 	{
-        public bool cBoxDialyse;
+        public bool bDialyse;
 
         private bool     bResTraitem;
         private bool     bLogDispo;
@@ -112,7 +112,7 @@ namespace traitement
         private System.Windows.Forms.Button btnEffacerOrp;
         private System.Windows.Forms.GroupBox grpExport;
         private System.Windows.Forms.GroupBox grpProgression;
-        public System.Windows.Forms.ProgressBar progressBar1;
+        public System.Windows.Forms.ProgressBar progressBar;
         public System.Windows.Forms.Label lblMessage;
         private System.Windows.Forms.GroupBox grpRss;
         private System.Windows.Forms.GroupBox grpAtuOrp;
@@ -360,7 +360,7 @@ namespace traitement
             this.btnEffacerOrp = new System.Windows.Forms.Button();
             this.grpExport = new System.Windows.Forms.GroupBox();
             this.grpProgression = new System.Windows.Forms.GroupBox();
-            this.progressBar1 = new System.Windows.Forms.ProgressBar();
+            this.progressBar = new System.Windows.Forms.ProgressBar();
             this.lblMessage = new System.Windows.Forms.Label();
             this.grpRss = new System.Windows.Forms.GroupBox();
             this.grpAtuOrp = new System.Windows.Forms.GroupBox();
@@ -912,7 +912,7 @@ namespace traitement
             // 
             // grpProgression
             // 
-            this.grpProgression.Controls.Add(this.progressBar1);
+            this.grpProgression.Controls.Add(this.progressBar);
             this.grpProgression.Controls.Add(this.lblMessage);
             this.grpProgression.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.grpProgression.Location = new System.Drawing.Point(12, 552);
@@ -922,14 +922,14 @@ namespace traitement
             this.grpProgression.TabStop = false;
             this.grpProgression.Text = global::AGRAF.Properties.Resources._39;
             // 
-            // progressBar1
+            // progressBar
             // 
-            this.progressBar1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            this.progressBar.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.progressBar1.Location = new System.Drawing.Point(6, 51);
-            this.progressBar1.Name = "progressBar1";
-            this.progressBar1.Size = new System.Drawing.Size(697, 20);
-            this.progressBar1.TabIndex = 12;
+            this.progressBar.Location = new System.Drawing.Point(6, 51);
+            this.progressBar.Name = "progressBar";
+            this.progressBar.Size = new System.Drawing.Size(697, 20);
+            this.progressBar.TabIndex = 12;
             // 
             // lblMessage
             // 
@@ -1127,8 +1127,7 @@ namespace traitement
 				FolderBrowserDialog _formFolder = new FolderBrowserDialog();
 				_formFolder.Description = AGRAF.Properties.Resources._43;
                 _formFolder.RootFolder = System.Environment.SpecialFolder.Desktop;
-				DialogResult _rest = _formFolder.ShowDialog();
-				if(_rest == DialogResult.OK)
+				if(_formFolder.ShowDialog() == DialogResult.OK)
 				{
 					// Appending a separator and then cutting at the last one returns the selected
 					// path unchanged. For example, "C:\data" becomes "C:\data\" and then "C:\data"
@@ -1223,10 +1222,9 @@ namespace traitement
 				_BrowDial = folderBrowserDialog;
 				_BrowDial.Description  = AGRAF.Properties.Resources._52;
                 _BrowDial.SelectedPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-				DialogResult _rDiag = _BrowDial.ShowDialog(this);
 				// Cancelling the folder dialog is reported through the same exception path as an
 				// error, which sets the cancelled status text.
-				if(_rDiag == DialogResult.Cancel)
+				if(_BrowDial.ShowDialog(this) == DialogResult.Cancel)
 				{
 					throw new commun.OException(AGRAF.Properties.Resources._55);
 				}
@@ -1729,7 +1727,7 @@ namespace traitement
 
 
 
-		private string AjoutEnteteRsf(string _Returnc, string _Pathd)
+		private string AjoutEnteteRsf(string _sFiness, string _sFicRsf)
 		{
 			string _sFactEpur = oConfig.sDirWks + AGRAF.Properties.Resources._148;
 
@@ -1739,7 +1737,7 @@ namespace traitement
 
 			try
 			{
-				_SR2 = new System.IO.StreamReader(_Pathd, System.Text.Encoding.Default);
+				_SR2 = new System.IO.StreamReader(_sFicRsf, System.Text.Encoding.Default);
 				_SW2 = new System.IO.StreamWriter(_sFactEpur, false, System.Text.Encoding.Default);
                 _Stemp = _SR2.ReadLine();
 
@@ -1754,7 +1752,7 @@ namespace traitement
                     // The new header is the identifier followed by 50 spaces. With a 9-character
                     // identifier this is 59 characters, the same length the test above accepts as
                     // a header.
-                    _SW2.WriteLine(_Returnc + " ".PadLeft(50, ' '));
+                    _SW2.WriteLine(_sFiness + " ".PadLeft(50, ' '));
                     _SW2.WriteLine(_Stemp);
                 }
 
@@ -1804,7 +1802,7 @@ namespace traitement
 
 			Quatevia.Pmsi.Agraf.Moteur.Finess =  sFiness;
             oEtapTrait.SuppFicGen();
-            cBoxDialyse = false; //false par défaut
+            bDialyse = false; //false par défaut
 			//
 			// VERIFIER les chemins des fichiers en entrée  
 			//
@@ -1834,7 +1832,7 @@ namespace traitement
                 {
                     // Progress display is attached to this form's controls before the engine
                     // starts, so the engine can report into them.
-                    Quatevia.Suivi.ProgressBarMainForm = this.progressBar1;
+                    Quatevia.Suivi.ProgressBarMainForm = this.progressBar;
                     Quatevia.Suivi.MsgLabel = this.lblMessage;
                     Quatevia.Suivi.Init();
 
@@ -1848,7 +1846,7 @@ namespace traitement
 					// traitement sans RSS
 					if(chkSansRss.Checked)
 					{
-					    cBoxDialyse = true;
+					    bDialyse = true;
 						//
 						// création des fichiers d'entrée vierges : le rss
 						// doit être le premier fichier généré 
@@ -1948,7 +1946,7 @@ namespace traitement
 			}
 		}
 
-        public void GestLoggeneral(bool Tt) {
+        public void GestLoggeneral(bool bCheminsOk) {
             IniFile _myIni = new IniFile(oConfig.IniFile);
 
             string _sFicIniTest = _myIni.IniReadValue(AGRAF.Properties.Resources._54, AGRAF.Properties.Resources._75);
@@ -1956,16 +1954,16 @@ namespace traitement
             // no HTML is produced or shown.
             if (_sFicIniTest.Trim().Length == 0) { return; } 
             FileInfo _fiTest = new System.IO.FileInfo(_sFicIniTest);
-            System.IO.StreamWriter _White = new System.IO.StreamWriter(_fiTest.DirectoryName + @"\AgrafLog.html", false, System.Text.Encoding.Default);
+            System.IO.StreamWriter _SW = new System.IO.StreamWriter(_fiTest.DirectoryName + @"\AgrafLog.html", false, System.Text.Encoding.Default);
 
             // construction du fichier de synthese html
             // ----------------------------------------
             try
             {
-                _White.WriteLine(AGRAF.Properties.Resources._153);
-                _White.WriteLine(AGRAF.Properties.Resources._154);
+                _SW.WriteLine(AGRAF.Properties.Resources._153);
+                _SW.WriteLine(AGRAF.Properties.Resources._154);
 
-                if( Tt )
+                if( bCheminsOk )
                 {
                     // si on a bien des fichiers de suivi
                     // on les récupère
@@ -1974,15 +1972,15 @@ namespace traitement
 
                     foreach (string _rFichier in _fichiersSuivi)
                     {
-                        _White.WriteLine( AGRAF.Properties.Resources._158 + _rFichier + AGRAF.Properties.Resources._159);
+                        _SW.WriteLine( AGRAF.Properties.Resources._158 + _rFichier + AGRAF.Properties.Resources._159);
                         // Takes 9 characters starting 5 past the marker. If the marker is found at
                         // index 20, the characters at indices 25 to 33 are written.
                         _sEntm = _rFichier.Substring(_rFichier.IndexOf(AGRAF.Properties.Resources._408) + 5, 9);
-                        _White.WriteLine( AGRAF.Properties.Resources._160 + _sEntm + AGRAF.Properties.Resources._161);
+                        _SW.WriteLine( AGRAF.Properties.Resources._160 + _sEntm + AGRAF.Properties.Resources._161);
                     }
                 }
                 // fin du retour html
-                _White.WriteLine(AGRAF.Properties.Resources._162);
+                _SW.WriteLine(AGRAF.Properties.Resources._162);
                 
             }
             catch (Exception ex)
@@ -1991,7 +1989,7 @@ namespace traitement
             }
             finally
             {
-                if (_White != null) { _White.Close(); }
+                if (_SW != null) { _SW.Close(); }
                 // Runs in finally, so the summary page is opened even when writing it failed
                 // part-way.
                 Utilite.Util.Affiche(_fiTest.DirectoryName + @"\AgrafLog.html");
@@ -2035,7 +2033,7 @@ namespace traitement
 					return;
 				}
 
-                oEtapTrait.MajParam(cBoxDialyse);
+                oEtapTrait.MajParam(bDialyse);
 
  				oEtapTrait.Initialise();
 									
@@ -2258,22 +2256,22 @@ namespace traitement
         {
 	    	string _sFiness = oGestInterface.RenvoiVariableIni(AGRAF.Properties.Resources._101);
 
-			string _DateD   = oGestInterface.RenvoiVariableIni(AGRAF.Properties.Resources._93);
+			string _sPeriode = oGestInterface.RenvoiVariableIni(AGRAF.Properties.Resources._93);
 			// A period value starting with "1753" is treated as unset. It is wiped from the INI
 			// file so the title shows no period. VerifParametres rejects the same value.
-			if(_DateD.StartsWith("1753"))
+			if(_sPeriode.StartsWith("1753"))
 			{
 				oGestInterface.EcritVariableIni(AGRAF.Properties.Resources._93, string.Empty);
-				_DateD = string.Empty;
+				_sPeriode = string.Empty;
 			}
-            string _DateF = oGestInterface.RenvoiVariableIni(AGRAF.Properties.Resources._59);
+            string _sAnnee = oGestInterface.RenvoiVariableIni(AGRAF.Properties.Resources._59);
 			string _Appl = oConfig.RenvoiNomLogiciel() + " " + oConfig.RenvoiVersionLogiciel();
-			if(_sFiness != "" && _DateD != "" && _DateF != "")
+			if(_sFiness != "" && _sPeriode != "" && _sAnnee != "")
 			{
 				_Appl = _Appl + AGRAF.Properties.Resources._176 +_sFiness+
 					AGRAF.Properties.Resources._99 +
-					_DateD + AGRAF.Properties.Resources._99 +
-					_DateF + AGRAF.Properties.Resources._178 ;
+					_sPeriode + AGRAF.Properties.Resources._99 +
+					_sAnnee + AGRAF.Properties.Resources._178 ;
 			}
 			return _Appl;
 		}
@@ -2305,14 +2303,14 @@ namespace traitement
 			IniFile _myIni = new IniFile(oConfig.IniFile);
 
 			string _ActualFiness = _myIni.IniReadValue(AGRAF.Properties.Resources._393, AGRAF.Properties.Resources._101);
-			string _ActualDebut  = _myIni.IniReadValue(AGRAF.Properties.Resources._393, AGRAF.Properties.Resources._92);
-			string _ActualFin    = _myIni.IniReadValue(AGRAF.Properties.Resources._393, AGRAF.Properties.Resources._59);
+			string _ActualPeriode = _myIni.IniReadValue(AGRAF.Properties.Resources._393, AGRAF.Properties.Resources._92);
+			string _ActualAnnee   = _myIni.IniReadValue(AGRAF.Properties.Resources._393, AGRAF.Properties.Resources._59);
 
 			// Builds "identifier.year.period", with the year read from the _59 key before the
 			// period from the _92 key. Callers split on '.' and read index 0 as identifier, 1 as
 			// year and 2 as period. For "A.B.C", index 1 is "B". A dot inside any of the values
 			// would shift these indexes.
-			return _ActualFiness + @"." + _ActualFin + @"." + _ActualDebut;
+			return _ActualFiness + @"." + _ActualAnnee + @"." + _ActualPeriode;
 
 		}
 
