@@ -1,0 +1,6 @@
+namespace NOMNAMESPACE
+{
+    public class NOMCLASSE
+    {
+    }
+}
