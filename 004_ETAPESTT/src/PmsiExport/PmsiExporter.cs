@@ -196,8 +196,7 @@ namespace PmsiExport
        
     req0 = StringTable.Get(2726);
     req0 += StringTable.Get(7704);
-      string tmp3 = Quatevia.Pmsi.Agraf.Utils.reqWhereBorneHaute(StringTable.Get(7930), month, year);
-     req0 += tmp3;
+     req0 += Quatevia.Pmsi.Agraf.Utils.reqWhereBorneHaute(StringTable.Get(7930), month, year);
       accBD.doREQ_ACT(req0);
       req0 = Quatevia.Pmsi.Agraf.Utils.reqBorneHaute(StringTable.Get(7948) ,StringTable.Get(7930), month, year);
       accBD.doREQ_ACT(req0);
@@ -214,8 +213,7 @@ namespace PmsiExport
 	req0 += StringTable.Get(9188);
       accBD.doREQ_ACT(req0);
 
-      string tmp5 = Quatevia.Pmsi.Agraf.Utils.reqDelExistenceCodesUCD();
-      accBD.doREQ_ACT(tmp5);
+      accBD.doREQ_ACT(Quatevia.Pmsi.Agraf.Utils.reqDelExistenceCodesUCD());
 	  accBD.doREQ_ACT(StringTable.Get(9494));
 	  accBD.doREQ_ACT(StringTable.Get(9592));
 
