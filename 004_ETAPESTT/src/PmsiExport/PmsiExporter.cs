@@ -226,7 +226,7 @@ namespace PmsiExport
       accBD.doREQ_ACT(req0);
       req0 = StringTable.Get(11450);
       accBD.doREQ_ACT(req0);
-       // This first count is overwritten at line 256 after more updates have run, and the report
+       // This first count is overwritten further down after more updates have run, and the report
        // uses only the later value.
        sql = StringTable.Get(11632);
 	conn.Open();
@@ -321,7 +321,7 @@ namespace PmsiExport
 	cmd = new OleDbCommand(sql, conn);
 	conn.Open();
 	// This reader stays on the connection that is still open, and the second output file's query
-	// at 330 reuses that same connection.
+	// below reuses that same connection.
 	OleDbDataReader dr = cmd.ExecuteReader();
 	int enr = 0;
 	string tmp0 = string.Empty;
