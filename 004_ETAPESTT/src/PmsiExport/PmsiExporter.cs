@@ -771,16 +771,16 @@ namespace PmsiExport
 	  while ((tmp = sr.ReadLine()) != null)
 	  {
 	  NbUCD = NbUCD + 1;
-	  // Characters 11 to 30 form a 20-character field. It is trimmed, uppercased and padded back
-	  // to 20, so the line length does not change; for example, "  ab" followed by spaces becomes
-	  // "AB" plus 18 spaces. A line shorter than 31 characters throws, and the error is reported
+	  // Characters 11 to 30 hold the stay's administrative number, 20 characters. It is trimmed,
+	  // uppercased and padded back to 20, so the line length does not change; for example, "  ab"
+	  // followed by spaces becomes "AB" plus 18 spaces. A line shorter than 31 characters throws, and the error is reported
 	  // with the input path.
-	  tmp5 = tmp.Substring(11,20).Trim().ToUpper().PadRight(20,' ');
+	  tmp5 = tmp.Substring(Quatevia.Pmsi.Agraf.Constants.Positions.noAdminSej,Quatevia.Pmsi.Agraf.Constants.Tailles.noAdminSej).Trim().ToUpper().PadRight(Quatevia.Pmsi.Agraf.Constants.Tailles.noAdminSej,' ');
 	  // The whole line is uppercased too. The field is then replaced by its normalised form, so a
 	  // value moved left by trimming is not lost.
 	  tmp = tmp.ToUpper();
-	  tmp = tmp.Remove(11,20);
-	  tmp = tmp.Insert(11,tmp5);
+	  tmp = tmp.Remove(Quatevia.Pmsi.Agraf.Constants.Positions.noAdminSej,Quatevia.Pmsi.Agraf.Constants.Tailles.noAdminSej);
+	  tmp = tmp.Insert(Quatevia.Pmsi.Agraf.Constants.Positions.noAdminSej,tmp5);
 	  sw.WriteLine(tmp);
 	  }
 	}
