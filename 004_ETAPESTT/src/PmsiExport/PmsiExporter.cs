@@ -761,27 +761,27 @@ namespace PmsiExport
     {
 	StreamReader sr = null;
 	StreamWriter sw = null;
-	string tmp = string.Empty;
-	string tmp5;
+	string ligne = string.Empty;
+	string noAdminSej;
 	int NbUCD = 0;
 	try
 	{
 	  sr = new StreamReader(pIn, Encoding.Default);
 	  sw = new StreamWriter(pOut, false, Encoding.Default);
-	  while ((tmp = sr.ReadLine()) != null)
+	  while ((ligne = sr.ReadLine()) != null)
 	  {
 	  NbUCD = NbUCD + 1;
 	  // Characters 11 to 30 hold the stay's administrative number, 20 characters. It is trimmed,
 	  // uppercased and padded back to 20, so the line length does not change; for example, "  ab"
 	  // followed by spaces becomes "AB" plus 18 spaces. A line shorter than 31 characters throws, and the error is reported
 	  // with the input path.
-	  tmp5 = tmp.Substring(Quatevia.Pmsi.Agraf.Constants.Positions.noAdminSej,Quatevia.Pmsi.Agraf.Constants.Tailles.noAdminSej).Trim().ToUpper().PadRight(Quatevia.Pmsi.Agraf.Constants.Tailles.noAdminSej,' ');
+	  noAdminSej = ligne.Substring(Quatevia.Pmsi.Agraf.Constants.Positions.noAdminSej,Quatevia.Pmsi.Agraf.Constants.Tailles.noAdminSej).Trim().ToUpper().PadRight(Quatevia.Pmsi.Agraf.Constants.Tailles.noAdminSej,' ');
 	  // The whole line is uppercased too. The field is then replaced by its normalised form, so a
 	  // value moved left by trimming is not lost.
-	  tmp = tmp.ToUpper();
-	  tmp = tmp.Remove(Quatevia.Pmsi.Agraf.Constants.Positions.noAdminSej,Quatevia.Pmsi.Agraf.Constants.Tailles.noAdminSej);
-	  tmp = tmp.Insert(Quatevia.Pmsi.Agraf.Constants.Positions.noAdminSej,tmp5);
-	  sw.WriteLine(tmp);
+	  ligne = ligne.ToUpper();
+	  ligne = ligne.Remove(Quatevia.Pmsi.Agraf.Constants.Positions.noAdminSej,Quatevia.Pmsi.Agraf.Constants.Tailles.noAdminSej);
+	  ligne = ligne.Insert(Quatevia.Pmsi.Agraf.Constants.Positions.noAdminSej,noAdminSej);
+	  sw.WriteLine(ligne);
 	  }
 	}
 	catch(Exception _e)
