@@ -703,7 +703,7 @@ namespace PmsiExport
       }
     }
 
-    public void ImportUcdFile(string s, string UCD, string rep_IN)
+    public void ImportUcdFile(string sRepTravail, string UCD, string sTable)
     {
 	StreamWriter sw=null;
 	try
@@ -712,8 +712,8 @@ namespace PmsiExport
           System.IO.FileInfo fileinfo2 = new System.IO.FileInfo(UCD);
 	  // File.Copy without overwrite throws if the copy already exists, and that error reaches the
 	  // caller wrapped in the exception below.
-	  File.Copy(UCD, s + StringTable.Get(26506) +  fileinfo2.Name);
-	  sw = new StreamWriter(s + StringTable.Get(26512), false, Encoding.Default);
+	  File.Copy(UCD, sRepTravail + StringTable.Get(26506) +  fileinfo2.Name);
+	  sw = new StreamWriter(sRepTravail + StringTable.Get(26512), false, Encoding.Default);
 	  // The descriptor written next to the copy is closed before the import starts, so it can be
 	  // read.
 	  sw.WriteLine(StringTable.Get(26538) + fileinfo2.Name + StringTable.Get(26544));
@@ -737,9 +737,9 @@ namespace PmsiExport
 	  sw.WriteLine(StringTable.Get(27330));
 	  sw.WriteLine(StringTable.Get(27378));
 	  sw.Close();
-	  if (accBD.ImporterFichier(s + StringTable.Get(26506) + fileinfo2.Name, rep_IN, 1) == false) // 1 pour pas blinder
+	  if (accBD.ImporterFichier(sRepTravail + StringTable.Get(26506) + fileinfo2.Name, sTable, 1) == false) // 1 pour pas blinder
 	  {
-		  throw new Exception(StringTable.Get(27426) + s + StringTable.Get(26506) + fileinfo2.Name + StringTable.Get(27540));
+		  throw new Exception(StringTable.Get(27426) + sRepTravail + StringTable.Get(26506) + fileinfo2.Name + StringTable.Get(27540));
  	  }
 	}
 	catch (Exception _e)
