@@ -79,7 +79,7 @@ namespace PmsiExport
 
  // fonction de Production de l'Import CGxA
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public int ExportFullReport(string s, string year, string month, string INimport, string UCD, string rep_sortie)
+    public int ExportFullReport(string finess, string year, string month, string INimport, string UCD, string rep_sortie)
     {
       // Return codes: 0 means done or nothing to import, 1 means the input file is missing, 2
       // means the UCD file is missing, 3 means the ANSI conversion failed, 4 means the CSV
@@ -150,9 +150,9 @@ namespace PmsiExport
     string req0 = StringTable.Get(2320);
     req0 += StringTable.Get(2580);
       accBD.doREQ_ACT(req0);
-    // Doubling single quotes keeps s inside the SQL literal; for example O'B becomes O''B. A null
-    // s is treated as empty.
-    string sSql = (s ?? string.Empty).Replace("'", "''");
+    // Doubling single quotes keeps finess inside the SQL literal; for example O'B becomes O''B. A
+    // null finess is treated as empty.
+    string sSql = (finess ?? string.Empty).Replace("'", "''");
     req0 = StringTable.Get(2726);
     req0 += StringTable.Get(2970);
      req0 += StringTable.Get(3194) + sSql + StringTable.Get(3228);
@@ -350,7 +350,7 @@ namespace PmsiExport
 		// PadLeft only widens a value and never cuts it, so a value longer than its width makes
 		// the line longer than fixed width. An empty value in this column is replaced by a fixed
 		// default.
-		sw.WriteLine(StringTable.Get(17092), s, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(13,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, tmp0, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
+		sw.WriteLine(StringTable.Get(17092), finess, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(13,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, tmp0, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
 	}
 	dr.Close();
 	sw.Close();
@@ -384,7 +384,7 @@ namespace PmsiExport
 
 		// This layout matches the first file except that this column is padded to 9 characters
 		// instead of 13.
-		sout.WriteLine(StringTable.Get(17714), s, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(9,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, tmp0, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
+		sout.WriteLine(StringTable.Get(17714), finess, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(9,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, tmp0, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
 	}
 	dr.Close();
 	sout.Close();
@@ -568,7 +568,7 @@ namespace PmsiExport
  
  // fonction de Production de l'Import CGxD
     [MethodImpl(MethodImplOptions.NoInlining)]
-  public int ExportSimpleReport(string s, string year, string month, string INimport, string UCD, string rep_sortie)
+  public int ExportSimpleReport(string finess, string year, string month, string INimport, string UCD, string rep_sortie)
   {
       // The return codes are the same as for the full report, but the simple report writes one
       // data file and one report file.
@@ -610,8 +610,8 @@ namespace PmsiExport
 	accBD.doREQ_ACT(StringTable.Get(23612));
 	accBD.doREQ_ACT(StringTable.Get(23740));
 	accBD.doREQ_ACT(StringTable.Get(23868));
-	// The quote escaping matches the full report, so single quotes in s are doubled here too.
-	string sSql = (s ?? string.Empty).Replace("'", "''");
+	// The quote escaping matches the full report, so single quotes in finess are doubled here too.
+	string sSql = (finess ?? string.Empty).Replace("'", "''");
 	accBD.doREQ_ACT(StringTable.Get(24000) + sSql + StringTable.Get(3228));
       accBD.doREQ_ACT(StringTable.Get(24086));
 	accBD.doREQ_ACT(StringTable.Get(24184));
@@ -626,7 +626,7 @@ namespace PmsiExport
       while(dr.Read())
       {
 	         enr = enr + 1;
-		 sw.WriteLine(StringTable.Get(24924), s, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(24962)].ToString().PadLeft(10,'0'),dr[StringTable.Get(24976)].ToString().PadLeft(15,' '));
+		 sw.WriteLine(StringTable.Get(24924), finess, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(24962)].ToString().PadLeft(10,'0'),dr[StringTable.Get(24976)].ToString().PadLeft(15,' '));
       }
 	dr.Close();
 	sw.Close();
