@@ -86,9 +86,9 @@ namespace PmsiExport
       // conversion failed, 5 means the database import failed, 6 means writing the report failed,
       // 7 means old outputs could not be deleted, and -1 is the record count check below.
       long tailleFichier=0, NbEnreg=0, NbAnom=0;
-      long long0 = 0;
-      long long1 = 0;
-      long long2 = 0;
+      long nbSection0 = 0;
+      long nbSection1 = 0;
+      long nbSection2 = 0;
       int NbUCD=0, NbUCDSansTarif=0;
       // Suppression anciens fichiers dans répertoire de sortie
       if (DeleteFullReportFiles(rep_sortie) == false)
@@ -284,37 +284,37 @@ namespace PmsiExport
 	cmd = new OleDbCommand(sql, conn);
 	// Each count is converted to Int32 and only decides whether its report section is written;
 	// zero skips that section entirely.
-	long0 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection0 = Convert.ToInt32(cmd.ExecuteScalar());
 	
 	sql = StringTable.Get(15914);
 	cmd = new OleDbCommand(sql, conn);
-	long1 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection1 = Convert.ToInt32(cmd.ExecuteScalar());
 	
 	sql = StringTable.Get(16024);
 	cmd = new OleDbCommand(sql, conn);
-	long2 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection2 = Convert.ToInt32(cmd.ExecuteScalar());
 	
-	int long3 = 0;
-	int long4 = 0;
+	int nbSection3 = 0;
+	int nbSection4 = 0;
 
 	sql = StringTable.Get(16134);
 	cmd = new OleDbCommand(sql, conn);
-	long3 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection3 = Convert.ToInt32(cmd.ExecuteScalar());
 
 	sql = StringTable.Get(16244);
 	cmd = new OleDbCommand(sql, conn);
-	long4 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection4 = Convert.ToInt32(cmd.ExecuteScalar());
 
-	int long5 = 0;
-	int long6 = 0;
+	int nbSection5 = 0;
+	int nbSection6 = 0;
 
 	sql = StringTable.Get(16354);
 	cmd = new OleDbCommand(sql, conn);
-	long5 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection5 = Convert.ToInt32(cmd.ExecuteScalar());
 
 	sql = StringTable.Get(16464);
 	cmd = new OleDbCommand(sql, conn);
-	long6 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection6 = Convert.ToInt32(cmd.ExecuteScalar());
 	conn.Close();
 	sql = StringTable.Get(16838);
 	conn = new OleDbConnection(connectionString);
@@ -422,9 +422,10 @@ namespace PmsiExport
            {
 	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
            }
-           // Sections are written only when their count is positive. Their order here puts long6
-           // before long3, long4 and long5, so reordering these blocks changes the report layout.
-           if(long0 > 0)
+           // Sections are written only when their count is positive. Their order here puts
+           // nbSection6 before nbSection3, nbSection4 and nbSection5, so reordering these blocks
+           // changes the report layout.
+           if(nbSection0 > 0)
            {
 		srep2.WriteLine("");
 		srep2.WriteLine(StringTable.Get(17856));
@@ -440,7 +441,7 @@ namespace PmsiExport
 	      }
              dr.Close();
 	   }
-           if(long1 > 0)
+           if(nbSection1 > 0)
            {
                   srep2.WriteLine("");
                   srep2.WriteLine(StringTable.Get(17856));
@@ -456,7 +457,7 @@ namespace PmsiExport
                   }
              dr.Close();
            }
-           if(long2 > 0)
+           if(nbSection2 > 0)
            {
                   srep2.WriteLine("");
                   srep2.WriteLine(StringTable.Get(17856));
@@ -472,7 +473,7 @@ namespace PmsiExport
                   }
              dr.Close();
            }
-           if(long6 > 0)
+           if(nbSection6 > 0)
            {
                   srep2.WriteLine("");
                   srep2.WriteLine(StringTable.Get(17856));
@@ -489,7 +490,7 @@ namespace PmsiExport
 	      }
              dr.Close();
 	   }
-           if(long3 > 0)
+           if(nbSection3 > 0)
            {
                   srep2.WriteLine("");
                   srep2.WriteLine(StringTable.Get(17856));
@@ -505,7 +506,7 @@ namespace PmsiExport
                   }
              dr.Close();
            }
-           if(long4 > 0)
+           if(nbSection4 > 0)
            {
                   srep2.WriteLine("");
                   srep2.WriteLine(StringTable.Get(17856));
@@ -521,7 +522,7 @@ namespace PmsiExport
                   }
              dr.Close();
            }
-           if(long5 > 0)
+           if(nbSection5 > 0)
            {
                   srep2.WriteLine("");
                   srep2.WriteLine(StringTable.Get(17856));
