@@ -324,33 +324,33 @@ namespace PmsiExport
 	// below reuses that same connection.
 	OleDbDataReader dr = cmd.ExecuteReader();
 	int enr = 0;
-	string tmp0 = string.Empty;
+	string sAnneeLue = string.Empty;
 	string tmp1 = string.Empty;
 	string tmp2 = string.Empty;
-	int year1 = -1;
+	int anneeLue = -1;
 	while (dr.Read())
 	{
 		enr = enr + 1;
 		// The year is capped at 9999 so that it always fits four characters. For example, 12345 is
 		// written as 9999 and 7 is written as 0007, while a negative value gets a fixed text
 		// instead.
-		year1 = System.Math.Min(9999, System.Convert.ToInt32(dr[StringTable.Get(17040)]));
-		if (year1 >= 0)
+		anneeLue = System.Math.Min(9999, System.Convert.ToInt32(dr[StringTable.Get(17040)]));
+		if (anneeLue >= 0)
 		{
-		  tmp0 = year1.ToString().PadLeft(4,'0');
+		  sAnneeLue = anneeLue.ToString().PadLeft(4,'0');
 		  tmp1 = dr[StringTable.Get(17054)].ToString().PadLeft(2,'0');
 		  tmp2 = dr[StringTable.Get(17066)].ToString();
 		}
 		else
 		{
-		  tmp0 = StringTable.Get(17080);
+		  sAnneeLue = StringTable.Get(17080);
 		  tmp1 = dr[StringTable.Get(17054)].ToString().PadLeft(2,'0');
 		  tmp2 = dr[StringTable.Get(17066)].ToString();
 		}
 		// PadLeft only widens a value and never cuts it, so a value longer than its width makes
 		// the line longer than fixed width. An empty value in this column is replaced by a fixed
 		// default.
-		sw.WriteLine(StringTable.Get(17092), finess, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(13,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, tmp0, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
+		sw.WriteLine(StringTable.Get(17092), finess, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(13,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, sAnneeLue, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
 	}
 	dr.Close();
 	sw.Close();
@@ -361,30 +361,30 @@ namespace PmsiExport
 	cmd = new OleDbCommand(sql, conn);
 	dr = cmd.ExecuteReader();
 	enr = 0;
-	tmp0 = string.Empty;
+	sAnneeLue = string.Empty;
 	tmp1 = string.Empty;
 	tmp2 = string.Empty;
-	year1 = -1;
+	anneeLue = -1;
 	while (dr.Read())
 	{
 		enr = enr + 1;
-		year1 = System.Math.Min(9999, System.Convert.ToInt32(dr[StringTable.Get(17040)]));
-		if (year1 >= 0)
+		anneeLue = System.Math.Min(9999, System.Convert.ToInt32(dr[StringTable.Get(17040)]));
+		if (anneeLue >= 0)
 		{
-		  tmp0 = year1.ToString().PadLeft(4,'0');
+		  sAnneeLue = anneeLue.ToString().PadLeft(4,'0');
 		  tmp1 = dr[StringTable.Get(17054)].ToString().PadLeft(2,'0');
 		  tmp2 = dr[StringTable.Get(17066)].ToString();
 		}
 		else
 		{
-		  tmp0 = StringTable.Get(17080);
+		  sAnneeLue = StringTable.Get(17080);
 		  tmp1 = dr[StringTable.Get(17054)].ToString().PadLeft(2,'0');
 		  tmp2 = dr[StringTable.Get(17066)].ToString();
 		}
 
 		// This layout matches the first file except that this column is padded to 9 characters
 		// instead of 13.
-		sout.WriteLine(StringTable.Get(17714), finess, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(9,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, tmp0, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
+		sout.WriteLine(StringTable.Get(17714), finess, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(9,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, sAnneeLue, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
 	}
 	dr.Close();
 	sout.Close();
