@@ -710,14 +710,14 @@ namespace PmsiExport
 	try
 	{
           QUATEVIA.API.PP.UTILS.BD.AccesBD accBD = new QUATEVIA.API.PP.UTILS.BD.AccesBD(connectionString);
-          System.IO.FileInfo fileinfo2 = new System.IO.FileInfo(UCD);
+          System.IO.FileInfo fileInfoUCD = new System.IO.FileInfo(UCD);
 	  // File.Copy without overwrite throws if the copy already exists, and that error reaches the
 	  // caller wrapped in the exception below.
-	  File.Copy(UCD, sRepTravail + StringTable.Get(26506) +  fileinfo2.Name);
+	  File.Copy(UCD, sRepTravail + StringTable.Get(26506) +  fileInfoUCD.Name);
 	  sw = new StreamWriter(sRepTravail + StringTable.Get(26512), false, Encoding.Default);
 	  // The descriptor written next to the copy is closed before the import starts, so it can be
 	  // read.
-	  sw.WriteLine(StringTable.Get(26538) + fileinfo2.Name + StringTable.Get(26544));
+	  sw.WriteLine(StringTable.Get(26538) + fileInfoUCD.Name + StringTable.Get(26544));
 	  sw.WriteLine(StringTable.Get(26550));
 	  sw.WriteLine(StringTable.Get(26592));
 	  sw.WriteLine(StringTable.Get(26634));
@@ -738,9 +738,9 @@ namespace PmsiExport
 	  sw.WriteLine(StringTable.Get(27330));
 	  sw.WriteLine(StringTable.Get(27378));
 	  sw.Close();
-	  if (accBD.ImporterFichier(sRepTravail + StringTable.Get(26506) + fileinfo2.Name, sTable, 1) == false) // 1 pour pas blinder
+	  if (accBD.ImporterFichier(sRepTravail + StringTable.Get(26506) + fileInfoUCD.Name, sTable, 1) == false) // 1 pour pas blinder
 	  {
-		  throw new Exception(StringTable.Get(27426) + sRepTravail + StringTable.Get(26506) + fileinfo2.Name + StringTable.Get(27540));
+		  throw new Exception(StringTable.Get(27426) + sRepTravail + StringTable.Get(26506) + fileInfoUCD.Name + StringTable.Get(27540));
  	  }
 	}
 	catch (Exception _e)
