@@ -85,9 +85,8 @@ namespace Quatevia.Pmsi.Agraf
             morceaux[5] = champ;
             morceaux[6] = " <> #1968-05-01#)";
             clauseWhere = String.Concat(morceaux);
-            string debut = requete;
             string[] parties = new string[8];
-            parties[0] = debut;
+            parties[0] = requete;
             parties[1] = clauseWhere;
             parties[2] = "  AND cpteNR in (select cpteNR from med_pat where ((DATEDEBSEJ <= #";
             parties[3] = finPeriode;
@@ -119,9 +118,8 @@ namespace Quatevia.Pmsi.Agraf
             morceaux[5] = champ;
             morceaux[6] = " <> #1968-05-01#)";
             clauseWhere = String.Concat(morceaux);
-            string debut = requete;
             string[] parties = new string[8];
-            parties[0] = debut;
+            parties[0] = requete;
             parties[1] = clauseWhere;
             parties[2] = "  AND cpteNR in (select cpteNR from med_pat where ((DATEDEBSEJ <= #";
             parties[3] = finPeriode;
