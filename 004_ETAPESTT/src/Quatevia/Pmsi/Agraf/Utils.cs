@@ -34,11 +34,9 @@ namespace Quatevia.Pmsi.Agraf
 
         public static string reqBorneBasseMed()
         {
-            string requete = string.Empty;
             // Rows holding 1968-05-01 are left out of the minimum, so that date never becomes the
             // lower bound.
-            requete = "SELECT min (DATEDISP) AS DATEDISP FROM med_PAT_EXP WHERE DATEDISP <> '1968-05-01'";
-            return requete;
+            return "SELECT min (DATEDISP) AS DATEDISP FROM med_PAT_EXP WHERE DATEDISP <> '1968-05-01'";
         }
 
         /// <summary>
@@ -53,11 +51,9 @@ namespace Quatevia.Pmsi.Agraf
 
         public static string reqDelExistenceCodesUCD()
         {
-            string requete = string.Empty;
             // This removes every LISTE_UCD code that no MED_PAT row uses. It must run against a
             // filled MED_PAT, or the whole list is deleted.
-            requete = " DELETE FROM LISTE_UCD WHERE CODEUCD NOT IN (SELECT CODEUCD FROM MED_PAT)";
-            return requete;
+            return " DELETE FROM LISTE_UCD WHERE CODEUCD NOT IN (SELECT CODEUCD FROM MED_PAT)";
         }
 
         /// <summary>
