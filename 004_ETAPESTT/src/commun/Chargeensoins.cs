@@ -224,7 +224,7 @@ namespace commun
                             // means the check could not run.
                             DateTime datetmpentum = DateTime.Today;
                             DateTime datetmpsorum = DateTime.Today;
-                            bool blChamps4et3remplis = false;
+                            bool blDatesValides = false;
                             if (_nbchampsLus >= 5)
                             {
                                 // Field 5 is the entry date into the unit and field 6 the exit
@@ -248,7 +248,7 @@ namespace commun
                                         {
                                             _ligneSiipsLue += ";";
                                             _ligneSiipsLue += "0";
-                                            blChamps4et3remplis = true;
+                                            blDatesValides = true;
                                         }
                                     }
                                     else
@@ -263,7 +263,7 @@ namespace commun
                             }
                             // Without two valid dates, both ERR_DATENTSUPDATESOR and NBJOURS_US
                             // are left empty.
-                            if (blChamps4et3remplis == false)
+                            if (blDatesValides == false)
                             {
                                 _ligneSiipsLue += ";";
                                 _ligneSiipsLue += ";";
