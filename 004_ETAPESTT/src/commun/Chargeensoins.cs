@@ -285,9 +285,9 @@ namespace commun
                                     // NBJOURS_US is the exit date minus the entry date. For
                                     // example, 01/03/2015 to 05/03/2015 gives 4, and a same-day
                                     // stay gives 0.
-                                    TimeSpan ts7 = datetmpsorum - datetmpentum;
+                                    TimeSpan dureeUm = datetmpsorum - datetmpentum;
 
-                                    _ligneSiipsLue += (int)ts7.TotalDays;
+                                    _ligneSiipsLue += (int)dureeUm.TotalDays;
                                 }
                             }
                             // ERR_PRESNUMADMNUMRSS is 0 as soon as either NUMRSS (field 3) or
@@ -510,8 +510,8 @@ namespace commun
                                 DateTime.TryParse(odbreader["DATSOR"].ToString(), out idtdatesororg);
                                 odbreader.Close();
                                 odbcommand.Dispose();
-                                TimeSpan ts9 = idtdatesororg - idtdateentorg;
-                                iinbjourspmsi = (int)ts9.TotalDays;
+                                TimeSpan dureePmsi = idtdatesororg - idtdateentorg;
+                                iinbjourspmsi = (int)dureePmsi.TotalDays;
                                 // When the unit days of a stay add up to more than the stay
                                 // length, every row of the group is flagged. For example, 4 + 5 =
                                 // 9 days against a stay from 01/03 to 08/03 (7 days) flags both
