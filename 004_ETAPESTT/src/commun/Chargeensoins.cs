@@ -158,10 +158,10 @@ namespace commun
                     _lesNomsDeFichiers.Insert(k, fi.Name);
                     k += 1;
                     long lTotalSynthese = 0;
-                    long lNbAccepte = 0;
-                    long lNbRefuse = 0;
+                    long lNbErr = 0;
+                    long lNbIgnore = 0;
 
-                    int r = any2ansi.any2ansi(fi.FullName, RepWksP + "\\siips_ansi.txt", RepWksP + "\\siips_ansi.log.txt", true, LG_MIN_SIIPS, LG_MAX_SIIPS, ref lTotalSynthese, ref lNbRefuse, ref lNbAccepte);
+                    int r = any2ansi.any2ansi(fi.FullName, RepWksP + "\\siips_ansi.txt", RepWksP + "\\siips_ansi.log.txt", true, LG_MIN_SIIPS, LG_MAX_SIIPS, ref lTotalSynthese, ref lNbIgnore, ref lNbErr);
                     if (r != 0)
                     {
                         throw new OException(" Problème de lecture du fichier SIIPS : " + fi.Name);
@@ -169,7 +169,7 @@ namespace commun
                     }
                     // The run stops with an error when the conversion counts satisfy this
                     // equality.
-                    if ((lNbRefuse + lNbAccepte) == lTotalSynthese)
+                    if ((lNbIgnore + lNbErr) == lTotalSynthese)
                     {
                         throw new OException(" Problème de lecture du fichier SIIPS : " + fi.Name);
                     }
@@ -932,16 +932,16 @@ namespace commun
                 CreerSchemaImportationCorresp();
 
                 long lTotalSynthese = 0;
-                long lNbAccepte = 0;
-                long lNbRefuse = 0;
+                long lNbErr = 0;
+                long lNbIgnore = 0;
 
-                int r = any2ansi.any2ansi(FichierCorrespondance, RepWksP + "\\correspondance_ansi.txt", RepWksP + "\\correspondance_ansi.log.txt", true, LG_MIN_CORRESP, LG_MAX_CORRESP, ref lTotalSynthese, ref lNbRefuse, ref lNbAccepte);
+                int r = any2ansi.any2ansi(FichierCorrespondance, RepWksP + "\\correspondance_ansi.txt", RepWksP + "\\correspondance_ansi.log.txt", true, LG_MIN_CORRESP, LG_MAX_CORRESP, ref lTotalSynthese, ref lNbIgnore, ref lNbErr);
                 if (r != 0)
                 {
                     throw new OException(" Problème de lecture du fichier de correspondance : " + FichierCorrespondance);
 
                 }
-                if ((lNbRefuse + lNbAccepte) == lTotalSynthese)
+                if ((lNbIgnore + lNbErr) == lTotalSynthese)
                 {
                     throw new OException(" Problème de lecture du fichier de correspondance : " + FichierCorrespondance);
                 }
