@@ -198,7 +198,7 @@ namespace commun
                 string repTravail;
                 long _nbanyerr;
                 long _nblignesdansfic;
-                long _nbfinde;
+                long _nbignores;
 
                 // All intermediate and output files go to the configured working directory.
                 repTravail = _appconfig.sDirWks;
@@ -285,13 +285,13 @@ namespace commun
 
                         _nblignesdansfic = 0;
                         _nbanyerr = 0;
-                        _nbfinde = 0;
+                        _nbignores = 0;
 
                         // Every file is converted into the same siips_ansi.txt in the working
                         // directory and then overwrites siips.txt. Files are therefore processed
                         // strictly one at a time, and each one is imported before the next is
                         // read.
-                        _codeerreur = _oAnySIIPS.any2ansi(file.FullName, repTravail + "\\siips_ansi.txt", repTravail + "\\siips_ansi.log.txt", true, LG_MIN_SIIPS, LG_MAX_SIIPS, ref _nblignesdansfic, ref _nbfinde, ref _nbanyerr);
+                        _codeerreur = _oAnySIIPS.any2ansi(file.FullName, repTravail + "\\siips_ansi.txt", repTravail + "\\siips_ansi.log.txt", true, LG_MIN_SIIPS, LG_MAX_SIIPS, ref _nblignesdansfic, ref _nbignores, ref _nbanyerr);
 
                         if (_codeerreur != 0)
                         {
@@ -299,9 +299,9 @@ namespace commun
                             throw new OException(" Problème de lecture du fichier SIIPS : " + file.Name);
                         }
 
-                        // When the error and _nbfinde counts returned by any2ansi add up to the
+                        // When the error and ignored counts returned by any2ansi add up to the
                         // number of lines, nothing usable remains and the whole file is rejected.
-                        if (_nbanyerr + _nbfinde == _nblignesdansfic)
+                        if (_nbanyerr + _nbignores == _nblignesdansfic)
                         {
                             throw new OException(" Problème de lecture du fichier SIIPS : " + file.Name);
                         }
@@ -1300,9 +1300,9 @@ namespace commun
                     // the SIIPS one. Any later SIIPS import would need it written again.
                     CreerSchemaImportationCorresp();
 
-                    long _nbanyerrcorresp = 0, _nblignesdansficcorresp = 0, _nbfindecorresp = 0;
+                    long _nbanyerrcorresp = 0, _nblignesdansficcorresp = 0, _nbignorescorresp = 0;
 
-                    int _codeerreur = _oAny.any2ansi(sFicCorrespEnqPMSI, repTravail + "\\correspondance_ansi.txt", repTravail + "\\correspondance_ansi.log.txt", true, LG_MIN_CORRESP, LG_MAX_CORRESP, ref _nblignesdansficcorresp, ref _nbfindecorresp, ref _nbanyerrcorresp);
+                    int _codeerreur = _oAny.any2ansi(sFicCorrespEnqPMSI, repTravail + "\\correspondance_ansi.txt", repTravail + "\\correspondance_ansi.log.txt", true, LG_MIN_CORRESP, LG_MAX_CORRESP, ref _nblignesdansficcorresp, ref _nbignorescorresp, ref _nbanyerrcorresp);
 
                     if (_codeerreur != 0)
                     {
@@ -1311,8 +1311,8 @@ namespace commun
                     }
 
                     // Same rejection as for SIIPS: a file whose lines are all counted as errors or
-                    // _nbfinde has nothing to import.
-                    if (_nbanyerrcorresp + _nbfindecorresp == _nblignesdansficcorresp)
+                    // ignored has nothing to import.
+                    if (_nbanyerrcorresp + _nbignorescorresp == _nblignesdansficcorresp)
                     {
                         throw new OException(" Problème de lecture du fichier de correspondance : " + sFicCorrespEnqPMSI);
                     }
