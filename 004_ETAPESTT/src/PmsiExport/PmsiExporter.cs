@@ -85,7 +85,7 @@ namespace PmsiExport
       // means the UCD file is missing, 3 means the ANSI conversion failed, 4 means the CSV
       // conversion failed, 5 means the database import failed, 6 means writing the report failed,
       // 7 means old outputs could not be deleted, and -1 is the record count check below.
-      long tailleFichier=0, NbEnreg=0, NbAnom=0;
+      long NbLu=0, NbIgnore=0, NbAnom=0;
       long nbSection0 = 0;
       long nbSection1 = 0;
       long nbSection2 = 0;
@@ -115,11 +115,11 @@ namespace PmsiExport
       string pOut0 = rep_sortie + StringTable.Get(446);
       // The two 105 values are specific to this format; the simple report passes 92 at the same
       // place. The counters are filled by reference and read just below.
-      if (any2ansiAPI.any2ansi(INimport, in0, out0, true,105,105,ref tailleFichier,ref NbEnreg,ref NbAnom) != 0)
+      if (any2ansiAPI.any2ansi(INimport, in0, out0, true,105,105,ref NbLu,ref NbIgnore,ref NbAnom) != 0)
           return 3;
-      // When the records and anomalies counted by the conversion add up exactly to the size it
-      // reports, the run stops with -1 before the database is touched.
-      if (NbEnreg+NbAnom == tailleFichier)
+      // When the ignored lines and anomalies counted by the conversion add up exactly to the lines
+      // it read, the run stops with -1 before the database is touched.
+      if (NbIgnore+NbAnom == NbLu)
 	return -1;
       // Normalisation must run before the CSV conversion, because the conversion reads pOut0
       // rather than the raw ANSI file.
@@ -573,7 +573,7 @@ namespace PmsiExport
   {
       // The return codes are the same as for the full report, but the simple report writes one
       // data file and one report file.
-      long tailleFichier=0, NbEnreg=0, NbAnom=0;
+      long NbLu=0, NbIgnore=0, NbAnom=0;
       // Suppression anciens fichiers dans répertoire de sortie
       if (DeleteSimpleReportFiles(rep_sortie) == false)
          return 7;
@@ -594,9 +594,9 @@ namespace PmsiExport
       string out0 = rep_sortie + StringTable.Get(252);
       string pOut0 = rep_sortie + StringTable.Get(22998);
       // These are the record-length values for this format; the full report uses 105.
-      if (any2ansiAPI.any2ansi(INimport, in0, out0, true,92,92,ref tailleFichier,ref NbEnreg,ref NbAnom) != 0)
+      if (any2ansiAPI.any2ansi(INimport, in0, out0, true,92,92,ref NbLu,ref NbIgnore,ref NbAnom) != 0)
           return 3;
-      if (NbEnreg+NbAnom == tailleFichier)
+      if (NbIgnore+NbAnom == NbLu)
 	return -1;
       NormalizeInputFile(in0, pOut0);
       if (any2csvcpt(pOut0, StringTable.Get(23038), rep_sortie, UCD)!=0)
