@@ -187,7 +187,7 @@ namespace commun
             StreamReader srdestination=null;
             StreamWriter swSiipsDest=null;
 
-            int _lenumlIbgn=0;
+            int _lenumligne=0;
             int _codeerreur = 0;
             int _nbfichiersiips=0;
 
@@ -315,13 +315,13 @@ namespace commun
                         _ligneSiipsLue = string.Empty;
                         _nbchampsLus = 0;
 
-                        _lenumlIbgn = 0;
+                        _lenumligne = 0;
 
                         while ((_ligneSiipsLue = srdestination.ReadLine()) != null)
                         {
-                            _lenumlIbgn++;
+                            _lenumligne++;
 
-                            // Empty lines are skipped but still counted in _lenumlIbgn.
+                            // Empty lines are skipped but still counted in _lenumligne.
                             if (_ligneSiipsLue.Length != 0)
                             {
                                 //----------------------------------------------------------
@@ -578,7 +578,7 @@ namespace commun
                                 //----------------------------------------------------------
                                 // Ajout du numéro de ligne au fichier SIIPS (ajouté en fin de ligne)
                                 //----------------------------------------------------------
-                                _ligneSiipsLue = _ligneSiipsLue + ";" + _lenumlIbgn.ToString();
+                                _ligneSiipsLue = _ligneSiipsLue + ";" + _lenumligne.ToString();
                                 //----------------------------------------------------------
 
 
