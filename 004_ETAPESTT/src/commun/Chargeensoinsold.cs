@@ -710,7 +710,7 @@ namespace commun
                             bool rupture = true;
                             int rupt = 0;
                             int comp = 0;
-                            int lastnbjourspmsi = 0;
+                            int cumulnbjoursus = 0;
                             int curenbjourspmsi = 0;
                             DateTime datepreced = DateTime.Now;
                             DateTime datecurent1 = DateTime.Now; ;
@@ -755,7 +755,7 @@ namespace commun
                                         // length, every row of the group gets error 24. For
                                         // example, a stay from 10/01 to 15/01 has 5 days, and unit
                                         // rows of 3 and 4 days sum to 7, so both rows are flagged.
-                                        if (lastnbjourspmsi > curenbjourspmsi)
+                                        if (cumulnbjoursus > curenbjourspmsi)
                                         {
                                             // Mis en  place du controle des changements de date de sortie sur le nombre de jours
 
@@ -777,9 +777,9 @@ namespace commun
 
                                     // traitement du nombre de jours siips
                                     if ((int.Parse(dr2["ERR_FORMATDATES"].ToString())==0) && (int.Parse(dr2["ERR_DATENTSUPDATESOR"].ToString())==0))
-                                        lastnbjourspmsi = int.Parse(dr2["NBJOURS_US"].ToString());
+                                        cumulnbjoursus = int.Parse(dr2["NBJOURS_US"].ToString());
                                     else
-                                        lastnbjourspmsi=0;
+                                        cumulnbjoursus=0;
 
                                     // On recupere la date de sortie
                                     DateTime.TryParseExact(dr2["DATESORUM"].ToString(), "dd/MM/yyyy", enFR, DateTimeStyles.None, out datepreced);
@@ -814,7 +814,7 @@ namespace commun
 
                                     // traitement du nombre de jours siips
                                     if ((int.Parse(dr2["ERR_FORMATDATES"].ToString())==0) && (int.Parse(dr2["ERR_DATENTSUPDATESOR"].ToString())==0))
-                                        lastnbjourspmsi += int.Parse(dr2["NBJOURS_US"].ToString());
+                                        cumulnbjoursus += int.Parse(dr2["NBJOURS_US"].ToString());
 
 
                                     // The reference exit moves to this row, so each row is
