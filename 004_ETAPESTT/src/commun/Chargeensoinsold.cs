@@ -1989,7 +1989,7 @@ namespace commun
 
                     string tstcomp = string.Empty;
 
-                    int berr = 0;
+                    int berr20 = 0;
                     int berr21 = 0;
                     int berr22 = 0;
                     int berr23 = 0;
@@ -2004,11 +2004,11 @@ namespace commun
 
                         // Ordinal 2 onward are the summed columns, after FINESS and NUMRSA. A NULL
                         // sum means no flagged row.
-                        berr = dr.IsDBNull(2) ? 0 : Convert.ToInt32(dr["ERRUS"]);
+                        berr20 = dr.IsDBNull(2) ? 0 : Convert.ToInt32(dr["ERRUS"]);
 
                         // Each code is repeated once per flagged row of the stay. For example, two
                         // rows with error 21 and one with error 23 give "3;21;21;23".
-                        for (int i = 0; i < berr; i++)
+                        for (int i = 0; i < berr20; i++)
                         {
                             tstcomp = tstcomp + ";" + ((int)erreursSIIPS.ERRSIIPS_ABSUS).ToString();
                         }
@@ -2044,7 +2044,7 @@ namespace commun
                         }
 
                         // The total comes first, followed by the repeated codes.
-                        int _netot = berr + berr21 + berr22 + berr23 + berr24;
+                        int _netot = berr20 + berr21 + berr22 + berr23 + berr24;
 
                         tstcomp = _netot.ToString() + tstcomp;
 
