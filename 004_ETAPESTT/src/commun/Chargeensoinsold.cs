@@ -456,9 +456,9 @@ namespace commun
                                         _ligneSiipsLue = _ligneSiipsLue + ";";
                                         // Day count is exit minus entry, so the same day gives 0.
                                         // For example, 01/03/2020 to 05/03/2020 gives 4.
-                                        TimeSpan logSpan = seconddate - firstdate;
+                                        TimeSpan dureeUm = seconddate - firstdate;
 
-                                        _ligneSiipsLue = _ligneSiipsLue + ((int)logSpan.TotalDays);
+                                        _ligneSiipsLue = _ligneSiipsLue + ((int)dureeUm.TotalDays);
 
                                     }
                                 }
@@ -748,8 +748,8 @@ namespace commun
                                         DateTime.TryParse(dsrsatemp.Tables["rsatemp"].Rows[0]["DATENT"].ToString(), out datecurent1);
                                         DateTime.TryParse(dsrsatemp.Tables["rsatemp"].Rows[0]["DATSOR"].ToString(), out datecurent2);
 
-                                        TimeSpan logSpan = datecurent2 - datecurent1;
-                                        curenbjourspmsi = (int)logSpan.TotalDays;
+                                        TimeSpan dureePmsi = datecurent2 - datecurent1;
+                                        curenbjourspmsi = (int)dureePmsi.TotalDays;
 
                                         // If the summed NBJOURS_US of the group exceeds the stay
                                         // length, every row of the group gets error 24. For
