@@ -1837,7 +1837,7 @@ namespace commun
 
             int _valttest=0;
 
-            int sum=0;
+            int valeur=0;
 
             // Fields 7 to 9 (indexes 6-8) must be integers of 0 or more. The first failure stops
             // the scan with 1. A missing field returns -1 even if the earlier ones were valid.
@@ -1847,13 +1847,13 @@ namespace commun
                 {
                     // An empty field fails TryParse, so unlike the complementary variables the
                     // indicators are mandatory.
-                    if (int.TryParse(_leschampsLus[i],out sum)==false)
+                    if (int.TryParse(_leschampsLus[i],out valeur)==false)
                     {
                         _valttest = 1;
                         break;
                     }
 
-                    if (sum < 0)
+                    if (valeur < 0)
                     {
                         _valttest = 1;
                         break;
@@ -1882,7 +1882,7 @@ namespace commun
 
             int _valttest = 0;
 
-            int sum = 0;
+            int valeur = 0;
 
             // Fields 10 to 21 (indexes 9-20) may be empty. A filled field must be 0, 1, 2 or 3, so
             // "4" or "x" gives 1.
@@ -1892,13 +1892,13 @@ namespace commun
                 {
                     if (_leschampsLus[i] != "")
                     {
-                        if (int.TryParse(_leschampsLus[i], out sum) == false)
+                        if (int.TryParse(_leschampsLus[i], out valeur) == false)
                         {
                             _valttest = 1;
                             break;
                         }
 
-                        if (sum !=0 && sum !=1 && sum != 2 && sum != 3)
+                        if (valeur !=0 && valeur !=1 && valeur != 2 && valeur != 3)
                         {
                             _valttest = 1;
                             break;
