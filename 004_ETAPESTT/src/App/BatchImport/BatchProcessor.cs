@@ -15,13 +15,13 @@ namespace App.BatchImport
 {
 	internal class BatchProcessor
 	{
-		private const int FirstColumn = 0;
+		private const int MinLineLength = 0;
 
-		private const int LineWidth = 150;
+		private const int MaxLineLength = 150;
 
-		private const int RssFirstColumn = 0;
+		private const int RssMinLineLength = 0;
 
-		private const int RssLineWidth = 150;
+		private const int RssMaxLineLength = 150;
 
 		public const int ExpectedFieldCount = 21;
 
