@@ -163,7 +163,7 @@ namespace App.BatchImport
 					long errorCount = 0L;
 					// Conversion works on fixed lines of 150 characters. The output of the first
 					// temporary file feeds the reader below.
-					if (converter.any2ansi(file.FullName, workDir + "##Tmp##", workDir + "##Tmp1##", bWithoutTime: true, 0, 150, ref readCount, ref ignoredCount, ref errorCount) != 0)
+					if (converter.any2ansi(file.FullName, workDir + "##Tmp##", workDir + "##Tmp1##", bWithoutTime: true, MinLineLength, MaxLineLength, ref readCount, ref ignoredCount, ref errorCount) != 0)
 					{
 						throw new OException("Erreur de conversion de fichier : " + file.Name);
 					}
@@ -873,7 +873,7 @@ namespace App.BatchImport
 				long readCount = 0L;
 				long ignoredCount = 0L;
 				long errorCount = 0L;
-				if (converter.any2ansi(InputFile, workDir + "##Tmp##", workDir + "##Tmp1##", bWithoutTime: true, 0, 150, ref readCount, ref ignoredCount, ref errorCount) != 0)
+				if (converter.any2ansi(InputFile, workDir + "##Tmp##", workDir + "##Tmp1##", bWithoutTime: true, RssMinLineLength, RssMaxLineLength, ref readCount, ref ignoredCount, ref errorCount) != 0)
 				{
 					throw new OException("Erreur de conversion de fichier : " + InputFile);
 				}
