@@ -25,7 +25,7 @@ namespace App.BatchImport
 
 		public const int ExpectedFieldCount = 21;
 
-		public const int MinimumFieldCount = 3;
+		public const int RssFieldCount = 3;
 
 		private configuration.OConfig config;
 
