@@ -895,15 +895,15 @@ namespace App.BatchImport
 						fieldCount = fields.GetLength(0);
 						// Stay-file lines are normalised to exactly 3 fields, with the same
 						// pad-or-cut rule as the billing lines.
-						if (fieldCount < 3)
+						if (fieldCount < RssFieldCount)
 						{
-							rssLine += "".PadRight(3 - fieldCount, ';');
+							rssLine += "".PadRight(RssFieldCount - fieldCount, ';');
 							rssLine += "";
 							rssLine += "";
 						}
 						else
 						{
-							if (fieldCount > 3)
+							if (fieldCount > RssFieldCount)
 							{
 								string truncated = string.Empty;
 								for (int i = 0; i < 2; i++)
