@@ -53,7 +53,7 @@ namespace App.BatchImport
 
 		public string Institution;
 
-		public string Branch;
+		public string Year;
 
 		public string Month;
 
@@ -81,7 +81,7 @@ namespace App.BatchImport
 			rssLine = string.Empty;
 			culture = new CultureInfo(StringLookup.Get(68136));
 			Institution = StringLookup.Get(68150);
-			Branch = StringLookup.Get(68172);
+			Year = StringLookup.Get(68172);
 			Month = StringLookup.Get(68184);
 			InputDirectory = string.Empty;
 			InputFile = string.Empty;
@@ -91,11 +91,11 @@ namespace App.BatchImport
 		public void Configure(string batchId, string directory, string rssFile)
 		{
 			// The batch identifier must hold at least three dot-separated parts, in the order
-			// institution, branch, month (for example "123.45.6"). With fewer parts, indexing
-			// throws before any file is touched.
+			// institution, year, month (for example "123456789.2014.03"). With fewer parts,
+			// indexing throws before any file is touched.
 			string[] parts = batchId.Split('.');
 			Institution = parts[0];
-			Branch = parts[1];
+			Year = parts[1];
 			Month = parts[2];
 			// The billing files are processed and exported before the stay file. The stay-file
 			// step appends to the Rapport.txt that the billing step creates, so swapping this
@@ -555,7 +555,7 @@ namespace App.BatchImport
 						{
 							dataReader[StringLookup.Get(77376)],
 							Month.PadLeft(2, '0'),
-							Branch.PadLeft(4, '0'),
+							Year.PadLeft(4, '0'),
 							dataReader[StringLookup.Get(77392)].ToString().PadLeft(10, '0'),
 							dataReader[StringLookup.Get(77408)].ToString(),
 							dataReader[StringLookup.Get(77416)].ToString(),
@@ -1000,7 +1000,7 @@ namespace App.BatchImport
 						{
 							Institution,
 							Month.PadLeft(2, '0'),
-							Branch.PadLeft(4, '0'),
+							Year.PadLeft(4, '0'),
 							dataReader["L"].ToString().PadLeft(10, '0'),
 							dataReader[StringLookup.Get(89688)].ToString()
 						});
@@ -1407,7 +1407,7 @@ namespace App.BatchImport
 						{
 							dataReader["Etablissement"],
 							Month.PadLeft(2, '0'),
-							Branch.PadLeft(4, '0'),
+							Year.PadLeft(4, '0'),
 							dataReader["Id"].ToString().PadLeft(10, '0'),
 							codes
 						});
