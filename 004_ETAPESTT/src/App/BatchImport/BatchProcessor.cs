@@ -664,7 +664,7 @@ namespace App.BatchImport
 					}
 					if (multiCount > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", multiCount.ToString(), ExpectedFieldCount.ToString(), (multiCount * 100d / totalRecords).ToString(StringLookup.Get(81714)));
+						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", multiCount.ToString(), 21.ToString(), (multiCount * 100d / totalRecords).ToString(StringLookup.Get(81714)));
 					}
 					if (hsOut > 0)
 					{
@@ -788,7 +788,7 @@ namespace App.BatchImport
 							}
 							else if (columnName == StringLookup.Get(84578))
 							{
-								code = ExpectedFieldCount.ToString();
+								code = 21.ToString();
 							}
 							else if (columnName == "HS_Out")
 							{
@@ -1382,7 +1382,7 @@ namespace App.BatchImport
 						count21 = (dataReader.IsDBNull(3) ? 0 : Convert.ToInt32(dataReader[StringLookup.Get(97504)]));
 						for (int i = 0; i < count21; i++)
 						{
-							codes = codes + StringLookup.Get(97520) + ExpectedFieldCount.ToString();
+							codes = codes + StringLookup.Get(97520) + 21.ToString();
 						}
 						count22 = (dataReader.IsDBNull(4) ? 0 : Convert.ToInt32(dataReader[StringLookup.Get(97526)]));
 						for (int i = 0; i < count22; i++)
