@@ -110,22 +110,22 @@ namespace PmsiExport
       // Verif existence  fichier UCD
       if (File.Exists(UCD) == false)
           return 2;
-      string in0 = rep_sortie + StringTable.Get(90);
-      string out0 = rep_sortie + StringTable.Get(120);
-      string pOut0 = rep_sortie + StringTable.Get(446);
+      string ficAnsi = rep_sortie + StringTable.Get(90);
+      string ficAnsiLog = rep_sortie + StringTable.Get(120);
+      string ficNormalise = rep_sortie + StringTable.Get(446);
       // The two 105 values are specific to this format; the simple report passes 92 at the same
       // place. The counters are filled by reference and read just below.
-      if (any2ansiAPI.any2ansi(INimport, in0, out0, true,105,105,ref NbLu,ref NbIgnore,ref NbAnom) != 0)
+      if (any2ansiAPI.any2ansi(INimport, ficAnsi, ficAnsiLog, true,105,105,ref NbLu,ref NbIgnore,ref NbAnom) != 0)
           return 3;
       // When the ignored lines and anomalies counted by the conversion add up exactly to the lines
       // it read, the run stops with -1 before the database is touched.
       if (NbIgnore+NbAnom == NbLu)
 	return -1;
-      // Normalisation must run before the CSV conversion, because the conversion reads pOut0
+      // Normalisation must run before the CSV conversion, because the conversion reads ficNormalise
       // rather than the raw ANSI file.
-      NormalizeInputFile(in0, pOut0);
+      NormalizeInputFile(ficAnsi, ficNormalise);
 
-      if (any2csvcpt(pOut0, StringTable.Get(486), rep_sortie, UCD)!=0)
+      if (any2csvcpt(ficNormalise, StringTable.Get(486), rep_sortie, UCD)!=0)
           return 4;
       QUATEVIA.API.PP.UTILS.BD.AccesBD accBD = new QUATEVIA.API.PP.UTILS.BD.AccesBD(connectionString);
       if (!accBD.ImporterFichier(rep_sortie + StringTable.Get(158), StringTable.Get(512), 1)) // 1 pour pas blinder clé primaire
@@ -590,16 +590,16 @@ namespace PmsiExport
       // Verif existence  fichier UCD
       if (File.Exists(UCD) == false)
           return 2;
-      string in0 = rep_sortie + StringTable.Get(222);
-      string out0 = rep_sortie + StringTable.Get(252);
-      string pOut0 = rep_sortie + StringTable.Get(22998);
+      string ficAnsi = rep_sortie + StringTable.Get(222);
+      string ficAnsiLog = rep_sortie + StringTable.Get(252);
+      string ficNormalise = rep_sortie + StringTable.Get(22998);
       // These are the record-length values for this format; the full report uses 105.
-      if (any2ansiAPI.any2ansi(INimport, in0, out0, true,92,92,ref NbLu,ref NbIgnore,ref NbAnom) != 0)
+      if (any2ansiAPI.any2ansi(INimport, ficAnsi, ficAnsiLog, true,92,92,ref NbLu,ref NbIgnore,ref NbAnom) != 0)
           return 3;
       if (NbIgnore+NbAnom == NbLu)
 	return -1;
-      NormalizeInputFile(in0, pOut0);
-      if (any2csvcpt(pOut0, StringTable.Get(23038), rep_sortie, UCD)!=0)
+      NormalizeInputFile(ficAnsi, ficNormalise);
+      if (any2csvcpt(ficNormalise, StringTable.Get(23038), rep_sortie, UCD)!=0)
           return 4;
       QUATEVIA.API.PP.UTILS.BD.AccesBD accBD = new QUATEVIA.API.PP.UTILS.BD.AccesBD(connectionString);
       if (!accBD.ImporterFichier(rep_sortie + StringTable.Get(290), StringTable.Get(23064), 1)) // 1 pour pas blinder clé primaire
