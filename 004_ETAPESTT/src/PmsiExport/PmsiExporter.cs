@@ -389,21 +389,21 @@ namespace PmsiExport
 	dr.Close();
 	sout.Close();
 
-      StreamWriter srep2 = new StreamWriter(rep_sortie + StringTable.Get(186), false, Encoding.Default);
+      StreamWriter swRapport = new StreamWriter(rep_sortie + StringTable.Get(186), false, Encoding.Default);
       try
       {
-	   srep2.WriteLine(StringTable.Get(17856));
-	   srep2.WriteLine(StringTable.Get(18022));
-	   srep2.WriteLine(StringTable.Get(17856));
-	   srep2.WriteLine(StringTable.Get(17856));
-	   srep2.WriteLine(StringTable.Get(18188) + NbUCD);
-	   srep2.WriteLine(StringTable.Get(18270) + NbUCDSansTarif);
-	   srep2.WriteLine(StringTable.Get(18326) + (NbUCD-NbUCDSansTarif));
-	   srep2.WriteLine(StringTable.Get(17856));
-	   srep2.WriteLine(StringTable.Get(17856));
-	   srep2.WriteLine(StringTable.Get(18382));
-	   srep2.WriteLine(StringTable.Get(17856));
-	   srep2.WriteLine(StringTable.Get(18548));
+	   swRapport.WriteLine(StringTable.Get(17856));
+	   swRapport.WriteLine(StringTable.Get(18022));
+	   swRapport.WriteLine(StringTable.Get(17856));
+	   swRapport.WriteLine(StringTable.Get(17856));
+	   swRapport.WriteLine(StringTable.Get(18188) + NbUCD);
+	   swRapport.WriteLine(StringTable.Get(18270) + NbUCDSansTarif);
+	   swRapport.WriteLine(StringTable.Get(18326) + (NbUCD-NbUCDSansTarif));
+	   swRapport.WriteLine(StringTable.Get(17856));
+	   swRapport.WriteLine(StringTable.Get(17856));
+	   swRapport.WriteLine(StringTable.Get(18382));
+	   swRapport.WriteLine(StringTable.Get(17856));
+	   swRapport.WriteLine(StringTable.Get(18548));
 	accBD.doREQ_ACT(StringTable.Get(18698));
 	accBD.doREQ_ACT(StringTable.Get(18808));
 	accBD.doREQ_ACT(StringTable.Get(18926));
@@ -420,130 +420,130 @@ namespace PmsiExport
 	dr = cmd.ExecuteReader();
          while(dr.Read())
            {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
            }
            // Sections are written only when their count is positive. Their order here puts
            // nbSection6 before nbSection3, nbSection4 and nbSection5, so reordering these blocks
            // changes the report layout.
            if(nbSection0 > 0)
            {
-		srep2.WriteLine("");
-		srep2.WriteLine(StringTable.Get(17856));
-		srep2.WriteLine(StringTable.Get(20274));
-		srep2.WriteLine(StringTable.Get(17856));
-		srep2.WriteLine(StringTable.Get(18548));
+		swRapport.WriteLine("");
+		swRapport.WriteLine(StringTable.Get(17856));
+		swRapport.WriteLine(StringTable.Get(20274));
+		swRapport.WriteLine(StringTable.Get(17856));
+		swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(20440);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
 	      }
              dr.Close();
 	   }
            if(nbSection1 > 0)
            {
-                  srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(20536));
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(18548));
+                  swRapport.WriteLine("");
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(20536));
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(20702);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
                   }
              dr.Close();
            }
            if(nbSection2 > 0)
            {
-                  srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(20798));
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(18548));
+                  swRapport.WriteLine("");
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(20798));
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(20964);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
                   }
              dr.Close();
            }
            if(nbSection6 > 0)
            {
-                  srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(21060));
-                  srep2.WriteLine(StringTable.Get(21226));
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(18548));
+                  swRapport.WriteLine("");
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(21060));
+                  swRapport.WriteLine(StringTable.Get(21226));
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(21392);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
 	      }
              dr.Close();
 	   }
            if(nbSection3 > 0)
            {
-                  srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(21744));
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(18548));
+                  swRapport.WriteLine("");
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(21744));
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(21910);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
                   }
              dr.Close();
            }
            if(nbSection4 > 0)
            {
-                  srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(22006));
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(18548));
+                  swRapport.WriteLine("");
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(22006));
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(22172);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
                   }
              dr.Close();
            }
            if(nbSection5 > 0)
            {
-                  srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(22268));
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(18548));
+                  swRapport.WriteLine("");
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(22268));
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(22434);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
 	      }
 	   }
 
-	   srep2.Close();
+	   swRapport.Close();
       }
       catch
       {
 	  // fermer fichier de sortie
-	  srep2.Close();
+	  swRapport.Close();
 	  // The finally block still runs after this return, so writers, the reader and the connection
 	  // are closed on both paths. Closing a StreamWriter twice is harmless.
 	  return 6;
@@ -554,8 +554,8 @@ namespace PmsiExport
 		sw.Close();
 	    if (sout != null)
 		sout.Close();
-	    if (srep2 != null)
-		srep2.Close();
+	    if (swRapport != null)
+		swRapport.Close();
 	    if (dr != null)
 		dr.Close();
 	    if (cmd != null)
@@ -631,13 +631,13 @@ namespace PmsiExport
       }
 	dr.Close();
 	sw.Close();
-      StreamWriter sw2 = new StreamWriter(rep_sortie + StringTable.Get(318), false, Encoding.Default);
+      StreamWriter swRapport = new StreamWriter(rep_sortie + StringTable.Get(318), false, Encoding.Default);
       try
       {
-	   sw2.WriteLine(StringTable.Get(24988));
-	   sw2.WriteLine(StringTable.Get(25128));
-	   sw2.WriteLine(StringTable.Get(24988));
-	   sw2.WriteLine(StringTable.Get(25262));
+	   swRapport.WriteLine(StringTable.Get(24988));
+	   swRapport.WriteLine(StringTable.Get(25128));
+	   swRapport.WriteLine(StringTable.Get(24988));
+	   swRapport.WriteLine(StringTable.Get(25262));
 	accBD.doREQ_ACT(StringTable.Get(25366));
 	accBD.doREQ_ACT(StringTable.Get(25478));
 	accBD.doREQ_ACT(StringTable.Get(25598));
@@ -648,23 +648,23 @@ namespace PmsiExport
 	dr = cmd.ExecuteReader();
 	   while(dr.Read())
 	   {
-		 sw2.WriteLine(StringTable.Get(26448), dr[StringTable.Get(26490)].ToString(), dr[StringTable.Get(20200)].ToString(), dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(24976)].ToString());
+		 swRapport.WriteLine(StringTable.Get(26448), dr[StringTable.Get(26490)].ToString(), dr[StringTable.Get(20200)].ToString(), dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(24976)].ToString());
 	   }
-	   sw2.WriteLine("");
-	   sw2.Close();
+	   swRapport.WriteLine("");
+	   swRapport.Close();
 	   // The finally block runs after this return as well.
 	   return 0;
       }
       catch
       {
 	  // fermer fichier de sortie
-	  sw2.Close();
+	  swRapport.Close();
 	  return 6;
       }
       finally
       {
-	    if (sw2 != null)
-		sw2.Close();
+	    if (swRapport != null)
+		swRapport.Close();
 	    if (dr != null)
 		dr.Close();
 	    if (cmd != null)
