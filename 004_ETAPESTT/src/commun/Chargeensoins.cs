@@ -798,76 +798,76 @@ namespace commun
                     objOLECMD = new OleDbCommand(sSQL, objOLECON);
                     objOLECON.Open();
                     objOLEDR = objOLECMD.ExecuteReader();
-                    string swLigneLog = String.Empty;
+                    string sLigneLog = String.Empty;
                     int iErrTrouvees = 0;
                     while (objOLEDR.Read())
                     {
-                        swLigneLog = String.Empty;
+                        sLigneLog = String.Empty;
                         iErrTrouvees = 0;
                         for (int i = 0; i < objOLEDR.FieldCount; i++)
                         {
-                            string swErr = String.Empty;
+                            string sErr = String.Empty;
                             switch (objOLEDR.GetName(i))
                             {
                                 case "ERR_NBCHAMPS":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_NBCHAMPS).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_NBCHAMPS).ToString();
                                     break;
                                 case "ERR_FORMATDATES":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_FORMATDATES).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_FORMATDATES).ToString();
                                     break;
                                 case "ERR_DATENTSUPDATESOR":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_DATENTSUPDATESOR).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_DATENTSUPDATESOR).ToString();
                                     break;
                                 case "ERR_PRESNUMADMNUMRSS":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_PRESNUMADMNUMRSS).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_PRESNUMADMNUMRSS).ToString();
                                     break;
                                 case "ERR_RATTACHMENTIMPOS":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_ERR_RATTACHMENTIMPOS).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_ERR_RATTACHMENTIMPOS).ToString();
                                     break;
                                 case "ERR_DATEENTSTRICTINFPMSI":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_ERR_DATEENTSTRICTINFPMSI).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_ERR_DATEENTSTRICTINFPMSI).ToString();
                                     break;
                                 case "ERR_DATESORSTRICTSUPPMSI":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_ERR_DATESORSTRICTSUPPMSI).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_ERR_DATESORSTRICTSUPPMSI).ToString();
                                     break;
                                 case "ERR_FINESSERRONNE":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_ERR_FINESSERRONE).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_ERR_FINESSERRONE).ToString();
                                     break;
                                 case "ERR_CODEUNITESOINSABS":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_ABSUS).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_ABSUS).ToString();
                                     break;
                                 case "ERR_INDICSIIPSVALERRON":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_VALINDIC).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_VALINDIC).ToString();
                                     break;
                                 case "ERR_VARCOMPLVALERRON":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_VALVARCOMPL).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_VALVARCOMPL).ToString();
                                     break;
                                 case "ERR_SEQUENCEMENT":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_SEQUENCEMENT).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_SEQUENCEMENT).ToString();
                                     break;
                                 case "ERR_NBJOURSSIIPSSUPNBJOURSPMSI":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_NBJOURSPMSI).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_NBJOURSPMSI).ToString();
                                     break;
                             }
                             // Only the ERR_ columns have a code. A column counts when it holds 1;
                             // NULL and 0 are skipped.
-                            if (swErr != String.Empty && !objOLEDR.IsDBNull(i) && (int)objOLEDR.GetValue(i) == 1)
+                            if (sErr != String.Empty && !objOLEDR.IsDBNull(i) && (int)objOLEDR.GetValue(i) == 1)
                             {
-                                swLigneLog += ";" + swErr;
+                                sLigneLog += ";" + sErr;
                                 iErrTrouvees++;
                             }
                         }
-                        swLigneLog = iErrTrouvees.ToString() + swLigneLog;
+                        sLigneLog = iErrTrouvees.ToString() + sLigneLog;
                         // Ordinals 5 and 6 are NUMRSS and NUMADM in the column order of CREATE
                         // TABLE SIIPS_EXP.
-                        swLigneLog = (objOLEDR.IsDBNull(6) ? "" : objOLEDR["NUMADM"]) + ";" + swLigneLog;
-                        swLigneLog = (objOLEDR.IsDBNull(5) ? "" : objOLEDR["NUMRSS"]) + ";" + swLigneLog;
-                        swLigneLog = Convert.ToInt32(objOLEDR["NUMLIGNE"]) + ";" + swLigneLog;
+                        sLigneLog = (objOLEDR.IsDBNull(6) ? "" : objOLEDR["NUMADM"]) + ";" + sLigneLog;
+                        sLigneLog = (objOLEDR.IsDBNull(5) ? "" : objOLEDR["NUMRSS"]) + ";" + sLigneLog;
+                        sLigneLog = Convert.ToInt32(objOLEDR["NUMLIGNE"]) + ";" + sLigneLog;
                         // Each detail line is built back to front so it reads: file name, line
                         // number, NUMRSS, NUMADM, error count, then the codes.
-                        swLigneLog = _lesNomsDeFichiers[Convert.ToInt32(objOLEDR["IDFICHIER"]) - 1].ToString() + ";" + swLigneLog;
+                        sLigneLog = _lesNomsDeFichiers[Convert.ToInt32(objOLEDR["IDFICHIER"]) - 1].ToString() + ";" + sLigneLog;
 
-                        swsiipsdetaillogcsv.WriteLine(swLigneLog);
+                        swsiipsdetaillogcsv.WriteLine(sLigneLog);
                     }
                 }
                 finally
@@ -1194,46 +1194,46 @@ namespace commun
                     objOLECMD = new OleDbCommand(sSQL, objOLECON);
                     objOLECON.Open();
                     objOLEDR = objOLECMD.ExecuteReader();
-                    string swLigneLog = String.Empty;
+                    string sLigneLog = String.Empty;
                     int iErrTrouvees = 0;
                     while (objOLEDR.Read())
                     {
-                        swLigneLog = String.Empty;
+                        sLigneLog = String.Empty;
                         iErrTrouvees = 0;
                         for (int i = 0; i < objOLEDR.FieldCount; i++)
                         {
-                            string swErr = String.Empty;
+                            string sErr = String.Empty;
                             switch (objOLEDR.GetName(i))
                             {
                                 case "ERR_NBCHAMPS":
-                                    swErr = ((int)erreursCORRESP.ERRCORRESP_NBCHAMPS).ToString();
+                                    sErr = ((int)erreursCORRESP.ERRCORRESP_NBCHAMPS).ToString();
                                     break;
                                 case "ERR_PRESNUMADMNUMRSS":
-                                    swErr = ((int)erreursCORRESP.ERRCORRESP_PRESNUMADMNUMRSS).ToString();
+                                    sErr = ((int)erreursCORRESP.ERRCORRESP_PRESNUMADMNUMRSS).ToString();
                                     break;
                                 case "ERR_RATTACHMENTIMPOS":
-                                    swErr = ((int)erreursCORRESP.ERRCORRESP_ERR_RATTACHMENTIMPOS).ToString();
+                                    sErr = ((int)erreursCORRESP.ERRCORRESP_ERR_RATTACHMENTIMPOS).ToString();
                                     break;
                                 case "ERR_RATTACHMULTIPLE":
-                                    swErr = ((int)erreursCORRESP.ERRCORRESP_ERR_RATTACHMENTMULTIPLE).ToString();
+                                    sErr = ((int)erreursCORRESP.ERRCORRESP_ERR_RATTACHMENTMULTIPLE).ToString();
                                     break;
                                 case "ERR_NUMENQMULTRSS":
-                                    swErr = ((int)erreursCORRESP.ERRCORRESP_ERR_NUMENQMULTRSS).ToString();
+                                    sErr = ((int)erreursCORRESP.ERRCORRESP_ERR_NUMENQMULTRSS).ToString();
                                     break;
                             }
-                            if (swErr != String.Empty && !objOLEDR.IsDBNull(i) && (int)objOLEDR.GetValue(i) == 1)
+                            if (sErr != String.Empty && !objOLEDR.IsDBNull(i) && (int)objOLEDR.GetValue(i) == 1)
                             {
-                                swLigneLog += ";" + swErr;
+                                sLigneLog += ";" + sErr;
                                 iErrTrouvees++;
                             }
                         }
-                        swLigneLog = iErrTrouvees.ToString() + swLigneLog;
+                        sLigneLog = iErrTrouvees.ToString() + sLigneLog;
                         // Ordinals 2 and 3 are NUMADM and NUMRSS in the column order of CREATE
                         // TABLE CORRESP_EXP.
-                        swLigneLog = (objOLEDR.IsDBNull(2) ? "" : objOLEDR["NUMADM"]) + ";" + swLigneLog;
-                        swLigneLog = (objOLEDR.IsDBNull(3) ? "" : objOLEDR["NUMRSS"]) + ";" + swLigneLog;
-                        swLigneLog = Convert.ToInt32(objOLEDR["NUMLIGNE"]) + ";" + swLigneLog;
-                        swcorrespdetaillogcsv.WriteLine(swLigneLog);
+                        sLigneLog = (objOLEDR.IsDBNull(2) ? "" : objOLEDR["NUMADM"]) + ";" + sLigneLog;
+                        sLigneLog = (objOLEDR.IsDBNull(3) ? "" : objOLEDR["NUMRSS"]) + ";" + sLigneLog;
+                        sLigneLog = Convert.ToInt32(objOLEDR["NUMLIGNE"]) + ";" + sLigneLog;
+                        swcorrespdetaillogcsv.WriteLine(sLigneLog);
                     }
                 }
                 finally
@@ -1451,7 +1451,7 @@ namespace commun
                     odbcommandErr = new OleDbCommand(ssqlerr, odbconErr);
                     odbconErr.Open();
                     odbreaderErr = odbcommandErr.ExecuteReader();
-                    string swLigne = string.Empty;
+                    string sLigne = string.Empty;
                     int iErrUS = 0;
                     int iErrInd = 0;
                     int iErrVarComp = 0;
@@ -1462,36 +1462,36 @@ namespace commun
                     while (odbreaderErr.Read())
                     {
                         blAucunSejourCasem20=false;
-                        swLigne = string.Empty;
+                        sLigne = string.Empty;
                         iErrUS = odbreaderErr.IsDBNull(2) ? 0 : Convert.ToInt32(odbreaderErr["ERRUS"]);
                         for (int i = 0; i < iErrUS; i++)
                         {
-                            swLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_ABSUS).ToString();
+                            sLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_ABSUS).ToString();
                         }
                         iErrInd = odbreaderErr.IsDBNull(3) ? 0 : Convert.ToInt32(odbreaderErr["ERRIND"]);
                         for (int i = 0; i < iErrInd; i++)
                         {
-                            swLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_VALINDIC).ToString();
+                            sLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_VALINDIC).ToString();
                         }
                         iErrVarComp = odbreaderErr.IsDBNull(4) ? 0 : Convert.ToInt32(odbreaderErr["ERRVARCOMP"]);
                         for (int i = 0; i < iErrVarComp; i++)
                         {
-                            swLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_VALVARCOMPL).ToString();
+                            sLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_VALVARCOMPL).ToString();
                         }
                         iErrSeq = odbreaderErr.IsDBNull(5) ? 0 : Convert.ToInt32(odbreaderErr["ERRSEQ"]);
                         for (int i = 0; i < iErrSeq; i++)
                         {
-                            swLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_SEQUENCEMENT).ToString();
+                            sLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_SEQUENCEMENT).ToString();
                         }
                         iErrNBPMSI = odbreaderErr.IsDBNull(6) ? 0 : Convert.ToInt32(odbreaderErr["ERRNBJPMSI"]);
                         for (int i = 0; i < iErrNBPMSI; i++)
                         {
-                            swLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_NBJOURSPMSI).ToString();
+                            sLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_NBJOURSPMSI).ToString();
                         }
                         iTotErreur = iErrUS + iErrInd + iErrVarComp + iErrSeq + iErrNBPMSI;
-                        swLigne = iTotErreur.ToString() + swLigne;
+                        sLigne = iTotErreur.ToString() + sLigne;
                         swErreurExporte.WriteLine("{0};{1};{2};{3};{4}",
-                            odbreaderErr["FINESS"], periode.PadLeft(2, '0'), annee.PadLeft(4, '0'), odbreaderErr["NUMRSA"].ToString().PadLeft(10, '0'), swLigne);
+                            odbreaderErr["FINESS"], periode.PadLeft(2, '0'), annee.PadLeft(4, '0'), odbreaderErr["NUMRSA"].ToString().PadLeft(10, '0'), sLigne);
                     }
                 }
                 finally
