@@ -79,16 +79,16 @@ namespace PmsiExport
 
  // fonction de Production de l'Import CGxA
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public int ExportFullReport(string s, string year, string month, string INimport, string UCD, string rep_sortie)
+    public int ExportFullReport(string finess, string year, string month, string INimport, string UCD, string rep_sortie)
     {
       // Return codes: 0 means done or nothing to import, 1 means the input file is missing, 2
       // means the UCD file is missing, 3 means the ANSI conversion failed, 4 means the CSV
       // conversion failed, 5 means the database import failed, 6 means writing the report failed,
       // 7 means old outputs could not be deleted, and -1 is the record count check below.
-      long tailleFichier=0, NbEnreg=0, NbAnom=0;
-      long long0 = 0;
-      long long1 = 0;
-      long long2 = 0;
+      long NbLu=0, NbIgnore=0, NbAnom=0;
+      long nbSection0 = 0;
+      long nbSection1 = 0;
+      long nbSection2 = 0;
       int NbUCD=0, NbUCDSansTarif=0;
       // Suppression anciens fichiers dans répertoire de sortie
       if (DeleteFullReportFiles(rep_sortie) == false)
@@ -110,22 +110,22 @@ namespace PmsiExport
       // Verif existence  fichier UCD
       if (File.Exists(UCD) == false)
           return 2;
-      string in0 = rep_sortie + StringTable.Get(90);
-      string out0 = rep_sortie + StringTable.Get(120);
-      string pOut0 = rep_sortie + StringTable.Get(446);
+      string ficAnsi = rep_sortie + StringTable.Get(90);
+      string ficAnsiLog = rep_sortie + StringTable.Get(120);
+      string ficNormalise = rep_sortie + StringTable.Get(446);
       // The two 105 values are specific to this format; the simple report passes 92 at the same
       // place. The counters are filled by reference and read just below.
-      if (any2ansiAPI.any2ansi(INimport, in0, out0, true,105,105,ref tailleFichier,ref NbEnreg,ref NbAnom) != 0)
+      if (any2ansiAPI.any2ansi(INimport, ficAnsi, ficAnsiLog, true,105,105,ref NbLu,ref NbIgnore,ref NbAnom) != 0)
           return 3;
-      // When the records and anomalies counted by the conversion add up exactly to the size it
-      // reports, the run stops with -1 before the database is touched.
-      if (NbEnreg+NbAnom == tailleFichier)
+      // When the ignored lines and anomalies counted by the conversion add up exactly to the lines
+      // it read, the run stops with -1 before the database is touched.
+      if (NbIgnore+NbAnom == NbLu)
 	return -1;
-      // Normalisation must run before the CSV conversion, because the conversion reads pOut0
+      // Normalisation must run before the CSV conversion, because the conversion reads ficNormalise
       // rather than the raw ANSI file.
-      NormalizeInputFile(in0, pOut0);
+      NormalizeInputFile(ficAnsi, ficNormalise);
 
-      if (any2csvcpt(pOut0, StringTable.Get(486), rep_sortie, UCD)!=0)
+      if (any2csvcpt(ficNormalise, StringTable.Get(486), rep_sortie, UCD)!=0)
           return 4;
       QUATEVIA.API.PP.UTILS.BD.AccesBD accBD = new QUATEVIA.API.PP.UTILS.BD.AccesBD(connectionString);
       if (!accBD.ImporterFichier(rep_sortie + StringTable.Get(158), StringTable.Get(512), 1)) // 1 pour pas blinder clé primaire
@@ -150,9 +150,9 @@ namespace PmsiExport
     string req0 = StringTable.Get(2320);
     req0 += StringTable.Get(2580);
       accBD.doREQ_ACT(req0);
-    // Doubling single quotes keeps s inside the SQL literal; for example O'B becomes O''B. A null
-    // s is treated as empty.
-    string sSql = (s ?? string.Empty).Replace("'", "''");
+    // Doubling single quotes keeps finess inside the SQL literal; for example O'B becomes O''B. A
+    // null finess is treated as empty.
+    string sSql = (finess ?? string.Empty).Replace("'", "''");
     req0 = StringTable.Get(2726);
     req0 += StringTable.Get(2970);
      req0 += StringTable.Get(3194) + sSql + StringTable.Get(3228);
@@ -196,8 +196,7 @@ namespace PmsiExport
        
     req0 = StringTable.Get(2726);
     req0 += StringTable.Get(7704);
-      string tmp3 = Quatevia.Pmsi.Agraf.Utils.reqWhereBorneHaute(StringTable.Get(7930), month, year);
-     req0 += tmp3;
+     req0 += Quatevia.Pmsi.Agraf.Utils.reqWhereBorneHaute(StringTable.Get(7930), month, year);
       accBD.doREQ_ACT(req0);
       req0 = Quatevia.Pmsi.Agraf.Utils.reqBorneHaute(StringTable.Get(7948) ,StringTable.Get(7930), month, year);
       accBD.doREQ_ACT(req0);
@@ -214,8 +213,7 @@ namespace PmsiExport
 	req0 += StringTable.Get(9188);
       accBD.doREQ_ACT(req0);
 
-      string tmp5 = Quatevia.Pmsi.Agraf.Utils.reqDelExistenceCodesUCD();
-      accBD.doREQ_ACT(tmp5);
+      accBD.doREQ_ACT(Quatevia.Pmsi.Agraf.Utils.reqDelExistenceCodesUCD());
 	  accBD.doREQ_ACT(StringTable.Get(9494));
 	  accBD.doREQ_ACT(StringTable.Get(9592));
 
@@ -228,7 +226,7 @@ namespace PmsiExport
       accBD.doREQ_ACT(req0);
       req0 = StringTable.Get(11450);
       accBD.doREQ_ACT(req0);
-       // This first count is overwritten at line 256 after more updates have run, and the report
+       // This first count is overwritten further down after more updates have run, and the report
        // uses only the later value.
        sql = StringTable.Get(11632);
 	conn.Open();
@@ -286,73 +284,73 @@ namespace PmsiExport
 	cmd = new OleDbCommand(sql, conn);
 	// Each count is converted to Int32 and only decides whether its report section is written;
 	// zero skips that section entirely.
-	long0 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection0 = Convert.ToInt32(cmd.ExecuteScalar());
 	
 	sql = StringTable.Get(15914);
 	cmd = new OleDbCommand(sql, conn);
-	long1 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection1 = Convert.ToInt32(cmd.ExecuteScalar());
 	
 	sql = StringTable.Get(16024);
 	cmd = new OleDbCommand(sql, conn);
-	long2 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection2 = Convert.ToInt32(cmd.ExecuteScalar());
 	
-	int long3 = 0;
-	int long4 = 0;
+	int nbSection3 = 0;
+	int nbSection4 = 0;
 
 	sql = StringTable.Get(16134);
 	cmd = new OleDbCommand(sql, conn);
-	long3 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection3 = Convert.ToInt32(cmd.ExecuteScalar());
 
 	sql = StringTable.Get(16244);
 	cmd = new OleDbCommand(sql, conn);
-	long4 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection4 = Convert.ToInt32(cmd.ExecuteScalar());
 
-	int long5 = 0;
-	int long6 = 0;
+	int nbSection5 = 0;
+	int nbSection6 = 0;
 
 	sql = StringTable.Get(16354);
 	cmd = new OleDbCommand(sql, conn);
-	long5 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection5 = Convert.ToInt32(cmd.ExecuteScalar());
 
 	sql = StringTable.Get(16464);
 	cmd = new OleDbCommand(sql, conn);
-	long6 = Convert.ToInt32(cmd.ExecuteScalar());
+	nbSection6 = Convert.ToInt32(cmd.ExecuteScalar());
 	conn.Close();
 	sql = StringTable.Get(16838);
 	conn = new OleDbConnection(connectionString);
 	cmd = new OleDbCommand(sql, conn);
 	conn.Open();
 	// This reader stays on the connection that is still open, and the second output file's query
-	// at 330 reuses that same connection.
+	// below reuses that same connection.
 	OleDbDataReader dr = cmd.ExecuteReader();
 	int enr = 0;
-	string tmp0 = string.Empty;
+	string sAnneeLue = string.Empty;
 	string tmp1 = string.Empty;
 	string tmp2 = string.Empty;
-	int year1 = -1;
+	int anneeLue = -1;
 	while (dr.Read())
 	{
 		enr = enr + 1;
 		// The year is capped at 9999 so that it always fits four characters. For example, 12345 is
 		// written as 9999 and 7 is written as 0007, while a negative value gets a fixed text
 		// instead.
-		year1 = System.Math.Min(9999, System.Convert.ToInt32(dr[StringTable.Get(17040)]));
-		if (year1 >= 0)
+		anneeLue = System.Math.Min(9999, System.Convert.ToInt32(dr[StringTable.Get(17040)]));
+		if (anneeLue >= 0)
 		{
-		  tmp0 = year1.ToString().PadLeft(4,'0');
+		  sAnneeLue = anneeLue.ToString().PadLeft(4,'0');
 		  tmp1 = dr[StringTable.Get(17054)].ToString().PadLeft(2,'0');
 		  tmp2 = dr[StringTable.Get(17066)].ToString();
 		}
 		else
 		{
-		  tmp0 = StringTable.Get(17080);
+		  sAnneeLue = StringTable.Get(17080);
 		  tmp1 = dr[StringTable.Get(17054)].ToString().PadLeft(2,'0');
 		  tmp2 = dr[StringTable.Get(17066)].ToString();
 		}
 		// PadLeft only widens a value and never cuts it, so a value longer than its width makes
 		// the line longer than fixed width. An empty value in this column is replaced by a fixed
 		// default.
-		sw.WriteLine(StringTable.Get(17092), s, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(13,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, tmp0, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
+		sw.WriteLine(StringTable.Get(17092), finess, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(13,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, sAnneeLue, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
 	}
 	dr.Close();
 	sw.Close();
@@ -363,49 +361,49 @@ namespace PmsiExport
 	cmd = new OleDbCommand(sql, conn);
 	dr = cmd.ExecuteReader();
 	enr = 0;
-	tmp0 = string.Empty;
+	sAnneeLue = string.Empty;
 	tmp1 = string.Empty;
 	tmp2 = string.Empty;
-	year1 = -1;
+	anneeLue = -1;
 	while (dr.Read())
 	{
 		enr = enr + 1;
-		year1 = System.Math.Min(9999, System.Convert.ToInt32(dr[StringTable.Get(17040)]));
-		if (year1 >= 0)
+		anneeLue = System.Math.Min(9999, System.Convert.ToInt32(dr[StringTable.Get(17040)]));
+		if (anneeLue >= 0)
 		{
-		  tmp0 = year1.ToString().PadLeft(4,'0');
+		  sAnneeLue = anneeLue.ToString().PadLeft(4,'0');
 		  tmp1 = dr[StringTable.Get(17054)].ToString().PadLeft(2,'0');
 		  tmp2 = dr[StringTable.Get(17066)].ToString();
 		}
 		else
 		{
-		  tmp0 = StringTable.Get(17080);
+		  sAnneeLue = StringTable.Get(17080);
 		  tmp1 = dr[StringTable.Get(17054)].ToString().PadLeft(2,'0');
 		  tmp2 = dr[StringTable.Get(17066)].ToString();
 		}
 
 		// This layout matches the first file except that this column is padded to 9 characters
 		// instead of 13.
-		sout.WriteLine(StringTable.Get(17714), s, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(9,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, tmp0, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
+		sout.WriteLine(StringTable.Get(17714), finess, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(17234)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17248)].ToString().PadLeft(6,'0'), dr[StringTable.Get(17262)].ToString().PadLeft(9,' '), dr[StringTable.Get(17280)].ToString().PadLeft(10,'0'), dr[StringTable.Get(17300)].ToString().PadLeft(10,'0'), tmp1, tmp2, sAnneeLue, dr[StringTable.Get(17318)].ToString()==""?StringTable.Get(17340):dr[StringTable.Get(17318)].ToString(), dr[StringTable.Get(17346)].ToString().PadLeft(1,' '));
 	}
 	dr.Close();
 	sout.Close();
 
-      StreamWriter srep2 = new StreamWriter(rep_sortie + StringTable.Get(186), false, Encoding.Default);
+      StreamWriter swRapport = new StreamWriter(rep_sortie + StringTable.Get(186), false, Encoding.Default);
       try
       {
-	   srep2.WriteLine(StringTable.Get(17856));
-	   srep2.WriteLine(StringTable.Get(18022));
-	   srep2.WriteLine(StringTable.Get(17856));
-	   srep2.WriteLine(StringTable.Get(17856));
-	   srep2.WriteLine(StringTable.Get(18188) + NbUCD);
-	   srep2.WriteLine(StringTable.Get(18270) + NbUCDSansTarif);
-	   srep2.WriteLine(StringTable.Get(18326) + (NbUCD-NbUCDSansTarif));
-	   srep2.WriteLine(StringTable.Get(17856));
-	   srep2.WriteLine(StringTable.Get(17856));
-	   srep2.WriteLine(StringTable.Get(18382));
-	   srep2.WriteLine(StringTable.Get(17856));
-	   srep2.WriteLine(StringTable.Get(18548));
+	   swRapport.WriteLine(StringTable.Get(17856));
+	   swRapport.WriteLine(StringTable.Get(18022));
+	   swRapport.WriteLine(StringTable.Get(17856));
+	   swRapport.WriteLine(StringTable.Get(17856));
+	   swRapport.WriteLine(StringTable.Get(18188) + NbUCD);
+	   swRapport.WriteLine(StringTable.Get(18270) + NbUCDSansTarif);
+	   swRapport.WriteLine(StringTable.Get(18326) + (NbUCD-NbUCDSansTarif));
+	   swRapport.WriteLine(StringTable.Get(17856));
+	   swRapport.WriteLine(StringTable.Get(17856));
+	   swRapport.WriteLine(StringTable.Get(18382));
+	   swRapport.WriteLine(StringTable.Get(17856));
+	   swRapport.WriteLine(StringTable.Get(18548));
 	accBD.doREQ_ACT(StringTable.Get(18698));
 	accBD.doREQ_ACT(StringTable.Get(18808));
 	accBD.doREQ_ACT(StringTable.Get(18926));
@@ -422,129 +420,130 @@ namespace PmsiExport
 	dr = cmd.ExecuteReader();
          while(dr.Read())
            {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
            }
-           // Sections are written only when their count is positive. Their order here puts long6
-           // before long3, long4 and long5, so reordering these blocks changes the report layout.
-           if(long0 > 0)
+           // Sections are written only when their count is positive. Their order here puts
+           // nbSection6 before nbSection3, nbSection4 and nbSection5, so reordering these blocks
+           // changes the report layout.
+           if(nbSection0 > 0)
            {
-		srep2.WriteLine("");
-		srep2.WriteLine(StringTable.Get(17856));
-		srep2.WriteLine(StringTable.Get(20274));
-		srep2.WriteLine(StringTable.Get(17856));
-		srep2.WriteLine(StringTable.Get(18548));
+		swRapport.WriteLine("");
+		swRapport.WriteLine(StringTable.Get(17856));
+		swRapport.WriteLine(StringTable.Get(20274));
+		swRapport.WriteLine(StringTable.Get(17856));
+		swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(20440);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
 	      }
              dr.Close();
 	   }
-           if(long1 > 0)
+           if(nbSection1 > 0)
            {
-                  srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(20536));
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(18548));
+                  swRapport.WriteLine("");
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(20536));
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(20702);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
                   }
              dr.Close();
            }
-           if(long2 > 0)
+           if(nbSection2 > 0)
            {
-                  srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(20798));
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(18548));
+                  swRapport.WriteLine("");
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(20798));
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(20964);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
                   }
              dr.Close();
            }
-           if(long6 > 0)
+           if(nbSection6 > 0)
            {
-                  srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(21060));
-                  srep2.WriteLine(StringTable.Get(21226));
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(18548));
+                  swRapport.WriteLine("");
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(21060));
+                  swRapport.WriteLine(StringTable.Get(21226));
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(21392);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
 	      }
              dr.Close();
 	   }
-           if(long3 > 0)
+           if(nbSection3 > 0)
            {
-                  srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(21744));
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(18548));
+                  swRapport.WriteLine("");
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(21744));
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(21910);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
                   }
              dr.Close();
            }
-           if(long4 > 0)
+           if(nbSection4 > 0)
            {
-                  srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(22006));
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(18548));
+                  swRapport.WriteLine("");
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(22006));
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(22172);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
                   }
              dr.Close();
            }
-           if(long5 > 0)
+           if(nbSection5 > 0)
            {
-                  srep2.WriteLine("");
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(22268));
-                  srep2.WriteLine(StringTable.Get(17856));
-                  srep2.WriteLine(StringTable.Get(18548));
+                  swRapport.WriteLine("");
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(22268));
+                  swRapport.WriteLine(StringTable.Get(17856));
+                  swRapport.WriteLine(StringTable.Get(18548));
              dr.Close();
              cmd.CommandText = StringTable.Get(22434);
              dr = cmd.ExecuteReader();
 	      while(dr.Read())
 	      {
-	     srep2.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
+	     swRapport.WriteLine(StringTable.Get(20142), dr[StringTable.Get(20200)].ToString(),  dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(7930)].ToString(), dr[StringTable.Get(17262)].ToString(), dr[StringTable.Get(20258)].ToString(), dr[StringTable.Get(17300)].ToString());
 	      }
 	   }
 
-	   srep2.Close();
+	   swRapport.Close();
       }
       catch
       {
 	  // fermer fichier de sortie
-	  srep2.Close();
+	  swRapport.Close();
 	  // The finally block still runs after this return, so writers, the reader and the connection
 	  // are closed on both paths. Closing a StreamWriter twice is harmless.
 	  return 6;
@@ -555,8 +554,8 @@ namespace PmsiExport
 		sw.Close();
 	    if (sout != null)
 		sout.Close();
-	    if (srep2 != null)
-		srep2.Close();
+	    if (swRapport != null)
+		swRapport.Close();
 	    if (dr != null)
 		dr.Close();
 	    if (cmd != null)
@@ -570,11 +569,11 @@ namespace PmsiExport
  
  // fonction de Production de l'Import CGxD
     [MethodImpl(MethodImplOptions.NoInlining)]
-  public int ExportSimpleReport(string s, string year, string month, string INimport, string UCD, string rep_sortie)
+  public int ExportSimpleReport(string finess, string year, string month, string INimport, string UCD, string rep_sortie)
   {
       // The return codes are the same as for the full report, but the simple report writes one
       // data file and one report file.
-      long tailleFichier=0, NbEnreg=0, NbAnom=0;
+      long NbLu=0, NbIgnore=0, NbAnom=0;
       // Suppression anciens fichiers dans répertoire de sortie
       if (DeleteSimpleReportFiles(rep_sortie) == false)
          return 7;
@@ -591,16 +590,16 @@ namespace PmsiExport
       // Verif existence  fichier UCD
       if (File.Exists(UCD) == false)
           return 2;
-      string in0 = rep_sortie + StringTable.Get(222);
-      string out0 = rep_sortie + StringTable.Get(252);
-      string pOut0 = rep_sortie + StringTable.Get(22998);
+      string ficAnsi = rep_sortie + StringTable.Get(222);
+      string ficAnsiLog = rep_sortie + StringTable.Get(252);
+      string ficNormalise = rep_sortie + StringTable.Get(22998);
       // These are the record-length values for this format; the full report uses 105.
-      if (any2ansiAPI.any2ansi(INimport, in0, out0, true,92,92,ref tailleFichier,ref NbEnreg,ref NbAnom) != 0)
+      if (any2ansiAPI.any2ansi(INimport, ficAnsi, ficAnsiLog, true,92,92,ref NbLu,ref NbIgnore,ref NbAnom) != 0)
           return 3;
-      if (NbEnreg+NbAnom == tailleFichier)
+      if (NbIgnore+NbAnom == NbLu)
 	return -1;
-      NormalizeInputFile(in0, pOut0);
-      if (any2csvcpt(pOut0, StringTable.Get(23038), rep_sortie, UCD)!=0)
+      NormalizeInputFile(ficAnsi, ficNormalise);
+      if (any2csvcpt(ficNormalise, StringTable.Get(23038), rep_sortie, UCD)!=0)
           return 4;
       QUATEVIA.API.PP.UTILS.BD.AccesBD accBD = new QUATEVIA.API.PP.UTILS.BD.AccesBD(connectionString);
       if (!accBD.ImporterFichier(rep_sortie + StringTable.Get(290), StringTable.Get(23064), 1)) // 1 pour pas blinder clé primaire
@@ -612,8 +611,8 @@ namespace PmsiExport
 	accBD.doREQ_ACT(StringTable.Get(23612));
 	accBD.doREQ_ACT(StringTable.Get(23740));
 	accBD.doREQ_ACT(StringTable.Get(23868));
-	// The quote escaping matches the full report, so single quotes in s are doubled here too.
-	string sSql = (s ?? string.Empty).Replace("'", "''");
+	// The quote escaping matches the full report, so single quotes in finess are doubled here too.
+	string sSql = (finess ?? string.Empty).Replace("'", "''");
 	accBD.doREQ_ACT(StringTable.Get(24000) + sSql + StringTable.Get(3228));
       accBD.doREQ_ACT(StringTable.Get(24086));
 	accBD.doREQ_ACT(StringTable.Get(24184));
@@ -628,17 +627,17 @@ namespace PmsiExport
       while(dr.Read())
       {
 	         enr = enr + 1;
-		 sw.WriteLine(StringTable.Get(24924), s, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(24962)].ToString().PadLeft(10,'0'),dr[StringTable.Get(24976)].ToString().PadLeft(15,' '));
+		 sw.WriteLine(StringTable.Get(24924), finess, year.PadLeft(4,'0'), month.PadLeft(2,'0'), dr[StringTable.Get(24962)].ToString().PadLeft(10,'0'),dr[StringTable.Get(24976)].ToString().PadLeft(15,' '));
       }
 	dr.Close();
 	sw.Close();
-      StreamWriter sw2 = new StreamWriter(rep_sortie + StringTable.Get(318), false, Encoding.Default);
+      StreamWriter swRapport = new StreamWriter(rep_sortie + StringTable.Get(318), false, Encoding.Default);
       try
       {
-	   sw2.WriteLine(StringTable.Get(24988));
-	   sw2.WriteLine(StringTable.Get(25128));
-	   sw2.WriteLine(StringTable.Get(24988));
-	   sw2.WriteLine(StringTable.Get(25262));
+	   swRapport.WriteLine(StringTable.Get(24988));
+	   swRapport.WriteLine(StringTable.Get(25128));
+	   swRapport.WriteLine(StringTable.Get(24988));
+	   swRapport.WriteLine(StringTable.Get(25262));
 	accBD.doREQ_ACT(StringTable.Get(25366));
 	accBD.doREQ_ACT(StringTable.Get(25478));
 	accBD.doREQ_ACT(StringTable.Get(25598));
@@ -649,23 +648,23 @@ namespace PmsiExport
 	dr = cmd.ExecuteReader();
 	   while(dr.Read())
 	   {
-		 sw2.WriteLine(StringTable.Get(26448), dr[StringTable.Get(26490)].ToString(), dr[StringTable.Get(20200)].ToString(), dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(24976)].ToString());
+		 swRapport.WriteLine(StringTable.Get(26448), dr[StringTable.Get(26490)].ToString(), dr[StringTable.Get(20200)].ToString(), dr[StringTable.Get(20216)].ToString(), dr[StringTable.Get(20238)].ToString(), dr[StringTable.Get(24976)].ToString());
 	   }
-	   sw2.WriteLine("");
-	   sw2.Close();
+	   swRapport.WriteLine("");
+	   swRapport.Close();
 	   // The finally block runs after this return as well.
 	   return 0;
       }
       catch
       {
 	  // fermer fichier de sortie
-	  sw2.Close();
+	  swRapport.Close();
 	  return 6;
       }
       finally
       {
-	    if (sw2 != null)
-		sw2.Close();
+	    if (swRapport != null)
+		swRapport.Close();
 	    if (dr != null)
 		dr.Close();
 	    if (cmd != null)
@@ -705,20 +704,20 @@ namespace PmsiExport
       }
     }
 
-    public void ImportUcdFile(string s, string UCD, string rep_IN)
+    public void ImportUcdFile(string sRepTravail, string UCD, string sTable)
     {
 	StreamWriter sw=null;
 	try
 	{
           QUATEVIA.API.PP.UTILS.BD.AccesBD accBD = new QUATEVIA.API.PP.UTILS.BD.AccesBD(connectionString);
-          System.IO.FileInfo fileinfo2 = new System.IO.FileInfo(UCD);
+          System.IO.FileInfo fileInfoUCD = new System.IO.FileInfo(UCD);
 	  // File.Copy without overwrite throws if the copy already exists, and that error reaches the
 	  // caller wrapped in the exception below.
-	  File.Copy(UCD, s + StringTable.Get(26506) +  fileinfo2.Name);
-	  sw = new StreamWriter(s + StringTable.Get(26512), false, Encoding.Default);
+	  File.Copy(UCD, sRepTravail + StringTable.Get(26506) +  fileInfoUCD.Name);
+	  sw = new StreamWriter(sRepTravail + StringTable.Get(26512), false, Encoding.Default);
 	  // The descriptor written next to the copy is closed before the import starts, so it can be
 	  // read.
-	  sw.WriteLine(StringTable.Get(26538) + fileinfo2.Name + StringTable.Get(26544));
+	  sw.WriteLine(StringTable.Get(26538) + fileInfoUCD.Name + StringTable.Get(26544));
 	  sw.WriteLine(StringTable.Get(26550));
 	  sw.WriteLine(StringTable.Get(26592));
 	  sw.WriteLine(StringTable.Get(26634));
@@ -739,9 +738,9 @@ namespace PmsiExport
 	  sw.WriteLine(StringTable.Get(27330));
 	  sw.WriteLine(StringTable.Get(27378));
 	  sw.Close();
-	  if (accBD.ImporterFichier(s + StringTable.Get(26506) + fileinfo2.Name, rep_IN, 1) == false) // 1 pour pas blinder
+	  if (accBD.ImporterFichier(sRepTravail + StringTable.Get(26506) + fileInfoUCD.Name, sTable, 1) == false) // 1 pour pas blinder
 	  {
-		  throw new Exception(StringTable.Get(27426) + s + StringTable.Get(26506) + fileinfo2.Name + StringTable.Get(27540));
+		  throw new Exception(StringTable.Get(27426) + sRepTravail + StringTable.Get(26506) + fileInfoUCD.Name + StringTable.Get(27540));
  	  }
 	}
 	catch (Exception _e)
@@ -763,27 +762,27 @@ namespace PmsiExport
     {
 	StreamReader sr = null;
 	StreamWriter sw = null;
-	string tmp = string.Empty;
-	string tmp5;
+	string ligne = string.Empty;
+	string noAdminSej;
 	int NbUCD = 0;
 	try
 	{
 	  sr = new StreamReader(pIn, Encoding.Default);
 	  sw = new StreamWriter(pOut, false, Encoding.Default);
-	  while ((tmp = sr.ReadLine()) != null)
+	  while ((ligne = sr.ReadLine()) != null)
 	  {
 	  NbUCD = NbUCD + 1;
-	  // Characters 11 to 30 form a 20-character field. It is trimmed, uppercased and padded back
-	  // to 20, so the line length does not change; for example, "  ab" followed by spaces becomes
-	  // "AB" plus 18 spaces. A line shorter than 31 characters throws, and the error is reported
+	  // Characters 11 to 30 hold the stay's administrative number, 20 characters. It is trimmed,
+	  // uppercased and padded back to 20, so the line length does not change; for example, "  ab"
+	  // followed by spaces becomes "AB" plus 18 spaces. A line shorter than 31 characters throws, and the error is reported
 	  // with the input path.
-	  tmp5 = tmp.Substring(11,20).Trim().ToUpper().PadRight(20,' ');
+	  noAdminSej = ligne.Substring(Quatevia.Pmsi.Agraf.Constants.Positions.noAdminSej,Quatevia.Pmsi.Agraf.Constants.Tailles.noAdminSej).Trim().ToUpper().PadRight(Quatevia.Pmsi.Agraf.Constants.Tailles.noAdminSej,' ');
 	  // The whole line is uppercased too. The field is then replaced by its normalised form, so a
 	  // value moved left by trimming is not lost.
-	  tmp = tmp.ToUpper();
-	  tmp = tmp.Remove(11,20);
-	  tmp = tmp.Insert(11,tmp5);
-	  sw.WriteLine(tmp);
+	  ligne = ligne.ToUpper();
+	  ligne = ligne.Remove(Quatevia.Pmsi.Agraf.Constants.Positions.noAdminSej,Quatevia.Pmsi.Agraf.Constants.Tailles.noAdminSej);
+	  ligne = ligne.Insert(Quatevia.Pmsi.Agraf.Constants.Positions.noAdminSej,noAdminSej);
+	  sw.WriteLine(ligne);
 	  }
 	}
 	catch(Exception _e)

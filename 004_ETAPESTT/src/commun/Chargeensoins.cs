@@ -144,11 +144,11 @@ namespace commun
 
                 any2ansi = new QUATEVIA.API.PP.UTILS.Any2ansi();
 
-                BDLib argagos = new BDLib(_sDataConnexion);
+                BDLib oBD = new BDLib(_sDataConnexion);
                 // SIIPS_EXP is dropped and rebuilt on each run, so it holds only the files of the
                 // current run. IDSIIPS is an autonumber that identifies each row in later updates.
-                argagos.doREQ_ACT("DROP TABLE SIIPS_EXP");
-                argagos.doREQ_ACT("CREATE TABLE SIIPS_EXP (IDSIIPS COUNTER,NUMLIGNE INTEGER,IDFICHIER INTEGER,FINESS TEXT(9),US TEXT(20),NUMRSS TEXT(20),NUMADM TEXT(20), NUMRSA LONG,DATEENTUM TEXT(10),DATESORUM TEXT(10),NBJOURS_US INTEGER,CHGTOTSOINBASE INTEGER,CHGTOTSOINTECH INTEGER,CHGTOTSOINEDREL INTEGER,INCAPSOINSHYG INTEGER,ATTINTEGPEAU INTEGER,ALTELIMURFEC INTEGER,ALTMOBPHY INTEGER,INCAPPARTOTALIM INTEGER,ISOLEMSOCIAL INTEGER,ALTOPERPENSEE INTEGER,PERTESPOIR INTEGER,ANXIETEPEUR INTEGER,MANQUECONNAISS INTEGER,COMPLICPOSTOP INTEGER,DOULEUR INTEGER,ERR_NBCHAMPS INTEGER,ERR_FORMATDATES INTEGER,ERR_DATENTSUPDATESOR INTEGER,ERR_PRESNUMADMNUMRSS INTEGER,ERR_CODEUNITESOINSABS INTEGER,ERR_INDICSIIPSVALERRON INTEGER,ERR_VARCOMPLVALERRON INTEGER,ERR_FINESSERRONNE INTEGER,ERR_RATTACHMENTIMPOS INTEGER,ERR_DATEENTSTRICTINFPMSI INTEGER,ERR_DATESORSTRICTSUPPMSI INTEGER,ERR_SEQUENCEMENT INTEGER,ERR_NBJOURSSIIPSSUPNBJOURSPMSI INTEGER)");
+                oBD.doREQ_ACT("DROP TABLE SIIPS_EXP");
+                oBD.doREQ_ACT("CREATE TABLE SIIPS_EXP (IDSIIPS COUNTER,NUMLIGNE INTEGER,IDFICHIER INTEGER,FINESS TEXT(9),US TEXT(20),NUMRSS TEXT(20),NUMADM TEXT(20), NUMRSA LONG,DATEENTUM TEXT(10),DATESORUM TEXT(10),NBJOURS_US INTEGER,CHGTOTSOINBASE INTEGER,CHGTOTSOINTECH INTEGER,CHGTOTSOINEDREL INTEGER,INCAPSOINSHYG INTEGER,ATTINTEGPEAU INTEGER,ALTELIMURFEC INTEGER,ALTMOBPHY INTEGER,INCAPPARTOTALIM INTEGER,ISOLEMSOCIAL INTEGER,ALTOPERPENSEE INTEGER,PERTESPOIR INTEGER,ANXIETEPEUR INTEGER,MANQUECONNAISS INTEGER,COMPLICPOSTOP INTEGER,DOULEUR INTEGER,ERR_NBCHAMPS INTEGER,ERR_FORMATDATES INTEGER,ERR_DATENTSUPDATESOR INTEGER,ERR_PRESNUMADMNUMRSS INTEGER,ERR_CODEUNITESOINSABS INTEGER,ERR_INDICSIIPSVALERRON INTEGER,ERR_VARCOMPLVALERRON INTEGER,ERR_FINESSERRONNE INTEGER,ERR_RATTACHMENTIMPOS INTEGER,ERR_DATEENTSTRICTINFPMSI INTEGER,ERR_DATESORSTRICTSUPPMSI INTEGER,ERR_SEQUENCEMENT INTEGER,ERR_NBJOURSSIIPSSUPNBJOURSPMSI INTEGER)");
 
                 CreerSchemaImportationSIIPS();
 
@@ -158,10 +158,10 @@ namespace commun
                     _lesNomsDeFichiers.Insert(k, fi.Name);
                     k += 1;
                     long lTotalSynthese = 0;
-                    long lNbAccepte = 0;
-                    long lNbRefuse = 0;
+                    long lNbErr = 0;
+                    long lNbIgnore = 0;
 
-                    int r = any2ansi.any2ansi(fi.FullName, RepWksP + "\\siips_ansi.txt", RepWksP + "\\siips_ansi.log.txt", true, LG_MIN_SIIPS, LG_MAX_SIIPS, ref lTotalSynthese, ref lNbRefuse, ref lNbAccepte);
+                    int r = any2ansi.any2ansi(fi.FullName, RepWksP + "\\siips_ansi.txt", RepWksP + "\\siips_ansi.log.txt", true, LG_MIN_SIIPS, LG_MAX_SIIPS, ref lTotalSynthese, ref lNbIgnore, ref lNbErr);
                     if (r != 0)
                     {
                         throw new OException(" Problème de lecture du fichier SIIPS : " + fi.Name);
@@ -169,7 +169,7 @@ namespace commun
                     }
                     // The run stops with an error when the conversion counts satisfy this
                     // equality.
-                    if ((lNbRefuse + lNbAccepte) == lTotalSynthese)
+                    if ((lNbIgnore + lNbErr) == lTotalSynthese)
                     {
                         throw new OException(" Problème de lecture du fichier SIIPS : " + fi.Name);
                     }
@@ -224,7 +224,7 @@ namespace commun
                             // means the check could not run.
                             DateTime datetmpentum = DateTime.Today;
                             DateTime datetmpsorum = DateTime.Today;
-                            bool blChamps4et3remplis = false;
+                            bool blDatesValides = false;
                             if (_nbchampsLus >= 5)
                             {
                                 // Field 5 is the entry date into the unit and field 6 the exit
@@ -248,7 +248,7 @@ namespace commun
                                         {
                                             _ligneSiipsLue += ";";
                                             _ligneSiipsLue += "0";
-                                            blChamps4et3remplis = true;
+                                            blDatesValides = true;
                                         }
                                     }
                                     else
@@ -263,7 +263,7 @@ namespace commun
                             }
                             // Without two valid dates, both ERR_DATENTSUPDATESOR and NBJOURS_US
                             // are left empty.
-                            if (blChamps4et3remplis == false)
+                            if (blDatesValides == false)
                             {
                                 _ligneSiipsLue += ";";
                                 _ligneSiipsLue += ";";
@@ -285,9 +285,9 @@ namespace commun
                                     // NBJOURS_US is the exit date minus the entry date. For
                                     // example, 01/03/2015 to 05/03/2015 gives 4, and a same-day
                                     // stay gives 0.
-                                    TimeSpan ts7 = datetmpsorum - datetmpentum;
+                                    TimeSpan dureeUm = datetmpsorum - datetmpentum;
 
-                                    _ligneSiipsLue += (int)ts7.TotalDays;
+                                    _ligneSiipsLue += (int)dureeUm.TotalDays;
                                 }
                             }
                             // ERR_PRESNUMADMNUMRSS is 0 as soon as either NUMRSS (field 3) or
@@ -401,7 +401,7 @@ namespace commun
                         // ImporterFichier reads siips.txt through the schema.ini written by
                         // CreerSchemaImportationSIIPS. The appended column order above must match
                         // col22 to col30 there.
-                        argagos.ImporterFichier(RepWksP + "\\siips.txt", "SIIPS_IMP", SEP_CHAMP.P_ADDIN_P_POINT_VIRGULE);
+                        oBD.ImporterFichier(RepWksP + "\\siips.txt", "SIIPS_IMP", SEP_CHAMP.P_ADDIN_P_POINT_VIRGULE);
                     }
                     catch (Exception _e)
                     {
@@ -410,37 +410,37 @@ namespace commun
                     // Each file is imported into SIIPS_IMP and then appended to SIIPS_EXP tagged
                     // with its IDFICHIER. The checks against the stay tables run once, after every
                     // file has been loaded.
-                    argagos.doREQ_ACT("INSERT INTO SIIPS_EXP SELECT NUMLIGNE," + k + " AS IDFICHIER,FINESS,US,TRIM(SIIPS_IMP.NUMRSS) AS NUMRSS,TRIM(SIIPS_IMP.NUMADM) AS NUMADM,NULL AS NUMRSA,DATEENTUM,DATESORUM,NBJOURS_US,CHGTOTSOINBASE,CHGTOTSOINTECH,CHGTOTSOINEDREL,INCAPSOINSHYG,ATTINTEGPEAU,ALTELIMURFEC,ALTMOBPHY,INCAPPARTOTALIM,ISOLEMSOCIAL,ALTOPERPENSEE,PERTESPOIR,ANXIETEPEUR,MANQUECONNAISS,COMPLICPOSTOP,DOULEUR "
+                    oBD.doREQ_ACT("INSERT INTO SIIPS_EXP SELECT NUMLIGNE," + k + " AS IDFICHIER,FINESS,US,TRIM(SIIPS_IMP.NUMRSS) AS NUMRSS,TRIM(SIIPS_IMP.NUMADM) AS NUMADM,NULL AS NUMRSA,DATEENTUM,DATESORUM,NBJOURS_US,CHGTOTSOINBASE,CHGTOTSOINTECH,CHGTOTSOINEDREL,INCAPSOINSHYG,ATTINTEGPEAU,ALTELIMURFEC,ALTMOBPHY,INCAPPARTOTALIM,ISOLEMSOCIAL,ALTOPERPENSEE,PERTESPOIR,ANXIETEPEUR,MANQUECONNAISS,COMPLICPOSTOP,DOULEUR "
                         + ",ERR_NBCHAMPS,ERR_FORMATDATES,ERR_DATENTSUPDATESOR,ERR_PRESNUMADMNUMRSS,ERR_CODEUNITESOINSABS,ERR_INDICSIIPSVALERRON,ERR_VARCOMPLVALERRON,NULL AS ERR_FINESSERRONNE,NULL AS ERR_RATTACHMENTIMPOS,NULL AS ERR_DATEENTSTRICTINFPMSI,NULL AS ERR_DATESORSTRICTSUPPMSI,NULL AS ERR_SEQUENCEMENT,NULL AS ERR_NBJOURSSIIPSSUPNBJOURSPMSI FROM SIIPS_IMP ");
 
                 }
 
                 // Rows from another establishment are marked here. Every later linkage step
                 // requires ERR_FINESSERRONNE IS NULL, so these rows are never attached to a stay.
-                argagos.doREQ_ACT("UPDATE SIIPS_EXP SET ERR_FINESSERRONNE=1 WHERE FINESS IS NULL OR FINESS<>'" + numfiness.Replace("'", "''") + "'");
+                oBD.doREQ_ACT("UPDATE SIIPS_EXP SET ERR_FINESSERRONNE=1 WHERE FINESS IS NULL OR FINESS<>'" + numfiness.Replace("'", "''") + "'");
 
                 // First pass: link by NUMRSS. A row matched here gets ERR_RATTACHMENTIMPOS=0, and
                 // the NUMADM passes below skip it because they only touch rows still NULL.
-                argagos.doREQ_ACT("UPDATE SIIPS_EXP,RSA_ADM SET SIIPS_EXP.NUMRSA=RSA_ADM.NORSA,SIIPS_EXP.ERR_RATTACHMENTIMPOS=0 WHERE (ERR_FINESSERRONNE IS NULL) AND (TRIM(RSA_ADM.NORSS)=SIIPS_EXP.NUMRSS)");
+                oBD.doREQ_ACT("UPDATE SIIPS_EXP,RSA_ADM SET SIIPS_EXP.NUMRSA=RSA_ADM.NORSA,SIIPS_EXP.ERR_RATTACHMENTIMPOS=0 WHERE (ERR_FINESSERRONNE IS NULL) AND (TRIM(RSA_ADM.NORSS)=SIIPS_EXP.NUMRSS)");
 
                 // A row not linked by NUMRSS, whose NUMADM exists nowhere in RSA_ADM, cannot be
                 // attached.
-                argagos.doREQ_ACT("UPDATE SIIPS_EXP SET SIIPS_EXP.ERR_RATTACHMENTIMPOS=1 WHERE (ERR_FINESSERRONNE IS NULL) AND (SIIPS_EXP.ERR_RATTACHMENTIMPOS IS NULL) AND IDSIIPS IN(SELECT IDSIIPS FROM SIIPS_EXP S LEFT JOIN RSA_ADM R ON S.NUMADM = R.ADMNOSEJ WHERE R.ADMNOSEJ IS NULL)");
+                oBD.doREQ_ACT("UPDATE SIIPS_EXP SET SIIPS_EXP.ERR_RATTACHMENTIMPOS=1 WHERE (ERR_FINESSERRONNE IS NULL) AND (SIIPS_EXP.ERR_RATTACHMENTIMPOS IS NULL) AND IDSIIPS IN(SELECT IDSIIPS FROM SIIPS_EXP S LEFT JOIN RSA_ADM R ON S.NUMADM = R.ADMNOSEJ WHERE R.ADMNOSEJ IS NULL)");
 
                 // A NUMADM matching more than one RSA_ADM row is ambiguous, so it is also marked
                 // as impossible to attach. This must run before the link below, which would
                 // otherwise pick one of the matches.
-                argagos.doREQ_ACT("UPDATE SIIPS_EXP SET SIIPS_EXP.ERR_RATTACHMENTIMPOS=1 WHERE (ERR_FINESSERRONNE IS NULL) AND (SIIPS_EXP.ERR_RATTACHMENTIMPOS IS NULL) AND IDSIIPS IN(SELECT IDSIIPS FROM SIIPS_EXP S INNER JOIN RSA_ADM R ON S.NUMADM = R.ADMNOSEJ GROUP BY S.IDSIIPS HAVING COUNT(*)>1)");
+                oBD.doREQ_ACT("UPDATE SIIPS_EXP SET SIIPS_EXP.ERR_RATTACHMENTIMPOS=1 WHERE (ERR_FINESSERRONNE IS NULL) AND (SIIPS_EXP.ERR_RATTACHMENTIMPOS IS NULL) AND IDSIIPS IN(SELECT IDSIIPS FROM SIIPS_EXP S INNER JOIN RSA_ADM R ON S.NUMADM = R.ADMNOSEJ GROUP BY S.IDSIIPS HAVING COUNT(*)>1)");
 
                 // The remaining rows have a NUMADM with exactly one match. They take that stay's
                 // NUMRSA and its NUMRSS.
-                argagos.doREQ_ACT("UPDATE SIIPS_EXP,RSA_ADM SET SIIPS_EXP.NUMRSA=RSA_ADM.NORSA,SIIPS_EXP.NUMRSS=RSA_ADM.NORSS,SIIPS_EXP.ERR_RATTACHMENTIMPOS=0 WHERE (ERR_FINESSERRONNE IS NULL) AND (SIIPS_EXP.ERR_RATTACHMENTIMPOS IS NULL) AND (RSA_ADM.ADMNOSEJ=SIIPS_EXP.NUMADM)");
+                oBD.doREQ_ACT("UPDATE SIIPS_EXP,RSA_ADM SET SIIPS_EXP.NUMRSA=RSA_ADM.NORSA,SIIPS_EXP.NUMRSS=RSA_ADM.NORSS,SIIPS_EXP.ERR_RATTACHMENTIMPOS=0 WHERE (ERR_FINESSERRONNE IS NULL) AND (SIIPS_EXP.ERR_RATTACHMENTIMPOS IS NULL) AND (RSA_ADM.ADMNOSEJ=SIIPS_EXP.NUMADM)");
 
                 // The unit dates must lie inside the stay. An entry strictly before the stay's
                 // entry, or an exit strictly after its exit, is flagged. Only rows with valid
                 // dates and a linked NUMRSA are checked.
-                argagos.doREQ_ACT("UPDATE SIIPS_EXP,RSA_ADM SET SIIPS_EXP.ERR_DATEENTSTRICTINFPMSI=1 WHERE SIIPS_EXP.NUMRSA IS NOT NULL AND SIIPS_EXP.NUMRSA=RSA_ADM.NORSA AND ERR_FORMATDATES=0 AND (CVDate(SIIPS_EXP.DATEENTUM)<CVDate(RSA_ADM.DATENT))");
-                argagos.doREQ_ACT("UPDATE SIIPS_EXP,RSA_ADM SET SIIPS_EXP.ERR_DATESORSTRICTSUPPMSI=1 WHERE SIIPS_EXP.NUMRSA IS NOT NULL AND SIIPS_EXP.NUMRSA=RSA_ADM.NORSA AND ERR_FORMATDATES=0 AND (CVDate(SIIPS_EXP.DATESORUM)>CVDate(RSA_ADM.DATSOR))");
+                oBD.doREQ_ACT("UPDATE SIIPS_EXP,RSA_ADM SET SIIPS_EXP.ERR_DATEENTSTRICTINFPMSI=1 WHERE SIIPS_EXP.NUMRSA IS NOT NULL AND SIIPS_EXP.NUMRSA=RSA_ADM.NORSA AND ERR_FORMATDATES=0 AND (CVDate(SIIPS_EXP.DATEENTUM)<CVDate(RSA_ADM.DATENT))");
+                oBD.doREQ_ACT("UPDATE SIIPS_EXP,RSA_ADM SET SIIPS_EXP.ERR_DATESORSTRICTSUPPMSI=1 WHERE SIIPS_EXP.NUMRSA IS NOT NULL AND SIIPS_EXP.NUMRSA=RSA_ADM.NORSA AND ERR_FORMATDATES=0 AND (CVDate(SIIPS_EXP.DATESORUM)>CVDate(RSA_ADM.DATSOR))");
 
                 OleDbConnection odbcon = null;
                 OleDbDataAdapter odbdadRSA = null;
@@ -510,8 +510,8 @@ namespace commun
                                 DateTime.TryParse(odbreader["DATSOR"].ToString(), out idtdatesororg);
                                 odbreader.Close();
                                 odbcommand.Dispose();
-                                TimeSpan ts9 = idtdatesororg - idtdateentorg;
-                                iinbjourspmsi = (int)ts9.TotalDays;
+                                TimeSpan dureePmsi = idtdatesororg - idtdateentorg;
+                                iinbjourspmsi = (int)dureePmsi.TotalDays;
                                 // When the unit days of a stay add up to more than the stay
                                 // length, every row of the group is flagged. For example, 4 + 5 =
                                 // 9 days against a stay from 01/03 to 08/03 (7 days) flags both
@@ -696,7 +696,7 @@ namespace commun
                     object objRetour;
                     // This counts rows with no error flag at all. Subtracting it from the exported
                     // rows gives the exported rows that carry only non-blocking errors.
-                    objRetour = argagos.doREQ_SEL("SELECT COUNT(*) from SIIPS_EXP WHERE ERR_CODEUNITESOINSABS=0 AND ERR_INDICSIIPSVALERRON=0 AND ERR_VARCOMPLVALERRON=0 AND ERR_SEQUENCEMENT IS NULL AND ERR_NBJOURSSIIPSSUPNBJOURSPMSI IS NULL AND ERR_NBCHAMPS=0 AND ERR_FORMATDATES=0 AND ERR_DATENTSUPDATESOR=0 AND ERR_PRESNUMADMNUMRSS=0 AND ERR_RATTACHMENTIMPOS=0 AND ERR_DATEENTSTRICTINFPMSI IS NULL AND ERR_DATESORSTRICTSUPPMSI IS NULL AND ERR_FINESSERRONNE IS NULL");
+                    objRetour = oBD.doREQ_SEL("SELECT COUNT(*) from SIIPS_EXP WHERE ERR_CODEUNITESOINSABS=0 AND ERR_INDICSIIPSVALERRON=0 AND ERR_VARCOMPLVALERRON=0 AND ERR_SEQUENCEMENT IS NULL AND ERR_NBJOURSSIIPSSUPNBJOURSPMSI IS NULL AND ERR_NBCHAMPS=0 AND ERR_FORMATDATES=0 AND ERR_DATENTSUPDATESOR=0 AND ERR_PRESNUMADMNUMRSS=0 AND ERR_RATTACHMENTIMPOS=0 AND ERR_DATEENTSTRICTINFPMSI IS NULL AND ERR_DATESORSTRICTSUPPMSI IS NULL AND ERR_FINESSERRONNE IS NULL");
                     int iTotSansErreurNonBloquantes = 0;
                     if (objRetour != null)
                     {
@@ -798,76 +798,76 @@ namespace commun
                     objOLECMD = new OleDbCommand(sSQL, objOLECON);
                     objOLECON.Open();
                     objOLEDR = objOLECMD.ExecuteReader();
-                    string swLigneLog = String.Empty;
+                    string sLigneLog = String.Empty;
                     int iErrTrouvees = 0;
                     while (objOLEDR.Read())
                     {
-                        swLigneLog = String.Empty;
+                        sLigneLog = String.Empty;
                         iErrTrouvees = 0;
                         for (int i = 0; i < objOLEDR.FieldCount; i++)
                         {
-                            string swErr = String.Empty;
+                            string sErr = String.Empty;
                             switch (objOLEDR.GetName(i))
                             {
                                 case "ERR_NBCHAMPS":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_NBCHAMPS).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_NBCHAMPS).ToString();
                                     break;
                                 case "ERR_FORMATDATES":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_FORMATDATES).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_FORMATDATES).ToString();
                                     break;
                                 case "ERR_DATENTSUPDATESOR":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_DATENTSUPDATESOR).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_DATENTSUPDATESOR).ToString();
                                     break;
                                 case "ERR_PRESNUMADMNUMRSS":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_PRESNUMADMNUMRSS).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_PRESNUMADMNUMRSS).ToString();
                                     break;
                                 case "ERR_RATTACHMENTIMPOS":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_ERR_RATTACHMENTIMPOS).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_ERR_RATTACHMENTIMPOS).ToString();
                                     break;
                                 case "ERR_DATEENTSTRICTINFPMSI":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_ERR_DATEENTSTRICTINFPMSI).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_ERR_DATEENTSTRICTINFPMSI).ToString();
                                     break;
                                 case "ERR_DATESORSTRICTSUPPMSI":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_ERR_DATESORSTRICTSUPPMSI).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_ERR_DATESORSTRICTSUPPMSI).ToString();
                                     break;
                                 case "ERR_FINESSERRONNE":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_ERR_FINESSERRONE).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_ERR_FINESSERRONE).ToString();
                                     break;
                                 case "ERR_CODEUNITESOINSABS":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_ABSUS).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_ABSUS).ToString();
                                     break;
                                 case "ERR_INDICSIIPSVALERRON":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_VALINDIC).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_VALINDIC).ToString();
                                     break;
                                 case "ERR_VARCOMPLVALERRON":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_VALVARCOMPL).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_VALVARCOMPL).ToString();
                                     break;
                                 case "ERR_SEQUENCEMENT":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_SEQUENCEMENT).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_SEQUENCEMENT).ToString();
                                     break;
                                 case "ERR_NBJOURSSIIPSSUPNBJOURSPMSI":
-                                    swErr = ((int)erreursSIIPS.ERRSIIPS_NBJOURSPMSI).ToString();
+                                    sErr = ((int)erreursSIIPS.ERRSIIPS_NBJOURSPMSI).ToString();
                                     break;
                             }
                             // Only the ERR_ columns have a code. A column counts when it holds 1;
                             // NULL and 0 are skipped.
-                            if (swErr != String.Empty && !objOLEDR.IsDBNull(i) && (int)objOLEDR.GetValue(i) == 1)
+                            if (sErr != String.Empty && !objOLEDR.IsDBNull(i) && (int)objOLEDR.GetValue(i) == 1)
                             {
-                                swLigneLog += ";" + swErr;
+                                sLigneLog += ";" + sErr;
                                 iErrTrouvees++;
                             }
                         }
-                        swLigneLog = iErrTrouvees.ToString() + swLigneLog;
+                        sLigneLog = iErrTrouvees.ToString() + sLigneLog;
                         // Ordinals 5 and 6 are NUMRSS and NUMADM in the column order of CREATE
                         // TABLE SIIPS_EXP.
-                        swLigneLog = (objOLEDR.IsDBNull(6) ? "" : objOLEDR["NUMADM"]) + ";" + swLigneLog;
-                        swLigneLog = (objOLEDR.IsDBNull(5) ? "" : objOLEDR["NUMRSS"]) + ";" + swLigneLog;
-                        swLigneLog = Convert.ToInt32(objOLEDR["NUMLIGNE"]) + ";" + swLigneLog;
+                        sLigneLog = (objOLEDR.IsDBNull(6) ? "" : objOLEDR["NUMADM"]) + ";" + sLigneLog;
+                        sLigneLog = (objOLEDR.IsDBNull(5) ? "" : objOLEDR["NUMRSS"]) + ";" + sLigneLog;
+                        sLigneLog = Convert.ToInt32(objOLEDR["NUMLIGNE"]) + ";" + sLigneLog;
                         // Each detail line is built back to front so it reads: file name, line
                         // number, NUMRSS, NUMADM, error count, then the codes.
-                        swLigneLog = _lesNomsDeFichiers[Convert.ToInt32(objOLEDR["IDFICHIER"]) - 1].ToString() + ";" + swLigneLog;
+                        sLigneLog = _lesNomsDeFichiers[Convert.ToInt32(objOLEDR["IDFICHIER"]) - 1].ToString() + ";" + sLigneLog;
 
-                        swsiipsdetaillogcsv.WriteLine(swLigneLog);
+                        swsiipsdetaillogcsv.WriteLine(sLigneLog);
                     }
                 }
                 finally
@@ -925,23 +925,23 @@ namespace commun
                 string RepWksP = appconfig.sDirWks;
                 any2ansi = new QUATEVIA.API.PP.UTILS.Any2ansi();
 
-                BDLib argagos = new BDLib(_sDataConnexion);
-                argagos.doREQ_ACT("DROP TABLE CORRESP_EXP");
-                argagos.doREQ_ACT("CREATE TABLE CORRESP_EXP (IDCORRESP COUNTER,NUMLIGNE INTEGER,NUMADM TEXT(20),NUMRSS TEXT(20),NUMRSA LONG,NUMSEQENQ TEXT(20),ERR_NBCHAMPS INTEGER,ERR_PRESNUMADMNUMRSS INTEGER,ERR_RATTACHMENTIMPOS INTEGER,ERR_RATTACHMULTIPLE INTEGER,ERR_NUMENQMULTRSS INTEGER)");
+                BDLib oBD = new BDLib(_sDataConnexion);
+                oBD.doREQ_ACT("DROP TABLE CORRESP_EXP");
+                oBD.doREQ_ACT("CREATE TABLE CORRESP_EXP (IDCORRESP COUNTER,NUMLIGNE INTEGER,NUMADM TEXT(20),NUMRSS TEXT(20),NUMRSA LONG,NUMSEQENQ TEXT(20),ERR_NBCHAMPS INTEGER,ERR_PRESNUMADMNUMRSS INTEGER,ERR_RATTACHMENTIMPOS INTEGER,ERR_RATTACHMULTIPLE INTEGER,ERR_NUMENQMULTRSS INTEGER)");
 
                 CreerSchemaImportationCorresp();
 
                 long lTotalSynthese = 0;
-                long lNbAccepte = 0;
-                long lNbRefuse = 0;
+                long lNbErr = 0;
+                long lNbIgnore = 0;
 
-                int r = any2ansi.any2ansi(FichierCorrespondance, RepWksP + "\\correspondance_ansi.txt", RepWksP + "\\correspondance_ansi.log.txt", true, LG_MIN_CORRESP, LG_MAX_CORRESP, ref lTotalSynthese, ref lNbRefuse, ref lNbAccepte);
+                int r = any2ansi.any2ansi(FichierCorrespondance, RepWksP + "\\correspondance_ansi.txt", RepWksP + "\\correspondance_ansi.log.txt", true, LG_MIN_CORRESP, LG_MAX_CORRESP, ref lTotalSynthese, ref lNbIgnore, ref lNbErr);
                 if (r != 0)
                 {
                     throw new OException(" Problème de lecture du fichier de correspondance : " + FichierCorrespondance);
 
                 }
-                if ((lNbRefuse + lNbAccepte) == lTotalSynthese)
+                if ((lNbIgnore + lNbErr) == lTotalSynthese)
                 {
                     throw new OException(" Problème de lecture du fichier de correspondance : " + FichierCorrespondance);
                 }
@@ -1028,24 +1028,24 @@ namespace commun
 
                 try
                 {
-                    argagos.ImporterFichier(RepWksP + "\\correspondance.txt", "CORRESP_IMP", SEP_CHAMP.P_ADDIN_P_POINT_VIRGULE);
+                    oBD.ImporterFichier(RepWksP + "\\correspondance.txt", "CORRESP_IMP", SEP_CHAMP.P_ADDIN_P_POINT_VIRGULE);
                 }
                 catch (Exception _e)
                 {
                     throw new OException("Problème lors de l'importation dans la base du fichiers de correspondance " + FichierCorrespondance, _e);
                 }
                 //On passe au traitement d'enrichissement par harmonisation avec les tables de Pmsi
-                argagos.doREQ_ACT("INSERT INTO CORRESP_EXP SELECT NUMLIGNE,NUMADM,NUMRSS,NULL AS NUMRSA,NUMSEQENQ,ERR_NBCHAMPS,ERR_PRESNUMADMNUMRSS,NULL AS ERR_RATTACHMENTIMPOS,NULL AS ERR_RATTACHMULTIPLE,NULL AS ERR_NUMENQMULTRSS FROM CORRESP_IMP ");
+                oBD.doREQ_ACT("INSERT INTO CORRESP_EXP SELECT NUMLIGNE,NUMADM,NUMRSS,NULL AS NUMRSA,NUMSEQENQ,ERR_NBCHAMPS,ERR_PRESNUMADMNUMRSS,NULL AS ERR_RATTACHMENTIMPOS,NULL AS ERR_RATTACHMULTIPLE,NULL AS ERR_NUMENQMULTRSS FROM CORRESP_IMP ");
                 //rattachement en fonction du NUMRSS
-                argagos.doREQ_ACT("UPDATE CORRESP_EXP,RSA_ADM SET CORRESP_EXP.NUMRSA=RSA_ADM.NORSA,CORRESP_EXP.ERR_RATTACHMENTIMPOS=0,CORRESP_EXP.ERR_RATTACHMULTIPLE=0 WHERE (TRIM(RSA_ADM.NORSS)=TRIM(CORRESP_EXP.NUMRSS))");
+                oBD.doREQ_ACT("UPDATE CORRESP_EXP,RSA_ADM SET CORRESP_EXP.NUMRSA=RSA_ADM.NORSA,CORRESP_EXP.ERR_RATTACHMENTIMPOS=0,CORRESP_EXP.ERR_RATTACHMULTIPLE=0 WHERE (TRIM(RSA_ADM.NORSS)=TRIM(CORRESP_EXP.NUMRSS))");
                 //les lignes non liées dont NUMADM n'existe pas dans Pmsi
-                argagos.doREQ_ACT("UPDATE CORRESP_EXP SET CORRESP_EXP.ERR_RATTACHMENTIMPOS=1 WHERE (CORRESP_EXP.ERR_RATTACHMENTIMPOS IS NULL) AND IDCORRESP IN(SELECT IDCORRESP FROM CORRESP_EXP S LEFT JOIN RSA_ADM R ON S.NUMADM = R.ADMNOSEJ WHERE R.ADMNOSEJ IS NULL)");
+                oBD.doREQ_ACT("UPDATE CORRESP_EXP SET CORRESP_EXP.ERR_RATTACHMENTIMPOS=1 WHERE (CORRESP_EXP.ERR_RATTACHMENTIMPOS IS NULL) AND IDCORRESP IN(SELECT IDCORRESP FROM CORRESP_EXP S LEFT JOIN RSA_ADM R ON S.NUMADM = R.ADMNOSEJ WHERE R.ADMNOSEJ IS NULL)");
                 //les lignes non leies mais ou la table RSA_ADM possède 2 entrées avec le nr de NUMADM
-                argagos.doREQ_ACT("UPDATE CORRESP_EXP SET CORRESP_EXP.ERR_RATTACHMULTIPLE=1 WHERE (CORRESP_EXP.ERR_RATTACHMENTIMPOS IS NULL) AND IDCORRESP IN(SELECT IDCORRESP FROM CORRESP_EXP S INNER JOIN RSA_ADM R ON S.NUMADM = R.ADMNOSEJ GROUP BY S.IDCORRESP HAVING COUNT(*)>1)");
+                oBD.doREQ_ACT("UPDATE CORRESP_EXP SET CORRESP_EXP.ERR_RATTACHMULTIPLE=1 WHERE (CORRESP_EXP.ERR_RATTACHMENTIMPOS IS NULL) AND IDCORRESP IN(SELECT IDCORRESP FROM CORRESP_EXP S INNER JOIN RSA_ADM R ON S.NUMADM = R.ADMNOSEJ GROUP BY S.IDCORRESP HAVING COUNT(*)>1)");
                 // Unlike the survey file, both sides are trimmed here before comparing NUMADM.
-                argagos.doREQ_ACT("UPDATE CORRESP_EXP,RSA_ADM SET CORRESP_EXP.NUMRSA=RSA_ADM.NORSA,CORRESP_EXP.NUMRSS=RSA_ADM.NORSS,CORRESP_EXP.ERR_RATTACHMENTIMPOS=0,CORRESP_EXP.ERR_RATTACHMULTIPLE=0 WHERE (CORRESP_EXP.ERR_RATTACHMENTIMPOS IS NULL) AND (CORRESP_EXP.ERR_RATTACHMULTIPLE IS NULL) AND (TRIM(RSA_ADM.ADMNOSEJ)=TRIM(CORRESP_EXP.NUMADM))");
+                oBD.doREQ_ACT("UPDATE CORRESP_EXP,RSA_ADM SET CORRESP_EXP.NUMRSA=RSA_ADM.NORSA,CORRESP_EXP.NUMRSS=RSA_ADM.NORSS,CORRESP_EXP.ERR_RATTACHMENTIMPOS=0,CORRESP_EXP.ERR_RATTACHMULTIPLE=0 WHERE (CORRESP_EXP.ERR_RATTACHMENTIMPOS IS NULL) AND (CORRESP_EXP.ERR_RATTACHMULTIPLE IS NULL) AND (TRIM(RSA_ADM.ADMNOSEJ)=TRIM(CORRESP_EXP.NUMADM))");
                 //les NUMSEQENQ en doublon dans le fichier exporté
-                argagos.doREQ_ACT("UPDATE CORRESP_EXP SET CORRESP_EXP.ERR_NUMENQMULTRSS=1 WHERE " +
+                oBD.doREQ_ACT("UPDATE CORRESP_EXP SET CORRESP_EXP.ERR_NUMENQMULTRSS=1 WHERE " +
                     " NUMSEQENQ IN(SELECT NUMSEQENQ FROM (SELECT DISTINCT NUMRSA,NUMSEQENQ FROM CORRESP_EXP WHERE (CORRESP_EXP.NUMRSA IS NOT NULL) AND (CORRESP_EXP.NUMSEQENQ IS NOT NULL)) GROUP BY NUMSEQENQ HAVING COUNT(*)>1)");
 
                 //on boucle sur CORRESP_EXP pour les fichiers a exporter 
@@ -1124,7 +1124,7 @@ namespace commun
 
                     }
                     object objRetour;
-                    objRetour = argagos.doREQ_SEL("SELECT COUNT(*) from CORRESP_EXP WHERE ERR_NBCHAMPS=0 AND ERR_PRESNUMADMNUMRSS=0 AND ERR_RATTACHMENTIMPOS=0 AND ERR_RATTACHMULTIPLE=0 AND ERR_NUMENQMULTRSS IS NULL");
+                    objRetour = oBD.doREQ_SEL("SELECT COUNT(*) from CORRESP_EXP WHERE ERR_NBCHAMPS=0 AND ERR_PRESNUMADMNUMRSS=0 AND ERR_RATTACHMENTIMPOS=0 AND ERR_RATTACHMULTIPLE=0 AND ERR_NUMENQMULTRSS IS NULL");
                     int iTotSansErreurNonBloquantes = 0;
                     if (objRetour != null)
                     {
@@ -1194,46 +1194,46 @@ namespace commun
                     objOLECMD = new OleDbCommand(sSQL, objOLECON);
                     objOLECON.Open();
                     objOLEDR = objOLECMD.ExecuteReader();
-                    string swLigneLog = String.Empty;
+                    string sLigneLog = String.Empty;
                     int iErrTrouvees = 0;
                     while (objOLEDR.Read())
                     {
-                        swLigneLog = String.Empty;
+                        sLigneLog = String.Empty;
                         iErrTrouvees = 0;
                         for (int i = 0; i < objOLEDR.FieldCount; i++)
                         {
-                            string swErr = String.Empty;
+                            string sErr = String.Empty;
                             switch (objOLEDR.GetName(i))
                             {
                                 case "ERR_NBCHAMPS":
-                                    swErr = ((int)erreursCORRESP.ERRCORRESP_NBCHAMPS).ToString();
+                                    sErr = ((int)erreursCORRESP.ERRCORRESP_NBCHAMPS).ToString();
                                     break;
                                 case "ERR_PRESNUMADMNUMRSS":
-                                    swErr = ((int)erreursCORRESP.ERRCORRESP_PRESNUMADMNUMRSS).ToString();
+                                    sErr = ((int)erreursCORRESP.ERRCORRESP_PRESNUMADMNUMRSS).ToString();
                                     break;
                                 case "ERR_RATTACHMENTIMPOS":
-                                    swErr = ((int)erreursCORRESP.ERRCORRESP_ERR_RATTACHMENTIMPOS).ToString();
+                                    sErr = ((int)erreursCORRESP.ERRCORRESP_ERR_RATTACHMENTIMPOS).ToString();
                                     break;
                                 case "ERR_RATTACHMULTIPLE":
-                                    swErr = ((int)erreursCORRESP.ERRCORRESP_ERR_RATTACHMENTMULTIPLE).ToString();
+                                    sErr = ((int)erreursCORRESP.ERRCORRESP_ERR_RATTACHMENTMULTIPLE).ToString();
                                     break;
                                 case "ERR_NUMENQMULTRSS":
-                                    swErr = ((int)erreursCORRESP.ERRCORRESP_ERR_NUMENQMULTRSS).ToString();
+                                    sErr = ((int)erreursCORRESP.ERRCORRESP_ERR_NUMENQMULTRSS).ToString();
                                     break;
                             }
-                            if (swErr != String.Empty && !objOLEDR.IsDBNull(i) && (int)objOLEDR.GetValue(i) == 1)
+                            if (sErr != String.Empty && !objOLEDR.IsDBNull(i) && (int)objOLEDR.GetValue(i) == 1)
                             {
-                                swLigneLog += ";" + swErr;
+                                sLigneLog += ";" + sErr;
                                 iErrTrouvees++;
                             }
                         }
-                        swLigneLog = iErrTrouvees.ToString() + swLigneLog;
+                        sLigneLog = iErrTrouvees.ToString() + sLigneLog;
                         // Ordinals 2 and 3 are NUMADM and NUMRSS in the column order of CREATE
                         // TABLE CORRESP_EXP.
-                        swLigneLog = (objOLEDR.IsDBNull(2) ? "" : objOLEDR["NUMADM"]) + ";" + swLigneLog;
-                        swLigneLog = (objOLEDR.IsDBNull(3) ? "" : objOLEDR["NUMRSS"]) + ";" + swLigneLog;
-                        swLigneLog = Convert.ToInt32(objOLEDR["NUMLIGNE"]) + ";" + swLigneLog;
-                        swcorrespdetaillogcsv.WriteLine(swLigneLog);
+                        sLigneLog = (objOLEDR.IsDBNull(2) ? "" : objOLEDR["NUMADM"]) + ";" + sLigneLog;
+                        sLigneLog = (objOLEDR.IsDBNull(3) ? "" : objOLEDR["NUMRSS"]) + ";" + sLigneLog;
+                        sLigneLog = Convert.ToInt32(objOLEDR["NUMLIGNE"]) + ";" + sLigneLog;
+                        swcorrespdetaillogcsv.WriteLine(sLigneLog);
                     }
                 }
                 finally
@@ -1451,7 +1451,7 @@ namespace commun
                     odbcommandErr = new OleDbCommand(ssqlerr, odbconErr);
                     odbconErr.Open();
                     odbreaderErr = odbcommandErr.ExecuteReader();
-                    string swLigne = string.Empty;
+                    string sLigne = string.Empty;
                     int iErrUS = 0;
                     int iErrInd = 0;
                     int iErrVarComp = 0;
@@ -1462,36 +1462,36 @@ namespace commun
                     while (odbreaderErr.Read())
                     {
                         blAucunSejourCasem20=false;
-                        swLigne = string.Empty;
+                        sLigne = string.Empty;
                         iErrUS = odbreaderErr.IsDBNull(2) ? 0 : Convert.ToInt32(odbreaderErr["ERRUS"]);
                         for (int i = 0; i < iErrUS; i++)
                         {
-                            swLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_ABSUS).ToString();
+                            sLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_ABSUS).ToString();
                         }
                         iErrInd = odbreaderErr.IsDBNull(3) ? 0 : Convert.ToInt32(odbreaderErr["ERRIND"]);
                         for (int i = 0; i < iErrInd; i++)
                         {
-                            swLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_VALINDIC).ToString();
+                            sLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_VALINDIC).ToString();
                         }
                         iErrVarComp = odbreaderErr.IsDBNull(4) ? 0 : Convert.ToInt32(odbreaderErr["ERRVARCOMP"]);
                         for (int i = 0; i < iErrVarComp; i++)
                         {
-                            swLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_VALVARCOMPL).ToString();
+                            sLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_VALVARCOMPL).ToString();
                         }
                         iErrSeq = odbreaderErr.IsDBNull(5) ? 0 : Convert.ToInt32(odbreaderErr["ERRSEQ"]);
                         for (int i = 0; i < iErrSeq; i++)
                         {
-                            swLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_SEQUENCEMENT).ToString();
+                            sLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_SEQUENCEMENT).ToString();
                         }
                         iErrNBPMSI = odbreaderErr.IsDBNull(6) ? 0 : Convert.ToInt32(odbreaderErr["ERRNBJPMSI"]);
                         for (int i = 0; i < iErrNBPMSI; i++)
                         {
-                            swLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_NBJOURSPMSI).ToString();
+                            sLigne += ";" + ((int)erreursSIIPS.ERRSIIPS_NBJOURSPMSI).ToString();
                         }
                         iTotErreur = iErrUS + iErrInd + iErrVarComp + iErrSeq + iErrNBPMSI;
-                        swLigne = iTotErreur.ToString() + swLigne;
+                        sLigne = iTotErreur.ToString() + sLigne;
                         swErreurExporte.WriteLine("{0};{1};{2};{3};{4}",
-                            odbreaderErr["FINESS"], periode.PadLeft(2, '0'), annee.PadLeft(4, '0'), odbreaderErr["NUMRSA"].ToString().PadLeft(10, '0'), swLigne);
+                            odbreaderErr["FINESS"], periode.PadLeft(2, '0'), annee.PadLeft(4, '0'), odbreaderErr["NUMRSA"].ToString().PadLeft(10, '0'), sLigne);
                     }
                 }
                 finally

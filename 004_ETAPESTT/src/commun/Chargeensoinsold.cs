@@ -187,7 +187,7 @@ namespace commun
             StreamReader srdestination=null;
             StreamWriter swSiipsDest=null;
 
-            int _lenumlIbgn=0;
+            int _lenumligne=0;
             int _codeerreur = 0;
             int _nbfichiersiips=0;
 
@@ -198,7 +198,7 @@ namespace commun
                 string repTravail;
                 long _nbanyerr;
                 long _nblignesdansfic;
-                long _nbfinde;
+                long _nbignores;
 
                 // All intermediate and output files go to the configured working directory.
                 repTravail = _appconfig.sDirWks;
@@ -285,13 +285,13 @@ namespace commun
 
                         _nblignesdansfic = 0;
                         _nbanyerr = 0;
-                        _nbfinde = 0;
+                        _nbignores = 0;
 
                         // Every file is converted into the same siips_ansi.txt in the working
                         // directory and then overwrites siips.txt. Files are therefore processed
                         // strictly one at a time, and each one is imported before the next is
                         // read.
-                        _codeerreur = _oAnySIIPS.any2ansi(file.FullName, repTravail + "\\siips_ansi.txt", repTravail + "\\siips_ansi.log.txt", true, LG_MIN_SIIPS, LG_MAX_SIIPS, ref _nblignesdansfic, ref _nbfinde, ref _nbanyerr);
+                        _codeerreur = _oAnySIIPS.any2ansi(file.FullName, repTravail + "\\siips_ansi.txt", repTravail + "\\siips_ansi.log.txt", true, LG_MIN_SIIPS, LG_MAX_SIIPS, ref _nblignesdansfic, ref _nbignores, ref _nbanyerr);
 
                         if (_codeerreur != 0)
                         {
@@ -299,9 +299,9 @@ namespace commun
                             throw new OException(" Problème de lecture du fichier SIIPS : " + file.Name);
                         }
 
-                        // When the error and _nbfinde counts returned by any2ansi add up to the
+                        // When the error and ignored counts returned by any2ansi add up to the
                         // number of lines, nothing usable remains and the whole file is rejected.
-                        if (_nbanyerr + _nbfinde == _nblignesdansfic)
+                        if (_nbanyerr + _nbignores == _nblignesdansfic)
                         {
                             throw new OException(" Problème de lecture du fichier SIIPS : " + file.Name);
                         }
@@ -315,13 +315,13 @@ namespace commun
                         _ligneSiipsLue = string.Empty;
                         _nbchampsLus = 0;
 
-                        _lenumlIbgn = 0;
+                        _lenumligne = 0;
 
                         while ((_ligneSiipsLue = srdestination.ReadLine()) != null)
                         {
-                            _lenumlIbgn++;
+                            _lenumligne++;
 
-                            // Empty lines are skipped but still counted in _lenumlIbgn.
+                            // Empty lines are skipped but still counted in _lenumligne.
                             if (_ligneSiipsLue.Length != 0)
                             {
                                 //----------------------------------------------------------
@@ -456,9 +456,9 @@ namespace commun
                                         _ligneSiipsLue = _ligneSiipsLue + ";";
                                         // Day count is exit minus entry, so the same day gives 0.
                                         // For example, 01/03/2020 to 05/03/2020 gives 4.
-                                        TimeSpan logSpan = seconddate - firstdate;
+                                        TimeSpan dureeUm = seconddate - firstdate;
 
-                                        _ligneSiipsLue = _ligneSiipsLue + ((int)logSpan.TotalDays);
+                                        _ligneSiipsLue = _ligneSiipsLue + ((int)dureeUm.TotalDays);
 
                                     }
                                 }
@@ -578,7 +578,7 @@ namespace commun
                                 //----------------------------------------------------------
                                 // Ajout du numéro de ligne au fichier SIIPS (ajouté en fin de ligne)
                                 //----------------------------------------------------------
-                                _ligneSiipsLue = _ligneSiipsLue + ";" + _lenumlIbgn.ToString();
+                                _ligneSiipsLue = _ligneSiipsLue + ";" + _lenumligne.ToString();
                                 //----------------------------------------------------------
 
 
@@ -710,7 +710,7 @@ namespace commun
                             bool rupture = true;
                             int rupt = 0;
                             int comp = 0;
-                            int lastnbjourspmsi = 0;
+                            int cumulnbjoursus = 0;
                             int curenbjourspmsi = 0;
                             DateTime datepreced = DateTime.Now;
                             DateTime datecurent1 = DateTime.Now; ;
@@ -748,14 +748,14 @@ namespace commun
                                         DateTime.TryParse(dsrsatemp.Tables["rsatemp"].Rows[0]["DATENT"].ToString(), out datecurent1);
                                         DateTime.TryParse(dsrsatemp.Tables["rsatemp"].Rows[0]["DATSOR"].ToString(), out datecurent2);
 
-                                        TimeSpan logSpan = datecurent2 - datecurent1;
-                                        curenbjourspmsi = (int)logSpan.TotalDays;
+                                        TimeSpan dureePmsi = datecurent2 - datecurent1;
+                                        curenbjourspmsi = (int)dureePmsi.TotalDays;
 
                                         // If the summed NBJOURS_US of the group exceeds the stay
                                         // length, every row of the group gets error 24. For
                                         // example, a stay from 10/01 to 15/01 has 5 days, and unit
                                         // rows of 3 and 4 days sum to 7, so both rows are flagged.
-                                        if (lastnbjourspmsi > curenbjourspmsi)
+                                        if (cumulnbjoursus > curenbjourspmsi)
                                         {
                                             // Mis en  place du controle des changements de date de sortie sur le nombre de jours
 
@@ -777,9 +777,9 @@ namespace commun
 
                                     // traitement du nombre de jours siips
                                     if ((int.Parse(dr2["ERR_FORMATDATES"].ToString())==0) && (int.Parse(dr2["ERR_DATENTSUPDATESOR"].ToString())==0))
-                                        lastnbjourspmsi = int.Parse(dr2["NBJOURS_US"].ToString());
+                                        cumulnbjoursus = int.Parse(dr2["NBJOURS_US"].ToString());
                                     else
-                                        lastnbjourspmsi=0;
+                                        cumulnbjoursus=0;
 
                                     // On recupere la date de sortie
                                     DateTime.TryParseExact(dr2["DATESORUM"].ToString(), "dd/MM/yyyy", enFR, DateTimeStyles.None, out datepreced);
@@ -814,7 +814,7 @@ namespace commun
 
                                     // traitement du nombre de jours siips
                                     if ((int.Parse(dr2["ERR_FORMATDATES"].ToString())==0) && (int.Parse(dr2["ERR_DATENTSUPDATESOR"].ToString())==0))
-                                        lastnbjourspmsi += int.Parse(dr2["NBJOURS_US"].ToString());
+                                        cumulnbjoursus += int.Parse(dr2["NBJOURS_US"].ToString());
 
 
                                     // The reference exit moves to this row, so each row is
@@ -1300,9 +1300,9 @@ namespace commun
                     // the SIIPS one. Any later SIIPS import would need it written again.
                     CreerSchemaImportationCorresp();
 
-                    long _nbanyerrcorresp = 0, _nblignesdansficcorresp = 0, _nbfindecorresp = 0;
+                    long _nbanyerrcorresp = 0, _nblignesdansficcorresp = 0, _nbignorescorresp = 0;
 
-                    int _codeerreur = _oAny.any2ansi(sFicCorrespEnqPMSI, repTravail + "\\correspondance_ansi.txt", repTravail + "\\correspondance_ansi.log.txt", true, LG_MIN_CORRESP, LG_MAX_CORRESP, ref _nblignesdansficcorresp, ref _nbfindecorresp, ref _nbanyerrcorresp);
+                    int _codeerreur = _oAny.any2ansi(sFicCorrespEnqPMSI, repTravail + "\\correspondance_ansi.txt", repTravail + "\\correspondance_ansi.log.txt", true, LG_MIN_CORRESP, LG_MAX_CORRESP, ref _nblignesdansficcorresp, ref _nbignorescorresp, ref _nbanyerrcorresp);
 
                     if (_codeerreur != 0)
                     {
@@ -1311,8 +1311,8 @@ namespace commun
                     }
 
                     // Same rejection as for SIIPS: a file whose lines are all counted as errors or
-                    // _nbfinde has nothing to import.
-                    if (_nbanyerrcorresp + _nbfindecorresp == _nblignesdansficcorresp)
+                    // ignored has nothing to import.
+                    if (_nbanyerrcorresp + _nbignorescorresp == _nblignesdansficcorresp)
                     {
                         throw new OException(" Problème de lecture du fichier de correspondance : " + sFicCorrespEnqPMSI);
                     }
@@ -1837,7 +1837,7 @@ namespace commun
 
             int _valttest=0;
 
-            int sum=0;
+            int valeur=0;
 
             // Fields 7 to 9 (indexes 6-8) must be integers of 0 or more. The first failure stops
             // the scan with 1. A missing field returns -1 even if the earlier ones were valid.
@@ -1847,13 +1847,13 @@ namespace commun
                 {
                     // An empty field fails TryParse, so unlike the complementary variables the
                     // indicators are mandatory.
-                    if (int.TryParse(_leschampsLus[i],out sum)==false)
+                    if (int.TryParse(_leschampsLus[i],out valeur)==false)
                     {
                         _valttest = 1;
                         break;
                     }
 
-                    if (sum < 0)
+                    if (valeur < 0)
                     {
                         _valttest = 1;
                         break;
@@ -1882,7 +1882,7 @@ namespace commun
 
             int _valttest = 0;
 
-            int sum = 0;
+            int valeur = 0;
 
             // Fields 10 to 21 (indexes 9-20) may be empty. A filled field must be 0, 1, 2 or 3, so
             // "4" or "x" gives 1.
@@ -1892,13 +1892,13 @@ namespace commun
                 {
                     if (_leschampsLus[i] != "")
                     {
-                        if (int.TryParse(_leschampsLus[i], out sum) == false)
+                        if (int.TryParse(_leschampsLus[i], out valeur) == false)
                         {
                             _valttest = 1;
                             break;
                         }
 
-                        if (sum !=0 && sum !=1 && sum != 2 && sum != 3)
+                        if (valeur !=0 && valeur !=1 && valeur != 2 && valeur != 3)
                         {
                             _valttest = 1;
                             break;
@@ -1989,7 +1989,7 @@ namespace commun
 
                     string tstcomp = string.Empty;
 
-                    int berr = 0;
+                    int berr20 = 0;
                     int berr21 = 0;
                     int berr22 = 0;
                     int berr23 = 0;
@@ -2004,11 +2004,11 @@ namespace commun
 
                         // Ordinal 2 onward are the summed columns, after FINESS and NUMRSA. A NULL
                         // sum means no flagged row.
-                        berr = dr.IsDBNull(2) ? 0 : Convert.ToInt32(dr["ERRUS"]);
+                        berr20 = dr.IsDBNull(2) ? 0 : Convert.ToInt32(dr["ERRUS"]);
 
                         // Each code is repeated once per flagged row of the stay. For example, two
                         // rows with error 21 and one with error 23 give "3;21;21;23".
-                        for (int i = 0; i < berr; i++)
+                        for (int i = 0; i < berr20; i++)
                         {
                             tstcomp = tstcomp + ";" + ((int)erreursSIIPS.ERRSIIPS_ABSUS).ToString();
                         }
@@ -2044,7 +2044,7 @@ namespace commun
                         }
 
                         // The total comes first, followed by the repeated codes.
-                        int _netot = berr + berr21 + berr22 + berr23 + berr24;
+                        int _netot = berr20 + berr21 + berr22 + berr23 + berr24;
 
                         tstcomp = _netot.ToString() + tstcomp;
 

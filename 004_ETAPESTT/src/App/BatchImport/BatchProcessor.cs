@@ -15,17 +15,17 @@ namespace App.BatchImport
 {
 	internal class BatchProcessor
 	{
-		private const int FirstColumn = 0;
+		private const int MinLineLength = 0;
 
-		private const int LineWidth = 150;
+		private const int MaxLineLength = 150;
 
-		private const int RssFirstColumn = 0;
+		private const int RssMinLineLength = 0;
 
-		private const int RssLineWidth = 150;
+		private const int RssMaxLineLength = 150;
 
 		public const int ExpectedFieldCount = 21;
 
-		public const int MinimumFieldCount = 3;
+		public const int RssFieldCount = 3;
 
 		private configuration.OConfig config;
 
@@ -53,7 +53,7 @@ namespace App.BatchImport
 
 		public string Institution;
 
-		public string Branch;
+		public string Year;
 
 		public string Month;
 
@@ -81,7 +81,7 @@ namespace App.BatchImport
 			rssLine = string.Empty;
 			culture = new CultureInfo(StringLookup.Get(68136));
 			Institution = StringLookup.Get(68150);
-			Branch = StringLookup.Get(68172);
+			Year = StringLookup.Get(68172);
 			Month = StringLookup.Get(68184);
 			InputDirectory = string.Empty;
 			InputFile = string.Empty;
@@ -91,11 +91,11 @@ namespace App.BatchImport
 		public void Configure(string batchId, string directory, string rssFile)
 		{
 			// The batch identifier must hold at least three dot-separated parts, in the order
-			// institution, branch, month (for example "123.45.6"). With fewer parts, indexing
-			// throws before any file is touched.
+			// institution, year, month (for example "123456789.2014.03"). With fewer parts,
+			// indexing throws before any file is touched.
 			string[] parts = batchId.Split('.');
 			Institution = parts[0];
-			Branch = parts[1];
+			Year = parts[1];
 			Month = parts[2];
 			// The billing files are processed and exported before the stay file. The stay-file
 			// step appends to the Rapport.txt that the billing step creates, so swapping this
@@ -163,7 +163,7 @@ namespace App.BatchImport
 					long errorCount = 0L;
 					// Conversion works on fixed lines of 150 characters. The output of the first
 					// temporary file feeds the reader below.
-					if (converter.any2ansi(file.FullName, workDir + "##Tmp##", workDir + "##Tmp1##", bIgnoreVide: true, 0, 150, ref readCount, ref errorCount, ref ignoredCount) != 0)
+					if (converter.any2ansi(file.FullName, workDir + "##Tmp##", workDir + "##Tmp1##", bIgnoreVide: true, MinLineLength, MaxLineLength, ref readCount, ref ignoredCount, ref errorCount) != 0)
 					{
 						throw new OException("Erreur de conversion de fichier : " + file.Name);
 					}
@@ -555,7 +555,7 @@ namespace App.BatchImport
 						{
 							dataReader[StringLookup.Get(77376)],
 							Month.PadLeft(2, '0'),
-							Branch.PadLeft(4, '0'),
+							Year.PadLeft(4, '0'),
 							dataReader[StringLookup.Get(77392)].ToString().PadLeft(10, '0'),
 							dataReader[StringLookup.Get(77408)].ToString(),
 							dataReader[StringLookup.Get(77416)].ToString(),
@@ -664,7 +664,7 @@ namespace App.BatchImport
 					}
 					if (multiCount > 0)
 					{
-						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", multiCount.ToString(), ExpectedFieldCount.ToString(), (multiCount * 100d / totalRecords).ToString(StringLookup.Get(81714)));
+						reportWriter.WriteLine("  {0, 4} Séjours monos de code {1} soit {2}% des séjours.", multiCount.ToString(), 21.ToString(), (multiCount * 100d / totalRecords).ToString(StringLookup.Get(81714)));
 					}
 					if (hsOut > 0)
 					{
@@ -788,7 +788,7 @@ namespace App.BatchImport
 							}
 							else if (columnName == StringLookup.Get(84578))
 							{
-								code = ExpectedFieldCount.ToString();
+								code = 21.ToString();
 							}
 							else if (columnName == "HS_Out")
 							{
@@ -873,7 +873,7 @@ namespace App.BatchImport
 				long readCount = 0L;
 				long ignoredCount = 0L;
 				long errorCount = 0L;
-				if (converter.any2ansi(InputFile, workDir + "##Tmp##", workDir + "##Tmp1##", bIgnoreVide: true, 0, 150, ref readCount, ref errorCount, ref ignoredCount) != 0)
+				if (converter.any2ansi(InputFile, workDir + "##Tmp##", workDir + "##Tmp1##", bIgnoreVide: true, RssMinLineLength, RssMaxLineLength, ref readCount, ref ignoredCount, ref errorCount) != 0)
 				{
 					throw new OException("Erreur de conversion de fichier : " + InputFile);
 				}
@@ -895,15 +895,15 @@ namespace App.BatchImport
 						fieldCount = fields.GetLength(0);
 						// Stay-file lines are normalised to exactly 3 fields, with the same
 						// pad-or-cut rule as the billing lines.
-						if (fieldCount < 3)
+						if (fieldCount < RssFieldCount)
 						{
-							rssLine += "".PadRight(3 - fieldCount, ';');
+							rssLine += "".PadRight(RssFieldCount - fieldCount, ';');
 							rssLine += "";
 							rssLine += "";
 						}
 						else
 						{
-							if (fieldCount > 3)
+							if (fieldCount > RssFieldCount)
 							{
 								string truncated = string.Empty;
 								for (int i = 0; i < 2; i++)
@@ -1000,7 +1000,7 @@ namespace App.BatchImport
 						{
 							Institution,
 							Month.PadLeft(2, '0'),
-							Branch.PadLeft(4, '0'),
+							Year.PadLeft(4, '0'),
 							dataReader["L"].ToString().PadLeft(10, '0'),
 							dataReader[StringLookup.Get(89688)].ToString()
 						});
@@ -1382,7 +1382,7 @@ namespace App.BatchImport
 						count21 = (dataReader.IsDBNull(3) ? 0 : Convert.ToInt32(dataReader[StringLookup.Get(97504)]));
 						for (int i = 0; i < count21; i++)
 						{
-							codes = codes + StringLookup.Get(97520) + ExpectedFieldCount.ToString();
+							codes = codes + StringLookup.Get(97520) + 21.ToString();
 						}
 						count22 = (dataReader.IsDBNull(4) ? 0 : Convert.ToInt32(dataReader[StringLookup.Get(97526)]));
 						for (int i = 0; i < count22; i++)
@@ -1407,7 +1407,7 @@ namespace App.BatchImport
 						{
 							dataReader["Etablissement"],
 							Month.PadLeft(2, '0'),
-							Branch.PadLeft(4, '0'),
+							Year.PadLeft(4, '0'),
 							dataReader["Id"].ToString().PadLeft(10, '0'),
 							codes
 						});
