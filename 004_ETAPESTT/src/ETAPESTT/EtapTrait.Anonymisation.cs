@@ -39,7 +39,7 @@ namespace ETAPESTT
 					PmsiExport.PmsiExporter exporter = new PmsiExport.PmsiExporter(OTraitCur.sDataConnexion);
 					// A non-zero result from the exporter stops the run before any report is
 					// written.
-					if (exporter.ExportSimpleReport(finess, password, period, traitFile, OCnfCur.sDirFmt + "\\genmerge.fmt", OCnfCur.sDirWks) != 0)
+					if (exporter.ExportSimpleReport(finess, year, period, traitFile, OCnfCur.sDirFmt + "\\genmerge.fmt", OCnfCur.sDirWks) != 0)
 					{
 						throw new OException(sErreurTransfo);
 					}
@@ -135,11 +135,11 @@ namespace ETAPESTT
 				{
 					if (file.EndsWith(".RSFA"))
 					{
-						padder.PadRSFA(file, password);
+						padder.PadRSFA(file, year);
 					}
 					if (file.EndsWith(".RSA"))
 					{
-						padder.PadRSA(file, password, dialyseMode);
+						padder.PadRSA(file, year, dialyseMode);
 					}
 				}
 			}

@@ -42,7 +42,7 @@ namespace ETAPESTT
         private exportation.OExportation exporter = new exportation.OExportation();
         private sauvegarde.OSauvegarde backupService = new sauvegarde.OSauvegarde();
         private string finess = string.Empty;
-        private string password = string.Empty;
+        private string year = string.Empty;
         private string period = string.Empty;
         private string appSignature = string.Empty;
         private string calculatedVersion = string.Empty;
@@ -84,13 +84,13 @@ namespace ETAPESTT
         }
 
         /// <summary>
-        /// Returns and sets the field named password, not a year value; callers pass it as the
-        /// second argument to ExportFullReport.
+        /// The year of the processing; it goes as the year to ExportFullReport, ExportSimpleReport
+        /// and the padder.
         /// </summary>
         public string sANNEE
         {
-            get { return password; }
-            set { password = value; }
+            get { return year; }
+            set { year = value; }
         }
 
         public string sPERIODE
@@ -312,7 +312,7 @@ namespace ETAPESTT
 
                     // Any non-zero return is treated as failure, and nothing is logged for this
                     // file.
-                    if (conTraitUm.ExportFullReport(finess, password, period, FicATU, OCnfCur.sDirFmt + "\\" + finess, OCnfCur.sDirWks) != 0)
+                    if (conTraitUm.ExportFullReport(finess, year, period, FicATU, OCnfCur.sDirFmt + "\\" + finess, OCnfCur.sDirWks) != 0)
                         throw new commun.OException("Problème à l'exécution du FMTUTM.dll");
                     if (File.Exists(OCnfCur.sDirWks + "\\ERREURS")) 
                         Util.CopyFile(OCnfCur.sDirWks + "\\ERREURS", OCnfCur.sDirSauvOut + "\\" + GetTtFileName() + ".atu");
