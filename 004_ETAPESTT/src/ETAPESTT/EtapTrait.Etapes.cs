@@ -12,57 +12,57 @@ namespace ETAPESTT
 		public long CreaFicEpur(string sFicEntree, out string sFicSortie, string sParam)
 		{
 			long readCount = 0L;
-			long otherCount = 0L;
-			long resultCount = 0L;
-			int signeDecimal = 0;
-			int nbChiffreMax = 0;
+			long ignoredCount = 0L;
+			long errorCount = 0L;
+			int minLength = 0;
+			int maxLength = 0;
 			string logFile = "";
 			string outputFile = "";
 			sFicSortie = OCnfCur.sDirWks + StringTable.StringTable.Get(69550);
 			QUATEVIA.API.PP.UTILS.Any2ansi any2ansi = new QUATEVIA.API.PP.UTILS.Any2ansi();
-			// Each kind of input sets its own output name, log file and the two numeric limits
+			// Each kind of input sets its own output name, log file and the two line-length limits
 			// passed to any2ansi; an unmatched sParam keeps both limits at zero and empty file
 			// names.
 			if (sParam == StringTable.StringTable.Get(69566))
 			{
 				outputFile = sFicSortie + StringTable.StringTable.Get(69604);
 				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69622);
-				signeDecimal = 143;
-				nbChiffreMax = 27723;
+				minLength = 143;
+				maxLength = 27723;
 			}
 			else if (sParam == StringTable.StringTable.Get(69576))
 			{
 				outputFile = sFicSortie + GetTtFileName() + StringTable.StringTable.Get(69662);
 				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69694);
-				signeDecimal = 28;
-				nbChiffreMax = 28;
+				minLength = 28;
+				maxLength = 28;
 			}
 			else if (sParam == StringTable.StringTable.Get(69584))
 			{
 				outputFile = sFicSortie + GetTtFileName() + StringTable.StringTable.Get(69738);
 				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69772);
-				signeDecimal = 92;
-				nbChiffreMax = 92;
+				minLength = 92;
+				maxLength = 92;
 			}
 			else if (sParam == StringTable.StringTable.Get(65588))
 			{
 				outputFile = sFicSortie + GetTtFileName() + StringTable.StringTable.Get(69818);
 				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69852);
-				signeDecimal = 105;
-				nbChiffreMax = 105;
+				minLength = 105;
+				maxLength = 105;
 			}
 			else if (sParam == StringTable.StringTable.Get(69594))
 			{
 				outputFile = sFicSortie + StringTable.StringTable.Get(69898);
 				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69916);
-				signeDecimal = 10;
-				nbChiffreMax = 300;
+				minLength = 10;
+				maxLength = 300;
 			}
 			try
 			{
 				FileInfo fileInfo = new FileInfo(sFicEntree);
 				// The three counters are filled by reference and read after the try block.
-				any2ansi.any2ansi(fileInfo.FullName, outputFile, logFile, true, signeDecimal, nbChiffreMax, ref readCount, ref otherCount, ref resultCount);
+				any2ansi.any2ansi(fileInfo.FullName, outputFile, logFile, true, minLength, maxLength, ref readCount, ref ignoredCount, ref errorCount);
 				if (sParam == StringTable.StringTable.Get(69566))
 				{
 					string checkedRssFile = OCnfCur.sDirWks + StringTable.StringTable.Get(69964);
@@ -90,14 +90,14 @@ namespace ETAPESTT
 			// The out path is overwritten with the per-kind output file; when sParam matches none
 			// of the kinds, outputFile stays empty and the caller gets an empty path back.
 			sFicSortie = outputFile;
-			// Returns -1 both when nothing was read and when every record read was kept, so
-			// callers only see a positive count when the cleaning step produced a number different
-			// from the input; a failure caught above clears the read count, so it returns -1 too.
-			if (readCount == 0L || readCount == resultCount)
+			// Returns -1 both when nothing was read and when every record read was rejected for its
+			// length; otherwise it returns the number of records rejected, which may be 0; a
+			// failure caught above clears the read count, so it returns -1 too.
+			if (readCount == 0L || readCount == errorCount)
 			{
 				return -1L;
 			}
-			return resultCount;
+			return errorCount;
 		}
 
 		public void AppelFactureNewBis(string sFicFacture)
