@@ -82,7 +82,7 @@ namespace ETAPESTT
 					VerifTabValid(g_FicMerge, ref mergeCount);
 
 					// The second count is the number of RSA lines minus the number of merge lines.
-					WriteSummaryLog2(mergeCount, anoCount - mergeCount);
+					WriteFinalReport(mergeCount, anoCount - mergeCount);
 				}
 				else
 				{
@@ -99,9 +99,9 @@ namespace ETAPESTT
 		/// <summary>
 		/// Procedure pour creation fichiers de controle
 		/// </summary>
-		/// <param name="sessionCount"></param>
-		/// <param name="otherCount"></param>
-		private void WriteSummaryLog2(int sessionCount, int otherCount)
+		/// <param name="sessionsWithDoctor"></param>
+		/// <param name="sessionsWithoutDoctor"></param>
+		private void WriteFinalReport(int sessionsWithDoctor, int sessionsWithoutDoctor)
 		{
 			StreamWriter writer;
 
@@ -112,8 +112,8 @@ namespace ETAPESTT
 			writer.WriteLine();
 			// Counts are formatted with thousands separators, for example 12345 becomes "12,345"
 			// under an invariant-style culture.
-			writer.WriteLine(sSeancesMedecin, sessionCount.ToString("#,##0"));
-			writer.WriteLine(sSeancesNulles, otherCount.ToString("#,##0"));
+			writer.WriteLine(sSeancesMedecin, sessionsWithDoctor.ToString("#,##0"));
+			writer.WriteLine(sSeancesNulles, sessionsWithoutDoctor.ToString("#,##0"));
 			writer.WriteLine(sRapportTrait);
 			writer.Close();
 		}
