@@ -407,8 +407,8 @@ namespace ETAPESTT
             {
                 // Both work tables must be loaded before the SQL steps below, which use them. The
                 // RSF keys are loaded first, then the numbered RSS lines.
-                this.ImportFileToTable2(this.ExtractRsfKeys(sFicRsf), StringTable.StringTable.Get(68654));
-                this.ImportFileToTable2(this.NumberRssLines(sFicRss), StringTable.StringTable.Get(68686));
+                this.ImportKeyFileToTable(this.ExtractRsfKeys(sFicRsf), StringTable.StringTable.Get(68654));
+                this.ImportKeyFileToTable(this.NumberRssLines(sFicRss), StringTable.StringTable.Get(68686));
                 QUATEVIA.API.PP.UTILS.BD.BDLib bDLib = new QUATEVIA.API.PP.UTILS.BD.BDLib(this.OTraitCur.sDataConnexion);
                 // These four statements depend on each other's results and must keep this order.
                 bDLib.doREQ_ACT(StringTable.StringTable.Get(68718));
@@ -434,7 +434,7 @@ namespace ETAPESTT
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void ImportFileToTable2(string filePath, string tableName)
+        private void ImportKeyFileToTable(string filePath, string tableName)
         {
             System.IO.FileInfo fileInfo = new System.IO.FileInfo(filePath);
             System.IO.StreamWriter schemaWriter = new StreamWriter(fileInfo.Directory + StringTable.StringTable.Get(26512), false, Encoding.Default);

@@ -279,7 +279,7 @@ namespace ETAPESTT
       WriteTraitReport(fichint, TabOut, "DOSSIER_UM");
 
       //on recupère les corrections 
-      ImportFileToTable2(BuildRestitutionFile(requete), "Corrections");
+      ImportKeyFileToTable(BuildRestitutionFile(requete), "Corrections");
 
       ApplyTraitUpdates("DOSSIER_UM", "Corrections");
 
