@@ -1,5 +1,5 @@
 // Stand-in for the GENRSA grouping program that GENRSA1.AppelDllExternes calls
-// (EtapTrait.RunGenrsaSigning). The grouping itself cannot be had, and its callers do not show it:
+// (EtapTrait.RunGenrsa). The grouping itself cannot be had, and its callers do not show it:
 // they only read what it writes. This stand-in writes those files, each empty (no error, no log
 // line, no unit removed, no stay refused): the error and log files (sFicErr, sFicLog: genrsa.err and
 // genrsa.log, loaded by RunTraitExport), the list of removed units (sFicMetaSupprim, archived into

@@ -50,7 +50,7 @@ namespace ETAPESTT
             // Fichier des séjours non autorisés écrit par GENRSA, que RunTraitExport charge
             // dans DOSSIER_UM.
             g_FicSejNonAutor = OCnfCur.sDirApp + "\\" + sFINESS + "_" + sANNEE + "_" + sPERIODE + "_v.txt";
-            RunGenrsaSigning(FicRss, FicRsf);
+            RunGenrsa(FicRss, FicRsf);
         }
 
         /// <summary>

@@ -224,12 +224,12 @@ namespace ETAPESTT
       }
     }//private void ExportDelimitedRecords(...)
 
-    private void RunGenrsaSigning(string EGAM, string pnomfichVEN)
+    private void RunGenrsa(string FicRss, string FicRsf)
     {
       string sVersionLogiciel = OCnfCur.RenvoiVersionLogiciel();//Version du logiciel
       try
       {
-        int iret = GENRSA1.AppelDllExternes.goGenrsa(EGAM,                                           //fichier à traiter
+        int iret = GENRSA1.AppelDllExternes.goGenrsa(FicRss,                                           //fichier à traiter
           OCnfCur.sDirApp + "\\GENERRESG\\genprog\\usr\\quatevia.mse",      //fichier msg
           OCnfCur.sDirApp + "\\GENERRESG\\genprog\\usr\\genrsa.err",    //fichier err
           OCnfCur.sDirApp + "\\GENERRESG\\genprog\\usr\\genrsa.log",    //fichier log
@@ -240,7 +240,7 @@ namespace ETAPESTT
           OCnfCur.sDirWks + "\\GENRSA\\",
           2,
           sVersionLogiciel,
-          pnomfichVEN,
+          FicRsf,
           OCnfCur.sDirWks + "\\listeUM_curfich.csv",
           OCnfCur.sDirWks + "\\listeUM_msupprim.csv",                  //fichier metasupprim  
           OCnfCur.sDirLog + "\\LOGLSTUM.txt",                           //Fichier de log 
@@ -268,7 +268,7 @@ namespace ETAPESTT
       {
         throw new OException("Erreur traitement GENRSA." + Environment.NewLine + ex.Message, ex.InnerException);
       }
-    }//private void RunGenrsaSigning(...) 
+    }//private void RunGenrsa(...) 
 
     private void ProcessTraitPipeline(string fichint, string TabOut, string requete)
     {
