@@ -254,7 +254,7 @@ namespace ETAPESTT
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void WriteTraitReport(string fileName, string option1, string option2)
+        private void WriteTraitReport(string fileName, string traFile, string tableName)
         {
             System.Data.DataTable dataTable = new System.Data.DataTable();
             System.IO.StreamWriter logWriter = new StreamWriter(this.sLogSejDblTra, false, Encoding.Default);

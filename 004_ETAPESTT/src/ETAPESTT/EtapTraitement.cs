@@ -270,22 +270,22 @@ namespace ETAPESTT
       }
     }//private void RunGenrsa(...) 
 
-    private void ProcessTraitPipeline(string fichint, string TabOut, string requete)
+    private void ProcessTraitPipeline(string fichint, string traFile, string requete)
     {
       // Order matters: the corrections must be loaded before they are applied, and rows are
       // exported only after the update, before line numbers are added.
-      ImporterTRA(TabOut, "DOSSIER_UM"); //on charge les données dans une table Access
+      ImporterTRA(traFile, "DOSSIER_UM"); //on charge les données dans une table Access
 
-      WriteTraitReport(fichint, TabOut, "DOSSIER_UM");
+      WriteTraitReport(fichint, traFile, "DOSSIER_UM");
 
       //on recupère les corrections 
       ImportKeyFileToTable(BuildRestitutionFile(requete), "Corrections");
 
       ApplyTraitUpdates("DOSSIER_UM", "Corrections");
 
-      ExportTraitRows(TabOut, "DOSSIER_UM");
+      ExportTraitRows(traFile, "DOSSIER_UM");
 
-      PrependLineNumbers(TabOut);
+      PrependLineNumbers(traFile);
     }//private void ProcessTraitPipeline(...)
 
 
