@@ -62,8 +62,8 @@ namespace ETAPESTT
         /// </summary>
         private void LoadKeySets()
         {
-            firstKeySet = new Hashtable();
-            secondKeySet = new Hashtable();
+            mergeKeyLines = new Hashtable();
+            rsfaBlocks = new Hashtable();
             String line;
             using (StreamReader reader = new StreamReader(g_FicMerge, Encoding.Default))
             {
@@ -72,9 +72,9 @@ namespace ETAPESTT
                 {
                     lineNumber++;
                     String key = line.Substring(30, 17);
-                    if (!firstKeySet.ContainsKey(key))
+                    if (!mergeKeyLines.ContainsKey(key))
                     {
-                        firstKeySet.Add(key, lineNumber);
+                        mergeKeyLines.Add(key, lineNumber);
                     }
                 }
             }
@@ -82,9 +82,9 @@ namespace ETAPESTT
             {
                 while ((line = reader.ReadLine()) != null)
                 {
-                    if (line.Substring(10, 1) == "1" && !secondKeySet.ContainsKey(line.Substring(0, 10)))
+                    if (line.Substring(10, 1) == "1" && !rsfaBlocks.ContainsKey(line.Substring(0, 10)))
                     {
-                        secondKeySet.Add(line.Substring(0, 10), line.Substring(127, 19));
+                        rsfaBlocks.Add(line.Substring(0, 10), line.Substring(127, 19));
                     }
                 }
             }
@@ -108,9 +108,9 @@ namespace ETAPESTT
                 while ((line = rsaReader.ReadLine()) != null)
                 {
                     String patientKey = line.Substring(52, 10);
-                    if (secondKeySet.ContainsKey(patientKey))
+                    if (rsfaBlocks.ContainsKey(patientKey))
                     {
-                        rsaWriter.WriteLine(line + secondKeySet[patientKey].ToString());
+                        rsaWriter.WriteLine(line + rsfaBlocks[patientKey].ToString());
                     }
                     else
                     {

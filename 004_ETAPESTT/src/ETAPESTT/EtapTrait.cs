@@ -60,8 +60,8 @@ namespace ETAPESTT
 
         private TempFileCollection tempFiles = new TempFileCollection();
         private int anonymizedCount = 0;
-        Hashtable firstKeySet;
-        Hashtable secondKeySet;
+        Hashtable mergeKeyLines;
+        Hashtable rsfaBlocks;
 
         private static Regex NumericPattern;
         private static Func<CtrlFiness, bool> controlFilter;
