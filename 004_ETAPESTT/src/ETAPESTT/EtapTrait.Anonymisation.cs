@@ -36,10 +36,10 @@ namespace ETAPESTT
 						OTraitCur.OCnfCur = OCnfCur;
 						OTraitCur.Initialise();
 					}
-					PmsiExport.PmsiExporter exporter = new PmsiExport.PmsiExporter(OTraitCur.sDataConnexion);
+					PmsiExport.PmsiExporter pmsiExporter = new PmsiExport.PmsiExporter(OTraitCur.sDataConnexion);
 					// A non-zero result from the exporter stops the run before any report is
 					// written.
-					if (exporter.ExportSimpleReport(finess, year, period, traitFile, OCnfCur.sDirFmt + "\\genmerge.fmt", OCnfCur.sDirWks) != 0)
+					if (pmsiExporter.ExportSimpleReport(finess, year, period, traitFile, OCnfCur.sDirFmt + "\\genmerge.fmt", OCnfCur.sDirWks) != 0)
 					{
 						throw new OException(sErreurTransfo);
 					}

@@ -306,13 +306,13 @@ namespace ETAPESTT
                         OTraitCur.OCnfCur = OCnfCur;
                         OTraitCur.Initialise();
                     }
-                    PmsiExport.PmsiExporter conTraitUm = new PmsiExport.PmsiExporter(OTraitCur.sDataConnexion);
-                    conTraitUm.PrepareReference(OCnfCur.sDirWks, OCnfCur.sDirRef + "\\MINIMUM\\ANNEES", "");
-                    conTraitUm.PrepareReference(OCnfCur.sDirWks, OCnfCur.sDirRef + "\\REF_ENS\\ACENS", "");
+                    PmsiExport.PmsiExporter pmsiExporter = new PmsiExport.PmsiExporter(OTraitCur.sDataConnexion);
+                    pmsiExporter.PrepareReference(OCnfCur.sDirWks, OCnfCur.sDirRef + "\\MINIMUM\\ANNEES", "");
+                    pmsiExporter.PrepareReference(OCnfCur.sDirWks, OCnfCur.sDirRef + "\\REF_ENS\\ACENS", "");
 
                     // Any non-zero return is treated as failure, and nothing is logged for this
                     // file.
-                    if (conTraitUm.ExportFullReport(finess, year, period, FicATU, OCnfCur.sDirFmt + "\\" + finess, OCnfCur.sDirWks) != 0)
+                    if (pmsiExporter.ExportFullReport(finess, year, period, FicATU, OCnfCur.sDirFmt + "\\" + finess, OCnfCur.sDirWks) != 0)
                         throw new commun.OException("Problème à l'exécution du FMTUTM.dll");
                     if (File.Exists(OCnfCur.sDirWks + "\\ERREURS")) 
                         Util.CopyFile(OCnfCur.sDirWks + "\\ERREURS", OCnfCur.sDirSauvOut + "\\" + GetTtFileName() + ".atu");
