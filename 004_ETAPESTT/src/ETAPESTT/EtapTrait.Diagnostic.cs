@@ -14,7 +14,7 @@ namespace ETAPESTT
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void GestLog()
 		{
-			string t, sFicRSA;
+			string sLigne, sFicRSA;
 			// Every path in this method is read from the application section of the current
 			// configuration ini; a missing key yields whatever IniReadValue returns for it, and
 			// File.Exists then decides whether the section is written.
@@ -25,7 +25,7 @@ namespace ETAPESTT
 			// Diag_<sFINESS>_<that file's name>; for C:\x\cli.log and FINESS 123 that gives
 			// C:\x\Diag_123_cli.log. The stream is opened before the try, so a failure here leaves
 			// nothing to close.
-			StreamWriter TextStream = new StreamWriter(fic.DirectoryName + @"\Diag_" + sFINESS + @"_" + fic.Name, false, Encoding.Default);
+			StreamWriter swDiag = new StreamWriter(fic.DirectoryName + @"\Diag_" + sFINESS + @"_" + fic.Name, false, Encoding.Default);
 			try
 			{
 				//Chemin
@@ -44,29 +44,29 @@ namespace ETAPESTT
 
 				// The header lines keep the line="..." form with empty quoted pairs appended;
 				// anything parsing the report by that shape relies on it.
-				TextStream.WriteLine("line=" + '"' + @"======================================================================================" + '"' + "" + '"' + "" + '"' + "");
-				TextStream.WriteLine("line=" + '"' + @"=         LOG DIAGNOSTIC CODAGE | " + '"' + "" + '"' + "" + '"' + "");
+				swDiag.WriteLine("line=" + '"' + @"======================================================================================" + '"' + "" + '"' + "" + '"' + "");
+				swDiag.WriteLine("line=" + '"' + @"=         LOG DIAGNOSTIC CODAGE | " + '"' + "" + '"' + "" + '"' + "");
 
 				// DEBUT FICHIER LIWP.INI
-				TextStream.WriteLine(@"LIWP.INI comprend les variables d'accès aux bases, il ne faut pas partager ce fichier.");
+				swDiag.WriteLine(@"LIWP.INI comprend les variables d'accès aux bases, il ne faut pas partager ce fichier.");
 
 				// This section is driven by the POPALL key, the same target CLIENTPOPWID.INI was
 				// renamed to above, while its heading names ETAPESTRAVEL.INI.
-				string sLiwpIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClentPOPALL);
-				if (File.Exists(sLiwpIni))
+				string sFicIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClentPOPALL);
+				if (File.Exists(sFicIni))
 				{
-					TextStream.WriteLine("");
-					TextStream.WriteLine("DEBUT FICHIER ETAPESTRAVEL.INI");
-					TextStream.WriteLine("EtapesTravel.ini contient le chemin de tous les ini ci-joints");
-					TextStream.WriteLine("");
+					swDiag.WriteLine("");
+					swDiag.WriteLine("DEBUT FICHIER ETAPESTRAVEL.INI");
+					swDiag.WriteLine("EtapesTravel.ini contient le chemin de tous les ini ci-joints");
+					swDiag.WriteLine("");
 
 					String line;
 					// Encoding.Default is used on both the reader and the report writer, so bytes
 					// are copied through the system ANSI code page unchanged.
-					StreamReader sr = new StreamReader(sLiwpIni, Encoding.Default);
+					StreamReader sr = new StreamReader(sFicIni, Encoding.Default);
 					while ((line = sr.ReadLine()) != null)
 					{
-						TextStream.WriteLine(line);
+						swDiag.WriteLine(line);
 					}
 
 					// The reader is closed only on the normal path; an exception while copying
@@ -74,54 +74,54 @@ namespace ETAPESTT
 					// report.
 					sr.Close();
 
-					TextStream.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
-					TextStream.WriteLine("");
+					swDiag.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
+					swDiag.WriteLine("");
 					// ConcatFic appends the error log into the same open report stream, between
 					// the two closing markers.
-					Utilite.Util.ConcatFic(ifile.IniReadValue(Session.sSectionAppli, Session.sClentLogErreur), TextStream);
+					Utilite.Util.ConcatFic(ifile.IniReadValue(Session.sSectionAppli, Session.sClentLogErreur), swDiag);
 
-					TextStream.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
+					swDiag.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
 
 					// Only the existence of the processing log is checked; its path is reported,
 					// not its content.
 					if (File.Exists(ifile.IniReadValue(Session.sSectionAppli, Session.sClentLogTraitement)))
 					{
-						TextStream.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, Session.sClentLogTraitement));
+						swDiag.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, Session.sClentLogTraitement));
 					}
-					TextStream.WriteLine("Chemin d'accès du log Etapester à utiliser " + ifile.IniReadValue(Session.sSectionAppli, Session.sClentCOURANTHTTP));
-					TextStream.WriteLine("FIN FICHIER LIWP.INI");
+					swDiag.WriteLine("Chemin d'accès du log Etapester à utiliser " + ifile.IniReadValue(Session.sSectionAppli, Session.sClentCOURANTHTTP));
+					swDiag.WriteLine("FIN FICHIER LIWP.INI");
 				}
 				// FIN FICHIER LIWP.INI
 
 				// DEBUT FICHIER CLIENTCAMPAGNEHTTPS.INI
-				sLiwpIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClientCampagneHTTPS);
+				sFicIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClientCampagneHTTPS);
 				// Each section below repeats one pattern: skip silently when the ini path is
 				// absent, otherwise copy the file line by line and append the path of its related
 				// log.
-				if (File.Exists(sLiwpIni))
+				if (File.Exists(sFicIni))
 				{
-					TextStream.WriteLine("");
-					TextStream.WriteLine("DEBUT FICHIER CLIENTCAMPAGNEHTTPS.INI");
-					TextStream.WriteLine("");
-					TextStream.WriteLine("");
+					swDiag.WriteLine("");
+					swDiag.WriteLine("DEBUT FICHIER CLIENTCAMPAGNEHTTPS.INI");
+					swDiag.WriteLine("");
+					swDiag.WriteLine("");
 
-					t = String.Empty;
-					StreamReader sr = new StreamReader(sLiwpIni, Encoding.Default);
-					while ((t = (sr.ReadLine())) != null)
+					sLigne = String.Empty;
+					StreamReader sr = new StreamReader(sFicIni, Encoding.Default);
+					while ((sLigne = (sr.ReadLine())) != null)
 					{
-						TextStream.WriteLine(t);
+						swDiag.WriteLine(sLigne);
 					}
 					sr.Close();
 
-					TextStream.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
-					TextStream.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, Session.sClientLogErreur));
+					swDiag.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
+					swDiag.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, Session.sClientLogErreur));
 
 					if (File.Exists(ifile.IniReadValue(Session.sSectionAppli, "EnvironnementType")))
 					{
-						TextStream.WriteLine(ifile.IniReadValue(Session.sSectionAppli, "EnvironnementType"));
+						swDiag.WriteLine(ifile.IniReadValue(Session.sSectionAppli, "EnvironnementType"));
 					}
 
-					TextStream.WriteLine("FIN FICHIER LIWP.INI");
+					swDiag.WriteLine("FIN FICHIER LIWP.INI");
 				}
 				// FIN FICHIER CLIENTCAMPAGNEHTTPS.INI
 
@@ -131,21 +131,21 @@ namespace ETAPESTT
 				// directory rather than an ini key.
 				if (File.Exists(sFic))
 				{
-					TextStream.WriteLine("");
-					TextStream.WriteLine("DEBUT FICHIER CLIENTPOP.INI");
-					TextStream.WriteLine("Ce fichier obsolete mais toujours utilisé est le premier à etre cherché par les clients client pop et ClientCampagneHTTPS." +
+					swDiag.WriteLine("");
+					swDiag.WriteLine("DEBUT FICHIER CLIENTPOP.INI");
+					swDiag.WriteLine("Ce fichier obsolete mais toujours utilisé est le premier à etre cherché par les clients client pop et ClientCampagneHTTPS." +
 					"Il contient le chemin du log pop principal à utiliser ici : ");
-					TextStream.WriteLine("");
+					swDiag.WriteLine("");
 
-					t = String.Empty;
+					sLigne = String.Empty;
 					StreamReader sr = new StreamReader(sFic, Encoding.Default);
-					while ((t = (sr.ReadLine())) != null)
+					while ((sLigne = (sr.ReadLine())) != null)
 					{
-						TextStream.WriteLine(t);
+						swDiag.WriteLine(sLigne);
 					}
 					sr.Close();
-					TextStream.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
-					TextStream.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, "RestOnlyServer"));
+					swDiag.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
+					swDiag.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, "RestOnlyServer"));
 
 					if (File.Exists(ifile.IniReadValue(Session.sSectionAppli, "LogServeur")))
 					{
@@ -154,7 +154,7 @@ namespace ETAPESTT
 						// reported only when it holds data.
 						if (fi.Length != 0)
 						{
-							TextStream.WriteLine("Le log de ClientCampagneHTTPS contient des erreurs " + ifile.IniReadValue(Session.sSectionAppli, "LogServeur"));
+							swDiag.WriteLine("Le log de ClientCampagneHTTPS contient des erreurs " + ifile.IniReadValue(Session.sSectionAppli, "LogServeur"));
 						}
 					}
 
@@ -164,140 +164,140 @@ namespace ETAPESTT
 						FileInfo fi = new FileInfo(ifile.IniReadValue(Session.sSectionAppli, Session.sClienttableaudebord));
 						if (fi.Length != 0)
 						{
-							TextStream.WriteLine("Le log de ClientCampagneHTTPS contient des informations " + ifile.IniReadValue(Session.sSectionAppli, Session.sClienttableaudebord));
+							swDiag.WriteLine("Le log de ClientCampagneHTTPS contient des informations " + ifile.IniReadValue(Session.sSectionAppli, Session.sClienttableaudebord));
 						}
 					}
 
-					TextStream.WriteLine("FIN FICHIER LIWP.INI");
+					swDiag.WriteLine("FIN FICHIER LIWP.INI");
 				}
 				// FIN FICHIER CLIENTPOP.INI
 
 				// DEBUT FICHIER CLIENTPOPWID.INI
-				sLiwpIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClientPOP);
-				if (File.Exists(sLiwpIni))
+				sFicIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClientPOP);
+				if (File.Exists(sFicIni))
 				{
-					TextStream.WriteLine("");
-					TextStream.WriteLine("DEBUT FICHIER CLIENTPOPWID.INI");
-					TextStream.WriteLine("Ce fichier ini contient le chemin du log pop principal à utiliser ici : ");
-					TextStream.WriteLine("");
+					swDiag.WriteLine("");
+					swDiag.WriteLine("DEBUT FICHIER CLIENTPOPWID.INI");
+					swDiag.WriteLine("Ce fichier ini contient le chemin du log pop principal à utiliser ici : ");
+					swDiag.WriteLine("");
 
-					t = String.Empty;
-					StreamReader sr = new StreamReader(sLiwpIni, Encoding.Default);
-					while ((t = (sr.ReadLine())) != null)
+					sLigne = String.Empty;
+					StreamReader sr = new StreamReader(sFicIni, Encoding.Default);
+					while ((sLigne = (sr.ReadLine())) != null)
 					{
-						TextStream.WriteLine(t);
+						swDiag.WriteLine(sLigne);
 					}
 
 					sr.Close();
-					TextStream.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
-					TextStream.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, "LogPOP"));
+					swDiag.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
+					swDiag.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, "LogPOP"));
 
 					if (File.Exists(ifile.IniReadValue(Session.sSectionAppli, "LogPOPErreur")))
 					{
-						TextStream.WriteLine(ifile.IniReadValue(Session.sSectionAppli, "LogPOPErreur"));
+						swDiag.WriteLine(ifile.IniReadValue(Session.sSectionAppli, "LogPOPErreur"));
 					}
 
-					TextStream.WriteLine("FIN FICHIER LIWP.INI");
+					swDiag.WriteLine("FIN FICHIER LIWP.INI");
 				}
 				// FIN FICHIER CLIENTPOPWID.INI
 
 				// DEBUT FICHIER CLIENTLOGWS.INI
-				sLiwpIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClentCourantDevant);
-				if (File.Exists(sLiwpIni))
+				sFicIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClentCourantDevant);
+				if (File.Exists(sFicIni))
 				{
-					TextStream.WriteLine("");
-					TextStream.WriteLine("DEBUT FICHIER CLIENTLOGWS.INI");
-					TextStream.WriteLine("Ce fichier comprend le log de la table de bord : ");
-					TextStream.WriteLine("");
+					swDiag.WriteLine("");
+					swDiag.WriteLine("DEBUT FICHIER CLIENTLOGWS.INI");
+					swDiag.WriteLine("Ce fichier comprend le log de la table de bord : ");
+					swDiag.WriteLine("");
 
 					String line;
-					StreamReader sr = new StreamReader(sLiwpIni, Encoding.Default);
+					StreamReader sr = new StreamReader(sFicIni, Encoding.Default);
 					while ((line = sr.ReadLine()) != null)
 					{
-						TextStream.WriteLine(line);
+						swDiag.WriteLine(line);
 					}
 					sr.Close();
-					TextStream.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
-					TextStream.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, "LogTableauBord"));
-					TextStream.WriteLine("FIN FICHIER LIWP.INI");
+					swDiag.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
+					swDiag.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, "LogTableauBord"));
+					swDiag.WriteLine("FIN FICHIER LIWP.INI");
 				}
 				// FIN FICHIER CLIENTLOGWS.INI
 
 				// DEBUT FICHIER CLIENTPORTAIL.INI
-				sLiwpIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClientCoursranteserveur);
-				if (File.Exists(sLiwpIni))
+				sFicIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClientCoursranteserveur);
+				if (File.Exists(sFicIni))
 				{
-					TextStream.WriteLine("");
-					TextStream.WriteLine("DEBUT FICHIER CLIENTPORTAIL.INI");
-					TextStream.WriteLine("Ce fichier ini contient le chemin du log portail à utiliser ici : ");
-					TextStream.WriteLine("");
+					swDiag.WriteLine("");
+					swDiag.WriteLine("DEBUT FICHIER CLIENTPORTAIL.INI");
+					swDiag.WriteLine("Ce fichier ini contient le chemin du log portail à utiliser ici : ");
+					swDiag.WriteLine("");
 
-					t = String.Empty;
-					StreamReader sr = new StreamReader(sLiwpIni, Encoding.Default);
-					while ((t = (sr.ReadLine())) != null)
+					sLigne = String.Empty;
+					StreamReader sr = new StreamReader(sFicIni, Encoding.Default);
+					while ((sLigne = (sr.ReadLine())) != null)
 					{
-						TextStream.WriteLine(t);
+						swDiag.WriteLine(sLigne);
 					}
 					sr.Close();
-					TextStream.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
-					TextStream.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, Session.sClientLogSite));
-					TextStream.WriteLine("FIN FICHIER LIWP.INI");
+					swDiag.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
+					swDiag.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, Session.sClientLogSite));
+					swDiag.WriteLine("FIN FICHIER LIWP.INI");
 				}
 				// FIN FICHIER CLIENTPORTAIL.INI
 
 				// DEBUT FICHIER LOGIN.INI
-				sLiwpIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClienttxlogin);
-				if (File.Exists(sLiwpIni))
+				sFicIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClienttxlogin);
+				if (File.Exists(sFicIni))
 				{
-					TextStream.WriteLine("");
-					TextStream.WriteLine("DEBUT FICHIER LOGIN.INI");
-					TextStream.WriteLine("Le fichier login.ini contient un login et un mot de passe qui peuvent servir à utiliser watharvestDOTNET.exe");
-					TextStream.WriteLine("");
+					swDiag.WriteLine("");
+					swDiag.WriteLine("DEBUT FICHIER LOGIN.INI");
+					swDiag.WriteLine("Le fichier login.ini contient un login et un mot de passe qui peuvent servir à utiliser watharvestDOTNET.exe");
+					swDiag.WriteLine("");
 
 					String line;
-					StreamReader sr = new StreamReader(sLiwpIni, Encoding.Default);
+					StreamReader sr = new StreamReader(sFicIni, Encoding.Default);
 					while ((line = sr.ReadLine()) != null)
 					{
-						TextStream.WriteLine(line);
+						swDiag.WriteLine(line);
 					}
 
 					sr.Close();
-					TextStream.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
-					TextStream.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, "LogLogin"));
-					TextStream.WriteLine("FIN FICHIER LIWP.INI");
+					swDiag.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
+					swDiag.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, "LogLogin"));
+					swDiag.WriteLine("FIN FICHIER LIWP.INI");
 				}
 				// FIN FICHIER LOGIN.INI
 
 				// DEBUT FICHIER CLIENTPORTAIL.INI
-				sLiwpIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClientPortailCourant);
-				if (File.Exists(sLiwpIni))
+				sFicIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClientPortailCourant);
+				if (File.Exists(sFicIni))
 				{
-					TextStream.WriteLine("");
-					TextStream.WriteLine("DEBUT FICHIER CLIENTPORTAIL.INI");
-					TextStream.WriteLine("Ce fichier ini contient le chemin du log portail à utiliser ici : ");
-					TextStream.WriteLine("");
+					swDiag.WriteLine("");
+					swDiag.WriteLine("DEBUT FICHIER CLIENTPORTAIL.INI");
+					swDiag.WriteLine("Ce fichier ini contient le chemin du log portail à utiliser ici : ");
+					swDiag.WriteLine("");
 
-					t = String.Empty;
-					StreamReader sr = new StreamReader(sLiwpIni, Encoding.Default);
-					while ((t = (sr.ReadLine())) != null)
+					sLigne = String.Empty;
+					StreamReader sr = new StreamReader(sFicIni, Encoding.Default);
+					while ((sLigne = (sr.ReadLine())) != null)
 					{
-						TextStream.WriteLine(t);
+						swDiag.WriteLine(sLigne);
 					}
 					sr.Close();
-					TextStream.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
-					TextStream.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, "LogPortail"));
-					TextStream.WriteLine("FIN FICHIER LIWP.INI");
+					swDiag.WriteLine("FIN FICHIER ETAPESTRAVEL.INI");
+					swDiag.WriteLine("Nous avons trouvé en plus les erreurs dans le fichier :" + ifile.IniReadValue(Session.sSectionAppli, "LogPortail"));
+					swDiag.WriteLine("FIN FICHIER LIWP.INI");
 				}
 				// FIN FICHIER CLIENTPORTAIL.INI
 
-				TextStream.WriteLine("FIN DU FICHIER DIAGNOSTIC.FIC");
+				swDiag.WriteLine("FIN DU FICHIER DIAGNOSTIC.FIC");
 			}
 			finally
 			{
-				// TextStream is always assigned before the try, so this test only guards the
+				// swDiag is always assigned before the try, so this test only guards the
 				// close; Close flushes the buffered report to disk.
-				if (TextStream != null)
-					TextStream.Close();
+				if (swDiag != null)
+					swDiag.Close();
 			}
 		}
 
@@ -311,9 +311,9 @@ namespace ETAPESTT
 			string sPrints = UtilPOP.ControlIntegrite.CalculHashFile(sFicASigner);
 			// The manifest is written with Encoding.Default; VerifSignManif reads it through
 			// ControlIntegrite, so both sides must agree on that encoding.
-			StreamWriter tstrPoinEntMod = new StreamWriter(sFicManif, false, Encoding.Default);
-			tstrPoinEntMod.WriteLine(sPrints);
-			tstrPoinEntMod.Close();
+			StreamWriter swManif = new StreamWriter(sFicManif, false, Encoding.Default);
+			swManif.WriteLine(sPrints);
+			swManif.Close();
 		}
 
 		/// <summary>
