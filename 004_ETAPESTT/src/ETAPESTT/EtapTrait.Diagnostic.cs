@@ -224,7 +224,7 @@ namespace ETAPESTT
 				// FIN FICHIER CLIENTLOGWS.INI
 
 				// DEBUT FICHIER CLIENTPORTAIL.INI
-				sFicIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClientCoursranteserveur);
+				sFicIni = ifile.IniReadValue(Session.sSectionAppli, Session.sClientCourantServeur);
 				if (File.Exists(sFicIni))
 				{
 					swDiag.WriteLine("");

@@ -16,7 +16,7 @@ namespace ETAPESTT
         public const string sClientLogErreur = "ClientLogErreur";
         public const string sClienttableaudebord = "ClientTableauDeBord";
         public const string sClientPOP = "ClientPOP";
-        public const string sClientCoursranteserveur = "ClientCourantServeur";
+        public const string sClientCourantServeur = "ClientCourantServeur";
         public const string sClientLogSite = "ClientLogSite";
         public const string sClienttxlogin = "ClientTxLogin";
         public const string sClientPortailCourant = "ClientPortailCourant";
