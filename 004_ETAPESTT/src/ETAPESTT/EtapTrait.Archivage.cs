@@ -74,9 +74,9 @@ namespace ETAPESTT
 				// The archive is reset before each package so that one package's files do not
 				// carry over into the next.
 				exporter.razArchive();
-				foreach (string sFic1 in aCNT1)
+				foreach (string sPattern in aCNT1)
 				{
-					sFiles = Directory.GetFiles(OCnfCur.sDirSauvOut, sFic1);
+					sFiles = Directory.GetFiles(OCnfCur.sDirSauvOut, sPattern);
 
 					if (sFiles.Length != 0)
 						exporter.AjoutExport(sFiles[0]);
@@ -91,9 +91,9 @@ namespace ETAPESTT
 				if (dialyseMode)
 				{
 					exporter.razArchive();
-					foreach (string sFic1 in aCNT3PRIVE)
+					foreach (string sPattern in aCNT3PRIVE)
 					{
-						sFiles = Directory.GetFiles(OCnfCur.sDirSauvOut, sFic1);
+						sFiles = Directory.GetFiles(OCnfCur.sDirSauvOut, sPattern);
 
 						if (sFiles.Length != 0)
 							exporter.AjoutExport(sFiles[0]);
@@ -105,9 +105,9 @@ namespace ETAPESTT
 				else
 				{
 					exporter.razArchive();
-					foreach (string sFic2 in aCNT3)
+					foreach (string sPattern in aCNT3)
 					{
-						sFiles = Directory.GetFiles(OCnfCur.sDirSauvOut, sFic2);
+						sFiles = Directory.GetFiles(OCnfCur.sDirSauvOut, sPattern);
 						if (sFiles.Length != 0)
 							exporter.AjoutExport(sFiles[0]);
 					}
@@ -129,51 +129,51 @@ namespace ETAPESTT
 			//Création du fichier pour capsil
 			Ini.IniFile oIni = new Ini.IniFile(OCnfCur.IniFile);
 			// The treatment file name is the prefix of every generated path below.
-			string sAnnee = GetTtFileName();
+			string sTtFileName = GetTtFileName();
 
-			oIni.IniWriteValue("PARAM_AGRAF", "LOG_GENERAL", OCnfCur.sDirLog + @"\" + sAnnee + ".GENERAL.LOG");
-			oIni.IniWriteValue("PARAM_AGRAF", "SAUV_GENERAL", OCnfCur.sDirSauvOut + @"\" + sAnnee + ".GENERALLOG.ARM");
-			oIni.IniWriteValue("PARAM_AGRAF", "LOG_GENRSAP", OCnfCur.sDirLog + @"\" + sAnnee + ".GENRSAP.LOG");
-			oIni.IniWriteValue("PARAM_AGRAF", "SAUV_GENRSAP", OCnfCur.sDirSauvOut + @"\" + sAnnee + ".GENRSAPLOG.ARM");
+			oIni.IniWriteValue("PARAM_AGRAF", "LOG_GENERAL", OCnfCur.sDirLog + @"\" + sTtFileName + ".GENERAL.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "SAUV_GENERAL", OCnfCur.sDirSauvOut + @"\" + sTtFileName + ".GENERALLOG.ARM");
+			oIni.IniWriteValue("PARAM_AGRAF", "LOG_GENRSAP", OCnfCur.sDirLog + @"\" + sTtFileName + ".GENRSAP.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "SAUV_GENRSAP", OCnfCur.sDirSauvOut + @"\" + sTtFileName + ".GENRSAPLOG.ARM");
 
 			oIni.IniWriteValue("PARAM_AGRAF", "Q31", sFicPath);
-			oIni.IniWriteValue("PARAM_AGRAF", "Q31ARM", OCnfCur.sDirSauvOut + @"\" + sAnnee + ".GENERALLOG.ARM");
+			oIni.IniWriteValue("PARAM_AGRAF", "Q31ARM", OCnfCur.sDirSauvOut + @"\" + sTtFileName + ".GENERALLOG.ARM");
 
-			oIni.IniWriteValue("PARAM_AGRAF", "ERRORC", OCnfCur.sDirSauvOut + @"\" + sAnnee + ".ERRORC.ARM");
-			oIni.IniWriteValue("PARAM_AGRAF", "RSA", OCnfCur.sDirSauvOut + @"\" + sAnnee + ".RSA.LOG");
-			oIni.IniWriteValue("PARAM_AGRAF", "RSF", OCnfCur.sDirSauvOut + @"\" + sAnnee + ".RSF.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "ERRORC", OCnfCur.sDirSauvOut + @"\" + sTtFileName + ".ERRORC.ARM");
+			oIni.IniWriteValue("PARAM_AGRAF", "RSA", OCnfCur.sDirSauvOut + @"\" + sTtFileName + ".RSA.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "RSF", OCnfCur.sDirSauvOut + @"\" + sTtFileName + ".RSF.LOG");
 
-			oIni.IniWriteValue("PARAM_AGRAF", "RSS", OCnfCur.sDirLog + @"\" + sAnnee + ".RSS.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "RSS", OCnfCur.sDirLog + @"\" + sTtFileName + ".RSS.LOG");
 			oIni.IniWriteValue("PARAM_AGRAF", "REF", OCnfCur.sDirFmt + @"\");
-			oIni.IniWriteValue("PARAM_AGRAF", "PLOG", OCnfCur.sDirLog + @"\" + sAnnee + ".CTRLECRAN.LOG");
-			oIni.IniWriteValue("PARAM_AGRAF", "SAVPLOG", OCnfCur.sDirSauvOut + @"\" + sAnnee + ".CTLRSSARCH.ARM");
-			oIni.IniWriteValue("PARAM_AGRAF", "DGFARM", OCnfCur.sDirSauvOut + @"\" + sAnnee + ".DIAGFLXARCH.ARM");
-			oIni.IniWriteValue("PARAM_AGRAF", "DGF1", OCnfCur.sDirWks + @"\" + sAnnee + ".DGF1.ANO");
+			oIni.IniWriteValue("PARAM_AGRAF", "PLOG", OCnfCur.sDirLog + @"\" + sTtFileName + ".CTRLECRAN.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "SAVPLOG", OCnfCur.sDirSauvOut + @"\" + sTtFileName + ".CTLRSSARCH.ARM");
+			oIni.IniWriteValue("PARAM_AGRAF", "DGFARM", OCnfCur.sDirSauvOut + @"\" + sTtFileName + ".DIAGFLXARCH.ARM");
+			oIni.IniWriteValue("PARAM_AGRAF", "DGF1", OCnfCur.sDirWks + @"\" + sTtFileName + ".DGF1.ANO");
 
-			oIni.IniWriteValue("PARAM_AGRAF", "RELCHA", OCnfCur.sDirLog + @"\" + sAnnee + ".RELCHA.LOG");
-			oIni.IniWriteValue("PARAM_AGRAF", "PIP", OCnfCur.sDirLog + @"\" + sAnnee + ".PIP.LOG");
-			oIni.IniWriteValue("PARAM_AGRAF", "GENATU", OCnfCur.sDirLog + @"\" + sAnnee + ".GENATU.LOG");
-			oIni.IniWriteValue("PARAM_AGRAF", "CNTATU", OCnfCur.sDirLog + @"\" + sAnnee + ".CNTATU.LOG");
-			oIni.IniWriteValue("PARAM_AGRAF", "OQNATATUPRIVE", OCnfCur.sDirLog + @"\" + sAnnee + ".OQNATU.PRIVE.LOG");
-			oIni.IniWriteValue("PARAM_AGRAF", "OQNARMATUPRIVE", OCnfCur.sDirLog + @"\" + sAnnee + ".OQNATUCIVAYE.ARM");
+			oIni.IniWriteValue("PARAM_AGRAF", "RELCHA", OCnfCur.sDirLog + @"\" + sTtFileName + ".RELCHA.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "PIP", OCnfCur.sDirLog + @"\" + sTtFileName + ".PIP.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "GENATU", OCnfCur.sDirLog + @"\" + sTtFileName + ".GENATU.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "CNTATU", OCnfCur.sDirLog + @"\" + sTtFileName + ".CNTATU.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "OQNATATUPRIVE", OCnfCur.sDirLog + @"\" + sTtFileName + ".OQNATU.PRIVE.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "OQNARMATUPRIVE", OCnfCur.sDirLog + @"\" + sTtFileName + ".OQNATUCIVAYE.ARM");
 
-			oIni.IniWriteValue("PARAM_AGRAF", "ATUERREUR", OCnfCur.sDirLog + @"\" + sAnnee + ".GENATUERR.LOG");
-			oIni.IniWriteValue("PARAM_AGRAF", "ATUARMERREUR", OCnfCur.sDirLog + @"\" + sAnnee + ".GENATUERRARCH.ARM");
+			oIni.IniWriteValue("PARAM_AGRAF", "ATUERREUR", OCnfCur.sDirLog + @"\" + sTtFileName + ".GENATUERR.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "ATUARMERREUR", OCnfCur.sDirLog + @"\" + sTtFileName + ".GENATUERRARCH.ARM");
 
-			oIni.IniWriteValue("PARAM_AGRAF", "ORSAANO", OCnfCur.sDirLog + @"\" + sAnnee + ".RSA.ANO");
-			oIni.IniWriteValue("PARAM_AGRAF", "ORSSANO", OCnfCur.sDirLog + @"\" + sAnnee + ".RSS.ANO");
+			oIni.IniWriteValue("PARAM_AGRAF", "ORSAANO", OCnfCur.sDirLog + @"\" + sTtFileName + ".RSA.ANO");
+			oIni.IniWriteValue("PARAM_AGRAF", "ORSSANO", OCnfCur.sDirLog + @"\" + sTtFileName + ".RSS.ANO");
 			oIni.IniWriteValue("PARAM_AGRAF", "MOISPREC", OCnfCur.sDirApp + @"\MOISPRECEDENT.WKS");
-			oIni.IniWriteValue("PARAM_AGRAF", "OATUANO", OCnfCur.sDirSauvOut + @"\" + sAnnee + ".ATU.ANO");
+			oIni.IniWriteValue("PARAM_AGRAF", "OATUANO", OCnfCur.sDirSauvOut + @"\" + sTtFileName + ".ATU.ANO");
 
 			// RELCHAERR gets the same path as RELCHA.
-			oIni.IniWriteValue("PARAM_AGRAF", "RELCHAERR", OCnfCur.sDirLog + @"\" + sAnnee + ".RELCHA.LOG");
-			oIni.IniWriteValue("PARAM_AGRAF", "RELCHAARCH", OCnfCur.sDirLog + @"\" + sAnnee + ".ERRORC.ARM");
+			oIni.IniWriteValue("PARAM_AGRAF", "RELCHAERR", OCnfCur.sDirLog + @"\" + sTtFileName + ".RELCHA.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "RELCHAARCH", OCnfCur.sDirLog + @"\" + sTtFileName + ".ERRORC.ARM");
 
-			oIni.IniWriteValue("PARAM_AGRAF", "DIFFUSION_FACT", OCnfCur.sDirLog + @"\" + sAnnee + ".DIFFUSIONERR.LOG");
+			oIni.IniWriteValue("PARAM_AGRAF", "DIFFUSION_FACT", OCnfCur.sDirLog + @"\" + sTtFileName + ".DIFFUSIONERR.LOG");
 
-			oIni.IniWriteValue("PARAM_AGRAF", "DIFFERENTIEL", OCnfCur.sDirLog + @"\" + sAnnee + ".DIFFUSIONERR.ARM");
+			oIni.IniWriteValue("PARAM_AGRAF", "DIFFERENTIEL", OCnfCur.sDirLog + @"\" + sTtFileName + ".DIFFUSIONERR.ARM");
 
-			oIni.IniWriteValue("PARAM_AGRAF", "DGF2", OCnfCur.sDirWks + @"\" + sAnnee + ".DGF2.ANO");
+			oIni.IniWriteValue("PARAM_AGRAF", "DGF2", OCnfCur.sDirWks + @"\" + sTtFileName + ".DGF2.ANO");
 			oIni.IniWriteValue("PARAM_AGRAF", "CLEDA1", OCnfCur.sDirWks + @"\CURSEUR.WKS");
 			oIni.IniWriteValue("PARAM_AGRAF", "FACTOPP", OCnfCur.sDirWks + @"\FactOPP.CLEDA1");
 
