@@ -218,10 +218,10 @@ namespace ETAPESTT
 
 		public string CreaFicSsEnTete(string sFicEntree)
 		{
-			FileInfo fileInfo = new FileInfo(sFicEntree);
-			FileInfo fileInfo2 = new FileInfo(OCnfCur.sDirWks + StringTable.StringTable.Get(70922));
-			StreamWriter streamWriter = new StreamWriter(fileInfo2.FullName, append: false, Encoding.Default);
-			StreamReader streamReader = new StreamReader(fileInfo.FullName, Encoding.Default);
+			FileInfo inputInfo = new FileInfo(sFicEntree);
+			FileInfo outputInfo = new FileInfo(OCnfCur.sDirWks + StringTable.StringTable.Get(70922));
+			StreamWriter streamWriter = new StreamWriter(outputInfo.FullName, append: false, Encoding.Default);
+			StreamReader streamReader = new StreamReader(inputInfo.FullName, Encoding.Default);
 			try
 			{
 				string line = streamReader.ReadLine();
@@ -240,22 +240,22 @@ namespace ETAPESTT
 			}
 			catch (NullReferenceException)
 			{
-				return fileInfo2.FullName;
+				return outputInfo.FullName;
 			}
 			finally
 			{
 				streamWriter.Close();
 				streamReader.Close();
 			}
-			return fileInfo2.FullName;
+			return outputInfo.FullName;
 		}
 
 		public string CreaFicRssVidesOK(string sFicEntree, string sAnnneeVide, string sPeriodeVide)
 		{
-			FileInfo fileInfo = new FileInfo(sFicEntree);
-			FileInfo fileInfo2 = new FileInfo(OCnfCur.sDirWks + StringTable.StringTable.Get(70964));
-			StreamWriter streamWriter = new StreamWriter(fileInfo2.FullName, append: false, Encoding.Default);
-			StreamReader streamReader = new StreamReader(fileInfo.FullName, Encoding.Default);
+			FileInfo inputInfo = new FileInfo(sFicEntree);
+			FileInfo outputInfo = new FileInfo(OCnfCur.sDirWks + StringTable.StringTable.Get(70964));
+			StreamWriter streamWriter = new StreamWriter(outputInfo.FullName, append: false, Encoding.Default);
+			StreamReader streamReader = new StreamReader(inputInfo.FullName, Encoding.Default);
 			// One special period value is swapped for another before it is padded to two digits
 			// below.
 			if (sPeriodeVide == StringTable.StringTable.Get(60830))
@@ -285,23 +285,23 @@ namespace ETAPESTT
 			}
 			catch
 			{
-				return fileInfo2.FullName;
+				return outputInfo.FullName;
 			}
 			finally
 			{
 				streamWriter.Close();
 				streamReader.Close();
 			}
-			return fileInfo2.FullName;
+			return outputInfo.FullName;
 		}
 
 		public string CreaFicDefEntete(string sDossierTemp, string sFicSsEnTete, string sEnTete)
 		{
 			string s = string.Empty;
-			FileInfo fileInfo = new FileInfo(sDossierTemp + StringTable.StringTable.Get(71088));
-			FileInfo fileInfo2 = new FileInfo(sDossierTemp + StringTable.StringTable.Get(26506) + sFicSsEnTete);
-			StreamReader streamReader = new StreamReader(fileInfo2.FullName, Encoding.Default);
-			StreamWriter streamWriter = new StreamWriter(fileInfo.FullName, append: false, Encoding.Default);
+			FileInfo outputInfo = new FileInfo(sDossierTemp + StringTable.StringTable.Get(71088));
+			FileInfo inputInfo = new FileInfo(sDossierTemp + StringTable.StringTable.Get(26506) + sFicSsEnTete);
+			StreamReader streamReader = new StreamReader(inputInfo.FullName, Encoding.Default);
+			StreamWriter streamWriter = new StreamWriter(outputInfo.FullName, append: false, Encoding.Default);
 			// The header line is written only when it is not blank; the source file is deleted
 			// after copying, so this method can only be called once per source file.
 			if (sEnTete.Trim() != "")
@@ -314,8 +314,8 @@ namespace ETAPESTT
 			}
 			streamReader.Close();
 			streamWriter.Close();
-			fileInfo2.Delete();
-			return fileInfo.FullName;
+			inputInfo.Delete();
+			return outputInfo.FullName;
 		}
 
 		private void RunStartupChecks()
