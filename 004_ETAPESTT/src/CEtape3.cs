@@ -16,10 +16,8 @@ public class CEtape3
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public bool lance_etape3(string drep, string ficrsfatemp, string ficrsfa)
     {
-        int iRes = merge2(drep, ficrsfatemp, ficrsfa);
-        
         // The native routine reports success with 0; any other value becomes false and the code
         // itself is lost.
-        return (iRes == 0);
+        return merge2(drep, ficrsfatemp, ficrsfa) == 0;
     }
 }

@@ -13,9 +13,7 @@ public class CEtape4
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public bool lance_etape4(string drep, string ficrsfatemp, string ficrsfa)
     {
-        int iRes = merge2b(drep, ficrsfatemp, ficrsfa);
-
         // Only 0 counts as success; other return values are collapsed to false.
-        return (iRes == 0);
+        return merge2b(drep, ficrsfatemp, ficrsfa) == 0;
     }
 }
