@@ -21,7 +21,7 @@ namespace ETAPESTT
             string recordType = string.Empty;
             // Only lines starting with the marker character are written; a null line or any other
             // first character writes nothing.
-            if ((((line != null) && (((line.Substring(0, 1) == StringTable.StringTable.Get(52150)))))))
+            if (line != null && line.Substring(0, 1) == StringTable.StringTable.Get(52150))
             {
                 recordType = StringTable.StringTable.Get(65796);
                 filler = string.Empty.PadLeft(36, ' ');
@@ -53,27 +53,27 @@ namespace ETAPESTT
                     // The counter is bumped before the blank-line test, so the appended number is
                     // the physical line in the source, blank lines included.
                     lineNumber++;
-                    if ((line.Trim() != string.Empty))
+                    if (line.Trim() != string.Empty)
                     {
                         // A first line of exactly 59 characters is treated as a header and
                         // skipped. A 59-character line anywhere else is kept.
-                        if ((!((line.Length == 59) &&
-                                (lineNumber == 1))))
+                        if (!(line.Length == 59 &&
+                                lineNumber == 1))
                         {
                             // Lines under 30 characters are skipped, because the key is taken from
                             // positions 10 to 29.
-                            if ((line.Length >= 30))
+                            if (line.Length >= 30)
                             {
                                 // The key is the 20 characters at 10–29 followed directly by the
                                 // line number, with no separator. For example, a 20-character key
                                 // on line 7 becomes a 21-character value ending in "7".
                                 keysWriter.WriteLine(line.Substring(10, 20) + lineNumber);
-                                if ((line.Substring(0, 1) == StringTable.StringTable.Get(52150)))
+                                if (line.Substring(0, 1) == StringTable.StringTable.Get(52150))
                                 {
                                     // Substring(50, 9) needs at least 59 characters. A marked line
                                     // of 30 to 58 characters throws, and the catch below reports
                                     // it as OException.
-                                    markedWriter.WriteLine((line.Substring(10, 20) + StringTable.StringTable.Get(65892)) +
+                                    markedWriter.WriteLine(line.Substring(10, 20) + StringTable.StringTable.Get(65892) +
                                     line.Substring(50, 9));
                                 }
                             }
@@ -93,17 +93,17 @@ namespace ETAPESTT
             {
                 // Writers are closed before the reader so buffered output is flushed even when the
                 // loop fails.
-                if ((keysWriter != null))
+                if (keysWriter != null)
                 {
                     keysWriter.Close();
                 }
 
-                if ((markedWriter != null))
+                if (markedWriter != null)
                 {
                     markedWriter.Close();
                 }
 
-                if ((reader != null))
+                if (reader != null)
                 {
                     reader.Close();
                 }
@@ -123,14 +123,14 @@ namespace ETAPESTT
                 while ((line = reader.ReadLine()) != null)
                 {
                     lineNumber++;
-                    if ((line.Trim() != string.Empty))
+                    if (line.Trim() != string.Empty)
                     {
                         // A first line of exactly 57 characters is treated as a header and
                         // skipped.
-                        if ((!((line.Length == 57) &&
-                                (lineNumber == 1))))
+                        if (!(line.Length == 57 &&
+                                lineNumber == 1))
                         {
-                            if ((line.Length >= 47))
+                            if (line.Length >= 47)
                             {
                                 // Lines under 47 characters are skipped, because the key is taken
                                 // from positions 27 to 46. The number is the physical line, blank
@@ -149,12 +149,12 @@ namespace ETAPESTT
             }
             finally
             {
-                if ((writer != null))
+                if (writer != null)
                 {
                     writer.Close();
                 }
 
-                if ((reader != null))
+                if (reader != null)
                 {
                     reader.Close();
                 }
@@ -180,8 +180,8 @@ namespace ETAPESTT
                 bd.doREQ_ACT(StringTable.StringTable.Get(66420));
                 connection.Open();
                 command.Connection = connection;
-                command.CommandText = (StringTable.StringTable.Get(66496) + sourceTable) + StringTable.StringTable.Get(66594) +
-                sourceTable + StringTable.StringTable.Get(66642) + (sourceTable + StringTable.StringTable.Get(66678));
+                command.CommandText = StringTable.StringTable.Get(66496) + sourceTable + StringTable.StringTable.Get(66594) +
+                sourceTable + StringTable.StringTable.Get(66642) + sourceTable + StringTable.StringTable.Get(66678);
                 System.Data.OleDb.OleDbDataReader reader = command.ExecuteReader();
                 try
                 {
@@ -191,8 +191,8 @@ namespace ETAPESTT
                         value = reader[StringTable.StringTable.Get(65142)].ToString();
                         // One statement per row. Single quotes are doubled so the value stays
                         // inside its SQL string literal.
-                        bd.doREQ_ACT((((StringTable.StringTable.Get(35650) + targetTable) + StringTable.StringTable.Get(66766)) +
-                        value.Replace("'", "''")) + StringTable.StringTable.Get(3228));
+                        bd.doREQ_ACT(StringTable.StringTable.Get(35650) + targetTable + StringTable.StringTable.Get(66766) +
+                        value.Replace("'", "''") + StringTable.StringTable.Get(3228));
                     }
                 }
                 catch (System.Exception innerEx)
@@ -201,7 +201,7 @@ namespace ETAPESTT
                 }
                 finally
                 {
-                    if ((reader != null))
+                    if (reader != null)
                     {
                         reader.Close();
                     }
@@ -213,12 +213,12 @@ namespace ETAPESTT
             }
             finally
             {
-                if ((command != null))
+                if (command != null)
                 {
                     command.Dispose();
                 }
 
-                if ((connection != null))
+                if (connection != null)
                 {
                     connection.Dispose();
                 }
@@ -271,7 +271,7 @@ namespace ETAPESTT
                 // file is created and no exception is thrown.
                 logWriter.WriteLine(StringTable.StringTable.Get(67174), dataTable.Rows.Count);
                 logWriter.WriteLine();
-                if ((dataTable.Rows.Count > 0))
+                if (dataTable.Rows.Count > 0)
                 {
                     System.IO.StreamWriter streamWriter = new StreamWriter(this.sLogSejDblTraErr, false, Encoding.Default);
                     try
@@ -290,7 +290,7 @@ namespace ETAPESTT
                         // used for the marked RSF lines.
                         foreach (System.Data.DataRow dataRow in dataTable.Rows)
                         {
-                            streamWriter.WriteLine((dataRow[StringTable.StringTable.Get(65142)].ToString() + StringTable.StringTable.Get(65892)) + dataRow[StringTable.StringTable.Get(65174)].ToString());
+                            streamWriter.WriteLine(dataRow[StringTable.StringTable.Get(65142)].ToString() + StringTable.StringTable.Get(65892) + dataRow[StringTable.StringTable.Get(65174)].ToString());
                         }
 
                         // Any duplicate always ends the step with an OException after both files
@@ -326,7 +326,7 @@ namespace ETAPESTT
             // importer finds it next to the data. It is always deleted in the finally block.
             System.IO.StreamWriter sw = new StreamWriter(file.Directory + StringTable.StringTable.Get(26512), false, Encoding.Default);
             QUATEVIA.API.PP.UTILS.BD.BDLib bd = new QUATEVIA.API.PP.UTILS.BD.BDLib(this.OTraitCur.sDataConnexion);
-            sw.WriteLine((StringTable.StringTable.Get(26538) + file.Name) + StringTable.StringTable.Get(26544));
+            sw.WriteLine(StringTable.StringTable.Get(26538) + file.Name + StringTable.StringTable.Get(26544));
             sw.WriteLine(StringTable.StringTable.Get(26550));
             sw.WriteLine(StringTable.StringTable.Get(63550));
             sw.WriteLine(StringTable.StringTable.Get(26634));
@@ -375,7 +375,7 @@ namespace ETAPESTT
             QUATEVIA.API.PP.UTILS.BD.BDLib bDLib = new QUATEVIA.API.PP.UTILS.BD.BDLib(this.OTraitCur.sDataConnexion);
             dataTable = bDLib.doREQ_SEL_DT(StringTable.StringTable.Get(68622) + sNomTab, sNomTab);
             // nbOK is always set: the row count, or 0 when the query returns no table.
-            if ((dataTable != null))
+            if (dataTable != null)
             {
                 nbOK = dataTable.Rows.Count;
             }
@@ -384,13 +384,13 @@ namespace ETAPESTT
                 nbOK = 0;
             }
 
-            if ((dataTable == null))
+            if (dataTable == null)
             {
                 return false;
             }
 
             // True only when the table has at least one row. A null or empty result returns false.
-            if ((dataTable.Rows.Count > 0))
+            if (dataTable.Rows.Count > 0)
             {
                 dataTable.Dispose();
                 return true;
@@ -439,7 +439,7 @@ namespace ETAPESTT
             System.IO.FileInfo fileInfo = new System.IO.FileInfo(filePath);
             System.IO.StreamWriter schemaWriter = new StreamWriter(fileInfo.Directory + StringTable.StringTable.Get(26512), false, Encoding.Default);
             QUATEVIA.API.PP.UTILS.BD.BDLib bd = new QUATEVIA.API.PP.UTILS.BD.BDLib(this.OTraitCur.sDataConnexion);
-            schemaWriter.WriteLine((StringTable.StringTable.Get(26538) + fileInfo.Name) + StringTable.StringTable.Get(26544));
+            schemaWriter.WriteLine(StringTable.StringTable.Get(26538) + fileInfo.Name + StringTable.StringTable.Get(26544));
             schemaWriter.WriteLine(StringTable.StringTable.Get(26550));
             schemaWriter.WriteLine(StringTable.StringTable.Get(63550));
             schemaWriter.WriteLine(StringTable.StringTable.Get(26634));
