@@ -83,7 +83,7 @@ namespace AGRAF.Tests
             etap.MajParam(true);
             etap.Initialise();
             etap.EcritIniAgraf("");
-            etap.RssFile2 = rssTrait;
+            etap.RssTraitFile = rssTrait;
             etap.g_Fact = rsf;
             etap.RsfEntryFile = rsf;
             etap.UmEntryFile = config.sDirApp + "um.txt";

@@ -13,7 +13,7 @@ namespace ETAPESTT
     public partial class EtapTrait
     {
         private string currentOutputFile = "";
-        public String RssFile2 = "";
+        public String RssTraitFile = "";
         public String RssIniFile = "";
         public String g_Fact = "";
         public String g_FicFactErr = "";

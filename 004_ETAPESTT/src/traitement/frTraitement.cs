@@ -2041,7 +2041,7 @@ namespace traitement
 									
 				oEtapTrait.EcritIniAgraf("");
 
-				oEtapTrait.RssFile2 = sFicRssTrait;
+				oEtapTrait.RssTraitFile = sFicRssTrait;
 				oEtapTrait.RssIniFile = sRssIni;
 				oEtapTrait.g_Fact = _sFicRSFEnt2;
 				// paramètres pour les consolidations des patients
