@@ -250,7 +250,7 @@ namespace ETAPESTT
 			return outputInfo.FullName;
 		}
 
-		public string CreaFicRssVidesOK(string sFicEntree, string sAnnneeVide, string sPeriodeVide)
+		public string CreaFicRssVidesOK(string sFicEntree, string sAnneeVide, string sPeriodeVide)
 		{
 			FileInfo inputInfo = new FileInfo(sFicEntree);
 			FileInfo outputInfo = new FileInfo(OCnfCur.sDirWks + StringTable.StringTable.Get(70964));
@@ -275,7 +275,7 @@ namespace ETAPESTT
 						// A record whose characters 47 to 124 are blank is rebuilt as a
 						// fixed-width line, reusing the fields at 15 (9 characters) and 27 (20
 						// characters) and adding the given period and year.
-						streamWriter.WriteLine(blank.PadLeft(9, ' ') + StringTable.StringTable.Get(71016) + line.Substring(15, 9) + StringTable.StringTable.Get(71032) + line.Substring(27, 20).PadLeft(20, ' ') + blank.PadLeft(55, ' ') + StringTable.StringTable.Get(71042) + sPeriodeVide.PadLeft(2, '0') + sAnnneeVide + blank.PadLeft(21, ' ') + StringTable.StringTable.Get(71050) + blank.PadLeft(44, ' '));
+						streamWriter.WriteLine(blank.PadLeft(9, ' ') + StringTable.StringTable.Get(71016) + line.Substring(15, 9) + StringTable.StringTable.Get(71032) + line.Substring(27, 20).PadLeft(20, ' ') + blank.PadLeft(55, ' ') + StringTable.StringTable.Get(71042) + sPeriodeVide.PadLeft(2, '0') + sAnneeVide + blank.PadLeft(21, ' ') + StringTable.StringTable.Get(71050) + blank.PadLeft(44, ' '));
 					}
 					else
 					{
