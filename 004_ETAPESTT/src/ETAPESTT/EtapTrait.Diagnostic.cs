@@ -14,13 +14,13 @@ namespace ETAPESTT
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void GestLog()
 		{
-			string sLigne, sFicRSA;
+			string sLigne, sFicClientLocal;
 			// Every path in this method is read from the application section of the current
 			// configuration ini; a missing key yields whatever IniReadValue returns for it, and
 			// File.Exists then decides whether the section is written.
 			Ini.IniFile ifile = new Ini.IniFile(OCnfCur.IniFile);
-			sFicRSA = ifile.IniReadValue(Session.sSectionAppli, Session.sClentLocalCourant);
-			FileInfo fic = new FileInfo(sFicRSA);
+			sFicClientLocal = ifile.IniReadValue(Session.sSectionAppli, Session.sClentLocalCourant);
+			FileInfo fic = new FileInfo(sFicClientLocal);
 			// The report is written next to the file named by the current-client key, as
 			// Diag_<sFINESS>_<that file's name>; for C:\x\cli.log and FINESS 123 that gives
 			// C:\x\Diag_123_cli.log. The stream is opened before the try, so a failure here leaves
