@@ -126,7 +126,7 @@ namespace ETAPESTT
 
     #region =====================================================
 
-    private void ExportFixedWidthRecords(string sRep, string sTable)
+    private void ExportFixedWidthRecords(string sFichier, string sTable)
     {
       StreamWriter sw = null;
       OleDbConnection cnacc = null;
@@ -134,7 +134,7 @@ namespace ETAPESTT
       OleDbDataReader r = null;
       try
       {
-        sw = new StreamWriter(sRep + "_v.txt", false, Encoding.Default);
+        sw = new StreamWriter(sFichier + "_v.txt", false, Encoding.Default);
 
         QUATEVIA.API.PP.UTILS.BD.BDLib bdlib = new QUATEVIA.API.PP.UTILS.BD.BDLib(OTraitCur.sDataConnexion);
         cnacc = new OleDbConnection(OTraitCur.sDataConnexion);
@@ -156,8 +156,8 @@ namespace ETAPESTT
 
         // The output is first written to a side file and only then swapped in, so a failed read
         // never leaves a half-written file under the final name.
-        if (File.Exists(sRep)) File.Delete(sRep);
-        Utilite.Util.Rename(sRep + "_v.txt", sRep);
+        if (File.Exists(sFichier)) File.Delete(sFichier);
+        Utilite.Util.Rename(sFichier + "_v.txt", sFichier);
       }
       catch (Exception ex)
       {
