@@ -13,7 +13,7 @@ namespace ETAPESTT
     public partial class EtapTrait
     {
         private string currentOutputFile = "";
-        public String RssFile2 = "";
+        public String RssTraitFile = "";
         public String RssIniFile = "";
         public String g_Fact = "";
         public String g_FicFactErr = "";
@@ -42,7 +42,7 @@ namespace ETAPESTT
         private exportation.OExportation exporter = new exportation.OExportation();
         private sauvegarde.OSauvegarde backupService = new sauvegarde.OSauvegarde();
         private string finess = string.Empty;
-        private string password = string.Empty;
+        private string year = string.Empty;
         private string period = string.Empty;
         private string appSignature = string.Empty;
         private string calculatedVersion = string.Empty;
@@ -60,8 +60,8 @@ namespace ETAPESTT
 
         private TempFileCollection tempFiles = new TempFileCollection();
         private int anonymizedCount = 0;
-        Hashtable firstKeySet;
-        Hashtable secondKeySet;
+        Hashtable mergeKeyLines;
+        Hashtable rsfaBlocks;
 
         private static Regex NumericPattern;
         private static Func<CtrlFiness, bool> controlFilter;
@@ -84,13 +84,13 @@ namespace ETAPESTT
         }
 
         /// <summary>
-        /// Returns and sets the field named password, not a year value; callers pass it as the
-        /// second argument to ExportFullReport.
+        /// The year of the processing; it goes as the year to ExportFullReport, ExportSimpleReport
+        /// and the padder.
         /// </summary>
         public string sANNEE
         {
-            get { return password; }
-            set { password = value; }
+            get { return year; }
+            set { year = value; }
         }
 
         public string sPERIODE
@@ -306,13 +306,13 @@ namespace ETAPESTT
                         OTraitCur.OCnfCur = OCnfCur;
                         OTraitCur.Initialise();
                     }
-                    PmsiExport.PmsiExporter conTraitUm = new PmsiExport.PmsiExporter(OTraitCur.sDataConnexion);
-                    conTraitUm.PrepareReference(OCnfCur.sDirWks, OCnfCur.sDirRef + "\\MINIMUM\\ANNEES", "");
-                    conTraitUm.PrepareReference(OCnfCur.sDirWks, OCnfCur.sDirRef + "\\REF_ENS\\ACENS", "");
+                    PmsiExport.PmsiExporter pmsiExporter = new PmsiExport.PmsiExporter(OTraitCur.sDataConnexion);
+                    pmsiExporter.PrepareReference(OCnfCur.sDirWks, OCnfCur.sDirRef + "\\MINIMUM\\ANNEES", "");
+                    pmsiExporter.PrepareReference(OCnfCur.sDirWks, OCnfCur.sDirRef + "\\REF_ENS\\ACENS", "");
 
                     // Any non-zero return is treated as failure, and nothing is logged for this
                     // file.
-                    if (conTraitUm.ExportFullReport(finess, password, period, FicATU, OCnfCur.sDirFmt + "\\" + finess, OCnfCur.sDirWks) != 0)
+                    if (pmsiExporter.ExportFullReport(finess, year, period, FicATU, OCnfCur.sDirFmt + "\\" + finess, OCnfCur.sDirWks) != 0)
                         throw new commun.OException("Problème à l'exécution du FMTUTM.dll");
                     if (File.Exists(OCnfCur.sDirWks + "\\ERREURS")) 
                         Util.CopyFile(OCnfCur.sDirWks + "\\ERREURS", OCnfCur.sDirSauvOut + "\\" + GetTtFileName() + ".atu");

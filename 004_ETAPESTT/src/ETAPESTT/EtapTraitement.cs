@@ -126,7 +126,7 @@ namespace ETAPESTT
 
     #region =====================================================
 
-    private void ExportFixedWidthRecords(string sRep, string sTable)
+    private void ExportFixedWidthRecords(string sFichier, string sTable)
     {
       StreamWriter sw = null;
       OleDbConnection cnacc = null;
@@ -134,7 +134,7 @@ namespace ETAPESTT
       OleDbDataReader r = null;
       try
       {
-        sw = new StreamWriter(sRep + "_v.txt", false, Encoding.Default);
+        sw = new StreamWriter(sFichier + "_v.txt", false, Encoding.Default);
 
         QUATEVIA.API.PP.UTILS.BD.BDLib bdlib = new QUATEVIA.API.PP.UTILS.BD.BDLib(OTraitCur.sDataConnexion);
         cnacc = new OleDbConnection(OTraitCur.sDataConnexion);
@@ -156,8 +156,8 @@ namespace ETAPESTT
 
         // The output is first written to a side file and only then swapped in, so a failed read
         // never leaves a half-written file under the final name.
-        if (File.Exists(sRep)) File.Delete(sRep);
-        Utilite.Util.Rename(sRep + "_v.txt", sRep);
+        if (File.Exists(sFichier)) File.Delete(sFichier);
+        Utilite.Util.Rename(sFichier + "_v.txt", sFichier);
       }
       catch (Exception ex)
       {
@@ -224,12 +224,12 @@ namespace ETAPESTT
       }
     }//private void ExportDelimitedRecords(...)
 
-    private void RunGenrsaSigning(string EGAM, string pnomfichVEN)
+    private void RunGenrsa(string FicRss, string FicRsf)
     {
       string sVersionLogiciel = OCnfCur.RenvoiVersionLogiciel();//Version du logiciel
       try
       {
-        int iret = GENRSA1.AppelDllExternes.goGenrsa(EGAM,                                           //fichier à traiter
+        int iret = GENRSA1.AppelDllExternes.goGenrsa(FicRss,                                           //fichier à traiter
           OCnfCur.sDirApp + "\\GENERRESG\\genprog\\usr\\quatevia.mse",      //fichier msg
           OCnfCur.sDirApp + "\\GENERRESG\\genprog\\usr\\genrsa.err",    //fichier err
           OCnfCur.sDirApp + "\\GENERRESG\\genprog\\usr\\genrsa.log",    //fichier log
@@ -240,7 +240,7 @@ namespace ETAPESTT
           OCnfCur.sDirWks + "\\GENRSA\\",
           2,
           sVersionLogiciel,
-          pnomfichVEN,
+          FicRsf,
           OCnfCur.sDirWks + "\\listeUM_curfich.csv",
           OCnfCur.sDirWks + "\\listeUM_msupprim.csv",                  //fichier metasupprim  
           OCnfCur.sDirLog + "\\LOGLSTUM.txt",                           //Fichier de log 
@@ -268,24 +268,24 @@ namespace ETAPESTT
       {
         throw new OException("Erreur traitement GENRSA." + Environment.NewLine + ex.Message, ex.InnerException);
       }
-    }//private void RunGenrsaSigning(...) 
+    }//private void RunGenrsa(...) 
 
-    private void ProcessTraitPipeline(string fichint, string TabOut, string requete)
+    private void ProcessTraitPipeline(string fichint, string traFile, string requete)
     {
       // Order matters: the corrections must be loaded before they are applied, and rows are
       // exported only after the update, before line numbers are added.
-      ImporterTRA(TabOut, "DOSSIER_UM"); //on charge les données dans une table Access
+      ImporterTRA(traFile, "DOSSIER_UM"); //on charge les données dans une table Access
 
-      WriteTraitReport(fichint, TabOut, "DOSSIER_UM");
+      WriteTraitReport(fichint, traFile, "DOSSIER_UM");
 
       //on recupère les corrections 
-      ImportFileToTable2(BuildRestitutionFile(requete), "Corrections");
+      ImportKeyFileToTable(BuildRestitutionFile(requete), "Corrections");
 
       ApplyTraitUpdates("DOSSIER_UM", "Corrections");
 
-      ExportTraitRows(TabOut, "DOSSIER_UM");
+      ExportTraitRows(traFile, "DOSSIER_UM");
 
-      PrependLineNumbers(TabOut);
+      PrependLineNumbers(traFile);
     }//private void ProcessTraitPipeline(...)
 
 

@@ -12,57 +12,57 @@ namespace ETAPESTT
 		public long CreaFicEpur(string sFicEntree, out string sFicSortie, string sParam)
 		{
 			long readCount = 0L;
-			long otherCount = 0L;
-			long resultCount = 0L;
-			int signeDecimal = 0;
-			int nbChiffreMax = 0;
+			long ignoredCount = 0L;
+			long errorCount = 0L;
+			int minLength = 0;
+			int maxLength = 0;
 			string logFile = "";
 			string outputFile = "";
 			sFicSortie = OCnfCur.sDirWks + StringTable.StringTable.Get(69550);
 			QUATEVIA.API.PP.UTILS.Any2ansi any2ansi = new QUATEVIA.API.PP.UTILS.Any2ansi();
-			// Each kind of input sets its own output name, log file and the two numeric limits
+			// Each kind of input sets its own output name, log file and the two line-length limits
 			// passed to any2ansi; an unmatched sParam keeps both limits at zero and empty file
 			// names.
 			if (sParam == StringTable.StringTable.Get(69566))
 			{
 				outputFile = sFicSortie + StringTable.StringTable.Get(69604);
 				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69622);
-				signeDecimal = 143;
-				nbChiffreMax = 27723;
+				minLength = 143;
+				maxLength = 27723;
 			}
 			else if (sParam == StringTable.StringTable.Get(69576))
 			{
 				outputFile = sFicSortie + GetTtFileName() + StringTable.StringTable.Get(69662);
 				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69694);
-				signeDecimal = 28;
-				nbChiffreMax = 28;
+				minLength = 28;
+				maxLength = 28;
 			}
 			else if (sParam == StringTable.StringTable.Get(69584))
 			{
 				outputFile = sFicSortie + GetTtFileName() + StringTable.StringTable.Get(69738);
 				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69772);
-				signeDecimal = 92;
-				nbChiffreMax = 92;
+				minLength = 92;
+				maxLength = 92;
 			}
 			else if (sParam == StringTable.StringTable.Get(65588))
 			{
 				outputFile = sFicSortie + GetTtFileName() + StringTable.StringTable.Get(69818);
 				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69852);
-				signeDecimal = 105;
-				nbChiffreMax = 105;
+				minLength = 105;
+				maxLength = 105;
 			}
 			else if (sParam == StringTable.StringTable.Get(69594))
 			{
 				outputFile = sFicSortie + StringTable.StringTable.Get(69898);
 				logFile = OCnfCur.sDirLog + StringTable.StringTable.Get(69916);
-				signeDecimal = 10;
-				nbChiffreMax = 300;
+				minLength = 10;
+				maxLength = 300;
 			}
 			try
 			{
 				FileInfo fileInfo = new FileInfo(sFicEntree);
 				// The three counters are filled by reference and read after the try block.
-				any2ansi.any2ansi(fileInfo.FullName, outputFile, logFile, true, signeDecimal, nbChiffreMax, ref readCount, ref otherCount, ref resultCount);
+				any2ansi.any2ansi(fileInfo.FullName, outputFile, logFile, true, minLength, maxLength, ref readCount, ref ignoredCount, ref errorCount);
 				if (sParam == StringTable.StringTable.Get(69566))
 				{
 					string checkedRssFile = OCnfCur.sDirWks + StringTable.StringTable.Get(69964);
@@ -90,14 +90,14 @@ namespace ETAPESTT
 			// The out path is overwritten with the per-kind output file; when sParam matches none
 			// of the kinds, outputFile stays empty and the caller gets an empty path back.
 			sFicSortie = outputFile;
-			// Returns -1 both when nothing was read and when every record read was kept, so
-			// callers only see a positive count when the cleaning step produced a number different
-			// from the input; a failure caught above clears the read count, so it returns -1 too.
-			if (readCount == 0L || readCount == resultCount)
+			// Returns -1 both when nothing was read and when every record read was rejected for its
+			// length; otherwise it returns the number of records rejected, which may be 0; a
+			// failure caught above clears the read count, so it returns -1 too.
+			if (readCount == 0L || readCount == errorCount)
 			{
 				return -1L;
 			}
-			return resultCount;
+			return errorCount;
 		}
 
 		public void AppelFactureNewBis(string sFicFacture)
@@ -218,10 +218,10 @@ namespace ETAPESTT
 
 		public string CreaFicSsEnTete(string sFicEntree)
 		{
-			FileInfo fileInfo = new FileInfo(sFicEntree);
-			FileInfo fileInfo2 = new FileInfo(OCnfCur.sDirWks + StringTable.StringTable.Get(70922));
-			StreamWriter streamWriter = new StreamWriter(fileInfo2.FullName, append: false, Encoding.Default);
-			StreamReader streamReader = new StreamReader(fileInfo.FullName, Encoding.Default);
+			FileInfo inputInfo = new FileInfo(sFicEntree);
+			FileInfo outputInfo = new FileInfo(OCnfCur.sDirWks + StringTable.StringTable.Get(70922));
+			StreamWriter streamWriter = new StreamWriter(outputInfo.FullName, append: false, Encoding.Default);
+			StreamReader streamReader = new StreamReader(inputInfo.FullName, Encoding.Default);
 			try
 			{
 				string line = streamReader.ReadLine();
@@ -240,22 +240,22 @@ namespace ETAPESTT
 			}
 			catch (NullReferenceException)
 			{
-				return fileInfo2.FullName;
+				return outputInfo.FullName;
 			}
 			finally
 			{
 				streamWriter.Close();
 				streamReader.Close();
 			}
-			return fileInfo2.FullName;
+			return outputInfo.FullName;
 		}
 
-		public string CreaFicRssVidesOK(string sFicEntree, string sAnnneeVide, string sPeriodeVide)
+		public string CreaFicRssVidesOK(string sFicEntree, string sAnneeVide, string sPeriodeVide)
 		{
-			FileInfo fileInfo = new FileInfo(sFicEntree);
-			FileInfo fileInfo2 = new FileInfo(OCnfCur.sDirWks + StringTable.StringTable.Get(70964));
-			StreamWriter streamWriter = new StreamWriter(fileInfo2.FullName, append: false, Encoding.Default);
-			StreamReader streamReader = new StreamReader(fileInfo.FullName, Encoding.Default);
+			FileInfo inputInfo = new FileInfo(sFicEntree);
+			FileInfo outputInfo = new FileInfo(OCnfCur.sDirWks + StringTable.StringTable.Get(70964));
+			StreamWriter streamWriter = new StreamWriter(outputInfo.FullName, append: false, Encoding.Default);
+			StreamReader streamReader = new StreamReader(inputInfo.FullName, Encoding.Default);
 			// One special period value is swapped for another before it is padded to two digits
 			// below.
 			if (sPeriodeVide == StringTable.StringTable.Get(60830))
@@ -275,7 +275,7 @@ namespace ETAPESTT
 						// A record whose characters 47 to 124 are blank is rebuilt as a
 						// fixed-width line, reusing the fields at 15 (9 characters) and 27 (20
 						// characters) and adding the given period and year.
-						streamWriter.WriteLine(blank.PadLeft(9, ' ') + StringTable.StringTable.Get(71016) + line.Substring(15, 9) + StringTable.StringTable.Get(71032) + line.Substring(27, 20).PadLeft(20, ' ') + blank.PadLeft(55, ' ') + StringTable.StringTable.Get(71042) + sPeriodeVide.PadLeft(2, '0') + sAnnneeVide + blank.PadLeft(21, ' ') + StringTable.StringTable.Get(71050) + blank.PadLeft(44, ' '));
+						streamWriter.WriteLine(blank.PadLeft(9, ' ') + StringTable.StringTable.Get(71016) + line.Substring(15, 9) + StringTable.StringTable.Get(71032) + line.Substring(27, 20).PadLeft(20, ' ') + blank.PadLeft(55, ' ') + StringTable.StringTable.Get(71042) + sPeriodeVide.PadLeft(2, '0') + sAnneeVide + blank.PadLeft(21, ' ') + StringTable.StringTable.Get(71050) + blank.PadLeft(44, ' '));
 					}
 					else
 					{
@@ -285,23 +285,23 @@ namespace ETAPESTT
 			}
 			catch
 			{
-				return fileInfo2.FullName;
+				return outputInfo.FullName;
 			}
 			finally
 			{
 				streamWriter.Close();
 				streamReader.Close();
 			}
-			return fileInfo2.FullName;
+			return outputInfo.FullName;
 		}
 
 		public string CreaFicDefEntete(string sDossierTemp, string sFicSsEnTete, string sEnTete)
 		{
 			string s = string.Empty;
-			FileInfo fileInfo = new FileInfo(sDossierTemp + StringTable.StringTable.Get(71088));
-			FileInfo fileInfo2 = new FileInfo(sDossierTemp + StringTable.StringTable.Get(26506) + sFicSsEnTete);
-			StreamReader streamReader = new StreamReader(fileInfo2.FullName, Encoding.Default);
-			StreamWriter streamWriter = new StreamWriter(fileInfo.FullName, append: false, Encoding.Default);
+			FileInfo outputInfo = new FileInfo(sDossierTemp + StringTable.StringTable.Get(71088));
+			FileInfo inputInfo = new FileInfo(sDossierTemp + StringTable.StringTable.Get(26506) + sFicSsEnTete);
+			StreamReader streamReader = new StreamReader(inputInfo.FullName, Encoding.Default);
+			StreamWriter streamWriter = new StreamWriter(outputInfo.FullName, append: false, Encoding.Default);
 			// The header line is written only when it is not blank; the source file is deleted
 			// after copying, so this method can only be called once per source file.
 			if (sEnTete.Trim() != "")
@@ -314,8 +314,8 @@ namespace ETAPESTT
 			}
 			streamReader.Close();
 			streamWriter.Close();
-			fileInfo2.Delete();
-			return fileInfo.FullName;
+			inputInfo.Delete();
+			return outputInfo.FullName;
 		}
 
 		private void RunStartupChecks()
