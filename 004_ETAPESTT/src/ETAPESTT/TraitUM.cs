@@ -2265,10 +2265,10 @@ namespace ETAPESTT
         public string GetTtFileName()
         {
             IniFile oFicConfig = new IniFile(this.OCnfCur.IniFile);
-            string sRetour1 = oFicConfig.IniReadValue("fileMra", "fileMra");
-            string sRetour2 = oFicConfig.IniReadValue("fileMra", "mois");
-            string sRetour3 = oFicConfig.IniReadValue("fileMra", "annee");
-            return sRetour1 + "." + sRetour3 + "." + sRetour2;
+            string sFileMra = oFicConfig.IniReadValue("fileMra", "fileMra");
+            string sMois = oFicConfig.IniReadValue("fileMra", "mois");
+            string sAnneeMra = oFicConfig.IniReadValue("fileMra", "annee");
+            return sFileMra + "." + sAnneeMra + "." + sMois;
         }
         /// <summary>
         /// EscapeSql
