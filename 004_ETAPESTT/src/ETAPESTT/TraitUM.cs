@@ -1677,7 +1677,7 @@ namespace ETAPESTT
             string s_um = "";
             string sUmCur = "";
             string s_datEffet = "";
-            string s_datModModule = "";
+            string sDatEffetCur = "";
             string sNomTtFic = this.GetTtFileName();
             string[] sTtDec;
             sTtDec = sNomTtFic.Split('.');
@@ -1700,15 +1700,15 @@ namespace ETAPESTT
             CtrlFinessSrv ControlFiness = new CtrlFinessSrv(this.OCnfCur.sDirRef + "\\LISTEFINESS.csv");
             // The rows with their end dates go to GRID_ENERGT_MOD: the view read here is over
             // GRID_ENERGT, which keeps each entered row once.
-            bool isFics = false;
+            bool bFinessValide = false;
             OleDbDataReader dr = OdbCmdSel.ExecuteReader();
             try
             {
                 while (dr.Read())
                 {
                     sUmCur = dr[CHAMPUM].ToString();
-                    s_datModModule = dr[CHAMPDATEFF].ToString();
-                    isFics = ControlFiness.ExistFiness(sFiness, dr[CHAMPFINESS].ToString(), Champ.GEOGRAPHIQUE);
+                    sDatEffetCur = dr[CHAMPDATEFF].ToString();
+                    bFinessValide = ControlFiness.ExistFiness(sFiness, dr[CHAMPFINESS].ToString(), Champ.GEOGRAPHIQUE);
                     // Rows come ordered by finess, um, datEffet. The first row of each um run gets
                     // datFin 31/12 of the file year. Each later row of the same run gets the day
                     // before the previous row's effect date. For example, with the rows 01/01/2024
@@ -1718,9 +1718,9 @@ namespace ETAPESTT
                         this._connexion.doREQ_ACT("INSERT INTO " + TBLGRIDENERGTMOD
                             + " ( " + CHAMPUM + "," + CHAMPMODHOSP + ",realise," + CHAMPDATEFF + ",datFin," + CHAMPFINESS + ",finessValide," + CHAMPCMD + ") "
                             + "VALUES ('" + EscapeSql(sUmCur) + "','" + EscapeSql(dr[CHAMPMODHOSP].ToString())
-                            + "' , '" + EscapeSql(dr["realise"].ToString()) + "','" + EscapeSql(s_datModModule)
+                            + "' , '" + EscapeSql(dr["realise"].ToString()) + "','" + EscapeSql(sDatEffetCur)
                             + "','31/12/" + iDateFichierUM
-                            + "' , '" + EscapeSql(dr[CHAMPFINESS].ToString()) + "','" + (isFics ? "O" : "N")
+                            + "' , '" + EscapeSql(dr[CHAMPFINESS].ToString()) + "','" + (bFinessValide ? "O" : "N")
                             + "','" + EscapeSql(dr[CHAMPCMD].ToString()) + "')");
                     }
                     else
@@ -1728,15 +1728,15 @@ namespace ETAPESTT
                         this._connexion.doREQ_ACT("INSERT INTO " + TBLGRIDENERGTMOD
                             + " ( " + CHAMPUM + "," + CHAMPMODHOSP + ",realise," + CHAMPDATEFF + ",datFin," + CHAMPFINESS + ",finessValide," + CHAMPCMD + ") "
                             + "VALUES ('" + EscapeSql(sUmCur) + "','" + EscapeSql(dr[CHAMPMODHOSP].ToString())
-                            + "' , '" + EscapeSql(dr["realise"].ToString()) + "','" + EscapeSql(s_datModModule)
+                            + "' , '" + EscapeSql(dr["realise"].ToString()) + "','" + EscapeSql(sDatEffetCur)
                             + "','" + EscapeSql(this.RenvoiVeilleDate(s_datEffet))
-                            + "','" + EscapeSql(dr[CHAMPFINESS].ToString()) + "','" + (isFics ? "O" : "N")
+                            + "','" + EscapeSql(dr[CHAMPFINESS].ToString()) + "','" + (bFinessValide ? "O" : "N")
                             + "','" + EscapeSql(dr[CHAMPCMD].ToString()) + "')");
                     }
                     // s_um and s_datEffet carry the previous row into the next pass. They must be
                     // set after both inserts.
                     s_um = sUmCur;
-                    s_datEffet = s_datModModule;
+                    s_datEffet = sDatEffetCur;
                 }
             }
             catch
