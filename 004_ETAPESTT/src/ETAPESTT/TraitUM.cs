@@ -1879,7 +1879,7 @@ namespace ETAPESTT
             this.AjoutIni("UMSAIS", sSCreat);
             odtCurr = this.ModifTabDefDatagrid(this._connexion.doREQ_SEL_DT("SELECT * from " + VUEGRIDENRGT, "dtUmPst"));
 
-            string sUm = string.Empty;
+            string sFinessGeo = string.Empty;
             string sFinessOrig = string.Empty;
             for (int i = 0; i < odtCurr.Rows.Count; i++)
             {
@@ -1889,17 +1889,17 @@ namespace ETAPESTT
                     // EcritFicDialyse.
                     sContenu = odtCurr.Rows[i][CHAMPUM].ToString().PadRight(4, ' ');
 
-                    sUm = odtCurr.Rows[i][CHAMPFINESS].ToString().PadRight(9, ' ');
-                    sFinessOrig = sUm;
-                    if (!CtrlFiness.ExistFiness(this.sFiness, sUm, Champ.GEOGRAPHIQUE))
+                    sFinessGeo = odtCurr.Rows[i][CHAMPFINESS].ToString().PadRight(9, ' ');
+                    sFinessOrig = sFinessGeo;
+                    if (!CtrlFiness.ExistFiness(this.sFiness, sFinessGeo, Champ.GEOGRAPHIQUE))
                     {
                         // When the finess is not found as a geographic code, its third character
                         // becomes '0'. For example, "ABCDEFGHI" becomes "AB0DEFGHI". The value was
                         // padded to 9 first, so index 2 always exists.
-                        sUm = sUm.Remove(2, 1);
-                        sUm = sUm.Insert(2, "0");
+                        sFinessGeo = sFinessGeo.Remove(2, 1);
+                        sFinessGeo = sFinessGeo.Insert(2, "0");
                     }
-                    sContenu = sContenu + sUm;
+                    sContenu = sContenu + sFinessGeo;
 
                     if (!odtCurr.Rows[i][CHAMPMODHOSP].ToString().StartsWith("AS"))
                     {
