@@ -1936,7 +1936,7 @@ namespace ETAPESTT
                     // The REFDAT line is the CREAT line with characters 4-12 put back to the
                     // finess as read, before the third-character rewrite. So the two files differ
                     // only in that column.
-                    ostwrefdat.WriteLine(sContenu.ToString().Remove(4, 9).Insert(4, sFinessOrig));
+                    ostwrefdat.WriteLine(sContenu.Remove(4, 9).Insert(4, sFinessOrig));
                 }
                 catch (System.Exception ot)
                 {
