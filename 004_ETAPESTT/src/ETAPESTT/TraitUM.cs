@@ -2247,13 +2247,13 @@ namespace ETAPESTT
         /// <summary>
         /// IsFiness
         /// </summary>
-        /// <param name="_finess">_finess</param>
+        /// <param name="sFinessTeste">sFinessTeste</param>
         /// <returns>bool</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool IsFiness(string _finess)
+        public bool IsFiness(string sFinessTeste)
         {
             // A FINESS has 9 positions: digits, the second one A or B in Corsica (2A, 2B).
-            bool IsMatch = Regex.IsMatch(_finess, @"^[0-9][0-9AB][0-9]{7}$");
+            bool IsMatch = Regex.IsMatch(sFinessTeste, @"^[0-9][0-9AB][0-9]{7}$");
 
             return IsMatch;
         }
