@@ -1118,10 +1118,8 @@ namespace ETAPESTT
                     sTbDateSej[0] = sDateDonnee8.Substring(0, 2);
                     sTbDateSej[1] = sDateDonnee8.Substring(2, 2);
                     sTbDateSej[2] = sDateDonnee8.Substring(4, 4);
-                    string[] args = sTbDateSej;
                     // Returns default(DateTime) for bad input instead of throwing.
-                    DateTime dtDate = new DateTime(Convert.ToInt32(args[2]), Convert.ToInt32(args[1]), Convert.ToInt32(args[0]));
-                    return dtDate;
+                    return new DateTime(Convert.ToInt32(sTbDateSej[2]), Convert.ToInt32(sTbDateSej[1]), Convert.ToInt32(sTbDateSej[0]));
                 }
                 else
                 {
@@ -1318,10 +1316,8 @@ namespace ETAPESTT
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RenvoiModHospAutorises(string _typeUM)
         {
-            DataTable oDtTypUm = new DataTable();
-            oDtTypUm = this._connexion.doREQ_SEL_DT("SELECT MeaningMode, ValueMode, " + CHAMPTYPAUT + ", LibMode " +
+            return this._connexion.doREQ_SEL_DT("SELECT MeaningMode, ValueMode, " + CHAMPTYPAUT + ", LibMode " +
                 " FROM TAB_PARAM, TAB_UMHAB_IMPORT_AGRPRI WHERE TAB_PARAM.rubrique = TAB_UMHAB_IMPORT_AGRPRI.rubrique  AND meaning like '%" + EscapeSql(_typeUM.Trim()) + "%'  order by MeaningMode", "dtTypeUMModeHosp");
-            return oDtTypUm;
         }
 
         /// <summary>
@@ -2253,9 +2249,7 @@ namespace ETAPESTT
         public bool IsFiness(string sFinessTeste)
         {
             // A FINESS has 9 positions: digits, the second one A or B in Corsica (2A, 2B).
-            bool IsMatch = Regex.IsMatch(sFinessTeste, @"^[0-9][0-9AB][0-9]{7}$");
-
-            return IsMatch;
+            return Regex.IsMatch(sFinessTeste, @"^[0-9][0-9AB][0-9]{7}$");
         }
         /// <summary>
         /// GetTtFileName
