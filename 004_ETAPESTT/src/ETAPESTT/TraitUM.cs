@@ -1023,14 +1023,7 @@ namespace ETAPESTT
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RecupDtGridEnrgtMOD()
         {
-            DataTable oDtGridEnrgt = new DataTable();
-
-            oDtGridEnrgt = this.RecupTabFin();
-            if (oDtGridEnrgt == null)
-            {
-                return oDtGridEnrgt;
-            }
-            return oDtGridEnrgt;
+            return this.RecupTabFin();
         }
 
         /// <summary>
