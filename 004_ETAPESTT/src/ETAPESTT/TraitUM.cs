@@ -1771,11 +1771,11 @@ namespace ETAPESTT
         private DataSet RenvoiDsPeriode(OleDbConnection oConnCurr, string sNomTable)
         {
             OleDbDataAdapter oAdapter = new OleDbDataAdapter("select * from " + CHAMPAND + CHAMPPERIODE + "AGRAF", oConnCurr);
-            DataSet oDsRetour1 = new DataSet("AGRAF");
+            DataSet oDsRetour = new DataSet("AGRAF");
             try
             {
-                oAdapter.Fill(oDsRetour1, sNomTable);
-                return oDsRetour1;
+                oAdapter.Fill(oDsRetour, sNomTable);
+                return oDsRetour;
             }
             finally
             {
