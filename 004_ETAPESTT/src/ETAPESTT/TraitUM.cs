@@ -1413,7 +1413,7 @@ namespace ETAPESTT
             {
                 OConnCurr.Open();
             }
-            OleDbDataAdapter oOdbtable = new OleDbDataAdapter("Select * from " + TBLGRIDENERGT, OConnCurr);
+            OleDbDataAdapter oOdbAdapter = new OleDbDataAdapter("Select * from " + TBLGRIDENERGT, OConnCurr);
 
             OleDbCommand oOdbInsCmd = new OleDbCommand(@"INSERT INTO " + TBLGRIDENERGT + @" ( " + CHAMPUM + ", " + CHAMPMODHOSP + ", realise, " + CHAMPDATEFF + ", " + CHAMPFINESS + ", " + CHAMPCMD + @")
                                                            VALUES (?, ?, ?, ?, ?, ?)", OConnCurr);
@@ -1439,12 +1439,12 @@ namespace ETAPESTT
             oOdbUpdCmd.Parameters.Add("@cmd", OleDbType.Char, 1, CHAMPCMD);
             oOdbUpdCmd.Parameters.Add("@ID", OleDbType.BigInt, 5, "ID");
 
-            oOdbtable.DeleteCommand = oOdbDelCmd;
-            oOdbtable.InsertCommand = oOdbInsCmd;
-            oOdbtable.UpdateCommand = oOdbUpdCmd;
+            oOdbAdapter.DeleteCommand = oOdbDelCmd;
+            oOdbAdapter.InsertCommand = oOdbInsCmd;
+            oOdbAdapter.UpdateCommand = oOdbUpdCmd;
 
             OConnCurr.Close();
-            return oOdbtable;
+            return oOdbAdapter;
         }
         /// <summary>
         /// RenvoiNbMemeCarDate
