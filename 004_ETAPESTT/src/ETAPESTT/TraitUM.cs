@@ -2085,13 +2085,13 @@ namespace ETAPESTT
                 DataRow cCurrDtRow = dtEntree.Rows[i];
                 for (int j = 0; j < this._listeUmOut.Count; j++)
                 {
-                    string cCurrDatLibFinessNumeric = this._listeUmOut[j];
-                    if (cCurrDtRow[CHAMPFINESS].ToString().Trim() == cCurrDatLibFinessNumeric.Trim())
+                    string sFinessEnErreur = this._listeUmOut[j];
+                    if (cCurrDtRow[CHAMPFINESS].ToString().Trim() == sFinessEnErreur.Trim())
                     {
                         // Drops the character at index 2 and puts a backslash after the first two
                         // characters. For example, "123456789" becomes "12\456789". Values shorter
                         // than 9 characters throw here.
-                        cCurrDtRow[CHAMPFINESS] = string.Format("{0}\\{1}", cCurrDatLibFinessNumeric.Substring(0, 2), cCurrDatLibFinessNumeric.Substring(3, 6));
+                        cCurrDtRow[CHAMPFINESS] = string.Format("{0}\\{1}", sFinessEnErreur.Substring(0, 2), sFinessEnErreur.Substring(3, 6));
                     }
                 }
             }
