@@ -144,9 +144,9 @@ namespace ETAPESTT
         /// </summary>
         private string _sFicEntUMTtl;
         /// <summary>
-        /// _listeUmOut
+        /// _listeFinessGeoOut
         /// </summary>
-        private List<string> _listeUmOut;
+        private List<string> _listeFinessGeoOut;
 
         /// <summary>
         /// Initializes a new instance of the TraitUM class.
@@ -1615,7 +1615,7 @@ namespace ETAPESTT
                         listUM.Add(new UmFinessPair<string, string>(oDataRowBdd[CHAMPUM].ToString(), oDataRowBdd[CHAMPFINESS].ToString()));
                     }
                 }
-                _listeUmOut = new List<string>();
+                _listeFinessGeoOut = new List<string>();
 
                 if (listUM.Count > 0)
                 {
@@ -1628,7 +1628,7 @@ namespace ETAPESTT
                     foreach (UmFinessPair<string, string> sCplMsg in listUM.Distinct())
                     {
                         ssCr = ssCr + sCplMsg.um + " Finess Géo : " + sCplMsg.fgeo + Environment.NewLine;
-                        _listeUmOut.Add(sCplMsg.fgeo);
+                        _listeFinessGeoOut.Add(sCplMsg.fgeo);
                     }
                     MessageBox.Show(ssCr, "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     oDtDoublon.Dispose();
@@ -2083,9 +2083,9 @@ namespace ETAPESTT
             for (int i = 0; i < dtEntree.Rows.Count; i++)
             {
                 DataRow cCurrDtRow = dtEntree.Rows[i];
-                for (int j = 0; j < this._listeUmOut.Count; j++)
+                for (int j = 0; j < this._listeFinessGeoOut.Count; j++)
                 {
-                    string sFinessEnErreur = this._listeUmOut[j];
+                    string sFinessEnErreur = this._listeFinessGeoOut[j];
                     if (cCurrDtRow[CHAMPFINESS].ToString().Trim() == sFinessEnErreur.Trim())
                     {
                         // Drops the character at index 2 and puts a backslash after the first two
