@@ -1523,23 +1523,23 @@ namespace ETAPESTT
             oDtDoublon.Dispose();
             oDtDoublon = null;
             oDtDoublon = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT, "dgGridEnrgtfic");
-            List<string> listeUmOut = new List<string>();
+            List<string> listeFinessOut = new List<string>();
             for (int iCtrUM = 0; iCtrUM < oDtDoublon.Rows.Count; iCtrUM++)
             {
                 DataRow oDataRowBdd = oDtDoublon.Rows[iCtrUM];
                 if (!this.IsFiness(oDataRowBdd[CHAMPFINESS].ToString()))
                 {
-                    listeUmOut.Add(oDataRowBdd[CHAMPFINESS].ToString());
+                    listeFinessOut.Add(oDataRowBdd[CHAMPFINESS].ToString());
                 }
             }
 
-            if (listeUmOut.Count > 0)
+            if (listeFinessOut.Count > 0)
             {
                 string sMsgUmInc = string.Empty;
                 sMsgUmInc = "Pour la liste des modifications suivante" + '\n' +
-                    "Il existe " + listeUmOut.Count + " Finess non Valides :" + '\n';
+                    "Il existe " + listeFinessOut.Count + " Finess non Valides :" + '\n';
 
-                foreach (string sCplMsg in listeUmOut)
+                foreach (string sCplMsg in listeFinessOut)
                 {
                     sMsgUmInc = sMsgUmInc + sCplMsg + Environment.NewLine;
                 }
