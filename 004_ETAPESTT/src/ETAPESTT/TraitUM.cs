@@ -1619,18 +1619,18 @@ namespace ETAPESTT
 
                 if (listUM.Count > 0)
                 {
-                    string ssCr = string.Empty;
-                    ssCr = "Pour la liste des modifications suivante" + '\n' +
+                    string sMsgFinessGeo = string.Empty;
+                    sMsgFinessGeo = "Pour la liste des modifications suivante" + '\n' +
                     "Il existe " + listUM.Count + " FINESS Géographiques non Valides";
-                    ssCr = ssCr + " Attention certains codes sortie UMERMAP pour les scellements et les décès n'ont pas d'équivalents dans UM" +
+                    sMsgFinessGeo = sMsgFinessGeo + " Attention certains codes sortie UMERMAP pour les scellements et les décès n'ont pas d'équivalents dans UM" +
                 " Pour connaître les correspondances : FINESS GEO -> FINESS JURIDIQUE :" + Environment.NewLine +
                 " (26 Prélevement à base cérébral -> 750035062) (27 thrombolyse -> 750018636) (29 scellement -> 35-191)" + Environment.NewLine;
                     foreach (UmFinessPair<string, string> sCplMsg in listUM.Distinct())
                     {
-                        ssCr = ssCr + sCplMsg.um + " Finess Géo : " + sCplMsg.fgeo + Environment.NewLine;
+                        sMsgFinessGeo = sMsgFinessGeo + sCplMsg.um + " Finess Géo : " + sCplMsg.fgeo + Environment.NewLine;
                         _listeFinessGeoOut.Add(sCplMsg.fgeo);
                     }
-                    MessageBox.Show(ssCr, "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(sMsgFinessGeo, "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     oDtDoublon.Dispose();
                     return false;
                 }
