@@ -1491,20 +1491,20 @@ namespace ETAPESTT
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool UmExhaustif(OleDbConnection oldbcCurr, TraitUM OTrait)
         {
-            DataTable oDtDoublon = new DataTable();
+            DataTable oDtVueGrid = new DataTable();
             int iNbEnregistrementsOrigine = 0;
             int iNbEnregistrements = 0;
             int iNbEnregistrementsVoies = 0;
             int iNbEnregistrementsTypes = 0;
 
-            oDtDoublon = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT +
+            oDtVueGrid = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT +
                 " where " + CHAMPUM + " IN (select " + CHAMPUM + " from  " + TBLUMREFERENCE + " where (" + CHAMPUM + " LIKE '%' or " + CHAMPUM + " LIKE '%' ) )"
                 , "dgGridEnrgtfic");
 
 
-            for (int iCtrUM = 0; iCtrUM < oDtDoublon.Rows.Count; iCtrUM++)
+            for (int iCtrUM = 0; iCtrUM < oDtVueGrid.Rows.Count; iCtrUM++)
             {
-                DataRow oDataRowBdd = oDtDoublon.Rows[iCtrUM];
+                DataRow oDataRowBdd = oDtVueGrid.Rows[iCtrUM];
                 // Checks run in this order: empty effect dates, finess format, modeHospit,
                 // typAutorisation, then geographic finess. The first failure shows a message and
                 // returns false.
@@ -1516,17 +1516,17 @@ namespace ETAPESTT
             if (iNbEnregistrementsOrigine > 0)
             {
                 MessageBox.Show("Pour la liste des UM suivante" + '\n' + "Il existe " + iNbEnregistrementsOrigine + " Pas de date effet", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                oDtDoublon.Dispose();
-                oDtDoublon = null;
+                oDtVueGrid.Dispose();
+                oDtVueGrid = null;
                 return false;
             }
-            oDtDoublon.Dispose();
-            oDtDoublon = null;
-            oDtDoublon = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT, "dgGridEnrgtfic");
+            oDtVueGrid.Dispose();
+            oDtVueGrid = null;
+            oDtVueGrid = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT, "dgGridEnrgtfic");
             List<string> listeFinessOut = new List<string>();
-            for (int iCtrUM = 0; iCtrUM < oDtDoublon.Rows.Count; iCtrUM++)
+            for (int iCtrUM = 0; iCtrUM < oDtVueGrid.Rows.Count; iCtrUM++)
             {
-                DataRow oDataRowBdd = oDtDoublon.Rows[iCtrUM];
+                DataRow oDataRowBdd = oDtVueGrid.Rows[iCtrUM];
                 if (!this.IsFiness(oDataRowBdd[CHAMPFINESS].ToString()))
                 {
                     listeFinessOut.Add(oDataRowBdd[CHAMPFINESS].ToString());
@@ -1544,19 +1544,19 @@ namespace ETAPESTT
                     sMsgUmInc = sMsgUmInc + sCplMsg + Environment.NewLine;
                 }
                 MessageBox.Show(sMsgUmInc, "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                oDtDoublon.Dispose();
-                oDtDoublon = null;
+                oDtVueGrid.Dispose();
+                oDtVueGrid = null;
                 return false;
             }
 
-            oDtDoublon.Dispose();
-            oDtDoublon = null;
-            oDtDoublon = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT + " where " + CHAMPMODHOSP + " NOT IN (select DISTINCT ValueMode from TAB_PARAM Where rubrique LIKE 'MODEHOSP%') ", "dgGridEnrgtfic");
+            oDtVueGrid.Dispose();
+            oDtVueGrid = null;
+            oDtVueGrid = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT + " where " + CHAMPMODHOSP + " NOT IN (select DISTINCT ValueMode from TAB_PARAM Where rubrique LIKE 'MODEHOSP%') ", "dgGridEnrgtfic");
 
             {
-                for (int iCtrUM = 0; iCtrUM < oDtDoublon.Rows.Count; iCtrUM++)
+                for (int iCtrUM = 0; iCtrUM < oDtVueGrid.Rows.Count; iCtrUM++)
                 {
-                    DataRow oDataRowBdd = oDtDoublon.Rows[iCtrUM];
+                    DataRow oDataRowBdd = oDtVueGrid.Rows[iCtrUM];
                     // Only empty modeHospit values among the unlisted ones are counted as invalid.
                     if (oDataRowBdd[CHAMPMODHOSP].ToString() == string.Empty)
                     {
@@ -1566,38 +1566,38 @@ namespace ETAPESTT
                 if (iNbEnregistrementsVoies > 0)
                 {
                     MessageBox.Show("Pour la liste des modifications suivante" + '\n' + "Il existe " + iNbEnregistrementsVoies + " Mode d'hospi non valide", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    oDtDoublon.Dispose();
-                    oDtDoublon = null;
+                    oDtVueGrid.Dispose();
+                    oDtVueGrid = null;
                     return false;
                 }
             }
 
 
-            oDtDoublon.Dispose();
-            oDtDoublon = null;
-            oDtDoublon = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT + " where " + CHAMPTYPAUT + " NOT IN (SELECT DISTINCT ValueErreur FROM TAB_UMHAB_IMPORT_AGRPRI)"
+            oDtVueGrid.Dispose();
+            oDtVueGrid = null;
+            oDtVueGrid = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT + " where " + CHAMPTYPAUT + " NOT IN (SELECT DISTINCT ValueErreur FROM TAB_UMHAB_IMPORT_AGRPRI)"
                 , "dgGridEnrgtfic");
             {
-                for (int iCtrUM = 0; iCtrUM < oDtDoublon.Rows.Count; iCtrUM++)
+                for (int iCtrUM = 0; iCtrUM < oDtVueGrid.Rows.Count; iCtrUM++)
                 {
                     iNbEnregistrementsTypes++;
                 }
                 if (iNbEnregistrementsTypes > 0)
                 {
                     MessageBox.Show("Pour la liste des modifications suivante" + '\n' + "Il existe " + iNbEnregistrementsTypes + " Type d'erreur non valide", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    oDtDoublon.Dispose();
-                    oDtDoublon = null;
+                    oDtVueGrid.Dispose();
+                    oDtVueGrid = null;
                     return false;
                 }
             }
 
-            oDtDoublon.Dispose();
-            oDtDoublon = null;
+            oDtVueGrid.Dispose();
+            oDtVueGrid = null;
 
-            oDtDoublon = this._connexion.doREQ_SEL_DT("Select * from " + VUEGRIDENRGT, "dtGridUM");
-            iNbEnregistrements = oDtDoublon.Rows.Count;
+            oDtVueGrid = this._connexion.doREQ_SEL_DT("Select * from " + VUEGRIDENRGT, "dtGridUM");
+            iNbEnregistrements = oDtVueGrid.Rows.Count;
 
-            oDtDoublon = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT, "dgGridEnrgtfic");
+            oDtVueGrid = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT, "dgGridEnrgtfic");
 
             CtrlFinessSrv ocontrolFiness = new CtrlFinessSrv(this.OCnfCur.sDirRef + "\\LISTEFINESS.csv");
 
@@ -1607,9 +1607,9 @@ namespace ETAPESTT
                 // Clears the placeholder pair from the initializer, so only failed rows are
                 // listed.
                 listUM.Clear();
-                for (int i = 0; i < oDtDoublon.Rows.Count; i++)
+                for (int i = 0; i < oDtVueGrid.Rows.Count; i++)
                 {
-                    DataRow oDataRowBdd = oDtDoublon.Rows[i];
+                    DataRow oDataRowBdd = oDtVueGrid.Rows[i];
                     if (!ocontrolFiness.ExistFiness(sFiness, oDataRowBdd[CHAMPFINESS].ToString(), Champ.GEOGRAPHIQUE))
                     {
                         listUM.Add(new UmFinessPair<string, string>(oDataRowBdd[CHAMPUM].ToString(), oDataRowBdd[CHAMPFINESS].ToString()));
@@ -1631,13 +1631,13 @@ namespace ETAPESTT
                         _listeFinessGeoOut.Add(sCplMsg.fgeo);
                     }
                     MessageBox.Show(sMsgFinessGeo, "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    oDtDoublon.Dispose();
+                    oDtVueGrid.Dispose();
                     return false;
                 }
 
                 // The grid must be filled before the XML recap is written.
                 RemplitGridEnrgt(oldbcCurr);
-                EcritRecapXml(OTrait, oDtDoublon, oldbcCurr);
+                EcritRecapXml(OTrait, oDtVueGrid, oldbcCurr);
 
                 // An empty view (no UM entered) makes the method return false after showing the
                 // recap.
@@ -1645,12 +1645,12 @@ namespace ETAPESTT
                 {
                     MessageBox.Show("Pour la liste des modifications suivante" + '\n' + "Il existe " + iNbEnregistrements + " Possibles", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     this.AfficheRecap();
-                    oDtDoublon.Dispose();
+                    oDtVueGrid.Dispose();
                     return false;
                 }
                 this.AfficheRecap();
-                oDtDoublon.Dispose();
-                oDtDoublon = null;
+                oDtVueGrid.Dispose();
+                oDtVueGrid = null;
                 return true;
             }
         }
