@@ -120,7 +120,6 @@ namespace UtilRecUM
             try
             {
                 this.comboRefFiness.ValueMember = "value";
-                this.comboRefFiness.ValueMember = "value";
                 DataTable refTable = this.OTraitCurr.RenvoiTabRefDistinct();
                 for (int i = 0; i < refTable.Rows.Count; i++)
                 {
