@@ -49,7 +49,7 @@ namespace ETAPESTT
              if (OTraitUM.VerifTabValid("IMPORT_TMP", ref NbR))
              {
                  // GetXml serializes the whole DataSet that owns this table.
-                 UMobj.Write(((DataTable)OTraitUM.RecupDtGridEnrgtFIC()).DataSet.GetXml()); 
+                 UMobj.Write(OTraitUM.RecupDtGridEnrgtFIC().DataSet.GetXml()); 
              }
 
              UMobj.Close();
