@@ -32,9 +32,9 @@ namespace ETAPESTT
          {
              // sDirFmt is joined with no separator added, so it must already end with one.
              sUmAff = OCnfCur.sDirFmt + "TstTERR.XML";
-            AFFI(sUmAff);
+            EcritFicUmAff(sUmAff);
          }
-         private void AFFI(string sFic)
+         private void EcritFicUmAff(string sFic)
          {
              FileInfo UM = new FileInfo(sFic);
              int NbR = 0;
