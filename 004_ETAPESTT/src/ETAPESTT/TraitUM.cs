@@ -1492,7 +1492,7 @@ namespace ETAPESTT
         public bool UmExhaustif(OleDbConnection oldbcCurr, TraitUM OTrait)
         {
             DataTable oDtVueGrid = new DataTable();
-            int iNbEnregistrementsOrigine = 0;
+            int iNbEnregistrementsSansDate = 0;
             int iNbEnregistrements = 0;
             int iNbEnregistrementsVoies = 0;
             int iNbEnregistrementsTypes = 0;
@@ -1510,12 +1510,12 @@ namespace ETAPESTT
                 // returns false.
                 if (oDataRowBdd[CHAMPDATEFF].ToString() == string.Empty)
                 {
-                    iNbEnregistrementsOrigine++;
+                    iNbEnregistrementsSansDate++;
                 }
             }
-            if (iNbEnregistrementsOrigine > 0)
+            if (iNbEnregistrementsSansDate > 0)
             {
-                MessageBox.Show("Pour la liste des UM suivante" + '\n' + "Il existe " + iNbEnregistrementsOrigine + " Pas de date effet", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show("Pour la liste des UM suivante" + '\n' + "Il existe " + iNbEnregistrementsSansDate + " Pas de date effet", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 oDtVueGrid.Dispose();
                 oDtVueGrid = null;
                 return false;
