@@ -1494,7 +1494,7 @@ namespace ETAPESTT
             DataTable oDtVueGrid = new DataTable();
             int iNbEnregistrementsSansDate = 0;
             int iNbEnregistrements = 0;
-            int iNbEnregistrementsVoies = 0;
+            int iNbEnregistrementsSansModeHosp = 0;
             int iNbEnregistrementsTypes = 0;
 
             oDtVueGrid = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT +
@@ -1560,12 +1560,12 @@ namespace ETAPESTT
                     // Only empty modeHospit values among the unlisted ones are counted as invalid.
                     if (oDataRowBdd[CHAMPMODHOSP].ToString() == string.Empty)
                     {
-                        iNbEnregistrementsVoies++;
+                        iNbEnregistrementsSansModeHosp++;
                     }
                 }
-                if (iNbEnregistrementsVoies > 0)
+                if (iNbEnregistrementsSansModeHosp > 0)
                 {
-                    MessageBox.Show("Pour la liste des modifications suivante" + '\n' + "Il existe " + iNbEnregistrementsVoies + " Mode d'hospi non valide", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show("Pour la liste des modifications suivante" + '\n' + "Il existe " + iNbEnregistrementsSansModeHosp + " Mode d'hospi non valide", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     oDtVueGrid.Dispose();
                     oDtVueGrid = null;
                     return false;
