@@ -1957,8 +1957,8 @@ namespace ETAPESTT
         public void CreaSignFicUm()
         {
             string sNomFicSIgn = this.OCnfCur.sDirWks + "\\mf.sgn";
-            string sNomFichierFichier = this.OCnfCur.sDirWks + "\\CREAT.csv";
-            EtapTrait.CreaSignManif(sNomFichierFichier, sNomFicSIgn);
+            string sNomFicCreat = this.OCnfCur.sDirWks + "\\CREAT.csv";
+            EtapTrait.CreaSignManif(sNomFicCreat, sNomFicSIgn);
         }
         /// <summary>
         /// VerifSignFicUm
@@ -1967,8 +1967,8 @@ namespace ETAPESTT
         public bool VerifSignFicUm()
         {
             string sNomFicSIgn = this.OCnfCur.sDirWks + "\\mf.sgn";
-            string sNomFichierFichier = this.OCnfCur.sDirWks + "\\CREAT.csv";
-            return EtapTrait.VerifSignManif(sNomFichierFichier, sNomFicSIgn);
+            string sNomFicCreat = this.OCnfCur.sDirWks + "\\CREAT.csv";
+            return EtapTrait.VerifSignManif(sNomFicCreat, sNomFicSIgn);
         }
 
         /// <summary>
