@@ -1825,7 +1825,7 @@ namespace ETAPESTT
         public DataTable CompUmNonSaisies(DataTable dtDataGrid)
         {
             DataTable odtCurr = new DataTable();
-            string sSourceUM = this.GetTtFileName();
+            string sNomTtFic = this.GetTtFileName();
             odtCurr = this._connexion.doREQ_SEL_DT("Select " + CHAMPUM + " from " + TBLUMREFERENCE, "dtGridUM");
             for (int iGridUM = 0; iGridUM < odtCurr.Rows.Count; iGridUM++)
             {
@@ -1834,7 +1834,7 @@ namespace ETAPESTT
                 oDataRow[CHAMPMODHOSP] = string.Empty;
                 oDataRow["realise"] = string.Empty;
                 // Same default as RecupDtGridEnrgtMAJ, but the year comes from the file name.
-                oDataRow[CHAMPDATEFF] = "0101" + sSourceUM.Split('.').GetValue(1).ToString();
+                oDataRow[CHAMPDATEFF] = "0101" + sNomTtFic.Split('.').GetValue(1).ToString();
                 oDataRow[CHAMPCMD] = string.Empty;
                 oDataRow[CHAMPFINESS] = string.Empty;
                 dtDataGrid.Rows.Add(oDataRow);
