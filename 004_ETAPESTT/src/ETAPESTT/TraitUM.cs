@@ -144,9 +144,9 @@ namespace ETAPESTT
         /// </summary>
         private string _sFicEntUMTtl;
         /// <summary>
-        /// _listeUmOut
+        /// _listeFinessGeoOut
         /// </summary>
-        private List<string> _listeUmOut;
+        private List<string> _listeFinessGeoOut;
 
         /// <summary>
         /// Initializes a new instance of the TraitUM class.
@@ -1023,14 +1023,7 @@ namespace ETAPESTT
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RecupDtGridEnrgtMOD()
         {
-            DataTable oDtGridEnrgt = new DataTable();
-
-            oDtGridEnrgt = this.RecupTabFin();
-            if (oDtGridEnrgt == null)
-            {
-                return oDtGridEnrgt;
-            }
-            return oDtGridEnrgt;
+            return this.RecupTabFin();
         }
 
         /// <summary>
@@ -1118,10 +1111,8 @@ namespace ETAPESTT
                     sTbDateSej[0] = sDateDonnee8.Substring(0, 2);
                     sTbDateSej[1] = sDateDonnee8.Substring(2, 2);
                     sTbDateSej[2] = sDateDonnee8.Substring(4, 4);
-                    string[] args = sTbDateSej;
                     // Returns default(DateTime) for bad input instead of throwing.
-                    DateTime dtDate = new DateTime(Convert.ToInt32(args[2]), Convert.ToInt32(args[1]), Convert.ToInt32(args[0]));
-                    return dtDate;
+                    return new DateTime(Convert.ToInt32(sTbDateSej[2]), Convert.ToInt32(sTbDateSej[1]), Convert.ToInt32(sTbDateSej[0]));
                 }
                 else
                 {
@@ -1318,10 +1309,8 @@ namespace ETAPESTT
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RenvoiModHospAutorises(string _typeUM)
         {
-            DataTable oDtTypUm = new DataTable();
-            oDtTypUm = this._connexion.doREQ_SEL_DT("SELECT MeaningMode, ValueMode, " + CHAMPTYPAUT + ", LibMode " +
+            return this._connexion.doREQ_SEL_DT("SELECT MeaningMode, ValueMode, " + CHAMPTYPAUT + ", LibMode " +
                 " FROM TAB_PARAM, TAB_UMHAB_IMPORT_AGRPRI WHERE TAB_PARAM.rubrique = TAB_UMHAB_IMPORT_AGRPRI.rubrique  AND meaning like '%" + EscapeSql(_typeUM.Trim()) + "%'  order by MeaningMode", "dtTypeUMModeHosp");
-            return oDtTypUm;
         }
 
         /// <summary>
@@ -1424,7 +1413,7 @@ namespace ETAPESTT
             {
                 OConnCurr.Open();
             }
-            OleDbDataAdapter oOdbtable = new OleDbDataAdapter("Select * from " + TBLGRIDENERGT, OConnCurr);
+            OleDbDataAdapter oOdbAdapter = new OleDbDataAdapter("Select * from " + TBLGRIDENERGT, OConnCurr);
 
             OleDbCommand oOdbInsCmd = new OleDbCommand(@"INSERT INTO " + TBLGRIDENERGT + @" ( " + CHAMPUM + ", " + CHAMPMODHOSP + ", realise, " + CHAMPDATEFF + ", " + CHAMPFINESS + ", " + CHAMPCMD + @")
                                                            VALUES (?, ?, ?, ?, ?, ?)", OConnCurr);
@@ -1450,12 +1439,12 @@ namespace ETAPESTT
             oOdbUpdCmd.Parameters.Add("@cmd", OleDbType.Char, 1, CHAMPCMD);
             oOdbUpdCmd.Parameters.Add("@ID", OleDbType.BigInt, 5, "ID");
 
-            oOdbtable.DeleteCommand = oOdbDelCmd;
-            oOdbtable.InsertCommand = oOdbInsCmd;
-            oOdbtable.UpdateCommand = oOdbUpdCmd;
+            oOdbAdapter.DeleteCommand = oOdbDelCmd;
+            oOdbAdapter.InsertCommand = oOdbInsCmd;
+            oOdbAdapter.UpdateCommand = oOdbUpdCmd;
 
             OConnCurr.Close();
-            return oOdbtable;
+            return oOdbAdapter;
         }
         /// <summary>
         /// RenvoiNbMemeCarDate
@@ -1502,113 +1491,113 @@ namespace ETAPESTT
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool UmExhaustif(OleDbConnection oldbcCurr, TraitUM OTrait)
         {
-            DataTable oDtDoublon = new DataTable();
-            int iNbEnregistrementsOrigine = 0;
+            DataTable oDtVueGrid = new DataTable();
+            int iNbEnregistrementsSansDate = 0;
             int iNbEnregistrements = 0;
-            int iNbEnregistrementsVoies = 0;
+            int iNbEnregistrementsSansModeHosp = 0;
             int iNbEnregistrementsTypes = 0;
 
-            oDtDoublon = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT +
+            oDtVueGrid = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT +
                 " where " + CHAMPUM + " IN (select " + CHAMPUM + " from  " + TBLUMREFERENCE + " where (" + CHAMPUM + " LIKE '%' or " + CHAMPUM + " LIKE '%' ) )"
                 , "dgGridEnrgtfic");
 
 
-            for (int iCtrUM = 0; iCtrUM < oDtDoublon.Rows.Count; iCtrUM++)
+            for (int iCtrUM = 0; iCtrUM < oDtVueGrid.Rows.Count; iCtrUM++)
             {
-                DataRow oDataRowBdd = oDtDoublon.Rows[iCtrUM];
+                DataRow oDataRowBdd = oDtVueGrid.Rows[iCtrUM];
                 // Checks run in this order: empty effect dates, finess format, modeHospit,
                 // typAutorisation, then geographic finess. The first failure shows a message and
                 // returns false.
                 if (oDataRowBdd[CHAMPDATEFF].ToString() == string.Empty)
                 {
-                    iNbEnregistrementsOrigine++;
+                    iNbEnregistrementsSansDate++;
                 }
             }
-            if (iNbEnregistrementsOrigine > 0)
+            if (iNbEnregistrementsSansDate > 0)
             {
-                MessageBox.Show("Pour la liste des UM suivante" + '\n' + "Il existe " + iNbEnregistrementsOrigine + " Pas de date effet", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                oDtDoublon.Dispose();
-                oDtDoublon = null;
+                MessageBox.Show("Pour la liste des UM suivante" + '\n' + "Il existe " + iNbEnregistrementsSansDate + " Pas de date effet", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                oDtVueGrid.Dispose();
+                oDtVueGrid = null;
                 return false;
             }
-            oDtDoublon.Dispose();
-            oDtDoublon = null;
-            oDtDoublon = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT, "dgGridEnrgtfic");
-            List<string> listeUmOut = new List<string>();
-            for (int iCtrUM = 0; iCtrUM < oDtDoublon.Rows.Count; iCtrUM++)
+            oDtVueGrid.Dispose();
+            oDtVueGrid = null;
+            oDtVueGrid = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT, "dgGridEnrgtfic");
+            List<string> listeFinessOut = new List<string>();
+            for (int iCtrUM = 0; iCtrUM < oDtVueGrid.Rows.Count; iCtrUM++)
             {
-                DataRow oDataRowBdd = oDtDoublon.Rows[iCtrUM];
+                DataRow oDataRowBdd = oDtVueGrid.Rows[iCtrUM];
                 if (!this.IsFiness(oDataRowBdd[CHAMPFINESS].ToString()))
                 {
-                    listeUmOut.Add(oDataRowBdd[CHAMPFINESS].ToString());
+                    listeFinessOut.Add(oDataRowBdd[CHAMPFINESS].ToString());
                 }
             }
 
-            if (listeUmOut.Count > 0)
+            if (listeFinessOut.Count > 0)
             {
                 string sMsgUmInc = string.Empty;
                 sMsgUmInc = "Pour la liste des modifications suivante" + '\n' +
-                    "Il existe " + listeUmOut.Count + " Finess non Valides :" + '\n';
+                    "Il existe " + listeFinessOut.Count + " Finess non Valides :" + '\n';
 
-                foreach (string sCplMsg in listeUmOut)
+                foreach (string sCplMsg in listeFinessOut)
                 {
                     sMsgUmInc = sMsgUmInc + sCplMsg + Environment.NewLine;
                 }
                 MessageBox.Show(sMsgUmInc, "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                oDtDoublon.Dispose();
-                oDtDoublon = null;
+                oDtVueGrid.Dispose();
+                oDtVueGrid = null;
                 return false;
             }
 
-            oDtDoublon.Dispose();
-            oDtDoublon = null;
-            oDtDoublon = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT + " where " + CHAMPMODHOSP + " NOT IN (select DISTINCT ValueMode from TAB_PARAM Where rubrique LIKE 'MODEHOSP%') ", "dgGridEnrgtfic");
+            oDtVueGrid.Dispose();
+            oDtVueGrid = null;
+            oDtVueGrid = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT + " where " + CHAMPMODHOSP + " NOT IN (select DISTINCT ValueMode from TAB_PARAM Where rubrique LIKE 'MODEHOSP%') ", "dgGridEnrgtfic");
 
             {
-                for (int iCtrUM = 0; iCtrUM < oDtDoublon.Rows.Count; iCtrUM++)
+                for (int iCtrUM = 0; iCtrUM < oDtVueGrid.Rows.Count; iCtrUM++)
                 {
-                    DataRow oDataRowBdd = oDtDoublon.Rows[iCtrUM];
+                    DataRow oDataRowBdd = oDtVueGrid.Rows[iCtrUM];
                     // Only empty modeHospit values among the unlisted ones are counted as invalid.
                     if (oDataRowBdd[CHAMPMODHOSP].ToString() == string.Empty)
                     {
-                        iNbEnregistrementsVoies++;
+                        iNbEnregistrementsSansModeHosp++;
                     }
                 }
-                if (iNbEnregistrementsVoies > 0)
+                if (iNbEnregistrementsSansModeHosp > 0)
                 {
-                    MessageBox.Show("Pour la liste des modifications suivante" + '\n' + "Il existe " + iNbEnregistrementsVoies + " Mode d'hospi non valide", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    oDtDoublon.Dispose();
-                    oDtDoublon = null;
+                    MessageBox.Show("Pour la liste des modifications suivante" + '\n' + "Il existe " + iNbEnregistrementsSansModeHosp + " Mode d'hospi non valide", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    oDtVueGrid.Dispose();
+                    oDtVueGrid = null;
                     return false;
                 }
             }
 
 
-            oDtDoublon.Dispose();
-            oDtDoublon = null;
-            oDtDoublon = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT + " where " + CHAMPTYPAUT + " NOT IN (SELECT DISTINCT ValueErreur FROM TAB_UMHAB_IMPORT_AGRPRI)"
+            oDtVueGrid.Dispose();
+            oDtVueGrid = null;
+            oDtVueGrid = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT + " where " + CHAMPTYPAUT + " NOT IN (SELECT DISTINCT ValueErreur FROM TAB_UMHAB_IMPORT_AGRPRI)"
                 , "dgGridEnrgtfic");
             {
-                for (int iCtrUM = 0; iCtrUM < oDtDoublon.Rows.Count; iCtrUM++)
+                for (int iCtrUM = 0; iCtrUM < oDtVueGrid.Rows.Count; iCtrUM++)
                 {
                     iNbEnregistrementsTypes++;
                 }
                 if (iNbEnregistrementsTypes > 0)
                 {
                     MessageBox.Show("Pour la liste des modifications suivante" + '\n' + "Il existe " + iNbEnregistrementsTypes + " Type d'erreur non valide", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    oDtDoublon.Dispose();
-                    oDtDoublon = null;
+                    oDtVueGrid.Dispose();
+                    oDtVueGrid = null;
                     return false;
                 }
             }
 
-            oDtDoublon.Dispose();
-            oDtDoublon = null;
+            oDtVueGrid.Dispose();
+            oDtVueGrid = null;
 
-            oDtDoublon = this._connexion.doREQ_SEL_DT("Select * from " + VUEGRIDENRGT, "dtGridUM");
-            iNbEnregistrements = oDtDoublon.Rows.Count;
+            oDtVueGrid = this._connexion.doREQ_SEL_DT("Select * from " + VUEGRIDENRGT, "dtGridUM");
+            iNbEnregistrements = oDtVueGrid.Rows.Count;
 
-            oDtDoublon = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT, "dgGridEnrgtfic");
+            oDtVueGrid = this._connexion.doREQ_SEL_DT("select * from " + VUEGRIDENRGT, "dgGridEnrgtfic");
 
             CtrlFinessSrv ocontrolFiness = new CtrlFinessSrv(this.OCnfCur.sDirRef + "\\LISTEFINESS.csv");
 
@@ -1618,37 +1607,37 @@ namespace ETAPESTT
                 // Clears the placeholder pair from the initializer, so only failed rows are
                 // listed.
                 listUM.Clear();
-                for (int i = 0; i < oDtDoublon.Rows.Count; i++)
+                for (int i = 0; i < oDtVueGrid.Rows.Count; i++)
                 {
-                    DataRow oDataRowBdd = oDtDoublon.Rows[i];
+                    DataRow oDataRowBdd = oDtVueGrid.Rows[i];
                     if (!ocontrolFiness.ExistFiness(sFiness, oDataRowBdd[CHAMPFINESS].ToString(), Champ.GEOGRAPHIQUE))
                     {
                         listUM.Add(new UmFinessPair<string, string>(oDataRowBdd[CHAMPUM].ToString(), oDataRowBdd[CHAMPFINESS].ToString()));
                     }
                 }
-                _listeUmOut = new List<string>();
+                _listeFinessGeoOut = new List<string>();
 
                 if (listUM.Count > 0)
                 {
-                    string ssCr = string.Empty;
-                    ssCr = "Pour la liste des modifications suivante" + '\n' +
+                    string sMsgFinessGeo = string.Empty;
+                    sMsgFinessGeo = "Pour la liste des modifications suivante" + '\n' +
                     "Il existe " + listUM.Count + " FINESS Géographiques non Valides";
-                    ssCr = ssCr + " Attention certains codes sortie UMERMAP pour les scellements et les décès n'ont pas d'équivalents dans UM" +
+                    sMsgFinessGeo = sMsgFinessGeo + " Attention certains codes sortie UMERMAP pour les scellements et les décès n'ont pas d'équivalents dans UM" +
                 " Pour connaître les correspondances : FINESS GEO -> FINESS JURIDIQUE :" + Environment.NewLine +
                 " (26 Prélevement à base cérébral -> 750035062) (27 thrombolyse -> 750018636) (29 scellement -> 35-191)" + Environment.NewLine;
                     foreach (UmFinessPair<string, string> sCplMsg in listUM.Distinct())
                     {
-                        ssCr = ssCr + sCplMsg.um + " Finess Géo : " + sCplMsg.fgeo + Environment.NewLine;
-                        _listeUmOut.Add(sCplMsg.fgeo);
+                        sMsgFinessGeo = sMsgFinessGeo + sCplMsg.um + " Finess Géo : " + sCplMsg.fgeo + Environment.NewLine;
+                        _listeFinessGeoOut.Add(sCplMsg.fgeo);
                     }
-                    MessageBox.Show(ssCr, "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    oDtDoublon.Dispose();
+                    MessageBox.Show(sMsgFinessGeo, "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    oDtVueGrid.Dispose();
                     return false;
                 }
 
                 // The grid must be filled before the XML recap is written.
                 RemplitGridEnrgt(oldbcCurr);
-                EcritRecapXml(OTrait, oDtDoublon, oldbcCurr);
+                EcritRecapXml(OTrait, oDtVueGrid, oldbcCurr);
 
                 // An empty view (no UM entered) makes the method return false after showing the
                 // recap.
@@ -1656,12 +1645,12 @@ namespace ETAPESTT
                 {
                     MessageBox.Show("Pour la liste des modifications suivante" + '\n' + "Il existe " + iNbEnregistrements + " Possibles", "Anomalies", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     this.AfficheRecap();
-                    oDtDoublon.Dispose();
+                    oDtVueGrid.Dispose();
                     return false;
                 }
                 this.AfficheRecap();
-                oDtDoublon.Dispose();
-                oDtDoublon = null;
+                oDtVueGrid.Dispose();
+                oDtVueGrid = null;
                 return true;
             }
         }
@@ -1677,7 +1666,7 @@ namespace ETAPESTT
             string s_um = "";
             string sUmCur = "";
             string s_datEffet = "";
-            string s_datModModule = "";
+            string sDatEffetCur = "";
             string sNomTtFic = this.GetTtFileName();
             string[] sTtDec;
             sTtDec = sNomTtFic.Split('.');
@@ -1700,15 +1689,15 @@ namespace ETAPESTT
             CtrlFinessSrv ControlFiness = new CtrlFinessSrv(this.OCnfCur.sDirRef + "\\LISTEFINESS.csv");
             // The rows with their end dates go to GRID_ENERGT_MOD: the view read here is over
             // GRID_ENERGT, which keeps each entered row once.
-            bool isFics = false;
+            bool bFinessValide = false;
             OleDbDataReader dr = OdbCmdSel.ExecuteReader();
             try
             {
                 while (dr.Read())
                 {
                     sUmCur = dr[CHAMPUM].ToString();
-                    s_datModModule = dr[CHAMPDATEFF].ToString();
-                    isFics = ControlFiness.ExistFiness(sFiness, dr[CHAMPFINESS].ToString(), Champ.GEOGRAPHIQUE);
+                    sDatEffetCur = dr[CHAMPDATEFF].ToString();
+                    bFinessValide = ControlFiness.ExistFiness(sFiness, dr[CHAMPFINESS].ToString(), Champ.GEOGRAPHIQUE);
                     // Rows come ordered by finess, um, datEffet. The first row of each um run gets
                     // datFin 31/12 of the file year. Each later row of the same run gets the day
                     // before the previous row's effect date. For example, with the rows 01/01/2024
@@ -1718,9 +1707,9 @@ namespace ETAPESTT
                         this._connexion.doREQ_ACT("INSERT INTO " + TBLGRIDENERGTMOD
                             + " ( " + CHAMPUM + "," + CHAMPMODHOSP + ",realise," + CHAMPDATEFF + ",datFin," + CHAMPFINESS + ",finessValide," + CHAMPCMD + ") "
                             + "VALUES ('" + EscapeSql(sUmCur) + "','" + EscapeSql(dr[CHAMPMODHOSP].ToString())
-                            + "' , '" + EscapeSql(dr["realise"].ToString()) + "','" + EscapeSql(s_datModModule)
+                            + "' , '" + EscapeSql(dr["realise"].ToString()) + "','" + EscapeSql(sDatEffetCur)
                             + "','31/12/" + iDateFichierUM
-                            + "' , '" + EscapeSql(dr[CHAMPFINESS].ToString()) + "','" + (isFics ? "O" : "N")
+                            + "' , '" + EscapeSql(dr[CHAMPFINESS].ToString()) + "','" + (bFinessValide ? "O" : "N")
                             + "','" + EscapeSql(dr[CHAMPCMD].ToString()) + "')");
                     }
                     else
@@ -1728,15 +1717,15 @@ namespace ETAPESTT
                         this._connexion.doREQ_ACT("INSERT INTO " + TBLGRIDENERGTMOD
                             + " ( " + CHAMPUM + "," + CHAMPMODHOSP + ",realise," + CHAMPDATEFF + ",datFin," + CHAMPFINESS + ",finessValide," + CHAMPCMD + ") "
                             + "VALUES ('" + EscapeSql(sUmCur) + "','" + EscapeSql(dr[CHAMPMODHOSP].ToString())
-                            + "' , '" + EscapeSql(dr["realise"].ToString()) + "','" + EscapeSql(s_datModModule)
+                            + "' , '" + EscapeSql(dr["realise"].ToString()) + "','" + EscapeSql(sDatEffetCur)
                             + "','" + EscapeSql(this.RenvoiVeilleDate(s_datEffet))
-                            + "','" + EscapeSql(dr[CHAMPFINESS].ToString()) + "','" + (isFics ? "O" : "N")
+                            + "','" + EscapeSql(dr[CHAMPFINESS].ToString()) + "','" + (bFinessValide ? "O" : "N")
                             + "','" + EscapeSql(dr[CHAMPCMD].ToString()) + "')");
                     }
                     // s_um and s_datEffet carry the previous row into the next pass. They must be
                     // set after both inserts.
                     s_um = sUmCur;
-                    s_datEffet = s_datModModule;
+                    s_datEffet = sDatEffetCur;
                 }
             }
             catch
@@ -1782,11 +1771,11 @@ namespace ETAPESTT
         private DataSet RenvoiDsPeriode(OleDbConnection oConnCurr, string sNomTable)
         {
             OleDbDataAdapter oAdapter = new OleDbDataAdapter("select * from " + CHAMPAND + CHAMPPERIODE + "AGRAF", oConnCurr);
-            DataSet oDsRetour1 = new DataSet("AGRAF");
+            DataSet oDsRetour = new DataSet("AGRAF");
             try
             {
-                oAdapter.Fill(oDsRetour1, sNomTable);
-                return oDsRetour1;
+                oAdapter.Fill(oDsRetour, sNomTable);
+                return oDsRetour;
             }
             finally
             {
@@ -1836,7 +1825,7 @@ namespace ETAPESTT
         public DataTable CompUmNonSaisies(DataTable dtDataGrid)
         {
             DataTable odtCurr = new DataTable();
-            string sSourceUM = this.GetTtFileName();
+            string sNomTtFic = this.GetTtFileName();
             odtCurr = this._connexion.doREQ_SEL_DT("Select " + CHAMPUM + " from " + TBLUMREFERENCE, "dtGridUM");
             for (int iGridUM = 0; iGridUM < odtCurr.Rows.Count; iGridUM++)
             {
@@ -1845,7 +1834,7 @@ namespace ETAPESTT
                 oDataRow[CHAMPMODHOSP] = string.Empty;
                 oDataRow["realise"] = string.Empty;
                 // Same default as RecupDtGridEnrgtMAJ, but the year comes from the file name.
-                oDataRow[CHAMPDATEFF] = "0101" + sSourceUM.Split('.').GetValue(1).ToString();
+                oDataRow[CHAMPDATEFF] = "0101" + sNomTtFic.Split('.').GetValue(1).ToString();
                 oDataRow[CHAMPCMD] = string.Empty;
                 oDataRow[CHAMPFINESS] = string.Empty;
                 dtDataGrid.Rows.Add(oDataRow);
@@ -1879,7 +1868,7 @@ namespace ETAPESTT
             this.AjoutIni("UMSAIS", sSCreat);
             odtCurr = this.ModifTabDefDatagrid(this._connexion.doREQ_SEL_DT("SELECT * from " + VUEGRIDENRGT, "dtUmPst"));
 
-            string sUm = string.Empty;
+            string sFinessGeo = string.Empty;
             string sFinessOrig = string.Empty;
             for (int i = 0; i < odtCurr.Rows.Count; i++)
             {
@@ -1889,17 +1878,17 @@ namespace ETAPESTT
                     // EcritFicDialyse.
                     sContenu = odtCurr.Rows[i][CHAMPUM].ToString().PadRight(4, ' ');
 
-                    sUm = odtCurr.Rows[i][CHAMPFINESS].ToString().PadRight(9, ' ');
-                    sFinessOrig = sUm;
-                    if (!CtrlFiness.ExistFiness(this.sFiness, sUm, Champ.GEOGRAPHIQUE))
+                    sFinessGeo = odtCurr.Rows[i][CHAMPFINESS].ToString().PadRight(9, ' ');
+                    sFinessOrig = sFinessGeo;
+                    if (!CtrlFiness.ExistFiness(this.sFiness, sFinessGeo, Champ.GEOGRAPHIQUE))
                     {
                         // When the finess is not found as a geographic code, its third character
                         // becomes '0'. For example, "ABCDEFGHI" becomes "AB0DEFGHI". The value was
                         // padded to 9 first, so index 2 always exists.
-                        sUm = sUm.Remove(2, 1);
-                        sUm = sUm.Insert(2, "0");
+                        sFinessGeo = sFinessGeo.Remove(2, 1);
+                        sFinessGeo = sFinessGeo.Insert(2, "0");
                     }
-                    sContenu = sContenu + sUm;
+                    sContenu = sContenu + sFinessGeo;
 
                     if (!odtCurr.Rows[i][CHAMPMODHOSP].ToString().StartsWith("AS"))
                     {
@@ -1936,7 +1925,7 @@ namespace ETAPESTT
                     // The REFDAT line is the CREAT line with characters 4-12 put back to the
                     // finess as read, before the third-character rewrite. So the two files differ
                     // only in that column.
-                    ostwrefdat.WriteLine(sContenu.ToString().Remove(4, 9).Insert(4, sFinessOrig));
+                    ostwrefdat.WriteLine(sContenu.Remove(4, 9).Insert(4, sFinessOrig));
                 }
                 catch (System.Exception ot)
                 {
@@ -1968,8 +1957,8 @@ namespace ETAPESTT
         public void CreaSignFicUm()
         {
             string sNomFicSIgn = this.OCnfCur.sDirWks + "\\mf.sgn";
-            string sNomFichierFichier = this.OCnfCur.sDirWks + "\\CREAT.csv";
-            EtapTrait.CreaSignManif(sNomFichierFichier, sNomFicSIgn);
+            string sNomFicCreat = this.OCnfCur.sDirWks + "\\CREAT.csv";
+            EtapTrait.CreaSignManif(sNomFicCreat, sNomFicSIgn);
         }
         /// <summary>
         /// VerifSignFicUm
@@ -1978,8 +1967,8 @@ namespace ETAPESTT
         public bool VerifSignFicUm()
         {
             string sNomFicSIgn = this.OCnfCur.sDirWks + "\\mf.sgn";
-            string sNomFichierFichier = this.OCnfCur.sDirWks + "\\CREAT.csv";
-            return EtapTrait.VerifSignManif(sNomFichierFichier, sNomFicSIgn);
+            string sNomFicCreat = this.OCnfCur.sDirWks + "\\CREAT.csv";
+            return EtapTrait.VerifSignManif(sNomFicCreat, sNomFicSIgn);
         }
 
         /// <summary>
@@ -2094,15 +2083,15 @@ namespace ETAPESTT
             for (int i = 0; i < dtEntree.Rows.Count; i++)
             {
                 DataRow cCurrDtRow = dtEntree.Rows[i];
-                for (int j = 0; j < this._listeUmOut.Count; j++)
+                for (int j = 0; j < this._listeFinessGeoOut.Count; j++)
                 {
-                    string cCurrDatLibFinessNumeric = this._listeUmOut[j];
-                    if (cCurrDtRow[CHAMPFINESS].ToString().Trim() == cCurrDatLibFinessNumeric.Trim())
+                    string sFinessEnErreur = this._listeFinessGeoOut[j];
+                    if (cCurrDtRow[CHAMPFINESS].ToString().Trim() == sFinessEnErreur.Trim())
                     {
                         // Drops the character at index 2 and puts a backslash after the first two
                         // characters. For example, "123456789" becomes "12\456789". Values shorter
                         // than 9 characters throw here.
-                        cCurrDtRow[CHAMPFINESS] = string.Format("{0}\\{1}", cCurrDatLibFinessNumeric.Substring(0, 2), cCurrDatLibFinessNumeric.Substring(3, 6));
+                        cCurrDtRow[CHAMPFINESS] = string.Format("{0}\\{1}", sFinessEnErreur.Substring(0, 2), sFinessEnErreur.Substring(3, 6));
                     }
                 }
             }
@@ -2247,15 +2236,13 @@ namespace ETAPESTT
         /// <summary>
         /// IsFiness
         /// </summary>
-        /// <param name="_finess">_finess</param>
+        /// <param name="sFinessTeste">sFinessTeste</param>
         /// <returns>bool</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool IsFiness(string _finess)
+        public bool IsFiness(string sFinessTeste)
         {
             // A FINESS has 9 positions: digits, the second one A or B in Corsica (2A, 2B).
-            bool IsMatch = Regex.IsMatch(_finess, @"^[0-9][0-9AB][0-9]{7}$");
-
-            return IsMatch;
+            return Regex.IsMatch(sFinessTeste, @"^[0-9][0-9AB][0-9]{7}$");
         }
         /// <summary>
         /// GetTtFileName
@@ -2265,10 +2252,10 @@ namespace ETAPESTT
         public string GetTtFileName()
         {
             IniFile oFicConfig = new IniFile(this.OCnfCur.IniFile);
-            string sRetour1 = oFicConfig.IniReadValue("fileMra", "fileMra");
-            string sRetour2 = oFicConfig.IniReadValue("fileMra", "mois");
-            string sRetour3 = oFicConfig.IniReadValue("fileMra", "annee");
-            return sRetour1 + "." + sRetour3 + "." + sRetour2;
+            string sFileMra = oFicConfig.IniReadValue("fileMra", "fileMra");
+            string sMois = oFicConfig.IniReadValue("fileMra", "mois");
+            string sAnneeMra = oFicConfig.IniReadValue("fileMra", "annee");
+            return sFileMra + "." + sAnneeMra + "." + sMois;
         }
         /// <summary>
         /// EscapeSql
