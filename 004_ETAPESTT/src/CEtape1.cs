@@ -13,7 +13,6 @@ public class CEtape1
     [DllImport("leclc.dll", EntryPoint = "leclc", CallingConvention = CallingConvention.Cdecl)]
     private static extern int leclc(string drep, string fichier, string ficfacttemp, string letter);
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] 
     public int lance_etape1(string drep, string ficfacture, string ficfacttemp, string letter)
     {
         try

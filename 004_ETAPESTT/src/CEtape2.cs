@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -10,7 +9,6 @@ public class CEtape2 {
     [DllImport("merge.dll", EntryPoint = "merge", CallingConvention = CallingConvention.StdCall)]
     private static extern int merge(string drep, string ficrsaptemp, string ficfacttemp, string ficrsa, string ficfact);
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public int lance_etape2(string drep, string ficrsaptemp, string ficfacttemp, string ficrsa, string ficfact) {
         try {
             // A missing merge.dll or entry point throws here, so the message box also reports load

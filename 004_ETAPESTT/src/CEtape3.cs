@@ -13,7 +13,6 @@ public class CEtape3
     [DllImport("merge2.dll", EntryPoint = "merge2", CallingConvention = CallingConvention.Cdecl)]
     private static extern Int32 merge2(string drep, string ficrsfatemp, string ficrsfa);
     
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public bool lance_etape3(string drep, string ficrsfatemp, string ficrsfa)
     {
         // The native routine reports success with 0; any other value becomes false and the code

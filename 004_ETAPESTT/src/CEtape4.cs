@@ -10,7 +10,6 @@ public class CEtape4
     [DllImport("merge2b.dll", EntryPoint = "merge2b", CallingConvention = CallingConvention.Cdecl)]
     private static extern Int32 merge2b(string drep, string ficrsfatemp, string ficrsfa);
     
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public bool lance_etape4(string drep, string ficrsfatemp, string ficrsfa)
     {
         // Only 0 counts as success; other return values are collapsed to false.

@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using configuration;
 using Ini;
-using System.Runtime.CompilerServices;
 using UtilPOP;
 namespace ETAPESTT
 {
@@ -11,7 +10,6 @@ namespace ETAPESTT
 	{
 		#region methode
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void GestLog()
 		{
 			string sLigne, sFicClientLocal;
@@ -305,7 +303,6 @@ namespace ETAPESTT
 		/// Writes the hash of sFicASigner as a single line in sFicManif, overwriting any earlier
 		/// manifest.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void CreaSignManif(string sFicASigner, string sFicManif)
 		{
 			string sPrints = UtilPOP.ControlIntegrite.CalculHashFile(sFicASigner);
@@ -320,7 +317,6 @@ namespace ETAPESTT
 		/// Checks sFicSigne against the hash stored in sFicManif by CreaSignManif; the result comes
 		/// straight from ControlIntegrite.VerifieIntegrite.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool VerifSignManif(string sFicSigne, string sFicManif)
 		{
 			return UtilPOP.ControlIntegrite.VerifieIntegrite(sFicSigne, sFicManif);

@@ -14,7 +14,6 @@ namespace ETAPESTT
 {
     public partial class EtapTrait
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static EtapTrait()
         {
             NumericPattern = new Regex(Resource.motif_RechDate);
@@ -24,7 +23,6 @@ namespace ETAPESTT
         /// méthode permettant de rechercher le FINESS dans le RSF
         /// </summary>
         /// <param name="sPathFicRss"></param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void RechParamFiness(string sPathFicRss)
         {
             #region méthode de recherche
@@ -87,7 +85,6 @@ namespace ETAPESTT
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string GetTtFileName()
         {
             Ini.IniFile oIni = new Ini.IniFile(OCnfCur.IniFile);

@@ -12,7 +12,6 @@ namespace ETAPESTT
 
     public partial class EtapTrait
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void WriteFormattedRecord(string line, string code, System.IO.StreamWriter output)
         {
             string blank = string.Empty;
@@ -36,7 +35,6 @@ namespace ETAPESTT
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private string ExtractRsfKeys(string sourceFile)
         {
             string keysFile = this.OCnfCur.sDirWks + StringTable.StringTable.Get(65814);
@@ -110,7 +108,6 @@ namespace ETAPESTT
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private string NumberRssLines(string sourceFile)
         {
             string outputFile = this.OCnfCur.sDirWks + StringTable.StringTable.Get(65996);
@@ -161,7 +158,6 @@ namespace ETAPESTT
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ApplyTraitUpdates(string targetTable, string sourceTable)
         {
             // Two connections are used on purpose. The reader holds its own OleDbConnection open
@@ -225,7 +221,6 @@ namespace ETAPESTT
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void PrependLineNumbers(string filePath)
         {
             // Every line is numbered from 1, including empty ones, using the format string as the
@@ -253,7 +248,6 @@ namespace ETAPESTT
             Utilite.Util.Rename(filePath + StringTable.StringTable.Get(65000), filePath);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void WriteTraitReport(string fileName, string traFile, string tableName)
         {
             System.Data.DataTable dataTable = new System.Data.DataTable();
@@ -318,7 +312,6 @@ namespace ETAPESTT
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void ImporterTRA(string sNomFicAImporter, string sNomTable)
         {
             System.IO.FileInfo file = new System.IO.FileInfo(sNomFicAImporter);
@@ -368,7 +361,6 @@ namespace ETAPESTT
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool VerifTabValid(string sNomTab, ref int nbOK)
         {
             System.Data.DataTable dataTable;
@@ -400,7 +392,6 @@ namespace ETAPESTT
             return false;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void TraitPreRSFsansRSS(string sFicRss, string sFicRsf, bool bDialyse)
         {
             try
@@ -433,7 +424,6 @@ namespace ETAPESTT
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ImportKeyFileToTable(string filePath, string tableName)
         {
             System.IO.FileInfo fileInfo = new System.IO.FileInfo(filePath);

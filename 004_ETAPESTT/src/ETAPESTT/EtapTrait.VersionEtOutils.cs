@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Diagnostics;
 using System.Windows.Forms;
-using System.Runtime.CompilerServices;
 using System.Text;
 using Utilite;
 using UtilPOP;
@@ -18,7 +17,6 @@ namespace ETAPESTT
     {
         #region Method
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string CalcCtlVersion()
         {
             // The array length must equal the number of paths added below (78 here). One extra
@@ -126,7 +124,6 @@ namespace ETAPESTT
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private string ComputeDirectoryVersion(OConfig config)
         {
             // The size must match the 28 paths assigned below (25 from the table folder and 3 from
@@ -182,14 +179,12 @@ namespace ETAPESTT
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void AfficheLog(string sVarLg)
         {
             Ini.IniFile oIniFile = new Ini.IniFile(OCnfCur.IniFile);
             Util.Affiche(oIniFile.IniReadValue("NOM FICHIER", sVarLg));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool FichierExiste(string sVarLg)
         {
             Ini.IniFile oIniFile = new Ini.IniFile(OCnfCur.IniFile);
@@ -198,7 +193,6 @@ namespace ETAPESTT
             return false;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void AfficheManuel()
         {
             try
@@ -214,7 +208,6 @@ namespace ETAPESTT
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void RenomFicComp()
         {
             Ini.IniFile oIniFile = new Ini.IniFile(OCnfCur.IniFile);
@@ -225,7 +218,6 @@ namespace ETAPESTT
             File.Copy(OCnfCur.sDirApp + "\\ATSEQ.DOT", oIniFile.IniReadValue("NOM FICHIER", "sNFicMatOqn"), true);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void NettoyFicGen()
         {
             try
@@ -253,7 +245,6 @@ namespace ETAPESTT
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SupprDoss(string sDir)
         {
             DirectoryInfo dirInfo = new DirectoryInfo(sDir);
@@ -276,7 +267,6 @@ namespace ETAPESTT
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SupprDossPattern(string sDir, string sPattern)
         {
             DirectoryInfo dirInfo = new DirectoryInfo(sDir);
@@ -295,20 +285,17 @@ namespace ETAPESTT
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SuppFicGen()
         {
             Util.SupprTemp(OCnfCur.sDirApp);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void WriteLogEntries()
         {
             string.Concat(OCnfCur.sDirLog, @"\", GetTtFileName(), ".txt");
             string.Concat(OCnfCur.sDirLog, @"\", GetTtFileName(), ".ini");
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void StreamreaderToStreamwriter(StreamReader sr, StreamWriter sw)
         {
             string sLine;
@@ -320,7 +307,6 @@ namespace ETAPESTT
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string RechEnTete(string sPathFicRss)
         {
             // Encoding.Default is the machine's ANSI code page, so accented characters depend on
@@ -352,7 +338,6 @@ namespace ETAPESTT
             return sEnTete;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void MajParam(bool bDialyse)
         {
             // The exporter and backup service are created lazily, so MajParam can run before or
@@ -373,7 +358,6 @@ namespace ETAPESTT
             backupService.MajParam(sLibelle);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Initialise()
         {
             if (exporter == null)

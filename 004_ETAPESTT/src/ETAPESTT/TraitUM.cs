@@ -13,7 +13,6 @@ namespace ETAPESTT
     using System.Data.OleDb;
     using System.IO;
     using System.Linq;
-    using System.Runtime.CompilerServices;
     using System.Text;
     using System.Text.RegularExpressions;
     using System.Windows.Forms;
@@ -169,9 +168,7 @@ namespace ETAPESTT
         /// </summary>
         public OConfig OCnfCur
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return this._oCnfCur; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { this._oCnfCur = value; }
         }
         /// <summary>
@@ -179,9 +176,7 @@ namespace ETAPESTT
         /// </summary>
         public string sFiness
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return this._finess; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { this._finess = value; }
         }
         /// <summary>
@@ -189,9 +184,7 @@ namespace ETAPESTT
         /// </summary>
         public string sAnnee
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return this._annee; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { this._annee = value; }
         }
         /// <summary>
@@ -199,9 +192,7 @@ namespace ETAPESTT
         /// </summary>
         public string sPeriode
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return this._periode; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { this._periode = value; }
         }
         /// <summary>
@@ -209,9 +200,7 @@ namespace ETAPESTT
         /// </summary>
         public string SejourFileEntry
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return this._sFicSej; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 // Initialise must run first, because _sFicSej is the copy target. The original
@@ -229,9 +218,7 @@ namespace ETAPESTT
         /// </summary>
         public string SejourFileUtl
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return this._sFicSejUtil; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 // A missing source is ignored here, unlike SejourFileEntry, which throws.
@@ -246,9 +233,7 @@ namespace ETAPESTT
         /// </summary>
         public string UmFileEntry
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return this._sFicUmEnt; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 if (File.Exists(value))
@@ -260,7 +245,6 @@ namespace ETAPESTT
         /// <summary>
         /// Initialise
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Initialise()
         {
             this.UmIniFile = "umimport.ini";
@@ -281,7 +265,6 @@ namespace ETAPESTT
         /// <summary>
         /// AjoutConfigFmt
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void AjoutConfigFmt()
         {
             IniFile oFicConfig = new IniFile(this.OCnfCur.IniFile);
@@ -292,7 +275,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sNomFic">sNomFic</param>
         /// <param name="sNomFicUM">sNomFicUM</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool TraitUmFic2Tab(string sNomFic, string sNomFicUM)
         {
             if (Directory.Exists(this.OCnfCur.sDirFmt) == false)
@@ -317,7 +299,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sNomFic">sNomFic</param>
         /// <param name="sNomFicUM">sNomFicUM</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool CreaFicCvs(string sNomFic, string sNomFicUM)
         {
             any2cvs.AnyToCvs oFicUm = new any2cvs.AnyToCvs();
@@ -360,7 +341,6 @@ namespace ETAPESTT
         /// <summary>
         /// RenseigneTableTAB_EFFRUM
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void RenseigneTableTAB_EFFRUM()
         {
 
@@ -397,7 +377,6 @@ namespace ETAPESTT
             oDtGrid.Dispose();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool TraitListeUmActuelleSAE()
         {
             try
@@ -416,7 +395,6 @@ namespace ETAPESTT
         /// RenseigneTableUM_TYP
         /// </summary>
         /// <param name="sNomFicUM">sNomFicUM</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool RenseigneTableUM_TYP(string sNomFicUM)
         {
             this._connexion.doREQ_ACT("DELETE from IMPORT_TMP");
@@ -493,7 +471,6 @@ namespace ETAPESTT
         /// <summary>
         /// CreaTableInter
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CreaTableInter()
         {
             this.CalcEffPercentRum();
@@ -502,7 +479,6 @@ namespace ETAPESTT
         /// <summary>
         /// CalcEffPercentRum
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CalcEffPercentRum()
         {
             DataTable oDtGrid = new DataTable();
@@ -544,7 +520,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sDate">sDate</param>
         /// <returns>string</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private string RenvoiDateInversee(string sDate)
         {
             // Takes yyyyMMdd and returns ddMMyyyy, for example "20240315" becomes "15032024".
@@ -555,7 +530,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sNomTab">sNomTab</param>
         /// <param name="nbOK">nbOK</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool VerifTabValid(string sNomTab, ref int nbOK)
         {
             DataTable oDtGrid = this._connexion.doREQ_SEL_DT("Select * from " + sNomTab, "dtTabValide");
@@ -574,7 +548,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sDirLog">sDirLog</param>
         /// <param name="sNomTtLog">sNomTtLog</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool TraitImportUm(string sDirLog, string sNomTtLog)
         {
             int nbOK = 0;
@@ -611,7 +584,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="nbOK">nbOK</param>
         /// <param name="nbKO">nbKO</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void EcritRecapImport(int nbOK, int nbKO)
         {
             StreamWriter oFicRecap = new StreamWriter(this.OCnfCur.sDirWks + "\\recapImport.txt", false, Encoding.Default);
@@ -631,7 +603,6 @@ namespace ETAPESTT
         /// IniTableWks
         /// </summary>
         /// <param name="sReqInsert">sReqInsert</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void IniTableWks(string sReqInsert)
         {
             this._connexion.doREQ_ACT(@"DELETE FROM IMPORT_TMP_TAB_VALIDE");
@@ -643,7 +614,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sDirLog">sDirLog</param>
         /// <param name="sNomTtLog">sNomTtLog</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void InitLogImportUm(string sDirLog, string sNomTtLog)
         {
             StreamWriter oFicLogImport = new StreamWriter(sDirLog + "\\" + sNomTtLog + ".log", false, Encoding.Default);
@@ -661,7 +631,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sFicLogImport">sFicLogImport</param>
         /// <param name="nbKO">nbKO</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void VerifTypImport(string sFicLogImport, ref int nbKO)
         {
             StreamWriter oFicLogImport = new StreamWriter(sFicLogImport, true, Encoding.Default);
@@ -692,7 +661,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sFicLogImport">sFicLogImport</param>
         /// <param name="nbKO">nbKO</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void VerifModHosp(string sFicLogImport, ref int nbKO)
         {
             StreamWriter oFicLogImport = new StreamWriter(sFicLogImport, true, Encoding.Default);
@@ -719,7 +687,6 @@ namespace ETAPESTT
         /// <param name="sFicLogImport">sFicLogImport</param>
         /// <param name="sParam">sParam</param>
         /// <param name="nbKO">nbKO</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void VerifNbLitsImport(string sFicLogImport, string sParam, ref int nbKO)
         {
             StreamWriter oFicLogImport = new StreamWriter(sFicLogImport, true, Encoding.Default);
@@ -756,7 +723,6 @@ namespace ETAPESTT
         /// <param name="sFicLogImport">sFicLogImport</param>
         /// <param name="sParam">sParam</param>
         /// <param name="nbKO">nbKO</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void VerifDateImport(string sFicLogImport, string sParam, ref int nbKO)
         {
             StreamWriter oFicLogImport = new StreamWriter(sFicLogImport, true, Encoding.Default);
@@ -797,7 +763,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sFicLogImport">sFicLogImport</param>
         /// <param name="nbKO">nbKO</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void VerifDoub(string sFicLogImport, ref int nbKO)
         {
             StreamWriter oFicLogImport = new StreamWriter(sFicLogImport, true, Encoding.Default);
@@ -834,7 +799,6 @@ namespace ETAPESTT
         /// CreaTabDef
         /// </summary>
         /// <param name="sTableIni">sTableIni</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CreaTabDef(string sTableIni)
         {
             this._connexion.doREQ_ACT(@"DELETE FROM IMPORT_TMP ");
@@ -845,7 +809,6 @@ namespace ETAPESTT
         /// CreaDtGridEnrgt
         /// </summary>
         /// <param name="sMode">sMode</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CreaDtGridEnrgt(string sMode)
         {
             DataTable oDtGridEnrgtCur = new DataTable();
@@ -886,7 +849,6 @@ namespace ETAPESTT
         /// <summary>
         /// VideTablesGrid
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void VideTablesGrid()
         {
             this._connexion.doREQ_ACT("DELETE FROM " + TBLGRIDENERGT);
@@ -897,7 +859,6 @@ namespace ETAPESTT
         /// InsereLignesGrid
         /// </summary>
         /// <param name="oDtGridEnrgtCur">oDtGridEnrgtCur</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void InsereLignesGrid(DataTable oDtGridEnrgtCur)
         {
             for (int iCtrCreGrd = 0; iCtrCreGrd < oDtGridEnrgtCur.Rows.Count; iCtrCreGrd++)
@@ -919,7 +880,6 @@ namespace ETAPESTT
         /// RecupDtGridEnrgtFIC
         /// </summary>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RecupDtGridEnrgtFIC()
         {
             DataTable oDtGrid;
@@ -936,7 +896,6 @@ namespace ETAPESTT
         /// RecupTabFinFic
         /// </summary>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RecupTabFinFic()
         {
             DataTable oDtRecup = new DataTable();
@@ -955,7 +914,6 @@ namespace ETAPESTT
         /// RecupTabFin
         /// </summary>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RecupTabFin()
         {
 
@@ -976,7 +934,6 @@ namespace ETAPESTT
         /// RecupDtGridEnrgtMAJ
         /// </summary>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RecupDtGridEnrgtMAJ()
         {
             DataTable oDtGridEnrgt = new DataTable();
@@ -1020,7 +977,6 @@ namespace ETAPESTT
         /// RecupDtGridEnrgtMOD
         /// </summary>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RecupDtGridEnrgtMOD()
         {
             return this.RecupTabFin();
@@ -1031,7 +987,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="dtEntree">dtEntree</param>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable ModifTabDateMod(DataTable dtEntree)
         {
             for (int i = 0; i < dtEntree.Rows.Count; i++)
@@ -1054,7 +1009,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sDateDonnee">sDateDonnee</param>
         /// <returns>bool</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsDateCorrect(string sDateDonnee)
         {
             try
@@ -1077,7 +1031,6 @@ namespace ETAPESTT
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string RenvoiDate10(string sDateDonnee)
         {
             string sDate10;
@@ -1100,7 +1053,6 @@ namespace ETAPESTT
             }
             return sDate10;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DateTime RenvoiDateTime(string sDateDonnee8)
         {
             try
@@ -1126,7 +1078,6 @@ namespace ETAPESTT
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool ValidDate(string sDate)
         {
             EtapTrait o_etapTra = new EtapTrait();
@@ -1151,7 +1102,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sEntier">sEntier</param>
         /// <returns>bool</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsNumeriqueNaturel(string sEntier)
         {
             try
@@ -1173,7 +1123,6 @@ namespace ETAPESTT
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsNumericValid(string sEntier)
         {
             // True only for integers of at least 1. "0", "-3" and "abc" all give false.
@@ -1192,7 +1141,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sValeur">sValeur</param>
         /// <returns>bool</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool ValidNumerique(string sValeur)
         {
             if (this.IsNumericValid(sValeur) == false)
@@ -1207,7 +1155,6 @@ namespace ETAPESTT
         /// RenvoiTabRef
         /// </summary>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RenvoiTabRef()
         {
             DataTable oDtRecup = new DataTable();
@@ -1275,7 +1222,6 @@ namespace ETAPESTT
         /// RenvoiTabRefDistinct
         /// </summary>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RenvoiTabRefDistinct()
         {
             return this._connexion.doREQ_SEL_DT("SELECT DISTINCT value FROM TAB_PARAM  WHERE meaning like 'UM%'  ORDER BY value"
@@ -1286,7 +1232,6 @@ namespace ETAPESTT
         /// RenvoiTabRefModHosp
         /// </summary>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RenvoiTabRefModHosp()
         {
             if (this._connexion.TableExists(TBLMODHOSP))
@@ -1306,7 +1251,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="_typeUM"> type autorisation (type d'UM) </param>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RenvoiModHospAutorises(string _typeUM)
         {
             return this._connexion.doREQ_SEL_DT("SELECT MeaningMode, ValueMode, " + CHAMPTYPAUT + ", LibMode " +
@@ -1317,7 +1261,6 @@ namespace ETAPESTT
         /// RenvoiTabImport
         /// </summary>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RenvoiTabImport()
         {
             DataTable oDtRecup = new DataTable("dtTblImportUM");
@@ -1337,7 +1280,6 @@ namespace ETAPESTT
         /// RenvoiUMPst
         /// </summary>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RenvoiUMPst()
         {
             // LIKE '%' matches every non-null UM.
@@ -1349,7 +1291,6 @@ namespace ETAPESTT
         /// RenvoiFicUm
         /// </summary>
         /// <param name="sNomFic">sNomFic</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string RenvoiFicUm(string sNomFic)
         {
             IniFile oFicConfig = new IniFile(this.OCnfCur.IniFile);
@@ -1363,7 +1304,6 @@ namespace ETAPESTT
         /// <summary>
         /// RenvoiFicUmImport
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string RenvoiFicUmImport()
         {
             return this.OCnfCur.sDirFmt + "\\_" + "UM.fmt";
@@ -1373,7 +1313,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sDateDonnee10">sDateDonnee10</param>
         /// <returns>string</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string RenvoiDate8(string sDateDonnee10)
         {
             string[] args;
@@ -1404,7 +1343,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="OConnCurr">OConnCurr</param>
         /// <returns>OleDbDataAdapter</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OleDbDataAdapter CreaOleDatagrid(OleDbConnection OConnCurr)
         {
             // The connection is opened to build the adapter and closed before returning. Fill and
@@ -1454,7 +1392,6 @@ namespace ETAPESTT
         /// <param name="sDatEffetCurr">sDatEffetCurr</param>
         /// <param name="sParam">sParam</param>
         /// <returns>int</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int RenvoiNbMemeCarDate(string sID, string sUMCurr, string sDatEffetCurr, string sParam)
         {
             DataTable oDtDoublon = new DataTable();
@@ -1488,7 +1425,6 @@ namespace ETAPESTT
         /// <param name="oldbcCurr">oldbcCurr</param>
         /// <param name="OTrait">OTrait</param>
         /// <returns>bool</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool UmExhaustif(OleDbConnection oldbcCurr, TraitUM OTrait)
         {
             DataTable oDtVueGrid = new DataTable();
@@ -1659,7 +1595,6 @@ namespace ETAPESTT
         /// RemplitGridEnrgt
         /// </summary>
         /// <param name="oConnCurr">oConnCurr</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void RemplitGridEnrgt(OleDbConnection oConnCurr)
         {
             EtapTrait o_etapTra = new EtapTrait();
@@ -1748,7 +1683,6 @@ namespace ETAPESTT
         /// <param name="oTrait">oTrait</param>
         /// <param name="oDtGrid">oDtGrid</param>
         /// <param name="oConnCurr">oConnCurr</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void EcritRecapXml(TraitUM oTrait, DataTable oDtGrid, OleDbConnection oConnCurr)
         {
             FileInfo oFcnRecap = new FileInfo(oTrait.sFicRecapXml);
@@ -1767,7 +1701,6 @@ namespace ETAPESTT
         /// <param name="oConnCurr">oConnCurr</param>
         /// <param name="sNomTable">sNomTable</param>
         /// <returns>DataSet</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private DataSet RenvoiDsPeriode(OleDbConnection oConnCurr, string sNomTable)
         {
             OleDbDataAdapter oAdapter = new OleDbDataAdapter("select * from " + CHAMPAND + CHAMPPERIODE + "AGRAF", oConnCurr);
@@ -1785,7 +1718,6 @@ namespace ETAPESTT
         /// <summary>
         /// AfficheRecap
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void AfficheRecap()
         {
             FileInfo oFcnRecap = new FileInfo(this.sFicRecapXml);
@@ -1808,7 +1740,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="s_datEffetCurr">s_datEffetCurr</param>
         /// <returns>string</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private string RenvoiVeilleDate(string s_datEffetCurr)
         {
             // Input is dd/MM/yyyy. For example, "01/03/2024" gives "29/02/2024".
@@ -1821,7 +1752,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="dtDataGrid">dtDataGrid</param>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable CompUmNonSaisies(DataTable dtDataGrid)
         {
             DataTable odtCurr = new DataTable();
@@ -1847,7 +1777,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sSection">sSection</param>
         /// <param name="sFicUM">sFicUM</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void AjoutIni(string sSection, string sFicUM)
         {
             IniFile oFicConfig = new IniFile(this.OCnfCur.IniFile);
@@ -1856,7 +1785,6 @@ namespace ETAPESTT
         /// <summary>
         /// CreaFicExpUm
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CreaFicExpUm()
         {
             DataTable odtCurr = new DataTable();
@@ -1941,7 +1869,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="dtEntree">dtEntree</param>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable ModifTabDefDatagrid(DataTable dtEntree)
         {
             DataTable dtCurr = new DataTable();
@@ -1953,7 +1880,6 @@ namespace ETAPESTT
         /// <summary>
         /// CreaSignFicUm
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CreaSignFicUm()
         {
             string sNomFicSIgn = this.OCnfCur.sDirWks + "\\mf.sgn";
@@ -1963,7 +1889,6 @@ namespace ETAPESTT
         /// <summary>
         /// VerifSignFicUm
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool VerifSignFicUm()
         {
             string sNomFicSIgn = this.OCnfCur.sDirWks + "\\mf.sgn";
@@ -1974,7 +1899,6 @@ namespace ETAPESTT
         /// <summary>
         /// SupprTabTemp
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SupprTabTemp()
         {
             this._connexion.doREQ_ACT("Delete from IMPORT_TMP_TAB_VALIDE");
@@ -1990,7 +1914,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="dtTable">dtTable</param>
         /// <returns>bool</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool VerifDonneeUmRempli(DataTable dtTable)
         {
             int iNbNonRempli = this.LignesNonRemplies(dtTable);
@@ -2005,7 +1928,6 @@ namespace ETAPESTT
         /// MajDefTab
         /// </summary>
         /// <param name="dtEntree">dtEntree</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void MajDefTab(DataTable dtEntree)
         {
             DataTable oDtTransfert = new DataTable();
@@ -2020,7 +1942,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="dtEntree">dtEntree</param>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable ModifTabDef(DataTable dtEntree)
         {
             DataTable dtCurr = new DataTable();
@@ -2033,7 +1954,6 @@ namespace ETAPESTT
         /// <param name="dtEntree">dtEntree</param>
         /// <param name="sNomChampDate">sNomChampDate</param>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable ModifTabDefDate(DataTable dtEntree, string sNomChampDate)
         {
             for (int i = 0; i < dtEntree.Rows.Count; i++)
@@ -2049,7 +1969,6 @@ namespace ETAPESTT
         /// <param name="dtEntree">dtEntree</param>
         /// <param name="sNomChampTypAutorisation">sNomChampTypAutorisation</param>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable ModifTabDefLib(DataTable dtEntree, string sNomChampTypAutorisation)
         {
             DataTable dtLib = new DataTable();
@@ -2077,7 +1996,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="dtEntree">dtEntree</param>
         /// <returns>DataTable</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable ModifTabDefFinessGeoenErreur(DataTable dtEntree)
         {
             for (int i = 0; i < dtEntree.Rows.Count; i++)
@@ -2102,7 +2020,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="dtEntree">dtEntree</param>
         /// <returns>int</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int LignesNonRemplies(DataTable dtEntree)
         {
             int iCptCol = 0;
@@ -2119,7 +2036,6 @@ namespace ETAPESTT
         /// ImportTabDef
         /// </summary>
         /// <param name="dtEntree">dtEntree</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ImportTabDef(DataTable dtEntree)
         {
             string sFicFmt = this.OCnfCur.sDirLog + "\\TABDEF.CSV";
@@ -2134,7 +2050,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="dtEntree">dtEntree</param>
         /// <param name="sFicEntree">sFicEntree</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CreaFicCvsDef(DataTable dtEntree, string sFicEntree)
         {
             StreamWriter SEcrFic = new StreamWriter(sFicEntree, false, System.Text.Encoding.Default);
@@ -2153,7 +2068,6 @@ namespace ETAPESTT
         /// CreaFicUmDefSchema
         /// </summary>
         /// <param name="sNomFicSchema">sNomFicSchema</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CreaFicUmDefSchema(string sNomFicSchema)
         {
             // Opened in append mode, so every call adds another section to TABDEF.FMT.
@@ -2177,7 +2091,6 @@ namespace ETAPESTT
         /// <param name="sFicUm">sFicUm</param>
         /// <param name="sParam">sParam</param>
         /// <param name="bDialyse">bDialyse</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void TraitFicComp(string sFicUm, string sParam, bool bDialyse)
         {
             string[] sTabTT = sParam.Split('.');
@@ -2201,7 +2114,6 @@ namespace ETAPESTT
         /// <param name="sFinessTt">sFinessTt</param>
         /// <param name="sAnneeTt">sAnneeTt</param>
         /// <param name="sPeriodeTt">sPeriodeTt</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void EcritFicDialyse(string sFicEntree, string sFicSortie, string sFinessTt, string sAnneeTt, string sPeriodeTt)
         {
             string sLigne = string.Empty;
@@ -2238,7 +2150,6 @@ namespace ETAPESTT
         /// </summary>
         /// <param name="sFinessTeste">sFinessTeste</param>
         /// <returns>bool</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsFiness(string sFinessTeste)
         {
             // A FINESS has 9 positions: digits, the second one A or B in Corsica (2A, 2B).
@@ -2248,7 +2159,6 @@ namespace ETAPESTT
         /// GetTtFileName
         /// </summary>
         /// <returns>string</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetTtFileName()
         {
             IniFile oFicConfig = new IniFile(this.OCnfCur.IniFile);

@@ -6,7 +6,6 @@ namespace PmsiExport
     using System.Linq;
     using System.Text;
     using System.Data.OleDb;
-    using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
     using System.Security;
     using System.Reflection.Emit;
@@ -30,7 +29,6 @@ namespace PmsiExport
     private static extern int any2csv(string NFichier, string NSortie, string PSortie, string NFORMAT_TAB);
 
  // constructeur
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public PmsiExporter(string pDir)
     {
       // The connection string is static, so every PmsiExporter shares it and the most recently
@@ -39,7 +37,6 @@ namespace PmsiExport
     }
 
  // Suppression des anciens fichiers de sortie du rapport complet
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private static bool DeleteFullReportFiles(string pSortie)
     {
       try{
@@ -59,7 +56,6 @@ namespace PmsiExport
     }
 
  // Suppression des anciens fichiers de sortie du rapport simple
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private static bool DeleteSimpleReportFiles(string pSortie)
     {
       try{
@@ -78,7 +74,6 @@ namespace PmsiExport
     }
 
  // fonction de Production de l'Import CGxA
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public int ExportFullReport(string finess, string year, string month, string INimport, string UCD, string rep_sortie)
     {
       // Return codes: 0 means done or nothing to import, 1 means the input file is missing, 2
@@ -568,7 +563,6 @@ namespace PmsiExport
   }
  
  // fonction de Production de l'Import CGxD
-    [MethodImpl(MethodImplOptions.NoInlining)]
   public int ExportSimpleReport(string finess, string year, string month, string INimport, string UCD, string rep_sortie)
   {
       // The return codes are the same as for the full report, but the simple report writes one
@@ -675,7 +669,6 @@ namespace PmsiExport
 }
 
     // Méthode pour créer un fichier Vide
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public static void EnsureFileExists(string fileName)
     {
 	// An existing file is left untouched and never emptied, so this only guarantees the file is
@@ -688,7 +681,6 @@ namespace PmsiExport
 	}
     }
     // fonction de Production pour le fichier UCD
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void PrepareReference(string sRepTravail, string sReference, string sTable)
     {
       // The reference file is laid in the working folder beside the files the conversion reads,
@@ -757,7 +749,6 @@ namespace PmsiExport
     }
 
     // fonction d'uniformisation des fichiers en entrée
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void NormalizeInputFile(string pIn, string pOut)
     {
 	StreamReader sr = null;

@@ -1,7 +1,6 @@
 namespace UtilRecUM
 {
     using System;
-    using System.Runtime.CompilerServices;
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Data;
@@ -44,7 +43,6 @@ namespace UtilRecUM
         private OConfig oCnfCur;
         private string sFinessEpmsi;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public RecordingForm(string sMode)
         {
             this.bResEnrgt = false;
@@ -53,39 +51,32 @@ namespace UtilRecUM
         }
 
         public OConfig OCnfCur {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get {
                 return this.oCnfCur;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set {
                 this.oCnfCur = value;
             }
         }
 
         public TraitUM OTraitCurr {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get {
                 return this.oTraitCurr;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set {
                 this.oTraitCurr = value;
             }
         }
 
         public string finessEpmsi {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get {
                 return this.sFinessEpmsi;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set {
                 this.sFinessEpmsi = value;
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Initialise()
         {
             this.oAffichUM.OCnfCur = this.OCnfCur;
@@ -114,7 +105,6 @@ namespace UtilRecUM
             this.ChargeUmPst();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ChargeRefFiness()
         {
             try
@@ -134,7 +124,6 @@ namespace UtilRecUM
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ChargeFinessEpmsi()
         {
             try
@@ -155,7 +144,6 @@ namespace UtilRecUM
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ChargeModHospAutorises(string refFiness)
         {
             try
@@ -170,7 +158,6 @@ namespace UtilRecUM
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ChargeModHosp()
         {
             try
@@ -187,7 +174,6 @@ namespace UtilRecUM
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ChargeUmPst()
         {
             try
@@ -202,7 +188,6 @@ namespace UtilRecUM
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void InitGrid(string mode)
         {
             this.OTraitCurr.CreaDtGridEnrgt(mode);
@@ -213,7 +198,6 @@ namespace UtilRecUM
             this.dataGrid.TableStyles.Add(this.CreateTableStyle((DataTable) this.dataGrid.DataSource));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private DataGridTableStyle CreateTableStyle(DataTable table)
         {
             DataGridTableStyle tableStyle = new DataGridTableStyle();
@@ -228,7 +212,6 @@ namespace UtilRecUM
             return tableStyle;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private DataGridColumnStyle CreateColumnStyle(string columnName)
         {
             DataGridTextBoxColumn columnStyle = new DataGridTextBoxColumn();
@@ -281,13 +264,11 @@ namespace UtilRecUM
             return columnStyle;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private OleDbDataAdapter CreateAdapter()
         {
             return this.OTraitCurr.CreaOleDatagrid(this.connection);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void Dispose(bool disposing)
         {
             if (disposing && (this.components != null))
@@ -297,7 +278,6 @@ namespace UtilRecUM
             base.Dispose(disposing);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void InitializeComponent()
         {
             this.comboRefFiness = new ComboBox();
@@ -500,7 +480,6 @@ namespace UtilRecUM
             base.PerformLayout();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void RecordingForm_Load(object sender, EventArgs e)
         {
             DataTable table = new DataTable();
@@ -526,7 +505,6 @@ namespace UtilRecUM
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void dataGrid_Click(object sender, EventArgs e)
         {
             DataRow currentRow;
@@ -563,7 +541,6 @@ namespace UtilRecUM
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void buttonAnnuler_Click(object sender, EventArgs e)
         {
             DataTable table = new DataTable();
@@ -651,7 +628,6 @@ namespace UtilRecUM
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void buttonExit_Click(object sender, EventArgs e)
         {
             base.Close();
@@ -661,7 +637,6 @@ namespace UtilRecUM
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void buttonAjouter_Click(object sender, EventArgs e)
         {
             DataTable table = new DataTable();
@@ -771,7 +746,6 @@ namespace UtilRecUM
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void buttonModifier_Click(object sender, EventArgs e)
         {
             DataTable table = new DataTable();
@@ -842,7 +816,6 @@ namespace UtilRecUM
             table.Dispose();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void buttonSupprimer_Click(object sender, EventArgs e)
         {
             DataTable table = new DataTable();
@@ -863,7 +836,6 @@ namespace UtilRecUM
             table.Dispose();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void SelectCurrentUm(object sender, EventArgs e)
         {
             DataTable table = new DataTable();
@@ -893,7 +865,6 @@ namespace UtilRecUM
             table.Dispose();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private int FindUmRow(string umpst)
         {
             DataTable table = new DataTable();
@@ -916,7 +887,6 @@ namespace UtilRecUM
             return index;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void SaveTable(DataTable table, OleDbDataAdapter adapter)
         {
             if (this.connection.State == ConnectionState.Closed)
@@ -939,7 +909,6 @@ namespace UtilRecUM
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private DataTable LoadTable()
         {
             DataTable dataTable = new DataTable("DataSaveUM");
@@ -953,7 +922,6 @@ namespace UtilRecUM
             return dataTable;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void comboRefFiness_SelectedIndexChanged(object sender, EventArgs e)
         {
             this.textNbMemeCar.Enabled = true;

@@ -111,7 +111,6 @@ namespace exportation
         /// <summary>
         /// méthode permettant de lancer la constitution du fichier d'export
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void GenereExport(string mode)
         {
             try
@@ -204,7 +203,6 @@ namespace exportation
         /// méthode permettant d'ajouter le fichier passé en paramètre
         /// </summary>
         /// <param name="sFichier"></param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void AjoutExport(string sFichier)
         {
             // Files must be added before GenereExport, since construitArchive builds the archive
@@ -215,7 +213,6 @@ namespace exportation
         /// <summary>
         /// méthode permettant de supprimer l'archive crée lors de l'export du ttmt
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void razArchive()
         {
             _oEpopArch.razArchive();

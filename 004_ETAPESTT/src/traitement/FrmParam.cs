@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace traitement
@@ -9,7 +8,6 @@ namespace traitement
 		private string CheminProgram;
 
 		#region " Code généré par le Concepteur Windows Form "
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public FrmParam() : base()
 		{
 
@@ -95,7 +93,6 @@ namespace traitement
 				this.Cursor = System.Windows.Forms.Cursors.Default;
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void TRANSIABouton_Click(System.Object eventSender, System.EventArgs eventArgs)
 		{
 			try {
@@ -114,7 +111,6 @@ namespace traitement
 				System.Windows.Forms.MessageBox.Show(Ex.Message, Ex.Message, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void TRANSEDIBouton_Click(System.Object eventSender, System.EventArgs eventArgs)
 		{
 			try {
@@ -132,7 +128,6 @@ namespace traitement
 				System.Windows.Forms.MessageBox.Show(Ex.Message, Ex.Message, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void BOUTONok_Click(System.Object eventSender, System.EventArgs eventArgs)
 		{
 			try {
@@ -210,7 +205,6 @@ namespace traitement
 			}
 
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void BOUTONAnnuler_Click(System.Object eventSender, System.EventArgs eventArgs)
 		{
 			// Cancel keeps the form open until the working folder box holds an existing folder, so
@@ -221,7 +215,6 @@ namespace traitement
 				this.Dispose();
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void FrmParam_Load(System.Object eventSender, System.EventArgs eventArgs)
 		{
 			// With show-at-startup on, the form opens on the mail settings tab.
@@ -237,7 +230,6 @@ namespace traitement
 			this.ePOPClientConfigurationInterface1.ConfigurationFromFile();
 			this.ePOPClientConfigurationInterface1.ConfigurationToScreen();
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void cmdRepMoniteur_Click(object sender, EventArgs e)
 		{
 			var fichierMoniteur = this.TRANSIA2Textbox.Text;
@@ -258,7 +250,6 @@ namespace traitement
 			} 
 			
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void cmdRepAnnexe_Click(object sender, EventArgs e)
 		{
 			var fichierAnnexe = this.TRANSEDITextbox.Text;
@@ -286,7 +277,6 @@ namespace traitement
 		#region " Code généré par le Concepteur Windows Form "
 
 		//Form remplace la méthode Dispose pour nettoyer la liste des composants.
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void Dispose(bool disposing)
 		{
 			// Only managed components are released when disposing is true; the base class does the
@@ -325,7 +315,6 @@ namespace traitement
         // Remarque : la procédure suivante est requise par le Concepteur Windows Form
 		// Elle peut être modifiée en utilisant le Concepteur Windows Form. 
 		// Ne la modifiez pas en utilisant l'éditeur de code.
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FrmParam));

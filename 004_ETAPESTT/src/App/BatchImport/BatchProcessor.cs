@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Globalization;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Text;
 using QUATEVIA.API.PP.UTILS;
 using QUATEVIA.API.PP.UTILS.BD;
@@ -72,7 +71,6 @@ namespace App.BatchImport
 			set { connectionString = value; }
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public BatchProcessor()
 		{
 			connectionString = string.Empty;
@@ -87,7 +85,6 @@ namespace App.BatchImport
 			InputFile = string.Empty;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Configure(string batchId, string directory, string rssFile)
 		{
 			// The batch identifier must hold at least three dot-separated parts, in the order
@@ -118,7 +115,6 @@ namespace App.BatchImport
 		/// be billed, and writes the mono and multi detail files and the first part of Rapport.txt.
 		/// Any failure is rethrown as one OException carrying the original message.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ProcessBillingFiles()
 		{
 			DirectoryInfo dirInfo = null;
@@ -851,7 +847,6 @@ namespace App.BatchImport
 		/// Imports the stay file into RSSEXPERTS, recodes its columns, writes the export and
 		/// progiciel files, and appends its statistics to Rapport.txt.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ProcessRssFile(string rssFile)
 		{
 			Any2ansi converter = null;
@@ -1191,7 +1186,6 @@ namespace App.BatchImport
 		/// Writes the creation script for the GCR table into the work directory. Every run
 		/// overwrites it.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void CreateGcrScript()
 		{
 			StreamWriter writer = null;
@@ -1246,7 +1240,6 @@ namespace App.BatchImport
 		/// integers, 1 on the first failure, and -1 as soon as the line has fewer fields than the
 		/// position being checked.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private int CheckNumericFields()
 		{
 			int value = 0;
@@ -1277,7 +1270,6 @@ namespace App.BatchImport
 		/// Checks fields 10 to 21. Each must be empty or one of 0 to 3. It returns 0 when all pass,
 		/// 1 on the first other value, and -1 when the line is too short.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private int CheckCodeFields()
 		{
 			int value = 0;
@@ -1313,7 +1305,6 @@ namespace App.BatchImport
 		/// Writes the creation script for the RSSEXPERTS table into the work directory. Every run
 		/// overwrites it.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void CreateRssScript()
 		{
 			StreamWriter writer = null;
@@ -1343,7 +1334,6 @@ namespace App.BatchImport
 		/// Writes one line per row of the grouped query. Each line is the total count of codes
 		/// followed by each code repeated as many times as its column count.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void WriteProgicielExport()
 		{
 			StreamWriter writer = null;
@@ -1440,7 +1430,6 @@ namespace App.BatchImport
 		/// Sorts files by name using the current culture's string comparison. This order fixes the
 		/// 1-based file index stored with every imported row.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static int CompareByName(FileInfo first, FileInfo second)
 		{
 			return first.Name.CompareTo(second.Name);
