@@ -24,8 +24,6 @@ namespace ControlFiness {
 		PsychiatryFlag,
 		idRes,
 		niveau,
-		annee,
-		Finess = finessPmsi,
-		NoFinessJur = noFinessJur
+		annee
 	}
 }

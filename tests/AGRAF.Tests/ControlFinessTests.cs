@@ -28,8 +28,8 @@ namespace AGRAF.Tests
 
             Assert.Equal(2, srv.LstFinessReferentiel.Count);
             Assert.Equal("CLINIQUE A", srv.LstFinessReferentiel[0].RaiSocEt);
-            Assert.Equal("310000003", srv.RechListFinessParCol(NomColonne.Finess, "310000001")[1].NoFinessEta);
-            Assert.Equal(2, srv.RechListFinessParCol(NomColonne.NoFinessJur, "310000001").Count);
+            Assert.Equal("310000003", srv.RechListFinessParCol(NomColonne.finessPmsi, "310000001")[1].NoFinessEta);
+            Assert.Equal(2, srv.RechListFinessParCol(NomColonne.noFinessJur, "310000001").Count);
             Assert.Empty(srv.RechListFinessParCol(NomColonne.noFinessEta, "310000009"));
         }
 

@@ -53,7 +53,7 @@ namespace ETAPESTT
                 // The reference list path is the reference directory joined to a resource file
                 // name with no separator added, so sDirRef must already end with one.
                 CtrlFinessSrv OCtrlSrv = new CtrlFinessSrv(OCnfCur.sDirRef + Resource.lct_FichRefFin);
-                List<CtrlFiness> oLstFiness = OCtrlSrv.RechListFinessParCol(NomColonne.Finess, sFiness);
+                List<CtrlFiness> oLstFiness = OCtrlSrv.RechListFinessParCol(NomColonne.finessPmsi, sFiness);
                 // Keeps only the rows whose Mco column equals the expected activity key; a FINESS
                 // that exists but lacks this activity is rejected below.
                 List<CtrlFiness> oLstFinessRec = oLstFiness.Where(o => o.Mco == Resource.lct_CleRech_MCO).ToList();

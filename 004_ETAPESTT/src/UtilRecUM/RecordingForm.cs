@@ -129,7 +129,7 @@ namespace UtilRecUM
             try
             {
                 CtrlFinessSrv finessSrv = new CtrlFinessSrv(this.OCnfCur.sDirRef + @"\LISTEFINESS.csv");
-                List<CtrlFiness> finessList = finessSrv.RechListFinessParCol(NomColonne.NoFinessJur, this.OTraitCurr.sFiness);
+                List<CtrlFiness> finessList = finessSrv.RechListFinessParCol(NomColonne.noFinessJur, this.OTraitCurr.sFiness);
                 // Only entries whose Mco flag is "Oui" are offered, and Distinct keeps a facility
                 // number that appears in several entries from being listed twice.
                 IEnumerable<CtrlFiness> finessMco = finessList.Where(un => un.Mco == "Oui");
