@@ -247,7 +247,7 @@ namespace configuration
             {
                 if (!Directory.Exists(sDirRefA))
                 {
-                    throw new OException(Constantes.sCorpsOetRef);
+                    throw new OException(Constantes.sNoDossierRef);
                 }
                 return sDirRefA;
             }
@@ -271,7 +271,7 @@ namespace configuration
             {
                 if (!Directory.Exists(sDirFmtA))
                 {
-                    throw new OException(Constantes.sReprecFmt);
+                    throw new OException(Constantes.sNoDossierFmt);
                 }
                 return sDirFmtA;
             }
@@ -283,7 +283,7 @@ namespace configuration
             {
                 if (!Directory.Exists(sDirTabA))
                 {
-                    throw new OException(Constantes.sDossierTableauxDb);
+                    throw new OException(Constantes.sNoDossierTab);
                 }
                 return sDirTabA;
             }
