@@ -1106,9 +1106,9 @@ namespace ETAPESTT
         {
             try
             {
-                Int32 iTest1 = Convert.ToInt32(sEntier);
+                Int32 iEntier = Convert.ToInt32(sEntier);
                 // Zero counts as natural here. Any Convert failure gives false.
-                if (iTest1 >= 0)
+                if (iEntier >= 0)
                 {
                     return true;
                 }
