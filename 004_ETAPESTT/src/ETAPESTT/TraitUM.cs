@@ -2022,15 +2022,15 @@ namespace ETAPESTT
         /// <returns>int</returns>
         public int LignesNonRemplies(DataTable dtEntree)
         {
-            int iCptCol = 0;
+            int iCptLignes = 0;
             for (int i = 0; i < dtEntree.Rows.Count; i++)
             {
                 if (dtEntree.Rows[i][CHAMPDATEFF].ToString().Trim() == string.Empty || dtEntree.Rows[i][CHAMPUM].ToString().Trim() == string.Empty)
                 {
-                    iCptCol++;
+                    iCptLignes++;
                 }
             }
-            return iCptCol;
+            return iCptLignes;
         }
         /// <summary>
         /// ImportTabDef
