@@ -777,8 +777,8 @@ namespace UtilRecUM
                         }
                         row["datEffet"] = this.OTraitCurr.RenvoiDate10(this.textDateEntree.Text);
                         row["modeHospit"] = this.comboModHosp.SelectedValue;
-                        // An empty first argument is passed because a new row has no facility
-                        // number yet; the row is only added when the count for this UM and date
+                        // An empty first argument is passed because a new row has no ID
+                        // yet; the row is only added when the count for this UM and date
                         // comes back as zero.
                         if (this.OTraitCurr.RenvoiNbMemeCarDate("", row["um"].ToString(), row["datEffet"].ToString(), "Nouvelle ligne") == 0)
                         {
