@@ -105,7 +105,7 @@ namespace ETAPESTT
 
 					sLigne = String.Empty;
 					StreamReader sr = new StreamReader(sFicIni, Encoding.Default);
-					while ((sLigne = (sr.ReadLine())) != null)
+					while ((sLigne = sr.ReadLine()) != null)
 					{
 						swDiag.WriteLine(sLigne);
 					}
@@ -137,7 +137,7 @@ namespace ETAPESTT
 
 					sLigne = String.Empty;
 					StreamReader sr = new StreamReader(sFic, Encoding.Default);
-					while ((sLigne = (sr.ReadLine())) != null)
+					while ((sLigne = sr.ReadLine()) != null)
 					{
 						swDiag.WriteLine(sLigne);
 					}
@@ -181,7 +181,7 @@ namespace ETAPESTT
 
 					sLigne = String.Empty;
 					StreamReader sr = new StreamReader(sFicIni, Encoding.Default);
-					while ((sLigne = (sr.ReadLine())) != null)
+					while ((sLigne = sr.ReadLine()) != null)
 					{
 						swDiag.WriteLine(sLigne);
 					}
@@ -232,7 +232,7 @@ namespace ETAPESTT
 
 					sLigne = String.Empty;
 					StreamReader sr = new StreamReader(sFicIni, Encoding.Default);
-					while ((sLigne = (sr.ReadLine())) != null)
+					while ((sLigne = sr.ReadLine()) != null)
 					{
 						swDiag.WriteLine(sLigne);
 					}
@@ -277,7 +277,7 @@ namespace ETAPESTT
 
 					sLigne = String.Empty;
 					StreamReader sr = new StreamReader(sFicIni, Encoding.Default);
-					while ((sLigne = (sr.ReadLine())) != null)
+					while ((sLigne = sr.ReadLine()) != null)
 					{
 						swDiag.WriteLine(sLigne);
 					}
