@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Diagnostics;
 using System.Windows.Forms;
+using System.Runtime.CompilerServices;
 using System.Text;
 using Utilite;
 using UtilPOP;
@@ -17,6 +18,7 @@ namespace ETAPESTT
     {
         #region Method
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public string CalcCtlVersion()
         {
             // The array length must equal the number of paths added below (78 here). One extra
