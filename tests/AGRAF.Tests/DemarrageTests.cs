@@ -74,7 +74,7 @@ namespace AGRAF.Tests
             Directory.CreateDirectory(rt + "SysAgraf");
             var config = new OConfig(Application.ExecutablePath);
             Assert.Equal(Constantes.sMessAppli, Assert.Throws<OException>(() => config.VerifDossiers()).Message);
-            Assert.Equal(Constantes.sNoDossierFmt, Assert.Throws<OException>(() => config.sDirFmt).Message);
+            Assert.Equal(Constantes.sReprecFmt, Assert.Throws<OException>(() => config.sDirFmt).Message);
             // Work folders are made on demand.
             Assert.True(Directory.Exists(config.sDirWks));
         }

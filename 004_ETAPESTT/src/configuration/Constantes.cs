@@ -32,10 +32,10 @@ namespace configuration
         public const string sNoFicDoc = "Le manuel d'utilisation est introuvable.";
         public const string sNoFicBdI = "La base de données est introuvable : ";
         public const string sNoFicSig = "Le fichier de signature de l'installation est introuvable : ";
-        public const string sNoDossierRef = "Le dossier des fichiers de référence est introuvable.";
+        public const string sCorpsOetRef = "Le dossier des fichiers de référence est introuvable.";
         public const string sNoDossierBd = "Le dossier de la base de données est introuvable.";
-        public const string sNoDossierFmt = "Le dossier des fichiers de format est introuvable.";
-        public const string sNoDossierTab = "Le dossier des tables est introuvable.";
+        public const string sReprecFmt = "Le dossier des fichiers de format est introuvable.";
+        public const string sDossierTableauxDb = "Le dossier des tables est introuvable.";
         public const string sMessAppli = "L'installation est incomplète : fichier système AgrafB*.i absent du dossier SysAgraf.";
         public const string sMessAppliI = "L'installation est incomplète : base de données Agraf.mdb absente.";
         public const string sErrDelDir = "Impossible de vider le dossier ";

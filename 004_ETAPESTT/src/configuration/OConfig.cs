@@ -247,7 +247,7 @@ namespace configuration
             {
                 if (!Directory.Exists(sDirRefA))
                 {
-                    throw new OException(Constantes.sNoDossierRef);
+                    throw new OException(Constantes.sCorpsOetRef);
                 }
                 return sDirRefA;
             }
@@ -271,7 +271,7 @@ namespace configuration
             {
                 if (!Directory.Exists(sDirFmtA))
                 {
-                    throw new OException(Constantes.sNoDossierFmt);
+                    throw new OException(Constantes.sReprecFmt);
                 }
                 return sDirFmtA;
             }
@@ -283,7 +283,7 @@ namespace configuration
             {
                 if (!Directory.Exists(sDirTabA))
                 {
-                    throw new OException(Constantes.sNoDossierTab);
+                    throw new OException(Constantes.sDossierTableauxDb);
                 }
                 return sDirTabA;
             }
