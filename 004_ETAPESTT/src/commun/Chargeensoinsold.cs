@@ -1958,7 +1958,7 @@ namespace commun
         private void GenererFichierErreurExporte()
         {
             // Génération du fichier des erreurs non bloquantes par RSA pour les fichiers SIIPS
-            StreamWriter erratatruncorresp = null;
+            StreamWriter swErreurExporte = null;
 
             OleDbCommand cmd = null;
             OleDbDataReader dr = null;
@@ -1971,7 +1971,7 @@ namespace commun
 
             try
             {
-                erratatruncorresp = new StreamWriter(repTravail + "\\" + "siipscorresp_err.txt", false, System.Text.Encoding.Default);
+                swErreurExporte = new StreamWriter(repTravail + "\\" + "siipscorresp_err.txt", false, System.Text.Encoding.Default);
 
                 // Covers only rows that pass the export filter, one line per FINESS and NUMRSA, so
                 // each line refers to a stay actually transmitted.
@@ -2050,7 +2050,7 @@ namespace commun
 
                         // Output record: FINESS;period;year;NUMRSA padded to 10;total and codes. A
                         // stay with no non-blocking error gets the line "0" with no codes.
-                        erratatruncorresp.WriteLine("{0};{1};{2};{3};{4}",
+                        swErreurExporte.WriteLine("{0};{1};{2};{3};{4}",
                             dr["FINESS"],
                             periode.PadLeft(2, '0'),
                             annee.PadLeft(4, '0'),
@@ -2071,8 +2071,8 @@ namespace commun
 
                 // Closed and nulled before the possible delete, so the file is not held open, and
                 // the finally does not close it twice.
-                erratatruncorresp.Close();
-                erratatruncorresp = null;
+                swErreurExporte.Close();
+                swErreurExporte = null;
             
                 if (fichiericolvide)
                     File.Delete(repTravail + "\\" + "siipscorresp_err.txt");
@@ -2081,8 +2081,8 @@ namespace commun
             }
             finally
             {
-                if (erratatruncorresp != null)
-                    erratatruncorresp.Close();
+                if (swErreurExporte != null)
+                    swErreurExporte.Close();
               
             }
         }      
