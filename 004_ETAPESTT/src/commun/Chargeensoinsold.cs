@@ -1323,11 +1323,11 @@ namespace commun
                     _ligneCorrespLue = string.Empty;
                     _nbchampsLus = 0;
 
-                    int locnumlieu = 0;
+                    int locnumligne = 0;
 
                     while ((_ligneCorrespLue = srdestination.ReadLine()) != null)
                     {
-                        locnumlieu++;
+                        locnumligne++;
                         if (_ligneCorrespLue.Length != 0)
                         {
                             //----------------------------------------------------------
@@ -1411,7 +1411,7 @@ namespace commun
 
 
                             // NUMLIGNE (col6) counts skipped empty lines too.
-                            _ligneCorrespLue = _ligneCorrespLue + ";" + locnumlieu.ToString();
+                            _ligneCorrespLue = _ligneCorrespLue + ";" + locnumligne.ToString();
 
                             swCorrespDest.WriteLine(_ligneCorrespLue);
 
