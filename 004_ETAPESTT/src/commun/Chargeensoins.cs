@@ -93,11 +93,11 @@ namespace commun
         /// </summary>
         public void TraitChargeEnSoins(string sParam, string sRepSiips, string sFicCorrespEnqPMSI)
         {
-            string[] sTmp;
-            sTmp = sParam.Split('.');
-            numfiness = sTmp[0];
-            annee = sTmp[1];
-            periode = sTmp[2];
+            string[] lesparams;
+            lesparams = sParam.Split('.');
+            numfiness = lesparams[0];
+            annee = lesparams[1];
+            periode = lesparams[2];
             // Each input is processed only when its path is given and exists. The survey directory
             // is handled before the matching file.
             if (sRepSiips!=String.Empty && Directory.Exists(sRepSiips))
