@@ -157,8 +157,8 @@ namespace App.BatchImport
 					long readCount = 0L;
 					long ignoredCount = 0L;
 					long errorCount = 0L;
-					// Conversion works on fixed lines of 150 characters. The output of the first
-					// temporary file feeds the reader below.
+					// Conversion keeps the lines of MinLineLength to MaxLineLength characters and logs the
+					// longer ones. The output of the first temporary file feeds the reader below.
 					if (converter.any2ansi(file.FullName, workDir + "##Tmp##", workDir + "##Tmp1##", bIgnoreVide: true, MinLineLength, MaxLineLength, ref readCount, ref ignoredCount, ref errorCount) != 0)
 					{
 						throw new OException("Erreur de conversion de fichier : " + file.Name);
