@@ -29,11 +29,11 @@ namespace PmsiExport
     private static extern int any2csv(string NFichier, string NSortie, string PSortie, string NFORMAT_TAB);
 
  // constructeur
-    public PmsiExporter(string pDir)
+    public PmsiExporter(string sDataConnexion)
     {
       // The connection string is static, so every PmsiExporter shares it and the most recently
       // constructed instance decides the database for all of them.
-      connectionString = pDir;
+      connectionString = sDataConnexion;
     }
 
  // Suppression des anciens fichiers de sortie du rapport complet
